@@ -93,9 +93,9 @@ namespace WebUti
 			// Null paths and paths of four characters or fewer are ignored without any error.
 			if (path !=null && path.Length >4)
 			{
-				// Anything not starting with a drive letter and backslash is treated as a virtual
-				// path. That needs HttpContext.Current, so it only works during a request.
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\"))
+				// Anything not starting with a drive letter and backslash, nor with the site's folder,
+				// is treated as a virtual path. That needs HttpContext.Current, so it only works during a request.
+				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
 					path = HttpContext.Current.Server.MapPath(path);
 				// If the folder already exists, nothing happens. Directory.CreateDirectory also
 				// creates any missing parent folders.
@@ -118,7 +118,7 @@ namespace WebUti
 			StreamWriter stream = null;
 			try
 			{
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\"))
+				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
 					path = HttpContext.Current.Server.MapPath(path);
 				// Passing false overwrites an existing file. Encoding.Default is the system ANSI
 				// code page, so the same text can produce different bytes on different machines.
@@ -153,7 +153,7 @@ namespace WebUti
 			StreamWriter stream = null;
 			try
 			{
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\"))
+				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
 					path = HttpContext.Current.Server.MapPath(path);
 				stream = new StreamWriter(path, append, Encoding.Default);
 				stream.Write(content);
@@ -192,7 +192,7 @@ namespace WebUti
 			StreamWriter stream = null;
 			try
 			{
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\"))
+				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
 					path = HttpContext.Current.Server.MapPath(path);
 				stream = new StreamWriter(path, false, encoding);
 				stream.Write(content);
@@ -227,7 +227,7 @@ namespace WebUti
 			StreamWriter stream = null;
 			try
 			{
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\"))
+				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
 					path = HttpContext.Current.Server.MapPath(path);
 				stream = new StreamWriter(path, append, encoding);
 				stream.Write(content);
@@ -395,7 +395,7 @@ namespace WebUti
 		{
 			// This check is unanchored and case-insensitive, so a drive pattern anywhere in the
 			// string makes the name count as a physical path.
-			if (!Regex.IsMatch (filename, @"[A-Z]:\\",RegexOptions.IgnoreCase))
+			if (!Regex.IsMatch (filename, @"[A-Z]:\\",RegexOptions.IgnoreCase) && !filename.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
 				filename = HttpContext.Current.Server.MapPath (filename);
 			StringBuilder builder = null;
 			using (FileStream stream = File.OpenRead (filename))
@@ -429,7 +429,7 @@ namespace WebUti
 		public static string ReadFileToEnd(string path)
 		{
 			// Relative or virtual paths go through MapPath, which needs a current request.
-			if (!Regex.IsMatch(path, @"^[A-Za-z]:\\"))
+			if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
 				path = HttpContext.Current.Server.MapPath(path);
 			using (StreamReader reader = new StreamReader(path, Encoding.Default))
 			{

@@ -39,7 +39,7 @@ namespace WebUti
         /// <param name="description">当前警告描述</param>
         /// <param name="targetURL">关联URL</param>
         /// <param name="refreshTimer">刷新时间</param>
-        public static void Warning(string title, string description, string targetURL, int refreshTimer)
+        public static void Warning(string title, string description, string targetURL, int refreshTimer = 0)
         {
             if (string.IsNullOrEmpty(title)) title = "温馨提示";
             string sheetTemplateTxt = FileUtil.ReadFileToEnd("/tpls/attachment/warning.mht");

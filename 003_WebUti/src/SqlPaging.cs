@@ -162,7 +162,7 @@ namespace WebUti {
         /// 显示网页导航条
         /// </summary>
         /// <param name="pgURL">URL地址</param>
-        public void ShowPagingBar(string pgURL) {
+        public void ShowPagingBar(string pgURL = null) {
             if (this.PageSize > m_RecordCount) return;
             if (string.IsNullOrEmpty(pgURL)) pgURL = HttpContext.Current.Request.Url.ToString();
             pgURL = Regex.Replace(pgURL, @"(pg=\d+)|(Default\.aspx)", "", RegexOptions.IgnoreCase);

@@ -23,7 +23,7 @@ namespace WebUti
 
 		public static DataSet GetDataSet(String filename) 
 		{
-			if (!filename.Substring(1,2).Equals(":\\")) filename = HttpContext.Current.Server.MapPath(filename);
+			if (!filename.Substring(1,2).Equals(":\\") && !filename.StartsWith(System.Web.HttpRuntime.AppDomainAppPath)) filename = HttpContext.Current.Server.MapPath(filename);
 			DataSet ds = new DataSet();
 			ds.ReadXml(ParseUtil.Path(filename));
 			return ds;
@@ -31,7 +31,7 @@ namespace WebUti
 
 		public static void Delete(String path,String fieldTagName,String compareField) 
 		{
-			if (!path.Substring(1,2).Equals(":\\")) path = HttpContext.Current.Server.MapPath(path);
+			if (!path.Substring(1,2).Equals(":\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath)) path = HttpContext.Current.Server.MapPath(path);
 			if (!File.Exists(path)) return;
 			XmlDocument doc = new XmlDocument();
 			doc.Load(path);

@@ -1,5 +1,5 @@
 using System;
-using NorlaVia.Wizard.Cities;
+using Default = PrilaRio.Module.Wizard.CitySelects;
 
 namespace NorlaVia.Components
 {

@@ -3,7 +3,7 @@ using System.Data;
 using System.Text.RegularExpressions;
 using WebUti;
 
-namespace PrilaRio.JALMENIA.MgmtAccessData
+namespace PrilaRio._SA.MgmtAccessData
 {
 	public class A : WebPageBaseClass
 	{

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using WebUti;
 
-namespace PrilaRio.JALMENIA.MgmtAccessData
+namespace PrilaRio._SA.MgmtAccessData
 {
 	public class Post : A
 	{

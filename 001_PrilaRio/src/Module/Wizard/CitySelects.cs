@@ -7,6 +7,7 @@ namespace PrilaRio.Module.Wizard {
     public class CitySelects:WebPageBaseClass {
         protected override void Page_Load(Object sender,EventArgs e) { AjaxSubmit_Click();base.Page_Load(sender,e); }
         internal override void Startup() { }
+        public String BuildMode { get; set; }
         public Boolean StaticMode { get { return m_StaticMode; } set { m_StaticMode=value; } }
         internal override void Initialize() {
             //输出按省份查看和按字母查看的静态页面

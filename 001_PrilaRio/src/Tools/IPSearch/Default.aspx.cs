@@ -9,6 +9,7 @@ namespace PrilaRio.Tools.IPSearch
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            SelectRegionByIpAddress();
         }
 
         protected void SelectRegionByIpAddress() {

@@ -1,6 +1,5 @@
 using System.Data;
 using WebUti;
-using WebUti.Analytics;
 using PrilaRio._SA.Mgmt.Menu;
 using System.Web.UI.HtmlControls;
 namespace PrilaRio._SA.Mgmt

@@ -5,7 +5,6 @@ using System.Text;
 using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using PrilaRio._SA.Mgmt.Menu;
-using WebUti.Analytics;
 namespace PrilaRio._SA.MgmtArticle
 {
 	public class DataPost:DataList

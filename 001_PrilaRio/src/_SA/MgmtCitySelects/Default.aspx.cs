@@ -60,7 +60,7 @@ namespace PrilaRio._SA.MgmtCitySelects
 
 					pageListHeader="<html><head><title>[@CityName]地址已改变，正在重定向</title><meta http-equiv=\"refresh\" content=\"0; url=[@url]\" /><script type=\"text/javascript\">location='[@url]';</script></head><body></body>"
 						.Replace("[@CityName]",cityName)
-						.Replace("[@url]","http://"+spell+"."+CommonVariables.Get(this.ApplicationName).RootDomain);
+						.Replace("[@url]","http://"+spell+"."+o.RootDomain);
 
 					FileUtil.CreateFile(pageListHeader,"/cities/"+spell+"/default.html",Encoding.Default);
 				}
@@ -99,7 +99,7 @@ namespace PrilaRio._SA.MgmtCitySelects
 			for(int i=0;i<length;m_ProvinceOptions[i]="<option value=\""+rows[i][0]+"\">"+rows[i][1]+"</option>",i++);
 	
 			string template					=FileUtil.ReadFileToEnd("cityselects.tpl");
-			template						=template.Replace("[@Host]","."+CommonVariables.Get(this.ApplicationName).RootDomain);
+			template						=template.Replace("[@Host]","."+o.RootDomain);
 			template						=template.Replace("[@ICP]",icpString);
 			template						=template.Replace("[@CityJavaScript]",GetCityJavaScript());
 			template						=template.Replace("[@ProvinceOptions]",string.Join("",m_ProvinceOptions));
@@ -150,7 +150,7 @@ namespace PrilaRio._SA.MgmtCitySelects
 		///<returns></returns>
 		private string GetCityByAlphabet(string alphabet)
 		{
-			string rootDomain			=CommonVariables.Get(this.ApplicationName).RootDomain;
+			string rootDomain			=o.RootDomain;
 
 			DataRowCollection rows		=m_Area_City.Rows;
 			int length					=rows.Count;
@@ -208,7 +208,7 @@ namespace PrilaRio._SA.MgmtCitySelects
 		///<returns></returns>
 		private string GetAreaCity(int provinceid)
 		{
-			string rootDomain			=CommonVariables.Get(this.ApplicationName).RootDomain;
+			string rootDomain			=o.RootDomain;
 
 			DataRowCollection rows		=m_Area_City.Rows;
 			int length					=rows.Count;

@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using PrilaRio._SA.Mgmt.Menu;
 using PrilaRio._SA.MgmtArticle;
-using WebUti.Analytics;
 namespace PrilaRio._SA.MgmtIntegrated
 {
 	public class DataPost:PrilaRio._SA.MgmtArticle.DataPost

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="PrilaRio.OAuth.QZone.Get_Request_Token" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="NorlaVia._Sa.Mgmt.Menu.SaConfig" %>

@@ -1,0 +1,44 @@
+#!/bin/bash
+# 启动站点: ./start.sh (build, then start the stand-ins, fastcgi-mono-server4 and nginx on 127.0.0.1)
+# 停止站点: ./start.sh stop (by the process ids recorded in run/)
+cd "$(dirname "$0")"
+ROOT="$PWD"
+RUN="$ROOT/run"
+mkdir -p "$RUN/tmp"
+
+stop() {
+    for f in "$RUN"/*.pid; do
+        [ -f "$f" ] || continue
+        pid=$(cat "$f")
+        [ -n "$pid" ] && kill "$pid" 2>/dev/null
+        rm -f "$f"
+    done
+}
+
+wait_port() { # port, name
+    for i in $(seq 1 120); do
+        (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null && return 0
+        sleep 0.5
+    done
+    echo "$2 did not start on port $1 (see run/$2.log)" >&2
+    return 1
+}
+
+if [ "$1" = "stop" ]; then stop; exit 0; fi
+stop
+
+dotnet build "$ROOT/Site.csproj" -nologo -v q || exit 1
+
+# FastCGI server (Mono) for the web root site/
+export MONO_IOMAP=all
+fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 \
+    > "$RUN/fastcgi.log" 2>&1 &
+echo $! > "$RUN/fastcgi.pid"
+wait_port 9000 fastcgi || exit 1
+
+# nginx on 127.0.0.1:8080
+nginx -p "$ROOT/" -c "$ROOT/conf/nginx.conf" -e "$RUN/nginx-error.log" -g "daemon off;" \
+    > "$RUN/nginx.log" 2>&1 &
+wait_port 8080 nginx || exit 1
+
+echo "Site started: http://zz.portal.example:8080/ (curl --resolve zz.portal.example:8080:127.0.0.1 ...)"

@@ -1,0 +1,71 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using Xunit;
+
+namespace Site.Tests
+{
+    /// <summary>Starts the site with ./start.sh once for all tests and sends the requests a browser sends.</summary>
+    public class SiteFixture : IDisposable
+    {
+        public static readonly string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return dir;
+        }
+
+        public SiteFixture()
+        {
+            var start = Process.Start(new ProcessStartInfo("bash", "start.sh") { WorkingDirectory = Root, UseShellExecute = false });
+            start.WaitForExit();
+            if (start.ExitCode != 0) throw new Exception("./start.sh failed");
+        }
+
+        public void Dispose()
+        {
+            Process.Start(new ProcessStartInfo("bash", "start.sh stop") { WorkingDirectory = Root, UseShellExecute = false }).WaitForExit();
+        }
+
+        public class Reply
+        {
+            public int Status;
+            public WebHeaderCollection Headers;
+            public byte[] Bytes;
+            public CookieCollection Cookies;
+            public string Text { get { return Encoding.UTF8.GetString(Bytes); } }
+        }
+
+        /// <summary>GET (form == null) or POST a form to http://{host}:8080{path}; nginx on 127.0.0.1 serves as the proxy, so no name lookup is needed.</summary>
+        public Reply Send(string host, string path, string form = null, CookieContainer cookies = null)
+        {
+            var request = (HttpWebRequest)WebRequest.Create("http://" + host + ":8080" + path);
+            request.Proxy = new WebProxy("http://127.0.0.1:8080");
+            request.AllowAutoRedirect = false;
+            request.CookieContainer = cookies ?? new CookieContainer();
+            if (form != null)
+            {
+                byte[] body = Encoding.UTF8.GetBytes(form);
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                using (var s = request.GetRequestStream()) s.Write(body, 0, body.Length);
+            }
+            HttpWebResponse response;
+            try { response = (HttpWebResponse)request.GetResponse(); }
+            catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
+            using (response)
+            using (var ms = new MemoryStream())
+            {
+                response.GetResponseStream().CopyTo(ms);
+                return new Reply { Status = (int)response.StatusCode, Headers = response.Headers, Bytes = ms.ToArray(), Cookies = response.Cookies };
+            }
+        }
+    }
+
+    [CollectionDefinition("site")]
+    public class SiteCollection : ICollectionFixture<SiteFixture> { }
+}

@@ -15,8 +15,9 @@ stop() {
     done
 }
 
-wait_port() { # port, name
+wait_port() { # port, name: the process recorded in run/<name>.pid listens on the port
     for i in $(seq 1 120); do
+        kill -0 "$(cat "$RUN/$2.pid")" 2>/dev/null || break
         (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null && return 0
         sleep 0.5
     done
@@ -28,6 +29,13 @@ if [ "$1" = "stop" ]; then stop; exit 0; fi
 stop
 
 dotnet build "$ROOT/Site.csproj" -nologo -v q || exit 1
+dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -nologo -v q || exit 1
+
+# SQL Server stand-in (stubs/SqlServer) on 127.0.0.1:14330, database built from site/App_Data/PrilaRioSqlDb.sql
+dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" 14330 "$ROOT/site/App_Data/PrilaRioSqlDb.db" \
+    "$ROOT/site/App_Data/PrilaRioSqlDb.sql" > "$RUN/sqlserver.log" 2>&1 &
+echo $! > "$RUN/sqlserver.pid"
+wait_port 14330 sqlserver || exit 1
 
 # FastCGI server (Mono) for the web root site/
 export MONO_IOMAP=all
@@ -39,6 +47,7 @@ wait_port 9000 fastcgi || exit 1
 # nginx on 127.0.0.1:8080
 nginx -p "$ROOT/" -c "$ROOT/conf/nginx.conf" -e "$RUN/nginx-error.log" -g "daemon off;" \
     > "$RUN/nginx.log" 2>&1 &
+echo $! > "$RUN/nginx.pid"
 wait_port 8080 nginx || exit 1
 
 echo "Site started: http://zz.portal.example:8080/ (curl --resolve zz.portal.example:8080:127.0.0.1 ...)"

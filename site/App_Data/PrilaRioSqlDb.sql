@@ -1,0 +1,716 @@
+-- PrilaRioSqlDb：城市分类信息门户的 SQL Server 数据库（表、视图、存储过程、初始数据）
+-- 代码经 ConnectionStrings[1] 访问本库；所有即席 SQL 经 sp_CustomProc 执行。
+-- 每条语句以分号结束；不使用 GO、外键、索引。
+-- 列的顺序：凡代码按下标读取（SELECT * 后 Rows[i][k]）之处，列序与代码一致；
+-- 类型：代码 (byte) 转换 = tinyint，(int) = int，(bool) = bit，(DateTime) = datetime。
+-- DEFAULT 只用于存储过程 INSERT 时不传、之后又按非空值读取的列。
+
+-- ============================================================
+-- 地区：省份、城市、区域
+-- ============================================================
+
+-- 省份（sp_Area_Province 参数序：provinceid, provincename, alphabet, pri, state）
+CREATE TABLE [Area_Province] (
+    [provinceid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [provincename] nvarchar(10) NOT NULL,
+    [alphabet] varchar(20) NULL,
+    [pri] tinyint NOT NULL,
+    [state] tinyint NOT NULL
+);
+
+-- 城市：前五列与 CitySelects / MgmtCitySelects 的 "provinceid,cityid,cityname,spell,foreColor" 一致，
+-- PageWriter.BuildHomePage 按下标读 [1] cityid (int)、[2] cityname、[3] spell
+CREATE TABLE [Area_City] (
+    [provinceid] int NOT NULL,
+    [cityid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [cityname] nvarchar(20) NOT NULL,
+    [spell] varchar(20) NOT NULL,
+    [foreColor] varchar(20) NULL,
+    [alphabet] varchar(20) NULL,
+    [pri] tinyint NOT NULL,
+    [state] tinyint NOT NULL
+);
+
+-- 区域（sp_Area_District 参数序：cityid, districtid, districtname, alphabet, pri）
+CREATE TABLE [Area_District] (
+    [cityid] int NOT NULL,
+    [districtid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [districtname] nvarchar(20) NOT NULL,
+    [alphabet] varchar(20) NULL,
+    [pri] tinyint NOT NULL
+);
+
+-- ============================================================
+-- 分类与交易类型
+-- ============================================================
+
+-- 一级分类（sp_Categories_A 参数序：aid, tit, dir, pri, spell, state）
+-- aid：1 房产 realty，2 招聘/求职 recruit|hunting，3 跳骚市场 fleamarket，4 教育培训 edu，
+--      5 车辆 vehicle，7 宠物 pet，17 文章 article，18-20 整合信息 integrated
+CREATE TABLE [Categories_A] (
+    [aid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [tit] nvarchar(20) NOT NULL,
+    [dir] varchar(20) NULL,
+    [pri] tinyint NOT NULL,
+    [spell] varchar(20) NULL,
+    [state] tinyint NOT NULL
+);
+
+-- 二级分类：编辑表格 Cells[0] aid、[1] bid、[2] tit、[4] pri、[5] spell（[3] = trans）
+-- trans：教育培训（aid 4）的大类按交易类型区分；RootList 调 sp_Categories_B 不传 trans，之后按 (byte) 读取
+CREATE TABLE [Categories_B] (
+    [aid] int NOT NULL,
+    [bid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [tit] nvarchar(50) NOT NULL,
+    [trans] tinyint NOT NULL DEFAULT (0),
+    [pri] tinyint NOT NULL,
+    [spell] nvarchar(20) NULL
+);
+
+-- 三级分类：编辑表格 Cells[0] aid、[1] bid、[2] cid、[3] tit、[4] pri、[5] spell
+CREATE TABLE [Categories_C] (
+    [aid] int NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [tit] nvarchar(50) NOT NULL,
+    [pri] tinyint NOT NULL,
+    [spell] nvarchar(20) NULL
+);
+
+-- 交易类型：[0] (int) aid、[1] (byte) trans、[2] tit、[3] spell（= 表名/目录名）；sp_Trans 参数序 aid, trans, tit, spell, id, pri
+CREATE TABLE [Trans] (
+    [aid] int NOT NULL,
+    [trans] tinyint NOT NULL,
+    [tit] nvarchar(20) NOT NULL,
+    [spell] varchar(30) NOT NULL,
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [pri] tinyint NOT NULL
+);
+
+-- ============================================================
+-- 会员
+-- ============================================================
+
+-- 会员：MgmtUsers 分页读 userid..realtycount（按字段名）；update.aspx 显示 SELECT * 除最后一列外的所有列
+-- password = SHA1 大写十六进制（FormsAuthentication.HashPasswordForStoringInConfigFile(pwd,"SHA1")）
+-- original = 注册时 Utility.ReverseString(pwd)
+-- locked 按 (bool) 读取；signupdate/signincount/points 由 sp_SignUp 的 INSERT 省略
+-- QQ 登录（sp_QQ_OAuth_SignUpAndSignIn）建立的会员没有登录名和密码，故二者可为空
+CREATE TABLE [Users] (
+    [userid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [username] nvarchar(20) NULL,
+    [nickname] nvarchar(50) NULL,
+    [gender] varchar(1) NULL,
+    [usergroups] nvarchar(50) NULL,
+    [priorities] varchar(20) NULL,
+    [locked] bit NOT NULL DEFAULT (0),
+    [points] int NOT NULL DEFAULT (0),
+    [realtycount] int NULL,
+    [name] nvarchar(20) NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [qq] varchar(20) NULL,
+    [signupdate] datetime NOT NULL DEFAULT (GETDATE()),
+    [signupip] varchar(15) NULL,
+    [signuplocation] nvarchar(20) NULL,
+    [signupsys] varchar(255) NULL,
+    [signindate] datetime NULL,
+    [signinip] varchar(15) NULL,
+    [signinlocation] nvarchar(20) NULL,
+    [signinsys] varchar(255) NULL,
+    [signincount] int NOT NULL DEFAULT (0),
+    [qq_openid] char(32) NULL,
+    [figureurl] nvarchar(255) NULL,
+    [password] varchar(50) NULL,
+    [original] nvarchar(50) NULL
+);
+
+-- 公司资料（向导 /wizard/users_company/）：Company.Details 按下标读 [8] = 公司名称
+CREATE TABLE [Users_Company] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [districtid] int NOT NULL,
+    [type] tinyint NULL,
+    [scale] tinyint NULL,
+    [address] nvarchar(100) NULL,
+    [website] varchar(100) NULL,
+    [company] nvarchar(50) NULL,
+    [introduce] ntext NULL,
+    [name] nvarchar(20) NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [fax] varchar(30) NULL,
+    [email] varchar(50) NULL,
+    [qq] varchar(20) NULL
+);
+
+CREATE TABLE [Users_Company_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 面试邀请/应聘记录（sp_Users_Company_Interviewee、sp_CompanyDeliverRequestToHunting_Interviewer 写入；
+-- 公司邀请求职者时 recruit_id = 0）
+CREATE TABLE [Users_Company_Interviewee] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [cityid] int NOT NULL,
+    [interviewer_userid] int NOT NULL,
+    [recruit_id] int NOT NULL,
+    [interviewee_userid] int NOT NULL
+);
+
+-- 收藏夹（sp_User_Favorite 两种调用：userid,cityid,id,tit,url / userid,aid,bid,cid,id,tit,url）
+CREATE TABLE [User_Favorite] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NULL,
+    [aid] int NULL,
+    [bid] int NULL,
+    [cid] int NULL,
+    [tit] nvarchar(255) NOT NULL,
+    [url] nvarchar(255) NOT NULL
+);
+
+-- ============================================================
+-- 分类信息表（目录名 = 表名）及其图片表
+-- 图片表：[0] igid、[1] src（向导 Images_Load 按下标读），id = 信息编号
+-- districtid：区域（视图和详细页中名为 distid）
+-- ============================================================
+
+-- 房屋租售（aid 1）
+CREATE TABLE [Realty] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [districtid] int NOT NULL,
+    [trans] tinyint NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [title] nvarchar(50) NOT NULL,
+    [price] varchar(20) NULL,
+    [agent] tinyint NOT NULL,
+    [room] tinyint NULL,
+    [hall] tinyint NULL,
+    [toilet] tinyint NULL,
+    [kitchen] tinyint NULL,
+    [area] int NULL,
+    [address] nvarchar(100) NULL,
+    [content] ntext NULL,
+    [name] nvarchar(20) NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [qq] varchar(20) NULL,
+    [hits] int NOT NULL DEFAULT (0),
+    [pubdate] datetime NOT NULL DEFAULT (GETDATE())
+);
+
+CREATE TABLE [Realty_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 跳骚市场/二手物品（aid 3）
+CREATE TABLE [FleaMarket] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [districtid] int NOT NULL,
+    [trans] tinyint NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [title] nvarchar(50) NOT NULL,
+    [price] varchar(20) NULL,
+    [agent] tinyint NOT NULL,
+    [newold] tinyint NULL,
+    [content] ntext NULL,
+    [name] nvarchar(20) NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [qq] varchar(20) NULL,
+    [hits] int NOT NULL DEFAULT (0),
+    [pubdate] datetime NOT NULL DEFAULT (GETDATE())
+);
+
+CREATE TABLE [FleaMarket_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 教育培训（aid 4）
+CREATE TABLE [Edu] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [districtid] int NOT NULL,
+    [trans] tinyint NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [title] nvarchar(50) NOT NULL,
+    [price] varchar(20) NULL,
+    [agent] tinyint NOT NULL,
+    [content] ntext NULL,
+    [name] nvarchar(20) NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [qq] varchar(20) NULL,
+    [pubdate] datetime NOT NULL DEFAULT (GETDATE())
+);
+
+CREATE TABLE [Edu_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 车辆买卖（aid 5；bid 1 = 汽车，价格以“万”计）
+CREATE TABLE [Vehicle] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [districtid] int NOT NULL,
+    [trans] tinyint NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [title] nvarchar(50) NOT NULL,
+    [price] varchar(20) NULL,
+    [agent] tinyint NOT NULL,
+    [milliliter] varchar(20) NULL,
+    [kilometre] varchar(20) NULL,
+    [gearbox] nvarchar(10) NULL,
+    [regtime] varchar(10) NULL,
+    [color] nvarchar(10) NULL,
+    [content] ntext NULL,
+    [name] nvarchar(20) NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [qq] varchar(20) NULL,
+    [pubdate] datetime NOT NULL DEFAULT (GETDATE())
+);
+
+CREATE TABLE [Vehicle_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 宠物/宠物用品（aid 7；bid 32-34 显示新旧）
+CREATE TABLE [Pet] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [districtid] int NOT NULL,
+    [trans] tinyint NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [title] nvarchar(50) NOT NULL,
+    [price] varchar(20) NULL,
+    [agent] tinyint NOT NULL,
+    [newold] tinyint NULL,
+    [content] ntext NULL,
+    [name] nvarchar(20) NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [qq] varchar(20) NULL,
+    [pubdate] datetime NOT NULL DEFAULT (GETDATE())
+);
+
+CREATE TABLE [Pet_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 公司招聘（aid 2, trans 1）：salary、workyears、degree 按 (byte) 读取
+CREATE TABLE [Recruit] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [districtid] int NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [title] nvarchar(50) NOT NULL,
+    [salary] tinyint NOT NULL,
+    [workyears] tinyint NOT NULL,
+    [degree] tinyint NOT NULL,
+    [content] ntext NULL,
+    [name] nvarchar(20) NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [qq] varchar(20) NULL,
+    [pubdate] datetime NOT NULL DEFAULT (GETDATE())
+);
+
+CREATE TABLE [Recruit_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 个人求职/简历（aid 2, trans 2；每个会员一份，详细页 /hunting/{userid}.htm）
+CREATE TABLE [Hunting] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [districtid] int NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [title] nvarchar(50) NOT NULL,
+    [name] nvarchar(20) NULL,
+    [sex] nvarchar(2) NULL,
+    [age] tinyint NULL,
+    [degree] tinyint NOT NULL,
+    [workyears] tinyint NOT NULL,
+    [salary] tinyint NOT NULL,
+    [introduce] ntext NULL,
+    [eduexperience] ntext NULL,
+    [workexperience] ntext NULL,
+    [content] ntext NULL,
+    [mobile] varchar(20) NULL,
+    [tel] varchar(30) NULL,
+    [email] varchar(50) NULL,
+    [qq] varchar(20) NULL,
+    [website] varchar(100) NULL,
+    [pubdate] datetime NOT NULL DEFAULT (GETDATE())
+);
+
+CREATE TABLE [Hunting_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 文章（aid 17）：列序同 sp_Article 参数序（userid..cssText），hits 最后（sp_Article 不传）
+-- 详细页按下标读 [5] aid、[6] bid、[7] cid、[9] 标题（前置 atit, btit, ctit 三列时）
+CREATE TABLE [Article] (
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [aid] int NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [tit] nvarchar(50) NOT NULL,
+    [source] nvarchar(255) NULL,
+    [author] nvarchar(10) NULL,
+    [src] nvarchar(255) NULL,
+    [summary] nvarchar(100) NULL,
+    [content] ntext NULL,
+    [pri] tinyint NOT NULL,
+    [pubdate] datetime NOT NULL,
+    [alphabet] nvarchar(1) NULL,
+    [foreColor] nvarchar(20) NULL,
+    [backColor] nvarchar(20) NULL,
+    [fontBold] bit NOT NULL,
+    [cssText] nvarchar(255) NULL,
+    [hits] int NOT NULL DEFAULT (0)
+);
+
+CREATE TABLE [Article_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- 整合信息（aid 18-20；20 = 专题，[10] url 为专题链接）：列序同 sp_Integrated 参数序，hits 最后
+CREATE TABLE [Integrated] (
+    [userid] int NOT NULL,
+    [cityid] int NOT NULL,
+    [aid] int NOT NULL,
+    [bid] int NOT NULL,
+    [cid] int NOT NULL,
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [tit] nvarchar(50) NOT NULL,
+    [url] nvarchar(255) NULL,
+    [src] nvarchar(255) NULL,
+    [pri] tinyint NOT NULL,
+    [pubdate] datetime NOT NULL,
+    [bakdate] datetime NULL,
+    [alphabet] varchar(1) NULL,
+    [foreColor] varchar(20) NULL,
+    [backColor] varchar(20) NULL,
+    [fontBold] bit NOT NULL,
+    [cssText] varchar(255) NULL,
+    [summary] nvarchar(100) NULL,
+    [content] ntext NULL,
+    [hits] int NOT NULL DEFAULT (0)
+);
+
+CREATE TABLE [Integrated_Images] (
+    [igid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [src] varchar(255) NOT NULL,
+    [id] int NOT NULL,
+    [tit] nvarchar(50) NULL
+);
+
+-- ============================================================
+-- 视图
+-- ============================================================
+
+-- 分页列表（Realty.Default.GetPaging）："userid,trans,bid,id,title,agent,price,pubdate"
+-- 之后为查询条件列：cityid, distid, cid, room|newold
+CREATE VIEW [v_realty] AS
+SELECT [userid], [trans], [bid], [id], [title], [agent], [price], [pubdate],
+       [cityid], [districtid] AS [distid], [cid], [room]
+FROM [Realty];
+
+CREATE VIEW [v_fleamarket] AS
+SELECT [userid], [trans], [bid], [id], [title], [agent], [price], [pubdate],
+       [cityid], [districtid] AS [distid], [cid], [newold]
+FROM [FleaMarket];
+
+CREATE VIEW [v_edu] AS
+SELECT [userid], [trans], [bid], [id], [title], [agent], [price], [pubdate],
+       [cityid], [districtid] AS [distid], [cid]
+FROM [Edu];
+
+CREATE VIEW [v_vehicle] AS
+SELECT [userid], [trans], [bid], [id], [title], [agent], [price], [pubdate],
+       [cityid], [districtid] AS [distid], [cid]
+FROM [Vehicle];
+
+CREATE VIEW [v_pet] AS
+SELECT [userid], [trans], [bid], [id], [title], [agent], [price], [pubdate],
+       [cityid], [districtid] AS [distid], [cid], [newold]
+FROM [Pet];
+
+-- 会员中心（/_su/，v_ + Trans.spell）："id,title,pubdate"，条件 userid, cityid
+CREATE VIEW [v_recruit] AS
+SELECT [id], [title], [pubdate], [userid], [cityid]
+FROM [Recruit];
+
+CREATE VIEW [v_hunting] AS
+SELECT [id], [title], [pubdate], [userid], [cityid]
+FROM [Hunting];
+
+-- 招聘列表（Recruit.Default）："districtname,company,userid,id,title,salary,pubdate"
+-- 条件：cityid, userid, title, distid, bid, cid, salary, workyears
+CREATE VIEW [v_recruit_Paging] AS
+SELECT d.[districtname], u.[company], r.[userid], r.[id], r.[title], r.[salary], r.[pubdate],
+       r.[cityid], r.[districtid] AS [distid], r.[bid], r.[cid], r.[workyears]
+FROM [Recruit] AS r
+LEFT JOIN [Area_District] AS d ON d.[districtid] = r.[districtid]
+LEFT JOIN [Users_Company] AS u ON u.[userid] = r.[userid];
+
+-- 求职列表（Hunting.Default）："userid,age,sex,title,salary,pubdate,btit,ctit,districtname"
+-- 条件：cityid, userid, title, distid, bid, cid, salary, workyears
+CREATE VIEW [v_Hunting_Paging] AS
+SELECT h.[userid], h.[age], h.[sex], h.[title], h.[salary], h.[pubdate],
+       b.[tit] AS [btit], c.[tit] AS [ctit], d.[districtname],
+       h.[cityid], h.[districtid] AS [distid], h.[bid], h.[cid], h.[workyears]
+FROM [Hunting] AS h
+LEFT JOIN [Categories_B] AS b ON b.[bid] = h.[bid]
+LEFT JOIN [Categories_C] AS c ON c.[cid] = h.[cid]
+LEFT JOIN [Area_District] AS d ON d.[districtid] = h.[districtid];
+
+-- ============================================================
+-- 初始数据
+-- ============================================================
+
+-- 省份
+SET IDENTITY_INSERT [Area_Province] ON;
+INSERT INTO [Area_Province] ([provinceid], [provincename], [alphabet], [pri], [state]) VALUES (1, N'河南', 'H', 10, 1);
+INSERT INTO [Area_Province] ([provinceid], [provincename], [alphabet], [pri], [state]) VALUES (2, N'北京', 'B', 9, 1);
+SET IDENTITY_INSERT [Area_Province] OFF;
+
+-- 城市（cityid 26 = 郑州 zz，WebPageBaseClass 的默认城市）
+SET IDENTITY_INSERT [Area_City] ON;
+INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (1, 26, N'郑州', 'zz', '', 'Z', 10, 1);
+INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (1, 27, N'洛阳', 'ly', '', 'L', 9, 1);
+INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (1, 28, N'开封', 'kf', '', 'K', 8, 1);
+INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (2, 1, N'北京', 'bj', '', 'B', 7, 1);
+SET IDENTITY_INSERT [Area_City] OFF;
+
+-- 郑州的区域
+SET IDENTITY_INSERT [Area_District] ON;
+INSERT INTO [Area_District] ([cityid], [districtid], [districtname], [alphabet], [pri]) VALUES (26, 1, N'中原区', 'Z', 8);
+INSERT INTO [Area_District] ([cityid], [districtid], [districtname], [alphabet], [pri]) VALUES (26, 2, N'二七区', 'E', 7);
+INSERT INTO [Area_District] ([cityid], [districtid], [districtname], [alphabet], [pri]) VALUES (26, 3, N'管城回族区', 'G', 6);
+INSERT INTO [Area_District] ([cityid], [districtid], [districtname], [alphabet], [pri]) VALUES (26, 4, N'金水区', 'J', 5);
+INSERT INTO [Area_District] ([cityid], [districtid], [districtname], [alphabet], [pri]) VALUES (26, 5, N'上街区', 'S', 4);
+INSERT INTO [Area_District] ([cityid], [districtid], [districtname], [alphabet], [pri]) VALUES (26, 6, N'惠济区', 'H', 3);
+INSERT INTO [Area_District] ([cityid], [districtid], [districtname], [alphabet], [pri]) VALUES (26, 7, N'郑东新区', 'Z', 2);
+INSERT INTO [Area_District] ([cityid], [districtid], [districtname], [alphabet], [pri]) VALUES (26, 8, N'高新区', 'G', 1);
+SET IDENTITY_INSERT [Area_District] OFF;
+
+-- 一级分类（aid 与 PageWriter.GetModuleFolderName 一致）
+SET IDENTITY_INSERT [Categories_A] ON;
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (1, N'房产', 'realty', 20, 'fangchan', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (2, N'招聘求职', 'recruit', 19, 'zhaopin', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (3, N'跳骚市场', 'fleamarket', 18, 'tiaosao', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (4, N'教育培训', 'edu', 17, 'jiaoyu', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (5, N'车辆买卖', 'vehicle', 16, 'cheliang', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (7, N'宠物', 'pet', 15, 'chongwu', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (17, N'文章', 'article', 14, 'wenzhang', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (18, N'生活资讯', 'integrated', 13, 'shenghuo', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (19, N'商家电话', 'integrated', 12, 'dianhua', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (20, N'专题', 'integrated', 11, 'zhuanti', 1);
+SET IDENTITY_INSERT [Categories_A] OFF;
+
+-- 二级分类（车辆 bid 1 = 汽车；宠物 bid 32-34 为用品类，显示新旧；教育培训按 trans 分家教/培训）
+SET IDENTITY_INSERT [Categories_B] ON;
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (5, 1, N'二手汽车', 0, 4, N'qiche');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (5, 2, N'摩托车', 0, 3, N'motuoche');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (5, 3, N'电动车', 0, 2, N'diandongche');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (5, 4, N'自行车', 0, 1, N'zixingche');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (1, 5, N'住宅', 0, 6, N'zhuzhai');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (1, 6, N'公寓', 0, 5, N'gongyu');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (1, 7, N'别墅', 0, 4, N'bieshu');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (1, 8, N'商铺', 0, 3, N'shangpu');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (1, 9, N'写字楼', 0, 2, N'xiezilou');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (1, 10, N'厂房仓库', 0, 1, N'changfang');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (2, 11, N'计算机/互联网', 0, 5, N'jisuanji');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (2, 12, N'销售/市场', 0, 4, N'xiaoshou');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (2, 13, N'餐饮/酒店', 0, 3, N'canyin');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (2, 14, N'行政/文员', 0, 2, N'xingzheng');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (2, 15, N'普工/技工', 0, 1, N'pugong');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (3, 16, N'手机数码', 0, 5, N'shouji');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (3, 17, N'电脑配件', 0, 4, N'diannao');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (3, 18, N'家用电器', 0, 3, N'jiadian');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (3, 19, N'家具家居', 0, 2, N'jiaju');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (3, 20, N'服装鞋帽', 0, 1, N'fuzhuang');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (4, 21, N'小学家教', 1, 6, N'xiaoxue');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (4, 22, N'初中家教', 1, 5, N'chuzhong');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (4, 23, N'高中家教', 1, 4, N'gaozhong');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (4, 24, N'语言培训', 2, 3, N'yuyan');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (4, 25, N'电脑培训', 2, 2, N'diannaopeixun');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (4, 26, N'职业技能', 2, 1, N'zhiye');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (7, 27, N'狗狗', 0, 8, N'gougou');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (7, 28, N'猫猫', 0, 7, N'maomao');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (7, 29, N'观赏鱼', 0, 6, N'guanshangyu');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (7, 30, N'鸟类', 0, 5, N'niaolei');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (7, 31, N'其他宠物', 0, 4, N'qitachongwu');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (7, 32, N'宠物食品', 0, 3, N'shipin');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (7, 33, N'宠物玩具', 0, 2, N'wanju');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (7, 34, N'宠物用品', 0, 1, N'yongpin');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (17, 35, N'本地新闻', 0, 2, N'xinwen');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (17, 36, N'生活常识', 0, 1, N'changshi');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (18, 37, N'便民信息', 0, 1, N'bianmin');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (19, 38, N'常用电话', 0, 1, N'changyong');
+INSERT INTO [Categories_B] ([aid], [bid], [tit], [trans], [pri], [spell]) VALUES (20, 39, N'本地专题', 0, 1, N'bendizhuanti');
+SET IDENTITY_INSERT [Categories_B] OFF;
+
+-- 三级分类
+SET IDENTITY_INSERT [Categories_C] ON;
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (5, 1, 1, N'轿车', 4, N'jiaoche');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (5, 1, 2, N'越野车', 3, N'yueye');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (5, 1, 3, N'面包车', 2, N'mianbao');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (5, 1, 4, N'货车', 1, N'huoche');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (1, 5, 5, N'普通住宅', 3, N'putong');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (1, 5, 6, N'经济适用房', 2, N'jingji');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (1, 5, 7, N'学区房', 1, N'xuequ');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (1, 8, 8, N'临街门面', 2, N'linjie');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (1, 8, 9, N'商场铺位', 1, N'shangchang');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 11, 10, N'软件工程师', 3, N'ruanjian');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 11, 11, N'网页设计', 2, N'wangye');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 11, 12, N'网络管理', 1, N'wangluo');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 12, 13, N'销售代表', 2, N'xiaoshoudaibiao');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 12, 14, N'市场专员', 1, N'shichang');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 13, 15, N'服务员', 2, N'fuwuyuan');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 13, 16, N'厨师', 1, N'chushi');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 14, 17, N'文员', 2, N'wenyuan');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 14, 18, N'前台', 1, N'qiantai');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 15, 19, N'普工', 2, N'pugong');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (2, 15, 20, N'电工', 1, N'diangong');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (3, 16, 21, N'手机', 2, N'shouji');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (3, 16, 22, N'数码相机', 1, N'xiangji');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (3, 17, 23, N'笔记本电脑', 2, N'bijiben');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (3, 17, 24, N'台式电脑', 1, N'taishi');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (4, 21, 25, N'小学数学', 2, N'shuxue');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (4, 21, 26, N'小学英语', 1, N'yingyu');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (4, 24, 27, N'英语培训', 2, N'yingyupeixun');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (4, 24, 28, N'日语培训', 1, N'riyu');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (7, 27, 29, N'泰迪', 3, N'taidi');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (7, 27, 30, N'金毛', 2, N'jinmao');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (7, 27, 31, N'哈士奇', 1, N'hashiqi');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (7, 28, 32, N'波斯猫', 2, N'bosi');
+INSERT INTO [Categories_C] ([aid], [bid], [cid], [tit], [pri], [spell]) VALUES (7, 28, 33, N'英国短毛猫', 1, N'yingduan');
+SET IDENTITY_INSERT [Categories_C] OFF;
+
+-- 交易类型（spell = 表名/目录名；招聘 trans 1 排在求职 trans 2 之前）
+SET IDENTITY_INSERT [Trans] ON;
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (1, 1, N'出租', 'realty', 1, 15);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (1, 2, N'合租', 'realty', 2, 14);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (1, 3, N'求租', 'realty', 3, 13);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (1, 4, N'售房', 'realty', 4, 12);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (1, 5, N'购房', 'realty', 5, 11);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (2, 1, N'公司招聘', 'recruit', 6, 10);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (2, 2, N'个人求职', 'hunting', 7, 9);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (3, 1, N'转让', 'fleamarket', 8, 8);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (3, 2, N'求购', 'fleamarket', 9, 7);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (4, 1, N'家教', 'edu', 10, 6);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (4, 2, N'培训', 'edu', 11, 5);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (5, 1, N'出售', 'vehicle', 12, 4);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (5, 2, N'求购', 'vehicle', 13, 3);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (7, 1, N'出售', 'pet', 14, 2);
+INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (7, 2, N'求购', 'pet', 15, 1);
+SET IDENTITY_INSERT [Trans] OFF;
+
+-- 管理员：userid 1，登录名 admin，密码 admin
+-- password = SHA1("admin") 大写十六进制（登录时代码以同样方式散列后比较）；original = 反转的明文（同注册）
+-- priorities '1'：Kernel 以 permission Cookie 含 1 或 2 判定管理权限
+SET IDENTITY_INSERT [Users] ON;
+INSERT INTO [Users] ([userid], [username], [nickname], [gender], [usergroups], [priorities], [locked], [points], [realtycount], [signupip], [signuplocation], [signupsys], [signincount], [password], [original]) VALUES (1, N'admin', N'管理员', '1', N'1', '1', 0, 0, 0, '127.0.0.1', N'本机', '', 0, 'D033E22AE348AEB5660FC2140AEC35850C4DA997', N'nimda');
+SET IDENTITY_INSERT [Users] OFF;
+
+-- ============================================================
+-- 存储过程
+-- ============================================================
+
+-- 执行任意 SQL 文本（WebUti.SqlDatabase 的即席查询）；返回值 0 = 成功
+-- 不设 NOCOUNT：ExecuteNonQueryReturnRowCount 读取受影响行数
+CREATE PROCEDURE [sp_CustomProc]
+    @query varchar(max)
+AS
+BEGIN
+    EXEC(@query);
+    RETURN 0;
+END;
+
+-- 分页（WebUti.SQLPagination.GetDataRows）：结果集 0 = 总行数，结果集 1 = 当前页数据
+-- @queryCondition 为空时不加 WHERE；@orderByColumnName 为空时按主键 id 排序
+CREATE PROCEDURE [sp_Pagination]
+    @tableName varchar(255),
+    @columnNames varchar(1000),
+    @orderByColumnName varchar(255) = NULL,
+    @PageSize int,
+    @CurrentPage int,
+    @Ascending bit,
+    @queryCondition varchar(1500) = ''
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @where varchar(1600) = '';
+    DECLARE @orderBy varchar(255) = 'id';
+    DECLARE @direction varchar(5) = ' DESC';
+    DECLARE @offset int = 0;
+    DECLARE @sql varchar(max);
+    IF LEN(ISNULL(@queryCondition, '')) > 0
+    BEGIN
+        SET @where = CONCAT(' WHERE (', @queryCondition, ')');
+    END;
+    IF LEN(ISNULL(@orderByColumnName, '')) > 0
+    BEGIN
+        SET @orderBy = @orderByColumnName;
+    END;
+    IF @Ascending = 1
+    BEGIN
+        SET @direction = ' ASC';
+    END;
+    SET @offset = (@CurrentPage - 1) * @PageSize;
+    SET @sql = CONCAT('SELECT COUNT(*) FROM ', @tableName, @where, ';');
+    EXEC(@sql);
+    SET @sql = CONCAT('SELECT ', @columnNames, ' FROM ', @tableName, @where, ' ORDER BY ', @orderBy, @direction, ' OFFSET ', @offset, ' ROWS FETCH NEXT ', @PageSize, ' ROWS ONLY;');
+    EXEC(@sql);
+END;

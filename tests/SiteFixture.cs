@@ -66,6 +66,21 @@ namespace Site.Tests
         }
     }
 
+    /// <summary>The request that WebUti's classes read in this process; virtual paths map into physicalRoot.</summary>
+    public class TestRequest : System.Web.Hosting.SimpleWorkerRequest
+    {
+        readonly string root;
+        TestRequest(string physicalRoot, string query) : base("/", physicalRoot, "test.aspx", query, new StringWriter()) { root = physicalRoot; }
+        public override string MapPath(string virtualPath) { return Path.Combine(root, virtualPath.TrimStart('/')); }
+
+        public static void Begin(string physicalRoot, string query = "")
+        {
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", physicalRoot + "/");
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new TestRequest(physicalRoot, query));
+        }
+    }
+
     [CollectionDefinition("site")]
     public class SiteCollection : ICollectionFixture<SiteFixture> { }
 }

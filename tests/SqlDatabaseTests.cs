@@ -17,8 +17,8 @@ namespace Site.Tests
         {
             // the test host reads no config file: give SqlDatabase the site's connection string (site/Web.config, index 1)
             typeof(SqlDatabase).GetField("CONNECTIONSTRING").SetValue(null, ConnectionString);
-            // the request these classes read (?pg=2)
-            HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", Path.GetTempPath(), "test.aspx", "pg=2", new StringWriter()));
+            // the request these classes read (?pg=2); /xml/ holds this test's procedure description
+            TestRequest.Begin(SiteFixture.Root + "/tests", "pg=2");
             SqlDatabase.ExecuteNonQuery("CREATE PROCEDURE [sp_Test_City] @spell varchar(20), @identity int OUTPUT AS BEGIN"
                 + " SELECT @identity = cityid FROM [Area_City] WHERE spell=@spell;"
                 + " SELECT cityname FROM [Area_City] WHERE spell=@spell; SELECT COUNT(*) FROM [Area_Province]; RETURN 0; END");
@@ -74,6 +74,13 @@ namespace Site.Tests
             SqlDatabase.ColumnPropertiy("SELECT TOP 1 * FROM [Area_City]", out columns, out typeNames);
             Assert.Equal("cityid", columns[1]);
             Assert.Equal("tinyint", typeNames[7]);
+        }
+
+        [Fact]
+        public void XmlDescribedProceduresRunWithTheGivenValues()
+        {
+            Assert.Equal(28, SqlDatabase.ExecuteStoreProcedureReturnInteger("identity", "/xml/sp_Test_City.xml", new object[] { "kf" }));
+            Assert.Equal("北京", SqlDatabase.ExecuteStoreProcedureReturnDataSet("/xml/sp_Test_City.xml", new object[] { "bj" }).Tables[0].Rows[0][0]);
         }
 
         [Fact]

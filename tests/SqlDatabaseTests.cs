@@ -37,7 +37,7 @@ namespace Site.Tests
             Assert.IsType<byte>(tables[0].Rows[0][2]);
             Assert.IsType<DateTime>(tables[1].Rows[0][0]);
             Assert.Equal(DBNull.Value, tables[1].Rows[0][1]);
-            Assert.True((int)SqlDatabase.ExecuteScalar("SELECT COUNT(*) FROM [Area_City] WHERE provinceid=1") >= 3);
+            Assert.True((int)SqlDatabase.ExecuteScalar("SELECT COUNT(*) FROM [Area_City] WHERE provinceid=16") >= 3);
             Assert.Equal("洛阳", SqlDatabase.SingleRow("SELECT TOP 1 cityname FROM [Area_City] WHERE spell='ly'")[0]);
             Assert.Null(SqlDatabase.SingleRow("SELECT cityname FROM [Area_City] WHERE spell='none'"));
             object[,] fields = SqlDatabase.GetColumnFields("SELECT * FROM [Area_City] WHERE cityid=26");
@@ -48,8 +48,8 @@ namespace Site.Tests
         [Fact]
         public void NonQueryReturnsTheProcedureResultAndRowCountTheRowsChanged()
         {
-            Assert.Equal(0, SqlDatabase.ExecuteNonQuery("UPDATE [Area_City] SET pri=pri WHERE provinceid=1"));
-            Assert.Equal(3, SqlDatabase.ExecuteNonQueryReturnRowCount("UPDATE [Area_City] SET pri=pri WHERE provinceid=1 AND cityid<29"));
+            Assert.Equal(0, SqlDatabase.ExecuteNonQuery("UPDATE [Area_City] SET pri=pri WHERE provinceid=16"));
+            Assert.Equal(3, SqlDatabase.ExecuteNonQueryReturnRowCount("UPDATE [Area_City] SET pri=pri WHERE provinceid=16 AND cityid<29"));
         }
 
         [Fact]

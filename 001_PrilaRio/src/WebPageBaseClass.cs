@@ -706,7 +706,7 @@ namespace PrilaRio
         {
             string str = this.GetCacheData("body_tpl", FileUtil.ReadFileToEnd("/tpls/body.tpl")) as string;
             str = str.Replace("[@CityName]", CityName);
-            return str;
+            return GetBodyReplaceCache(str);
         }
 
         /// <summary>

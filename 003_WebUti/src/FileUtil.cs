@@ -403,13 +403,15 @@ namespace WebUti
 				try
 				{
 					builder = new StringBuilder ();
-					// The file is read in 1024-byte chunks and each chunk is decoded with the ANSI
-					// code page.
+					// The file is read in 1024-byte chunks and decoded with the ANSI code page; the
+					// decoder keeps a character that is split between two chunks.
 					byte[] fileBytes = new byte [1024];
+					Decoder decoder = Encoding.Default.GetDecoder ();
+					char[] chars = new char [Encoding.Default.GetMaxCharCount (fileBytes.Length)];
 					int count;
 					while ( (count = stream.Read (fileBytes, 0, fileBytes.Length)) > 0 )
 					{
-						builder.Append (Encoding.Default.GetString (fileBytes, 0, count));
+						builder.Append (chars, 0, decoder.GetChars (fileBytes, 0, count, chars, 0));
 					}
 				}
 				finally
@@ -478,17 +480,19 @@ namespace WebUti
 		{
 			StringBuilder builder = null;
 			// The name is not mapped, so it must be a physical path. The file is read in 256-byte
-			// chunks, each decoded as UTF-8.
+			// chunks and decoded as UTF-8; the decoder keeps a character split between two chunks.
 			using (FileStream stream = File.OpenRead (filename))
 			{
 				try
 				{
 					builder = new StringBuilder ();
 					byte[] fileBytes = new byte [256];
+					Decoder decoder = Encoding.UTF8.GetDecoder ();
+					char[] chars = new char [Encoding.UTF8.GetMaxCharCount (fileBytes.Length)];
 					int count;
 					while ( (count = stream.Read (fileBytes, 0, fileBytes.Length)) > 0 )
 					{
-						builder.Append (Encoding.UTF8.GetString (fileBytes, 0, count));
+						builder.Append (chars, 0, decoder.GetChars (fileBytes, 0, count, chars, 0));
 					}
 					stream.Flush();
 				}

@@ -520,16 +520,16 @@ LEFT JOIN [Area_District] AS d ON d.[districtid] = h.[districtid];
 
 -- 省份
 SET IDENTITY_INSERT [Area_Province] ON;
-INSERT INTO [Area_Province] ([provinceid], [provincename], [alphabet], [pri], [state]) VALUES (1, N'河南', 'H', 10, 1);
-INSERT INTO [Area_Province] ([provinceid], [provincename], [alphabet], [pri], [state]) VALUES (2, N'北京', 'B', 9, 1);
+INSERT INTO [Area_Province] ([provinceid], [provincename], [alphabet], [pri], [state]) VALUES (16, N'河南', 'H', 10, 1);
+INSERT INTO [Area_Province] ([provinceid], [provincename], [alphabet], [pri], [state]) VALUES (1, N'北京', 'B', 9, 1);
 SET IDENTITY_INSERT [Area_Province] OFF;
 
 -- 城市（cityid 26 = 郑州 zz，WebPageBaseClass 的默认城市）
 SET IDENTITY_INSERT [Area_City] ON;
-INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (1, 26, N'郑州', 'zz', '', 'Z', 10, 1);
-INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (1, 27, N'洛阳', 'ly', '', 'L', 9, 1);
-INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (1, 28, N'开封', 'kf', '', 'K', 8, 1);
-INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (2, 1, N'北京', 'bj', '', 'B', 7, 1);
+INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (16, 26, N'郑州', 'zz', '', 'Z', 10, 1);
+INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (16, 27, N'洛阳', 'ly', '', 'L', 9, 1);
+INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (16, 28, N'开封', 'kf', '', 'K', 8, 1);
+INSERT INTO [Area_City] ([provinceid], [cityid], [cityname], [spell], [foreColor], [alphabet], [pri], [state]) VALUES (1, 1, N'北京', 'bj', '', 'B', 7, 1);
 SET IDENTITY_INSERT [Area_City] OFF;
 
 -- 郑州的区域
@@ -713,4 +713,22 @@ BEGIN
     EXEC(@sql);
     SET @sql = CONCAT('SELECT ', @columnNames, ' FROM ', @tableName, @where, ' ORDER BY ', @orderBy, @direction, ' OFFSET ', @offset, ' ROWS FETCH NEXT ', @PageSize, ' ROWS ONLY;');
     EXEC(@sql);
+END;
+
+-- 首页各栏目 (WebPageBaseClass.GetBodyReplaceCache, PageWriter.CreateHomePageFile):
+-- 0 房产交易类别, 1 房产分类, 2 跳骚市场分类, 3 教育培训类别, 4 车辆分类, 5 宠物分类, 6 招聘分类, 7 求职分类
+CREATE PROCEDURE [sp_Homepage_List]
+    @cityid int,
+    @cityname nvarchar(10)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT TOP 5 tit FROM [Trans] WHERE aid=1 ORDER BY trans;
+    SELECT bid, tit FROM [Categories_B] WHERE aid=1 ORDER BY pri DESC, bid;
+    SELECT bid, tit FROM [Categories_B] WHERE aid=3 ORDER BY pri DESC, bid;
+    SELECT tit FROM [Trans] WHERE aid=4 ORDER BY trans;
+    SELECT bid, tit FROM [Categories_B] WHERE aid=5 ORDER BY pri DESC, bid;
+    SELECT bid, tit FROM [Categories_B] WHERE aid=7 ORDER BY pri DESC, bid;
+    SELECT bid, tit FROM [Categories_B] WHERE aid=2 ORDER BY pri DESC, bid;
+    SELECT bid, tit FROM [Categories_B] WHERE aid=2 ORDER BY pri DESC, bid;
 END;

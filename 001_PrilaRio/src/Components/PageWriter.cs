@@ -44,7 +44,7 @@ namespace PrilaRio.Components
             string getServices = xml_rows[10][1].ToString();
             string signInBar = xml_rows[6][1].ToString();
             string head = WebUti.FileUtil.ReadFileToEnd("/tpls/head.tpl");
-            head = head.Replace("[@PageTitle]", pageTitle);
+            head = head.Replace("[@PageTitle]", pageTitle.Replace("@", "(@)")).Replace("[@Domain]", "." + _host);
             head = head.Replace("[@Keywords]", keywords);
             head = head.Replace("[@Description]", description);
             head = head.Replace("[@HeadScript]", headScript);
@@ -54,7 +54,7 @@ namespace PrilaRio.Components
             head = head.Replace("[@SignBar]", signInBar);
             head = head.Replace("[@Word]", "");
             string bodyCacheData = WebUti.FileUtil.ReadFileToEnd("/tpls/body.tpl");
-            string footCacheData = WebUti.FileUtil.ReadFileToEnd("/tpls/foot.tpl");
+            string footCacheData = WebUti.FileUtil.ReadFileToEnd("/tpls/foot.tpl").Replace("[@ICP]", xml_rows[0][1].ToString());
             string homePageCacheData = head + bodyCacheData + footCacheData;
             homePageCacheData = homePageCacheData.Replace("[@Host]", _host);
             homePageCacheData = homePageCacheData.Replace("[@MiddleToolBar]", "");
@@ -98,7 +98,7 @@ namespace PrilaRio.Components
             string hunting = GetIndex(tbs[7].Rows, 2, 2, cityname + "人才求职");
             pageData = pageData.Replace("[@Hunting]", hunting);
 
-            pageData = pageData.Replace("(@)", cityname).Replace("[@Spell]", spell).Replace("[@CityID]", cityid.ToString());
+            pageData = pageData.Replace("(@)", cityname).Replace("[@CityName]", cityname).Replace("[@Spell]", spell).Replace("[@CityID]", cityid.ToString());
             pageData = pageData.Replace("[@SiteName]", cityname + siteName);
 
             string savepath = "/cities/" + spell;

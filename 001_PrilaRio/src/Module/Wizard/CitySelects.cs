@@ -42,6 +42,8 @@ namespace PrilaRio.Module.Wizard {
                 CreateHtmlOfCities(cityTplsCache,GetAreaByAlphabet(),"按省份查看");
                 //输出按省份查看
                 CreateHtmlOfCities(cityTplsCache,GetAreaByProvince(),"按字母查看");
+                //输出各城市静态首页
+                if("Build-Cities-FormHoemPage"==Action)PrilaRio.Components.PageWriter.BuildHomePage(m_Area_City);
                 if("Build-Cities"==Action) {
                     Response.Write("<html><head></head><body>");
                     Response.Write("<dl>");
@@ -112,7 +114,7 @@ namespace PrilaRio.Module.Wizard {
                         break;
                     }
                 }
-                WebUti.MessageUtil.Terminator("郑州|zz");
+                WebUti.MessageUtil.Terminator(name+"|"+spell);
             }catch(ThreadAbortException) {
             }catch(Exception ex) {
                 WebUti.MessageUtil.Terminator(ex.ToString());
@@ -189,7 +191,7 @@ namespace PrilaRio.Module.Wizard {
             String citynameList=null;       //城市名称清单
             String spellList=null;          //城市拼音清单
             for(Int32 i=0;i<c;i++) {
-                cityid=dr[i][0].ToString();
+                cityid=dr[i][1].ToString();
                 cityname=dr[i][2].ToString();
                 spell=dr[i][3].ToString();
                 cityidList+=cityid+",";

@@ -30,12 +30,18 @@ stop
 
 dotnet build "$ROOT/Site.csproj" -nologo -v q || exit 1
 dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -nologo -v q || exit 1
+dotnet build "$ROOT/stubs/QZone/QZone.csproj" -nologo -v q || exit 1
 
 # SQL Server stand-in (stubs/SqlServer) on 127.0.0.1:14330, database built from site/App_Data/PrilaRioSqlDb.sql
 dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" 14330 "$ROOT/site/App_Data/PrilaRioSqlDb.db" \
     "$ROOT/site/App_Data/PrilaRioSqlDb.sql" > "$RUN/sqlserver.log" 2>&1 &
 echo $! > "$RUN/sqlserver.pid"
 wait_port 14330 sqlserver || exit 1
+
+# QQ QZone OAuth stand-in (stubs/QZone) on 127.0.0.1:8091, where the Qzone.OAuth.* appSettings point
+dotnet "$ROOT/stubs/QZone/bin/Debug/net10.0/QZone.dll" 8091 > "$RUN/qzone.log" 2>&1 &
+echo $! > "$RUN/qzone.pid"
+wait_port 8091 qzone || exit 1
 
 # FastCGI server (Mono) for the web root site/
 export MONO_IOMAP=all

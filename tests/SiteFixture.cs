@@ -41,12 +41,14 @@ namespace Site.Tests
         }
 
         /// <summary>GET (form == null) or POST a form to http://{host}:8080{path}; nginx on 127.0.0.1 serves as the proxy, so no name lookup is needed.</summary>
-        public Reply Send(string host, string path, string form = null, CookieContainer cookies = null, string forwardedFor = null)
+        public Reply Send(string host, string path, string form = null, CookieContainer cookies = null, string forwardedFor = null, string referer = null)
         {
             var request = (HttpWebRequest)WebRequest.Create("http://" + host + ":8080" + path);
             request.Proxy = new WebProxy("http://127.0.0.1:8080");
             request.AllowAutoRedirect = false;
+            request.UserAgent = "Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0 Safari/537.36";
             request.CookieContainer = cookies ?? new CookieContainer();
+            if (referer != null) request.Referer = referer;
             if (forwardedFor != null) { request.Headers["Via"] = "1.1 proxy"; request.Headers["X-Forwarded-For"] = forwardedFor; }
             if (form != null)
             {

@@ -30,7 +30,7 @@ namespace Site.Tests
         [Fact]
         public void TextQueriesReturnSeveralTablesWithSqlServerTypes()
         {
-            DataTableCollection tables = SqlDatabase.GetDataTables("SELECT cityid,cityname,state FROM [Area_City] WHERE spell='zz';SELECT signupdate,signindate FROM [Users] WHERE userid=1");
+            DataTableCollection tables = SqlDatabase.GetDataTables("SELECT cityid,cityname,state FROM [Area_City] WHERE spell='zz';SELECT signupdate,qq_openid FROM [Users] WHERE userid=1");
             Assert.Equal(2, tables.Count);
             Assert.Equal(26, (int)tables[0].Rows[0][0]);
             Assert.Equal("郑州", tables[0].Rows[0][1]);

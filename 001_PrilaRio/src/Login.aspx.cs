@@ -374,7 +374,7 @@ namespace PrilaRio
                 string sql = "sp_PasswordExists";
                 string[] cols = new string[] { "userid", "password" };
                 object[] values = new object[] { uid, FormsAuthentication.HashPasswordForStoringInConfigFile(pwd, "SHA1") };
-                int[] vLength = new int[] { 4, 20 };
+                int[] vLength = new int[] { 4, 50 };
                 SqlDbType[] dbt = new SqlDbType[] { SqlDbType.Int, SqlDbType.NVarChar };
 
                 if (WebUti.SqlDatabase.IsExists(sql, cols, values, vLength, dbt) == false)

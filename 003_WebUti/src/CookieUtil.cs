@@ -91,6 +91,7 @@ namespace WebUti
                 userCookie.Path = "/";
                 if (!string.IsNullOrEmpty(maxDaysForRememberMe)) userCookie.Expires = DateTime.Now.Add(new TimeSpan(maxDayExpires, 0, 0, 0));
                 Context.Response.Cookies.Add(userCookie);
+                Context.Request.Cookies.Set(userCookie); // 与 .NET 一样，本次请求随即可读到新 Cookie (Mono 不同步)
             }
             
         }
@@ -119,6 +120,7 @@ namespace WebUti
                 userCookie.Path = "/";
                 if (!string.IsNullOrEmpty(maxDaysForRememberMe)) userCookie.Expires = DateTime.Now.Add(new TimeSpan(maxDayExpires, 0, 0, 0));
                 Context.Response.Cookies.Add(userCookie);
+                Context.Request.Cookies.Set(userCookie); // 与 .NET 一样，本次请求随即可读到新 Cookie (Mono 不同步)
             }
         }
 

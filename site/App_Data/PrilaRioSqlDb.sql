@@ -732,3 +732,83 @@ BEGIN
     SELECT bid, tit FROM [Categories_B] WHERE aid=2 ORDER BY pri DESC, bid;
     SELECT bid, tit FROM [Categories_B] WHERE aid=2 ORDER BY pri DESC, bid;
 END;
+
+-- 会员: 账号是否已存在、注册、登录、密码校验 (Login.aspx.cs, Module/Backroom/engine.cs)
+CREATE PROCEDURE [sp_UserNameExists]
+    @username nvarchar(20)
+AS
+BEGIN
+    SELECT userid FROM [Users] WHERE username=@username;
+END;
+
+-- 注册: 账号已存在时 @userid 为 0
+CREATE PROCEDURE [sp_SignUp]
+    @username nvarchar(20),
+    @password varchar(50),
+    @signupip varchar(15),
+    @signuplocation nvarchar(20),
+    @signupsys varchar(255),
+    @gender varchar(1),
+    @original nvarchar(50),
+    @userid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF EXISTS (SELECT userid FROM [Users] WHERE username=@username)
+    BEGIN
+        SET @userid = 0;
+        RETURN 0;
+    END;
+    INSERT INTO [Users] ([username], [nickname], [gender], [password], [original], [signupip], [signuplocation], [signupsys])
+        VALUES (@username, @username, @gender, @password, @original, @signupip, @signuplocation, @signupsys);
+    SET @userid = SCOPE_IDENTITY();
+    RETURN 0;
+END;
+
+-- 登录: 账号或密码不对时不返回结果集；列: userid, usergroups, nickname, priorities(permission), locked
+CREATE PROCEDURE [sp_SignIn]
+    @username nvarchar(20),
+    @password varchar(50),
+    @signinip varchar(15),
+    @signinlocation varchar(20),
+    @signinsys varchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF EXISTS (SELECT userid FROM [Users] WHERE username=@username AND password=@password)
+    BEGIN
+        UPDATE [Users] SET signindate=GETDATE(), signinip=@signinip, signinlocation=@signinlocation, signinsys=@signinsys, signincount=signincount+1
+            WHERE username=@username AND password=@password;
+        SELECT userid, usergroups, nickname, priorities, locked FROM [Users] WHERE username=@username AND password=@password;
+    END;
+END;
+
+CREATE PROCEDURE [sp_PasswordExists]
+    @userid int,
+    @password nvarchar(50)
+AS
+BEGIN
+    SELECT userid FROM [Users] WHERE userid=@userid AND password=@password;
+END;
+
+-- QQ 登录: 新的 openid 先注册，再登录；列名即 Kernel 读取的 Cookie 名 (locked 除外)
+CREATE PROCEDURE [sp_QQ_OAuth_SignUpAndSignIn]
+    @qq_openid char(32),
+    @ip varchar(15),
+    @iplocation nvarchar(20),
+    @sysinfo varchar(255),
+    @nickname nvarchar(50),
+    @gender char(1),
+    @figureurl nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF NOT EXISTS (SELECT userid FROM [Users] WHERE qq_openid=@qq_openid)
+    BEGIN
+        INSERT INTO [Users] ([qq_openid], [nickname], [gender], [figureurl], [signupip], [signuplocation], [signupsys])
+            VALUES (@qq_openid, @nickname, @gender, @figureurl, @ip, @iplocation, @sysinfo);
+    END;
+    UPDATE [Users] SET nickname=@nickname, gender=@gender, figureurl=@figureurl, signindate=GETDATE(), signinip=@ip,
+        signinlocation=@iplocation, signinsys=@sysinfo, signincount=signincount+1 WHERE qq_openid=@qq_openid;
+    SELECT userid, usergroups, priorities AS permission, nickname, gender, points, locked FROM [Users] WHERE qq_openid=@qq_openid;
+END;

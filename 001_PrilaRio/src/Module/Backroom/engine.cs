@@ -298,7 +298,7 @@ namespace PrilaRio.Module.Backroom
                 if (password == "") WebUti.MessageUtil.Terminator("Invalid Password");
                 int uid = int.Parse(Request.Form["uid"].Trim());
                 if (uid < 1) WebUti.MessageUtil.Terminator("Invalid UserId");
-                if (!WebUti.SqlDatabase.IsExists("sp_PasswordExists", new string[] { "userid", "password" }, new object[] { uid, FormsAuthentication.HashPasswordForStoringInConfigFile(password, "SHA1") }, new int[] { 4, 20 }, new SqlDbType[] { SqlDbType.Int, SqlDbType.NVarChar }))
+                if (!WebUti.SqlDatabase.IsExists("sp_PasswordExists", new string[] { "userid", "password" }, new object[] { uid, FormsAuthentication.HashPasswordForStoringInConfigFile(password, "SHA1") }, new int[] { 4, 50 }, new SqlDbType[] { SqlDbType.Int, SqlDbType.NVarChar }))
                 {
                     WebUti.MessageUtil.Terminator("密码不正确！");
                 }

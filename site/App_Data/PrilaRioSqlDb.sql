@@ -732,3 +732,214 @@ BEGIN
     SELECT bid, tit FROM [Categories_B] WHERE aid=2 ORDER BY pri DESC, bid;
     SELECT bid, tit FROM [Categories_B] WHERE aid=2 ORDER BY pri DESC, bid;
 END;
+
+-- ============================================================
+-- 详细页（Realty.Details 及其子类、Company.Details、Hunting.Details）
+-- sp_{dir}_Detail：结果集 0 = 当前城市中编号为 @id 的信息（按列名读取，每列替换模板 [@列名]），
+-- 结果集 1 = 图片 src（aid < 17 时读取）；@userid 为浏览者
+-- ============================================================
+
+-- 房产（Realty.Details）
+CREATE PROCEDURE [sp_realty_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT r.[id], r.[userid], r.[trans], r.[bid], r.[cid], r.[title], b.[tit] AS [btit], c.[tit] AS [ctit],
+           r.[districtid] AS [distid], d.[districtname], r.[price], r.[agent], r.[room], r.[hall], r.[toilet], r.[kitchen],
+           r.[area], r.[address], r.[content], r.[name], r.[mobile], r.[tel], r.[qq], r.[hits], r.[pubdate]
+    FROM [Realty] AS r
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = r.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = r.[cid]
+    LEFT JOIN [Area_District] AS d ON d.[districtid] = r.[districtid]
+    WHERE r.[id] = @id AND r.[cityid] = @cityid;
+    SELECT [src] FROM [Realty_Images] WHERE [id] = @id ORDER BY [igid];
+END;
+
+-- 跳骚市场（FleaMarket.Details）
+CREATE PROCEDURE [sp_fleamarket_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT f.[id], f.[userid], f.[trans], f.[bid], f.[cid], f.[title], b.[tit] AS [btit], c.[tit] AS [ctit],
+           f.[districtid] AS [distid], d.[districtname], f.[price], f.[agent], f.[newold],
+           f.[content], f.[name], f.[mobile], f.[tel], f.[qq], f.[hits], f.[pubdate]
+    FROM [FleaMarket] AS f
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = f.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = f.[cid]
+    LEFT JOIN [Area_District] AS d ON d.[districtid] = f.[districtid]
+    WHERE f.[id] = @id AND f.[cityid] = @cityid;
+    SELECT [src] FROM [FleaMarket_Images] WHERE [id] = @id ORDER BY [igid];
+END;
+
+-- 宠物（Pet.Details：新旧只在 bid 32-34 显示）
+CREATE PROCEDURE [sp_pet_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT p.[id], p.[userid], p.[trans], p.[bid], p.[cid], p.[title], b.[tit] AS [btit], c.[tit] AS [ctit],
+           p.[districtid] AS [distid], d.[districtname], p.[price], p.[agent], p.[newold],
+           p.[content], p.[name], p.[mobile], p.[tel], p.[qq], p.[pubdate]
+    FROM [Pet] AS p
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = p.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = p.[cid]
+    LEFT JOIN [Area_District] AS d ON d.[districtid] = p.[districtid]
+    WHERE p.[id] = @id AND p.[cityid] = @cityid;
+    SELECT [src] FROM [Pet_Images] WHERE [id] = @id ORDER BY [igid];
+END;
+
+-- 车辆（Vehicle.Details）
+CREATE PROCEDURE [sp_vehicle_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT v.[id], v.[userid], v.[trans], v.[bid], v.[cid], v.[title], b.[tit] AS [btit], c.[tit] AS [ctit],
+           v.[districtid] AS [distid], d.[districtname], v.[price], v.[agent], v.[milliliter], v.[kilometre],
+           v.[gearbox], v.[regtime], v.[color], v.[content], v.[name], v.[mobile], v.[tel], v.[qq], v.[pubdate]
+    FROM [Vehicle] AS v
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = v.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = v.[cid]
+    LEFT JOIN [Area_District] AS d ON d.[districtid] = v.[districtid]
+    WHERE v.[id] = @id AND v.[cityid] = @cityid;
+    SELECT [src] FROM [Vehicle_Images] WHERE [id] = @id ORDER BY [igid];
+END;
+
+-- 教育培训（Edu.Details：transTit = 交易类型名；第 16 列 title 用于描述）
+CREATE PROCEDURE [sp_edu_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT e.[id], e.[userid], e.[cityid], e.[districtid] AS [distid], e.[trans], e.[bid], e.[cid],
+           b.[tit] AS [btit], c.[tit] AS [ctit], d.[districtname], t.[tit] AS [transTit], e.[price], e.[agent],
+           e.[name], e.[mobile], e.[tel], e.[title], e.[qq], e.[content], e.[pubdate]
+    FROM [Edu] AS e
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = e.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = e.[cid]
+    LEFT JOIN [Area_District] AS d ON d.[districtid] = e.[districtid]
+    LEFT JOIN [Trans] AS t ON t.[aid] = 4 AND t.[trans] = e.[trans]
+    WHERE e.[id] = @id AND e.[cityid] = @cityid;
+    SELECT [src] FROM [Edu_Images] WHERE [id] = @id ORDER BY [igid];
+END;
+
+-- 公司招聘（Recruit.Details；company = 公司名称，链接 /company/{userid}.htm）
+CREATE PROCEDURE [sp_recruit_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT r.[id], r.[userid], u.[company], r.[bid], r.[cid], r.[title], b.[tit] AS [btit], c.[tit] AS [ctit],
+           r.[districtid] AS [distid], d.[districtname], r.[salary], r.[workyears], r.[degree],
+           r.[content], r.[name], r.[mobile], r.[tel], r.[qq], r.[pubdate]
+    FROM [Recruit] AS r
+    LEFT JOIN [Users_Company] AS u ON u.[userid] = r.[userid]
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = r.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = r.[cid]
+    LEFT JOIN [Area_District] AS d ON d.[districtid] = r.[districtid]
+    WHERE r.[id] = @id AND r.[cityid] = @cityid;
+    SELECT [src] FROM [Recruit_Images] WHERE [id] = @id ORDER BY [igid];
+END;
+
+-- 个人求职（Hunting.Details：@id = 求职者的 userid，每个会员一份简历）
+CREATE PROCEDURE [sp_hunting_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT h.[userid], h.[bid], h.[cid], h.[title], b.[tit] AS [btit], c.[tit] AS [ctit],
+           h.[districtid] AS [distid], d.[districtname], h.[name], h.[sex], h.[age], h.[degree], h.[workyears], h.[salary],
+           h.[introduce], h.[eduexperience], h.[workexperience], h.[mobile], h.[tel], h.[email], h.[qq], h.[website], h.[pubdate]
+    FROM [Hunting] AS h
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = h.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = h.[cid]
+    LEFT JOIN [Area_District] AS d ON d.[districtid] = h.[districtid]
+    WHERE h.[userid] = @id AND h.[cityid] = @cityid;
+    SELECT i.[src] FROM [Hunting_Images] AS i
+    JOIN [Hunting] AS h ON h.[id] = i.[id]
+    WHERE h.[userid] = @id AND h.[cityid] = @cityid ORDER BY i.[igid];
+END;
+
+-- 文章（Article.Details 按下标读：[0] atit, [1] btit, [2] ctit, [5] aid, [6] bid, [7] cid, [9] 标题, [16] 摘要）
+CREATE PROCEDURE [sp_article_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT a.[tit] AS [atit], b.[tit] AS [btit], c.[tit] AS [ctit], t.[userid], t.[cityid], t.[aid], t.[bid], t.[cid],
+           t.[id], t.[tit], t.[source], t.[author], t.[src], t.[content], t.[pri], t.[pubdate], t.[summary], t.[hits]
+    FROM [Article] AS t
+    LEFT JOIN [Categories_A] AS a ON a.[aid] = t.[aid]
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = t.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = t.[cid]
+    WHERE t.[id] = @id AND t.[cityid] = @cityid;
+END;
+
+-- 整合信息（Integrated.Details 按下标读：[0] atit, [1] btit, [2] ctit, [5] aid, [6] bid, [7] cid, [9] 标题, [10] 专题链接）
+CREATE PROCEDURE [sp_integrated_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT a.[tit] AS [atit], b.[tit] AS [btit], c.[tit] AS [ctit], t.[userid], t.[cityid], t.[aid], t.[bid], t.[cid],
+           t.[id], t.[tit], t.[url], t.[src], t.[summary], t.[content], t.[hits], t.[pubdate]
+    FROM [Integrated] AS t
+    LEFT JOIN [Categories_A] AS a ON a.[aid] = t.[aid]
+    LEFT JOIN [Categories_B] AS b ON b.[bid] = t.[bid]
+    LEFT JOIN [Categories_C] AS c ON c.[cid] = t.[cid]
+    WHERE t.[id] = @id AND t.[cityid] = @cityid;
+END;
+
+-- 公司资料（Company.Details：@id = 公司会员 userid）：0 公司（[8] = 公司名称），1 图片，
+-- 2 全部职位 [id, title, (byte) salary, pubdate, provincename, cityspell, cityname]
+CREATE PROCEDURE [sp_company_Detail]
+    @id int,
+    @cityid int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT * FROM [Users_Company] WHERE [userid] = @id;
+    SELECT i.[src] FROM [Users_Company_Images] AS i
+    JOIN [Users_Company] AS u ON u.[id] = i.[id]
+    WHERE u.[userid] = @id ORDER BY i.[igid];
+    SELECT r.[id], r.[title], r.[salary], r.[pubdate], p.[provincename], c.[spell] AS [cityspell], c.[cityname]
+    FROM [Recruit] AS r
+    JOIN [Area_City] AS c ON c.[cityid] = r.[cityid]
+    JOIN [Area_Province] AS p ON p.[provinceid] = c.[provinceid]
+    WHERE r.[userid] = @id ORDER BY r.[pubdate] DESC;
+END;
+
+-- 公司邀请求职者面试（Hunting.Details act=hunting_interviewer）：记录一行，recruit_id = 0，返回新编号
+CREATE PROCEDURE [sp_CompanyDeliverRequestToHunting_Interviewer]
+    @cityid int,
+    @interviewer_userid int,
+    @interviewee_userid int,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Users_Company_Interviewee] ([cityid], [interviewer_userid], [recruit_id], [interviewee_userid])
+    VALUES (@cityid, @interviewer_userid, 0, @interviewee_userid);
+    SET @identity = SCOPE_IDENTITY();
+END;

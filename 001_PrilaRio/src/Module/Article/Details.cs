@@ -17,6 +17,7 @@ namespace PrilaRio.Module.Article {
             CId=(Int32)dr[7];    //文章栏目cid
             Title=dr[9].ToString();//栏目标题
             ATit=dr[0].ToString();
+            TransTitle=ATit;
             BTit=dr[1].ToString();
             CTit=dr[2].ToString();
             //获取页面标题标签内容

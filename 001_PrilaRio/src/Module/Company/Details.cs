@@ -209,7 +209,7 @@ public class Details : WebPageBaseClass
 			tempClassName = (0==i%2) ? "" : " alt";
 			sa[i]
 				= "<dl class=\"lst" + tempClassName + "\">"
-				+ "<dt><a href=\"http://" + HttpUtility.HtmlEncode(cityDir) + ".jobsite.example/recruit/" + id + ".htm\" target=\"_blank\">" + HttpUtility.HtmlEncode(title) + "</a></dt>"
+				+ "<dt><a href=\"http://" + HttpUtility.HtmlEncode(cityDir) + Domain + "/recruit/" + id + ".htm\" target=\"_blank\">" + HttpUtility.HtmlEncode(title) + "</a></dt>"
 				+ "<dd class=\"cityname\">" + HttpUtility.HtmlEncode(provinceName) + " " + HttpUtility.HtmlEncode(cityName) + "</dd>"
 				+ "<dd class=\"salary\">" + salary + "</dd>"
 				+ "<dd class=\"pub\">" + DateTimeUtil.FormatToMonth(pubDate) + "</dd>"

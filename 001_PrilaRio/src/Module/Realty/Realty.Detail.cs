@@ -35,14 +35,6 @@ namespace PrilaRio.Module.Realty
         internal override void Initialize()
         {
             if (PrimaryKey < 1) PrimaryKey = Utility.GetInt32("id");
-            if ("1" == Request["del"] && o.UserId == 1)
-            {
-                Remove_Click(PrimaryKey, "remove file successfully ");
-                Response.Clear();
-                Response.StatusCode = 404;
-                Response.StatusDescription = "Page Not Found";
-                Response.End();
-            }
             Filename = "detail";
             base.Initialize();
             string sp = "sp_" + CurrentDirectory + "_Detail";
@@ -69,6 +61,14 @@ namespace PrilaRio.Module.Realty
             Reinitialize();
             if (AId < 17)
                 m_Images_Rows = @Tables[1].Rows;
+            if ("1" == Request["del"] && o.UserId == 1)
+            {
+                Remove_Click(PrimaryKey, "remove file successfully ");
+                Response.Clear();
+                Response.StatusCode = 404;
+                Response.StatusDescription = "Page Not Found";
+                Response.End();
+            }
         }
 
         /// <summary>
@@ -126,6 +126,7 @@ namespace PrilaRio.Module.Realty
         {
             DataRow row = DatTables[0].Rows[0];
             Trans = byte.Parse(row["trans"].ToString());
+            TransTitle = GetTransSingleRow()[0].ToString();
             BId = (int)row["bid"];//业务
             CId = (int)row["cid"];
             Title = row["title"].ToString();
@@ -186,7 +187,7 @@ namespace PrilaRio.Module.Realty
             }
             else
             {
-                m_BodyCacheData = GetCacheData(CurrentDirectory + "_detail_tpl", FileUtil.ReadFileToEnd(BodyTplsPath)) as string;
+                m_BodyCacheData = GetCacheData(CurrentDirectory + "_detail" + AId + "_tpl", FileUtil.ReadFileToEnd(BodyTplsPath)) as string;
             }
             m_BodyCacheData = m_BodyCacheData.Replace("[@infbox]", Cfgs[9][1].ToString());
             m_BodyCacheData = m_BodyCacheData.Replace("[@aid]", AId.ToString());

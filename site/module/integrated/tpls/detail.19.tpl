@@ -1,0 +1,11 @@
+<div id="body" class="detail">
+<input type="hidden" id="aid" value="[@aid]" /><input type="hidden" id="id" value="[@id]" />
+<div class="main phone">
+<h2>[@tit]</h2>
+<div class="info">[@atit] [@btit] [@ctit]　浏览：[@hits]</div>
+<div class="content">[@content]</div>
+[@Images]
+[@infbox]
+</div>
+<div class="category">[@category]</div>
+</div>

@@ -1,0 +1,14 @@
+<div id="body" class="detail">
+<input type="hidden" id="aid" value="[@aid]" /><input type="hidden" id="id" value="[@id]" />
+<h2>[@title]</h2>
+<div class="info">
+类别：[@btit] [@ctit]<br />
+区域：[@districtname]<br />
+[@newold]价格：[@price]　来源：[@agent]<br />
+发布：[@pubdate]
+</div>
+<div class="contact">[@name][@mobile][@tel][@qq]</div>
+<div class="content">[@content]</div>
+<div class="images">[@Images]</div>
+[@infbox]
+</div>

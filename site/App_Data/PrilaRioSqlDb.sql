@@ -811,6 +811,7 @@ BEGIN
     UPDATE [Users] SET nickname=@nickname, gender=@gender, figureurl=@figureurl, signindate=GETDATE(), signinip=@ip,
         signinlocation=@iplocation, signinsys=@sysinfo, signincount=signincount+1 WHERE qq_openid=@qq_openid;
     SELECT userid, usergroups, priorities AS permission, nickname, gender, points, locked FROM [Users] WHERE qq_openid=@qq_openid;
+END;
 
 -- ============================================================
 -- 详细页（Realty.Details 及其子类、Company.Details、Hunting.Details）

@@ -812,3 +812,72 @@ BEGIN
         signinlocation=@iplocation, signinsys=@sysinfo, signincount=signincount+1 WHERE qq_openid=@qq_openid;
     SELECT userid, usergroups, priorities AS permission, nickname, gender, points, locked FROM [Users] WHERE qq_openid=@qq_openid;
 END;
+
+-- ============================================================
+-- 分类信息列表页（Realty.Default 及其子类，issue 7：L1-L10）
+-- ============================================================
+
+-- 文章、整合信息列表（aid > 16，GetPaging："userid,trans,bid,id,title,agent,price,pubdate"，trans 按 (byte) 读取，
+-- 取大类的 trans）；之后为查询条件列：cityid, cid, aid
+CREATE VIEW [v_article] AS
+SELECT a.[userid], b.[trans], a.[bid], a.[id], a.[tit] AS [title], 0 AS [agent], NULL AS [price], a.[pubdate],
+       a.[cityid], a.[cid], a.[aid]
+FROM [Article] AS a
+JOIN [Categories_B] AS b ON b.[bid] = a.[bid];
+
+CREATE VIEW [v_integrated] AS
+SELECT i.[userid], b.[trans], i.[bid], i.[id], i.[tit] AS [title], 0 AS [agent], NULL AS [price], i.[pubdate],
+       i.[cityid], i.[cid], i.[aid]
+FROM [Integrated] AS i
+JOIN [Categories_B] AS b ON b.[bid] = i.[bid];
+
+-- 列表页的查询栏数据（Realty.Default.StoredProcedure_Load）
+-- aid <= 16：0 交易类型 [aid, trans, tit, spell]，1 本城区域 [distid, name]，2 大类 [bid, tit, trans]，3 该大类的小类 [cid, tit]
+-- aid > 16：0 栏目标题（第一行第一列），1 大类，2 小类
+CREATE PROCEDURE [sp_PagingList]
+    @aid int,
+    @bid int,
+    @cityid int,
+    @trans tinyint
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @aid > 16
+    BEGIN
+        SELECT tit FROM [Categories_A] WHERE aid=@aid;
+        SELECT bid, tit, trans FROM [Categories_B] WHERE aid=@aid ORDER BY pri DESC, bid;
+        SELECT cid, tit FROM [Categories_C] WHERE aid=@aid AND bid=@bid ORDER BY pri DESC, cid;
+    END
+    ELSE
+    BEGIN
+        SELECT aid, trans, tit, spell FROM [Trans] WHERE aid=@aid ORDER BY trans;
+        SELECT districtid, districtname FROM [Area_District] WHERE cityid=@cityid ORDER BY pri DESC, districtid;
+        SELECT bid, tit, trans FROM [Categories_B] WHERE aid=@aid ORDER BY pri DESC, bid;
+        SELECT cid, tit FROM [Categories_C] WHERE aid=@aid AND bid=@bid ORDER BY pri DESC, cid;
+    END;
+END;
+
+-- 收藏（L7）：列表页传 userid, cityid, id, tit, url；engine 传 userid, aid, bid, cid, id, tit, url（id 恒为 0）
+-- 该会员已收藏同一网址时 @identity = 0，否则为新收藏的编号
+CREATE PROCEDURE [sp_User_Favorite]
+    @userid int,
+    @cityid int = NULL,
+    @aid int = NULL,
+    @bid int = NULL,
+    @cid int = NULL,
+    @id int = 0,
+    @tit nvarchar(255),
+    @url nvarchar(255),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF EXISTS (SELECT id FROM [User_Favorite] WHERE userid=@userid AND url=@url)
+    BEGIN
+        SET @identity = 0;
+        RETURN 0;
+    END;
+    INSERT INTO [User_Favorite] ([userid], [cityid], [aid], [bid], [cid], [tit], [url]) VALUES (@userid, @cityid, @aid, @bid, @cid, @tit, @url);
+    SET @identity = SCOPE_IDENTITY();
+    RETURN 0;
+END;

@@ -1,7 +1,8 @@
 // 替身 (stand-in) for SQL Server, part 2: the T-SQL that the site and its schema send, run on SQLite.
 // Control flow (DECLARE, SET, IF [NOT] EXISTS, ELSE, BEGIN..END, RETURN, EXEC proc / EXEC(@sql)) is
 // interpreted here; each SELECT/INSERT/UPDATE/DELETE is translated (TOP n, N'..', GETDATE(), ISNULL, LEN,
-// SCOPE_IDENTITY(), @@IDENTITY, @@ROWCOUNT, OFFSET..FETCH) and handed to SQLite with @variables bound.
+// SCOPE_IDENTITY(), @@IDENTITY, @@ROWCOUNT, OFFSET..FETCH; IsNumeric and ParseName added as functions) and handed
+// to SQLite with @variables bound.
 // Tables, views and procedures come from CREATE statements (site/App_Data/PrilaRioSqlDb.sql).
 using System.Globalization;
 using System.Text;
@@ -50,6 +51,14 @@ public class Engine
     {
         this.db = db;
         procs = (Dictionary<string, Proc>)procStore[""];
+        // IsNumeric and ParseName (the list pages' price filter, Realty.Default.CreatePriceQuery); SQLite has the rest
+        db.CreateFunction("IsNumeric", (object v) => v is long || v is double
+            || v is string s && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? 1 : 0);
+        db.CreateFunction("ParseName", (string s, long part) =>
+        {
+            var parts = s?.Split('.');
+            return parts == null || parts.Length > 4 || part < 1 || part > parts.Length ? null : parts[parts.Length - part];
+        });
     }
 
     public static Dictionary<string, object> NewProcStore() =>

@@ -28,7 +28,7 @@ namespace PrilaRio.Module.Hunting
 		internal override string GetPageHead()
 		{
 			string[] Segs = PageTitle.Split('_');
-			if (Segs[0] == Segs[1])
+			if (Segs.Length > 1 && Segs[0] == Segs[1])
 			{
 				PageTitle = PageTitle.Replace("_"+Segs[1], "");
 			}

@@ -109,7 +109,6 @@ namespace PrilaRio.Module.Realty
                   object sender,
                   System.EventArgs e)
             {
-                  AjaxSubmitCallBack();
                   base.Page_Load(
                         sender,
                         e);
@@ -146,6 +145,7 @@ namespace PrilaRio.Module.Realty
             /// </summary>
             internal override void Initialize()
             {
+                  AjaxSubmitCallBack();
                   Filename = "paging";
                   Reinitialize();
                   base.Initialize();

@@ -19,7 +19,7 @@ namespace PrilaRio.Module.Recruit
 		internal override string GetPageHead()
 		{
 			string[] texts=PageTitle.Split('_');
-			if(texts[0]==texts[1])
+			if(texts.Length>1&&texts[0]==texts[1])
 			{
 				PageTitle=PageTitle.Replace("_"+texts[1],"");
 			}

@@ -2,6 +2,7 @@
 // Control flow (DECLARE, SET, IF [NOT] EXISTS, ELSE, BEGIN..END, RETURN, EXEC proc / EXEC(@sql)) is
 // interpreted here; each SELECT/INSERT/UPDATE/DELETE is translated (TOP n, N'..', GETDATE(), ISNULL, LEN,
 // SCOPE_IDENTITY(), @@IDENTITY, @@ROWCOUNT, OFFSET..FETCH) and handed to SQLite with @variables bound.
+// System objects the admin pages query: db..SysObjects (name, xtype), COL_LENGTH(), ::fn_ListExtendedProperty().
 // Tables, views and procedures come from CREATE statements (site/App_Data/PrilaRioSqlDb.sql).
 using System.Globalization;
 using System.Text;
@@ -50,6 +51,29 @@ public class Engine
     {
         this.db = db;
         procs = (Dictionary<string, Proc>)procStore[""];
+        db.CreateFunction<string, string, int?>("COL_LENGTH", ColumnLength);
+    }
+
+    /// <summary>COL_LENGTH('table','column'): the column's length in bytes, from its declared type.</summary>
+    int? ColumnLength(string table, string column)
+    {
+        using var cmd = db.CreateCommand();
+        cmd.CommandText = "SELECT type FROM pragma_table_info(@t) WHERE name = @c COLLATE NOCASE";
+        cmd.Parameters.AddWithValue("@t", table);
+        cmd.Parameters.AddWithValue("@c", column);
+        if (cmd.ExecuteScalar() is not string declared) return null;
+        var m = System.Text.RegularExpressions.Regex.Match(declared, @"\((\d+)");
+        int n = m.Success ? int.Parse(m.Groups[1].Value) : -1;
+        switch (BaseType(declared))
+        {
+            case "tinyint": case "bit": return 1;
+            case "smallint": return 2;
+            case "int": case "integer": case "smalldatetime": case "real": return 4;
+            case "bigint": case "datetime": case "money": case "float": return 8;
+            case "ntext": case "text": case "image": return 16;
+            case "nvarchar": case "nchar": return n < 0 ? -1 : 2 * n;
+            default: return n;
+        }
     }
 
     public static Dictionary<string, object> NewProcStore() =>
@@ -96,6 +120,8 @@ public class Engine
             case "decimal": case "numeric": return "decimal";
             case "float": case "real": return "float";
             case "image": case "varbinary": case "binary": return "varbinary";
+            case "varchar": return "varchar";
+            case "ntext": return "ntext";
             case "": return null;
             default: return "nvarchar";
         }
@@ -114,7 +140,7 @@ public class Engine
                 case "float": return Convert.ToDouble(v, CultureInfo.InvariantCulture);
                 case "money": case "decimal": return Convert.ToDecimal(v, CultureInfo.InvariantCulture);
                 case "datetime": return v is string ds ? FormatDate(ParseDate(ds)) : v;
-                case "nvarchar": return AsString(v);
+                case "nvarchar": case "varchar": case "ntext": return AsString(v);
                 default: return v;
             }
         }
@@ -693,10 +719,17 @@ public class Engine
                         else if (call && u == "LEN") text = "LENGTH";
                         else if (call && u == "RAND") text = "(abs(random())/9223372036854775807.0)";
                         else if (u == "WITH" && i + 2 < t.Count && t[i + 1].Kind == K.LParen && t[i + 2].Up == "NOLOCK") { i += 3; continue; }
+                        else if (i + 2 < t.Count && t[i + 1].Kind == K.Dot && t[i + 2].Kind == K.Dot) { i += 2; continue; }   // database..object
+                        else if (u == "SYSOBJECTS")   // the catalogue's tables (U) and views (V)
+                            text = " (SELECT name, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS xtype FROM sqlite_master"
+                                + " WHERE type IN ('table','view') AND substr(name,1,2)<>'__' AND name NOT LIKE 'sqlite%')";
+                        else if (call && u == "FN_LISTEXTENDEDPROPERTY")   // no extended properties (MS_Description) are kept
+                        { text = "(SELECT NULL AS objtype, NULL AS objname, NULL AS name, NULL AS value WHERE 0)"; i = Close(t, i + 1); }
                         else text = k.Text;
                         if (u == "RAND" && call) i += 2;
                         break;
                     }
+                case K.Op when k.Text == ":" && i + 1 < t.Count && t[i + 1].Text == ":": i++; continue;   // ::fn_...
                 default: text = k.Text; break;
             }
             if (space) sb.Append(' ');

@@ -11,7 +11,7 @@ namespace SqlServerStandIn;
 public class Column
 {
     public string Name;
-    public string Type;      // int tinyint smallint bigint bit datetime money decimal float nvarchar ntext varbinary
+    public string Type;      // int tinyint smallint bigint bit datetime money decimal float varchar nvarchar ntext varbinary
     public byte Precision = 18, Scale;
 }
 
@@ -243,7 +243,7 @@ public class TdsConnection : IResultSink
     public void Result(ResultSet rs)
     {
         foreach (var c in rs.Columns)
-            if (c.Type == "nvarchar" && rs.Rows.Any(r => r[rs.Columns.IndexOf(c)] is string s && s.Length > 4000))
+            if ((c.Type == "nvarchar" || c.Type == "varchar") && rs.Rows.Any(r => r[rs.Columns.IndexOf(c)] is string s && s.Length > 4000))
                 c.Type = "ntext";
         U8(0x81); U16(rs.Columns.Count);
         foreach (var c in rs.Columns)
@@ -275,6 +275,7 @@ public class TdsConnection : IResultSink
             case "money": U8(0x6E); U8(8); break;
             case "decimal": U8(0x6A); U8(17); U8(c.Precision); U8(c.Scale); break;
             case "varbinary": U8(0xA5); U16(8000); break;
+            case "varchar": U8(0xA7); U16(8000); Bytes(Collation); break;
             case "ntext":
                 U8(0x63); U32(0x7FFFFFFF); Bytes(Collation);
                 if (metadata) { U8(1); USVarChar("t"); }
@@ -291,7 +292,7 @@ public class TdsConnection : IResultSink
         {
             switch (c.Type)
             {
-                case "varbinary": case "nvarchar": U16(0xFFFF); break;
+                case "varbinary": case "nvarchar": case "varchar": U16(0xFFFF); break;
                 case "ntext": U8(0); break;
                 default: U8(0); break;
             }
@@ -332,6 +333,11 @@ public class TdsConnection : IResultSink
             case "varbinary":
                 {
                     var b = v as byte[] ?? Encoding.UTF8.GetBytes(v.ToString());
+                    U16(b.Length); Bytes(b); break;
+                }
+            case "varchar":
+                {
+                    var b = Encoding.GetEncoding(936).GetBytes(Engine.AsString(v));
                     U16(b.Length); Bytes(b); break;
                 }
             case "ntext":

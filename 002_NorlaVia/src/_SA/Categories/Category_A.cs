@@ -13,6 +13,7 @@ namespace NorlaVia._SA.Categories
         {
             if (!Page.IsPostBack)
             {
+                ShowPaging();
             }
         }
 

@@ -19,6 +19,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
         protected void Page_Load(object sender, EventArgs e)
         {
             BntSubmit_Click();
+            Response.Write(GetSqlDatabaseTableNmaes());
         }
 
         private void BntSubmit_Click()
@@ -71,6 +72,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
                 if (Regex.IsMatch(dataType, @"(n?)?text", RegexOptions.IgnoreCase))
                 {
                     valueLength = 320000;
+                    propertyValue = "";
                 }
                 else if (Regex.IsMatch(dataType, @"(n?var)?char", RegexOptions.IgnoreCase))
                 {

@@ -18,6 +18,8 @@ namespace NorlaVia._Sa.Mgmt
         protected void Page_Load(object sender, EventArgs e)
         {
             HostName = _kernel.URI.Host;
+            Response.Write(HostName + "<br />");
+            Information();
         }
 
         protected void Information()

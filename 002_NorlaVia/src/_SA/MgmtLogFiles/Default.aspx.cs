@@ -24,6 +24,7 @@ namespace NorlaVia._SA.MgmtLogFiles
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
 			m_Action = Request.QueryString["act"];
+			LogFilesDeviceViewer();
 		}
 
 		/// <summary>

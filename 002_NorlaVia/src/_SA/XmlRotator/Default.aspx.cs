@@ -19,6 +19,7 @@ namespace NorlaVia._SA.XmlRotator
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			Xml_Remove();
+			BindGrid1();
 		}
 
 		// 删除xml记录

@@ -1,1 +1,2 @@
 <%@ Page Language="C#" Inherits="NorlaVia._SA.Mgmt.Menu.SuConfig" %>
+<form id="form1" runat="server"></form>

@@ -59,6 +59,8 @@ namespace NorlaVia._Sa.Mgmt.Menu
 
                 m_ClsId = Utility.GetInt32("aid");
                 m_SubId = Utility.GetInt32("bid");
+
+                Cls_BindGrid();
             }
         }
 
@@ -182,6 +184,7 @@ namespace NorlaVia._Sa.Mgmt.Menu
                             RewriteSubJs();
                         }
                         XmlUtil.Delete(m_ClsXmlPath, "aid", sClsId);
+                        RewriteClsJs();
                         Response.Write(action + "卍" + sClsId + "卍" + text);
                     }
                     else
@@ -211,7 +214,7 @@ namespace NorlaVia._Sa.Mgmt.Menu
 
                     RewriteSubJs();
 
-                    Response.Write(action + "卍" + sClsId + "卍" + text + "卍" + sSubId);
+                    if (action == "SUB_DELETE") Response.Write(action + "卍" + sClsId + "卍" + text + "卍" + sSubId);
 
                 }
             }

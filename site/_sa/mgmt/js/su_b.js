@@ -1,0 +1,1 @@
+﻿var subArrayList=[[1,2,3,4],[1,1,2,2],['发布信息','管理信息','联系资料','修改密码'],['/wizard/select.html','/_su/','/_su/Users/UpdateUserInfo.aspx','/_su/Users/UpdatePassword.aspx']]

@@ -66,18 +66,19 @@ namespace Site.Tests
         }
     }
 
-    /// <summary>The request that WebUti's classes read in this process; virtual paths map into physicalRoot.</summary>
+    /// <summary>The request that WebUti's classes read in this process; virtual paths map into physicalRoot.
+    /// What the response writes reaches output when it is flushed.</summary>
     public class TestRequest : System.Web.Hosting.SimpleWorkerRequest
     {
         readonly string root;
-        TestRequest(string physicalRoot, string query) : base("/", physicalRoot, "test.aspx", query, new StringWriter()) { root = physicalRoot; }
+        TestRequest(string physicalRoot, string query, TextWriter output) : base("/", physicalRoot, "test.aspx", query, output) { root = physicalRoot; }
         public override string MapPath(string virtualPath) { return Path.Combine(root, virtualPath.TrimStart('/')); }
 
-        public static void Begin(string physicalRoot, string query = "")
+        public static void Begin(string physicalRoot, string query = "", TextWriter output = null)
         {
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".appPath", physicalRoot + "/");
-            System.Web.HttpContext.Current = new System.Web.HttpContext(new TestRequest(physicalRoot, query));
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new TestRequest(physicalRoot, query, output ?? new StringWriter()));
         }
     }
 

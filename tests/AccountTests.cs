@@ -92,7 +92,7 @@ namespace Site.Tests
         {
             var cookies = new CookieContainer();
             var start = site.Send(Host, "/OAuth/QZone/Get_Request_Token.aspx", null, cookies);
-            Assert.StartsWith("http://127.0.0.1:8091/oauth/qzoneoauth_authorize?", start.Headers["Location"]);
+            Assert.Contains("/oauth/qzoneoauth_authorize?oauth_consumer_key=", start.Headers["Location"]);
             var request = (HttpWebRequest)WebRequest.Create(start.Headers["Location"]);
             request.AllowAutoRedirect = false;
             string callback;

@@ -251,6 +251,7 @@ namespace NorlaVia
                 }
                 catch (Exception ex) { WebUti.MessageUtil.Terminator(ex.ToString()); }
             }
+            if (!this.Page.IsPostBack) { Initialize(); Startup(); }
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace WebUti
         /// <param name="fieldsValue">字段值(数组)。</param>
         public static void Update(String path , string identityTagName , string identityValue , string[] filedsTagName , Object[] fieldsValue)
         {
-            if (!path.Substring(1, 2).Equals(":\\"))
+            if (!path.Substring(1, 2).Equals(":\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
                 path = HttpContext.Current.Server.MapPath(path);
             if (!File.Exists(path))
                 return;

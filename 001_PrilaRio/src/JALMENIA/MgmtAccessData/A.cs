@@ -21,6 +21,7 @@ namespace PrilaRio._SA.MgmtAccessData
 		}
 		
 		internal override void Startup() {
+			UpdateShow(); PagingShow();
 		}
 		
 		internal override void Initialize() {

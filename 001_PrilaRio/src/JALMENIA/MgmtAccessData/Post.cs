@@ -20,6 +20,10 @@ namespace PrilaRio._SA.MgmtAccessData
 			base.Page_Load(sender, e);
 		}
 		
+		internal override void Startup() {
+			XmlConfig_Load(); Fields_Load(true);
+		}
+		
 		protected void XmlConfig_Load() {
             DataRowCollection rowCollection = XmlUtil.GetDataSet(Server.MapPath("config.xml")).Tables[0].Rows;
             Response.Write(string.Concat("e('returnMode',", rowCollection[0][1], ");"));
@@ -62,7 +66,7 @@ namespace PrilaRio._SA.MgmtAccessData
 		protected override void BtnSubmit_Click()
 		{
 			if ( this.Request.Form.Count < 10 ) return;
-			if ( CityId < 1 ) CityId             = BId = int.Parse(this.Request.Form["cityid"].Trim());
+			CityId                               = int.Parse(this.Request.Form["cityid"].Trim());
 			AId                                  = int.Parse(this.Request.Form["aid"].Trim());
 			if ( this.Request.Form["bid"] != null ) BId    = int.Parse(this.Request.Form["bid"].Trim());
 			if ( this.Request.Form["cid"] != null ) CId    = int.Parse(this.Request.Form["cid"].Trim());

@@ -30,7 +30,7 @@ namespace PrilaRio._SA.MgmtDatabase
 				case "backup":
 					Backup_Database();
 					break;
-				case "estore":
+				case "restore":
 					Restore_Database();
 					break;
 				case "compact":

@@ -25,6 +25,7 @@ namespace NorlaVia.Tools.BankQuery
                 m_CityId = Request.QueryString["cty"].Trim();
                 m_BankTypeId = Request.QueryString["bnk"].Trim();
                 m_Districtid = int.Parse(Request.QueryString["dst"].Trim()); //可能会有溢出异常
+                ShowPaging();
             }
             catch (System.Threading.ThreadAbortException) { }
             catch (Exception ex)

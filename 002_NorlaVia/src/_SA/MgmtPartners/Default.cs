@@ -18,7 +18,9 @@ namespace NorlaVia._SA.MgmtPartners
         protected override void Page_Load(object sender, EventArgs e)
         {
             this.AId = Utility.GetInt32("aid");
+            this.Action = Request["act"];
             base.Page_Load(sender, e);
+            BindGrid(); ShowUpdateData();
         }
 
         protected internal override void Initialize()

@@ -1,0 +1,3 @@
+<div id="body">
+<div class="paging">[@Paging]</div>
+</div>

@@ -812,3 +812,237 @@ BEGIN
         signinlocation=@iplocation, signinsys=@sysinfo, signincount=signincount+1 WHERE qq_openid=@qq_openid;
     SELECT userid, usergroups, priorities AS permission, nickname, gender, points, locked FROM [Users] WHERE qq_openid=@qq_openid;
 END;
+
+-- ============================================================
+-- 内容与地区管理（_SA/MgmtArticle、MgmtIntegrated、MgmtCategories、MgmtProvinces、MgmtTrans）
+-- 键参数 < 1 时新增，否则修改该行；@identity 为新增或修改的行的键（调用方以 < 1 为失败）
+-- ============================================================
+
+-- 一级分类（Categories_A）
+CREATE PROCEDURE [sp_Categories_A]
+    @aid int,
+    @tit nvarchar(20),
+    @dir varchar(20),
+    @pri tinyint,
+    @spell varchar(20),
+    @state tinyint,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @aid > 0
+    BEGIN
+        UPDATE [Categories_A] SET tit=@tit, dir=@dir, pri=@pri, spell=@spell, state=@state WHERE aid=@aid;
+        SET @identity = @aid;
+        RETURN 0;
+    END;
+    INSERT INTO [Categories_A] ([tit], [dir], [pri], [spell], [state]) VALUES (@tit, @dir, @pri, @spell, @state);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+-- 二级分类（RootList 不传 @spell：修改时保留原拼音）
+CREATE PROCEDURE [sp_Categories_B]
+    @aid int,
+    @bid int,
+    @tit nvarchar(50),
+    @pri tinyint,
+    @spell nvarchar(20) = NULL,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @bid > 0
+    BEGIN
+        UPDATE [Categories_B] SET aid=@aid, tit=@tit, pri=@pri, spell=ISNULL(@spell, spell) WHERE bid=@bid;
+        SET @identity = @bid;
+        RETURN 0;
+    END;
+    INSERT INTO [Categories_B] ([aid], [tit], [pri], [spell]) VALUES (@aid, @tit, @pri, @spell);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+-- 三级分类
+CREATE PROCEDURE [sp_Categories_C]
+    @aid int,
+    @bid int,
+    @cid int,
+    @tit nvarchar(50),
+    @pri tinyint,
+    @spell nvarchar(20),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @cid > 0
+    BEGIN
+        UPDATE [Categories_C] SET aid=@aid, bid=@bid, tit=@tit, pri=@pri, spell=@spell WHERE cid=@cid;
+        SET @identity = @cid;
+        RETURN 0;
+    END;
+    INSERT INTO [Categories_C] ([aid], [bid], [tit], [pri], [spell]) VALUES (@aid, @bid, @tit, @pri, @spell);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+-- 文章（MgmtArticle/DataPost）
+CREATE PROCEDURE [sp_Article]
+    @userid int,
+    @cityid int,
+    @aid int,
+    @bid int,
+    @cid int,
+    @id int,
+    @tit nvarchar(50),
+    @source nvarchar(255),
+    @author nvarchar(10),
+    @src nvarchar(255),
+    @summary nvarchar(100),
+    @content ntext,
+    @pri tinyint,
+    @pubdate datetime,
+    @alphabet nvarchar(1),
+    @foreColor nvarchar(20),
+    @backColor nvarchar(20),
+    @fontBold bit,
+    @cssText nvarchar(255),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        UPDATE [Article] SET userid=@userid, cityid=@cityid, aid=@aid, bid=@bid, cid=@cid, tit=@tit, source=@source, author=@author,
+            src=@src, summary=@summary, content=@content, pri=@pri, pubdate=@pubdate, alphabet=@alphabet, foreColor=@foreColor,
+            backColor=@backColor, fontBold=@fontBold, cssText=@cssText WHERE id=@id;
+        SET @identity = @id;
+        RETURN 0;
+    END;
+    INSERT INTO [Article] ([userid], [cityid], [aid], [bid], [cid], [tit], [source], [author], [src], [summary], [content], [pri],
+        [pubdate], [alphabet], [foreColor], [backColor], [fontBold], [cssText])
+        VALUES (@userid, @cityid, @aid, @bid, @cid, @tit, @source, @author, @src, @summary, @content, @pri,
+        @pubdate, @alphabet, @foreColor, @backColor, @fontBold, @cssText);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+-- 整合信息（MgmtIntegrated/DataPost）
+CREATE PROCEDURE [sp_Integrated]
+    @userid int,
+    @cityid int,
+    @aid int,
+    @bid int,
+    @cid int,
+    @id int,
+    @tit nvarchar(50),
+    @url nvarchar(255),
+    @src nvarchar(255),
+    @pri tinyint,
+    @pubdate datetime,
+    @bakdate datetime,
+    @alphabet varchar(1),
+    @foreColor varchar(20),
+    @backColor varchar(20),
+    @fontBold bit,
+    @cssText varchar(255),
+    @summary varchar(100),
+    @content ntext,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        UPDATE [Integrated] SET userid=@userid, cityid=@cityid, aid=@aid, bid=@bid, cid=@cid, tit=@tit, url=@url, src=@src, pri=@pri,
+            pubdate=@pubdate, bakdate=@bakdate, alphabet=@alphabet, foreColor=@foreColor, backColor=@backColor, fontBold=@fontBold,
+            cssText=@cssText, summary=@summary, content=@content WHERE id=@id;
+        SET @identity = @id;
+        RETURN 0;
+    END;
+    INSERT INTO [Integrated] ([userid], [cityid], [aid], [bid], [cid], [tit], [url], [src], [pri], [pubdate], [bakdate], [alphabet],
+        [foreColor], [backColor], [fontBold], [cssText], [summary], [content])
+        VALUES (@userid, @cityid, @aid, @bid, @cid, @tit, @url, @src, @pri, @pubdate, @bakdate, @alphabet,
+        @foreColor, @backColor, @fontBold, @cssText, @summary, @content);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+-- 省份
+CREATE PROCEDURE [sp_Area_Province]
+    @provinceid int,
+    @provincename nvarchar(10),
+    @alphabet varchar(20),
+    @pri tinyint,
+    @state tinyint,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @provinceid > 0
+    BEGIN
+        UPDATE [Area_Province] SET provincename=@provincename, alphabet=@alphabet, pri=@pri, state=@state WHERE provinceid=@provinceid;
+        SET @identity = @provinceid;
+        RETURN 0;
+    END;
+    INSERT INTO [Area_Province] ([provincename], [alphabet], [pri], [state]) VALUES (@provincename, @alphabet, @pri, @state);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+-- 城市
+CREATE PROCEDURE [sp_Area_City]
+    @provinceid int,
+    @cityid int,
+    @cityname nvarchar(20),
+    @alphabet varchar(20),
+    @spell varchar(20),
+    @pri tinyint,
+    @foreColor varchar(20),
+    @state tinyint,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @cityid > 0
+    BEGIN
+        UPDATE [Area_City] SET provinceid=@provinceid, cityname=@cityname, alphabet=@alphabet, spell=@spell, pri=@pri,
+            foreColor=@foreColor, state=@state WHERE cityid=@cityid;
+        SET @identity = @cityid;
+        RETURN 0;
+    END;
+    INSERT INTO [Area_City] ([provinceid], [cityname], [alphabet], [spell], [pri], [foreColor], [state])
+        VALUES (@provinceid, @cityname, @alphabet, @spell, @pri, @foreColor, @state);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+-- 区县
+CREATE PROCEDURE [sp_Area_District]
+    @cityid int,
+    @districtid int,
+    @districtname nvarchar(20),
+    @alphabet varchar(20),
+    @pri tinyint,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @districtid > 0
+    BEGIN
+        UPDATE [Area_District] SET cityid=@cityid, districtname=@districtname, alphabet=@alphabet, pri=@pri WHERE districtid=@districtid;
+        SET @identity = @districtid;
+        RETURN 0;
+    END;
+    INSERT INTO [Area_District] ([cityid], [districtname], [alphabet], [pri]) VALUES (@cityid, @districtname, @alphabet, @pri);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+-- 交易类型（MgmtTrans 只修改）
+CREATE PROCEDURE [sp_Trans]
+    @aid int,
+    @trans tinyint,
+    @tit nvarchar(20),
+    @spell varchar(30),
+    @id int,
+    @pri tinyint,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    UPDATE [Trans] SET aid=@aid, trans=@trans, tit=@tit, spell=@spell, pri=@pri WHERE id=@id;
+    SET @identity = @id;
+END;

@@ -1,1 +1,1 @@
-<%@ Page Language="C#" Inherits="PrilaRio._SA.MgmtArticle.DataPost" %>
+<%@ Page Language="C#" Inherits="PrilaRio._SA.MgmtArticle.DataPost" ValidateRequest="false" %>

@@ -1,1 +1,1 @@
-<%@ Page Language="C#" Inherits="PrilaRio._SA.MgmtIntegrated.DataPost" %>
+<%@ Page Language="C#" Inherits="PrilaRio._SA.MgmtIntegrated.DataPost" ValidateRequest="false" %>

@@ -1,1 +1,2 @@
 <%@ Page Language="C#" Inherits="PrilaRio._SA.MgmtUsers.Default" %>
+<script type="text/javascript">function ms(o){} function del(o,n){return confirm('确定删除吗？');}</script>

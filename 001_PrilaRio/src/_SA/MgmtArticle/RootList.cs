@@ -45,6 +45,7 @@ namespace PrilaRio._SA.MgmtArticle {
 			CId=Utility.GetInt32("cid");
 			PrimaryKey=Utility.GetInt32("id");
 			Trans=Utility.GetInt16("trans");
+			Action=Request.QueryString["act"];
 			if(AId<1) MessageUtil.Terminator("Invalid AId");
 
 			BtnSubmit_Click();

@@ -27,6 +27,7 @@ namespace PrilaRio._SA.MgmtBasicinfo
             {
                 DeleteAllCache();
             }
+            DataListShow();
         }
 
         /// <summary>
@@ -154,11 +155,11 @@ namespace PrilaRio._SA.MgmtBasicinfo
             Response.Write("</tr>");
 
             // Keys and values go through Convert.ToString, so a null value shows as an empty cell.
-            foreach (DictionaryEntry DE in Session)
+            foreach (string Key in Session.Keys)
             {
                 Response.Write("<tr>");
-                Response.Write("<td>"+HttpUtility.HtmlEncode(Convert.ToString(DE.Key))+"</td>");
-                Response.Write("<td>"+HttpUtility.HtmlEncode(Convert.ToString(DE.Value))+"</td>");
+                Response.Write("<td>"+HttpUtility.HtmlEncode(Convert.ToString(Key))+"</td>");
+                Response.Write("<td>"+HttpUtility.HtmlEncode(Convert.ToString(Session[Key]))+"</td>");
                 Response.Write("</tr>");
             }
         }

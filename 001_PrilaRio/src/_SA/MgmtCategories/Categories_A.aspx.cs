@@ -40,7 +40,7 @@ namespace PrilaRio._SA.MgmtCategories
 
 			BtnSubmit_Click();
 
-			if(m_FileName == "categories_c"){
+			if(m_FileName == "categories_c" || m_FileName == "nodelist"){
 				m_Query="SELECT * FROM [Categories_C] WHERE bid="+BId+" ORDER BY pri DESC,cid ASC";
 			}
 			else if(m_FileName == "categories_b")

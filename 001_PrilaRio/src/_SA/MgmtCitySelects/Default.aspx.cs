@@ -62,7 +62,7 @@ namespace PrilaRio._SA.MgmtCitySelects
 						.Replace("[@CityName]",cityName)
 						.Replace("[@url]","http://"+spell+"."+o.RootDomain);
 
-					FileUtil.CreateFile(pageListHeader,"/cities/"+spell+"/default.html",Encoding.Default);
+					FileUtil.CreateFile(pageListHeader,"/cities/"+spell+"/index.html",Encoding.Default);
 				}
 
 
@@ -248,7 +248,7 @@ namespace PrilaRio._SA.MgmtCitySelects
 			
 			for(int i=0;i<length;i++)
 			{
-				cityid						=rows[i][0].ToString();
+				cityid						=rows[i][1].ToString();
 				cityName					=rows[i][2].ToString();
 				spell						=rows[i][3].ToString();
 

@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 
 namespace PrilaRio._SA.MgmtIntegrated
 {
-    public partial class NodeList : MgmtArticle.NodeList
+    public partial class NodeList : MgmtCategories.Categories_C
     {
     }
 }

@@ -75,6 +75,8 @@ namespace PrilaRio._SA.MgmtProvinces
                 // This is called on a plain request too. It returns at once when the request
                 // carries no form fields.
                 BntSubmit_Click();
+                EditStatus_Load();
+                ShowPaging();
             }
         }
 
@@ -105,19 +107,19 @@ namespace PrilaRio._SA.MgmtProvinces
                     {
                         string[] keyValuesToStr = new string[rowsCount];
                         for (int i = 0; i < rowsCount; i++) keyValuesToStr[i] = dt.Rows[i][0].ToString();
-                        SqlDatabase.ExecuteNonQuery("DELETE * FROM [Area_District] WHERE cityid IN(" + string.Join(",", keyValuesToStr) + ")");
-                        SqlDatabase.ExecuteNonQuery("DELETE * FROM [Area_City] WHERE provinceid=" + m_ProvinceId);
+                        SqlDatabase.ExecuteNonQuery("DELETE FROM [Area_District] WHERE cityid IN(" + string.Join(",", keyValuesToStr) + ")");
+                        SqlDatabase.ExecuteNonQuery("DELETE FROM [Area_City] WHERE provinceid=" + m_ProvinceId);
                     }
-                    SqlDatabase.ExecuteNonQuery("DELETE * FROM [Area_Province] WHERE provinceid=" + m_ProvinceId);
+                    SqlDatabase.ExecuteNonQuery("DELETE FROM [Area_Province] WHERE provinceid=" + m_ProvinceId);
                 }
                 else if (act == "remove_area_city")//删除【城市】
                 {
-                    SqlDatabase.ExecuteNonQuery("DELETE * FROM [Area_City] WHERE cityid=" + m_ProvinceId);
-                    SqlDatabase.ExecuteNonQuery("DELETE * FROM [Area_District] WHERE cityid=" + m_ProvinceId);
+                    SqlDatabase.ExecuteNonQuery("DELETE FROM [Area_City] WHERE cityid=" + m_CityId);
+                    SqlDatabase.ExecuteNonQuery("DELETE FROM [Area_District] WHERE cityid=" + m_CityId);
                 }
-                else if (act == "remove_area_district")//删除【地区 || 区县】
+                else if (act == "remove_area_distric")//删除【地区 || 区县】
                 {
-                    SqlDatabase.ExecuteNonQuery("DELETE * FROM [Area_District] WHERE districtid=" + m_ProvinceId);
+                    SqlDatabase.ExecuteNonQuery("DELETE FROM [Area_District] WHERE districtid=" + m_DistrictId);
                 }
                 else
                 {

@@ -17,7 +17,7 @@ namespace PrilaRio._SA.MgmtUsers {
 		WebUti.Kernel o = new WebUti.Kernel();
 		#endregion
 		protected void Page_Load(object sender, System.EventArgs e) {
-			if (!this.Page.IsPostBack) { }
+			if (!this.Page.IsPostBack) { ShowPaging(); }
 		}
 		#region <<删 除 用 户>>
 		/// <summary>

@@ -13,7 +13,7 @@ namespace PrilaRio._SA.MgmtUsers
             m_UId = Request.QueryString[ "id" ];
             if ( !Page.IsPostBack )
             {
-
+                UserInfoShow();
             }
         }
 
@@ -41,7 +41,7 @@ namespace PrilaRio._SA.MgmtUsers
 
             int col = dt.GetUpperBound( 1 );
             string colName, colValue;
-            for ( int i = 0; i < col; i++ )
+            for ( int i = 0; i <= col; i++ )
             {
                 colName = dt[ 0, i ].ToString();
                 colValue = dt[ 1, i ].ToString().Trim();

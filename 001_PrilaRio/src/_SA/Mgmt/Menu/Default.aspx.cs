@@ -38,6 +38,7 @@ namespace PrilaRio._SA.Mgmt.Menu
                 subDataSet = XmlUtil.GetDataSet( SUB_XML_PATH );
                 m_ClsId = Utility.GetInt32( "aid" );
                 m_SubId = Utility.GetInt32( "bid" );
+                Cls_BindGrid();
             }
         }
 
@@ -184,6 +185,7 @@ namespace PrilaRio._SA.Mgmt.Menu
                         }
 
                         XmlUtil.Delete( CLS_XML_PATH, "aid", sClsId );
+                        RewriteClsJs();
                         Response.Write( sCommand + "卍" + sClsId + "卍" + sText );
                     }
                     else
@@ -213,7 +215,8 @@ namespace PrilaRio._SA.Mgmt.Menu
 
                     RewriteSubJs();
 
-                    Response.Write( sCommand + "卍" + sClsId + "卍" + sText + "卍" + sBId );
+                    if ( sCommand == "SUB_DELETE" )
+                        Response.Write( sCommand + "卍" + sClsId + "卍" + sText + "卍" + sBId );
                 }
             }
             catch ( System.Threading.ThreadAbortException )

@@ -1,0 +1,1 @@
+﻿var subArrayList=[[1,2,3,4,5,6,7],[1,1,1,2,2,2,2],['管理首页','后台菜单','用户中心菜单','信息分类','首页轮换图片','存储过程生成','日志文件'],['/_sa/mgmt/MainFrame.aspx','/_sa/mgmt/menu/SaConfig.aspx','/_sa/mgmt/menu/SuConfig.aspx','/_sa/Categories/Category_A.aspx','/_sa/XmlRotator/Default.aspx','/_sa/CreateStoreProcedure/Default.aspx','/_sa/MgmtLogFiles/Default.aspx']]

@@ -51,6 +51,52 @@ namespace Site.Tests
             return site.Send(Host, path, form, admin).Text;
         }
 
+        [Fact] // M1, M2
+        public void TheConsoleFramesTheMenuWhichListsTheAccessMenus()
+        {
+            string console = Get("/_sa/mgmt/Default.aspx");
+            Assert.Contains("src=\"/_sa/mgmt/Frame.aspx\"", console);
+            Assert.Contains("src=\"/_sa/mgmt/MainFrame.aspx\"", console);
+            string frame = Get("/_sa/mgmt/Frame.aspx");
+            Assert.Contains("onmouseover=\"clsMouseover(this,1);\">系统设置</div>", frame);
+            Assert.Contains("<a href=\"/_sa/mgmt/menu/SAClsMgmtMenu.aspx\" class=\"l0\" onclick=\"return gourl(this);\">管理后台菜单</a>", frame);
+        }
+
+        [Fact] // M3, M4
+        public void TheAccessMenuAddsEditsAndDeletesMenusAndRewritesSaAJsAndSaBJs()
+        {
+            const string page = "/_sa/mgmt/menu/SAClsMgmtMenu.aspx";
+            string name = Unique("后台");
+            string aid = Regex.Match(Post(page, "act", "CLS_INSERT", "text", name, "clsid", "0", "pri", "3"), "^CLS_INSERT卍(\\d+)卍" + name + "$").Groups[1].Value;
+            Assert.Equal("CLS_UPDATE卍" + aid + "卍" + name + "改", Post(page, "act", "CLS_UPDATE", "text", name + "改", "clsid", aid, "pri", "4"));
+            Assert.Contains("'" + name + "改'", File("/_sa/mgmt/js/SA_a.js"));
+            string bid = Regex.Match(Post(page, "act", "SUB_INSERT", "text", "子", "clsid", aid, "subid", "0", "link", "/x.aspx", "pri", "2"), "^SUB_INSERT卍(\\d+)卍子$").Groups[1].Value;
+            Assert.Equal("SUB_UPDATE卍" + bid + "卍子改", Post(page, "act", "SUB_UPDATE", "text", "子改", "clsid", aid, "subid", bid, "link", "/y.aspx", "pri", "2"));
+            string list = Get(page + "?aid=" + aid);
+            Assert.Contains("<td>" + aid + "</td><td><a href=\"?aid=" + aid + "\"><b>" + name + "改</b></a></td><td>4</td>", list);
+            Assert.Contains("[['/y.aspx','子改'],['" + name + "改']]", list);
+            Assert.Contains("'/y.aspx'", File("/_sa/mgmt/js/SA_b.js"));
+            Post(page, "act", "SUB_INSERT", "text", "子二", "clsid", aid, "subid", "0", "link", "/z.aspx", "pri", "1");
+            Assert.Equal("SUB_DELETE卍" + aid + "卍子改卍" + bid, Post(page, "act", "SUB_DELETE", "text", "子改", "clsid", aid, "subid", bid));
+            Assert.DoesNotContain("'/y.aspx'", File("/_sa/mgmt/js/SA_b.js"));
+            Assert.Equal("CLS_DELETE卍" + aid + "卍" + name, Post(page, "act", "CLS_DELETE", "text", name, "clsid", aid));
+            Assert.DoesNotContain(name, File("/_sa/mgmt/js/SA_a.js"));
+            Assert.DoesNotContain("'/z.aspx'", File("/_sa/mgmt/js/SA_b.js"));
+        }
+
+        [Fact] // M5
+        public void TheUserCentreMenuIsKeptInItsOwnTablesAndSuJsFiles()
+        {
+            const string page = "/_sa/mgmt/menu/SUClsMgmtMenu.aspx";
+            Assert.Contains("<b>我的信息</b>", Get(page + "?aid=1"));
+            string name = Unique("用户");
+            string aid = Regex.Match(Post(page, "act", "CLS_INSERT", "text", name, "clsid", "0", "pri", "1"), "^CLS_INSERT卍(\\d+)卍").Groups[1].Value;
+            Assert.Contains("'" + name + "'", File("/_sa/mgmt/js/SU_a.js"));
+            Assert.DoesNotContain(name, Get("/_sa/mgmt/menu/SAClsMgmtMenu.aspx"));
+            Post(page, "act", "CLS_DELETE", "text", name, "clsid", aid);
+            Assert.DoesNotContain(name, File("/_sa/mgmt/js/SU_a.js"));
+        }
+
         [Fact] // M6
         public void TheXmlMenuAddsEditsAndDeletesParentAndChildMenusAndRewritesAJsAndBJs()
         {
@@ -279,7 +325,7 @@ namespace Site.Tests
         {
             var member = new CookieContainer();
             member.Add(new Cookie("permission", "0", "/", Host));
-            foreach (string path in new[] { "/_sa/mgmt/menu/Default.aspx", "/_sa/MgmtArticle/RootList.aspx?aid=17", "/_sa/MgmtCategories/Categories_A.aspx",
+            foreach (string path in new[] { "/_sa/mgmt/Default.aspx", "/_sa/mgmt/menu/SAClsMgmtMenu.aspx", "/_sa/mgmt/menu/Default.aspx", "/_sa/MgmtArticle/RootList.aspx?aid=17", "/_sa/MgmtCategories/Categories_A.aspx",
                 "/_sa/MgmtProvinces/Default.aspx", "/_sa/MgmtTrans/Default.aspx", "/_sa/MgmtUsers/default.aspx", "/_sa/MgmtCitySelects/Default.aspx" })
             {
                 var r = site.Send(Host, path, null, member);

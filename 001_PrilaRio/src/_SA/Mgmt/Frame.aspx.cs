@@ -11,6 +11,10 @@ namespace PrilaRio._SA.Mgmt
 		{
 			return Request.RawUrl.Substring(2,2);
 		}
+		protected override void ShowMenus()
+		{
+			ShowClsMenu();
+		}
 		protected void ShowClsMenu()
 		{
 			DataRowCollection drc=ClsDataSet.Tables[0].Rows;

@@ -45,6 +45,12 @@ namespace PrilaRio._SA.Mgmt.Menu
 			m_ClsDataSet=AccDatabase.GetDataSet("SELECT aid,tit,pri FROM ["+m_ClsMgmtMenusTableName+"] ORDER BY pri DESC,aid ASC");
 			m_SubDataSet=AccDatabase.GetDataSet("SELECT aid,bid,tit,url,pri FROM ["+m_SubMgmtMenusTableName+"] ORDER BY pri DESC,bid ASC");
 			AjaxSubmitDatClick();
+			ShowMenus();
+		}
+		protected virtual void ShowMenus()//输出管理菜单表格和当前父管理菜单的菜单条
+		{
+			ClsBindGrid();
+			ShowMenuStripJavaScriptArrayList(m_ClsId);
 		}
 		protected virtual string GetIdentifier()
 		{
@@ -218,6 +224,7 @@ namespace PrilaRio._SA.Mgmt.Menu
 							AccDatabase.ExecuteNonQuery("DELETE * FROM ["+m_ClsMgmtMenusTableName+"] WHERE aid="+delClsId);//把该父管理菜单删除
 							AccDatabase.ExecuteNonQuery("DELETE * FROM ["+m_SubMgmtMenusTableName+"] WHERE aid="+delClsId);//把该父管理菜单的子菜单全部删除
 							RewriteClsJs();//生成js文件 
+							RewriteSubJs();
 							Response.Write(act+"卍"+delClsId+"卍"+text);
 						}
 						else

@@ -1,2 +1,2 @@
-<%@ Page Language="C#" Inherits="NorlaVia._SA.XmlRotator.Default" %>
-<form id="form1" runat="server"></form>
+<%@ Page Language="C#" Inherits="PrilaRio._SA.XmlRotator.Default" %>
+<script type="text/javascript">function removeXml(o){return confirm('确定删除吗？');}</script>

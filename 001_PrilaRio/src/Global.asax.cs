@@ -7,7 +7,8 @@ namespace PrilaRio
     /// <summary>
     /// 应用程序: 全站日期格式为 yyyy-M-d (代码按 '-' 与 ' ' 拆分 DateTime.ToString())；
     /// Mono 上每个线程的第一次 Thread.Abort 在 catch (ThreadAbortException) 之后不会再次抛出，
-    /// Response.End 因而不能结束请求：每个线程先中止一次并复位。
+    /// Response.End 因而不能结束请求：处理程序运行前每个线程先中止一次并复位
+    /// (会话状态等异步步骤之后处理程序可能换线程，故不在 BeginRequest 中做)。
     /// </summary>
     public class Global : System.Web.HttpApplication
     {
@@ -22,7 +23,7 @@ namespace PrilaRio
             return culture;
         }
 
-        protected void Application_BeginRequest(object sender, EventArgs e)
+        protected void Application_PreRequestHandlerExecute(object sender, EventArgs e)
         {
             Thread.CurrentThread.CurrentCulture = m_Culture;
             if (m_AbortPrimed) return;

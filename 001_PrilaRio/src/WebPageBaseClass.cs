@@ -568,7 +568,7 @@ namespace PrilaRio
                 m_CurrentDirectory = arr[arr.Length - 2];
             }
 
-            m_RawUrl = Request.RawUrl;
+            if (string.IsNullOrEmpty(m_RawUrl)) m_RawUrl = Request.RawUrl;
             m_Cfgs = this.GetCacheData("cfgs", XmlUtil.GetDataSet("/xml/cfgs.xml").Tables[0].Rows) as DataRowCollection;
 
             m_PageTitle = m_Cfgs[1][1].ToString();

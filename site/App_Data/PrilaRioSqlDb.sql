@@ -1091,3 +1091,21 @@ BEGIN
     SET @identity = SCOPE_IDENTITY();
     RETURN 0;
 END;
+-- ============================================================
+-- 后台引擎（Module/Backroom/engine.cs，issue 9：E1-E10）
+-- ============================================================
+
+-- 求职者应聘公司职位（engine act=users_company_interviewee）：记录一行，返回新编号
+CREATE PROCEDURE [sp_Users_Company_Interviewee]
+    @cityid int,
+    @interviewer_userid int,
+    @recruit_id int,
+    @interviewee_userid int,
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Users_Company_Interviewee] ([cityid], [interviewer_userid], [recruit_id], [interviewee_userid])
+    VALUES (@cityid, @interviewer_userid, @recruit_id, @interviewee_userid);
+    SET @identity = SCOPE_IDENTITY();
+END;

@@ -215,6 +215,19 @@ namespace PrilaRio.Components
         /// </summary>
         public static void BuildRealtyListPage(int bid, int cid)
         {
+            HttpContext context = HttpContext.Current;
+            Default o = new Default();
+            o.IsBuildHtml = true;
+            o.CurrentDirectory = GetTransSepll(1);
+            o.RawUrl = GetRewriteUrl(1, bid, cid, 0);
+            context.RewritePath(context.Request.FilePath, "", "b=" + bid + "&c=" + cid);
+            context.Server.Execute(o, new System.IO.StringWriter(), true);
+            string html = o.GetHomePageCache();
+
+            string savepath = "/cities/" + o.Spell + "/" + o.CurrentDirectory;
+            WebUti.FileUtil.CreateDirectory(savepath);
+            string filename = "/cities/" + o.Spell + o.RawUrl + "l";
+            WebUti.FileUtil.CreateFile(html, filename, Encoding.Default);
         }
 
         /// <summary>

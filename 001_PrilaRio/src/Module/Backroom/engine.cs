@@ -31,11 +31,13 @@ namespace PrilaRio.Module.Backroom
 
                 case "removeimagesframajaxpost":
                     {
+                        RemoveImagesFramAjaxPost();
                     }
                 break;
 
                 case "refreshsinglepubdate":
                     {
+                        RefreshSinglePubdate(0, 0, 0, 0, null, true);
                     }
                 break;
 
@@ -125,9 +127,9 @@ namespace PrilaRio.Module.Backroom
 
                 #region ...
 
-                    case "users_company_interviewee": break;
+                    case "users_company_interviewee": Users_Company_Interviewee(); break;
 
-                    case "hunting_interviewer": break;
+                    case "hunting_interviewer": CompanyDeliverRequestToJobHunting_Interviewer(); break;
             
                 #endregion
             }
@@ -791,7 +793,7 @@ namespace PrilaRio.Module.Backroom
                 if (interviewer_userid < 1) WebUti.Utility.Terminator("invlaid interviewer_userid");
                 if (interviewee_userid < 1) WebUti.Utility.Terminator("invlaid interviewee_userid");
                 int result = WebUti.SqlDatabase.UpdateReturnInteger(
-                    "sp_CompanyDeliverRequestToJobHunting_Interviewer",
+                    "sp_CompanyDeliverRequestToHunting_Interviewer",
                     "identity",
                     new string[] { "cityid", "interviewer_userid", "interviewee_userid" },
                     new object[] { cityid, interviewer_userid, interviewee_userid },

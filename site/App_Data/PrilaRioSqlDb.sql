@@ -812,3 +812,600 @@ BEGIN
         signinlocation=@iplocation, signinsys=@sysinfo, signincount=signincount+1 WHERE qq_openid=@qq_openid;
     SELECT userid, usergroups, priorities AS permission, nickname, gender, points, locked FROM [Users] WHERE qq_openid=@qq_openid;
 END;
+
+-- ============================================================
+-- 发布向导（/wizard/{table}/，NorlaVia.Wizard.*）
+-- sp_Mgmt_{table}_EditLoad @id, @userid：id > 0 时 [信息, 图片(igid, src), 会员]，id = 0 时 [会员]
+-- sp_{table}（参数见 /wizard/{table}/xml/sp_{table}.xml）：@identity = 新的或编辑的编号；
+--   0 错误（标题为空、编辑别人的信息），-1 重复（最新 10 条中有相同标题），-2 该会员今日已发布 10 条
+-- sp_{table}_Images：保存一张上传的图片
+-- ============================================================
+
+CREATE PROCEDURE [sp_Mgmt_realty_EditLoad]
+    @id int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        SELECT * FROM [Realty] WHERE id=@id AND userid=@userid;
+        SELECT igid, src, id, tit FROM [Realty_Images] WHERE id=@id;
+    END;
+    SELECT userid, name, mobile, tel, qq FROM [Users] WHERE userid=@userid;
+END;
+
+CREATE PROCEDURE [sp_realty]
+    @id int,
+    @userid int,
+    @cityid int,
+    @districtid int,
+    @trans tinyint,
+    @bid int,
+    @cid int,
+    @title nvarchar(50),
+    @price varchar(20),
+    @agent tinyint,
+    @room tinyint,
+    @hall tinyint,
+    @toilet tinyint,
+    @kitchen tinyint,
+    @area int,
+    @address nvarchar(100),
+    @content ntext,
+    @name nvarchar(20),
+    @mobile varchar(20),
+    @tel varchar(30),
+    @qq varchar(20),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @today int = 0;
+    SET @identity = 0;
+    IF LEN(ISNULL(@title, '')) = 0 RETURN 0;
+    IF @id > 0
+    BEGIN
+        UPDATE [Realty] SET cityid=@cityid, districtid=@districtid, trans=@trans, bid=@bid, cid=@cid, title=@title,
+            price=@price, agent=@agent, room=@room, hall=@hall, toilet=@toilet, kitchen=@kitchen, area=@area,
+            address=@address, content=@content, name=@name, mobile=@mobile, tel=@tel, qq=@qq
+            WHERE id=@id AND userid=@userid;
+        IF @@ROWCOUNT > 0 SET @identity = @id;
+        RETURN 0;
+    END;
+    IF EXISTS (SELECT id FROM [Realty] WHERE title=@title AND id IN (SELECT TOP 10 id FROM [Realty] ORDER BY id DESC))
+    BEGIN
+        SET @identity = -1;
+        RETURN 0;
+    END;
+    SELECT @today = COUNT(*) FROM [Realty] WHERE userid=@userid AND DATEDIFF(day, pubdate, GETDATE()) = 0;
+    IF @today >= 10
+    BEGIN
+        SET @identity = -2;
+        RETURN 0;
+    END;
+    INSERT INTO [Realty] ([userid], [cityid], [districtid], [trans], [bid], [cid], [title], [price], [agent], [room], [hall],
+        [toilet], [kitchen], [area], [address], [content], [name], [mobile], [tel], [qq])
+        VALUES (@userid, @cityid, @districtid, @trans, @bid, @cid, @title, @price, @agent, @room, @hall,
+        @toilet, @kitchen, @area, @address, @content, @name, @mobile, @tel, @qq);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_realty_Images]
+    @id int,
+    @igid int = 0,
+    @src varchar(255),
+    @tit nvarchar(50) = '',
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Realty_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_Mgmt_fleamarket_EditLoad]
+    @id int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        SELECT * FROM [FleaMarket] WHERE id=@id AND userid=@userid;
+        SELECT igid, src, id, tit FROM [FleaMarket_Images] WHERE id=@id;
+    END;
+    SELECT userid, name, mobile, tel, qq FROM [Users] WHERE userid=@userid;
+END;
+
+CREATE PROCEDURE [sp_fleamarket]
+    @id int,
+    @userid int,
+    @cityid int,
+    @districtid int,
+    @trans tinyint,
+    @bid int,
+    @cid int,
+    @title nvarchar(50),
+    @price varchar(20),
+    @agent tinyint,
+    @newold tinyint,
+    @content ntext,
+    @name nvarchar(20),
+    @mobile varchar(20),
+    @tel varchar(30),
+    @qq varchar(20),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @today int = 0;
+    SET @identity = 0;
+    IF LEN(ISNULL(@title, '')) = 0 RETURN 0;
+    IF @id > 0
+    BEGIN
+        UPDATE [FleaMarket] SET cityid=@cityid, districtid=@districtid, trans=@trans, bid=@bid, cid=@cid, title=@title, price=@price, agent=@agent, newold=@newold, content=@content, name=@name, mobile=@mobile, tel=@tel, qq=@qq
+            WHERE id=@id AND userid=@userid;
+        IF @@ROWCOUNT > 0 SET @identity = @id;
+        RETURN 0;
+    END;
+    IF EXISTS (SELECT id FROM [FleaMarket] WHERE title=@title AND id IN (SELECT TOP 10 id FROM [FleaMarket] ORDER BY id DESC))
+    BEGIN
+        SET @identity = -1;
+        RETURN 0;
+    END;
+    SELECT @today = COUNT(*) FROM [FleaMarket] WHERE userid=@userid AND DATEDIFF(day, pubdate, GETDATE()) = 0;
+    IF @today >= 10
+    BEGIN
+        SET @identity = -2;
+        RETURN 0;
+    END;
+    INSERT INTO [FleaMarket] ([userid], [cityid], [districtid], [trans], [bid], [cid], [title], [price], [agent], [newold], [content], [name], [mobile], [tel], [qq])
+        VALUES (@userid, @cityid, @districtid, @trans, @bid, @cid, @title, @price, @agent, @newold, @content, @name, @mobile, @tel, @qq);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_fleamarket_Images]
+    @id int,
+    @igid int = 0,
+    @src varchar(255),
+    @tit nvarchar(50) = '',
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [FleaMarket_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_Mgmt_edu_EditLoad]
+    @id int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        SELECT * FROM [Edu] WHERE id=@id AND userid=@userid;
+        SELECT igid, src, id, tit FROM [Edu_Images] WHERE id=@id;
+    END;
+    SELECT userid, name, mobile, tel, qq FROM [Users] WHERE userid=@userid;
+END;
+
+CREATE PROCEDURE [sp_edu]
+    @id int,
+    @userid int,
+    @cityid int,
+    @districtid int,
+    @trans tinyint,
+    @bid int,
+    @cid int,
+    @title nvarchar(50),
+    @price varchar(20),
+    @agent tinyint,
+    @content ntext,
+    @name nvarchar(20),
+    @mobile varchar(20),
+    @tel varchar(30),
+    @qq varchar(20),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @today int = 0;
+    SET @identity = 0;
+    IF LEN(ISNULL(@title, '')) = 0 RETURN 0;
+    IF @id > 0
+    BEGIN
+        UPDATE [Edu] SET cityid=@cityid, districtid=@districtid, trans=@trans, bid=@bid, cid=@cid, title=@title, price=@price, agent=@agent, content=@content, name=@name, mobile=@mobile, tel=@tel, qq=@qq
+            WHERE id=@id AND userid=@userid;
+        IF @@ROWCOUNT > 0 SET @identity = @id;
+        RETURN 0;
+    END;
+    IF EXISTS (SELECT id FROM [Edu] WHERE title=@title AND id IN (SELECT TOP 10 id FROM [Edu] ORDER BY id DESC))
+    BEGIN
+        SET @identity = -1;
+        RETURN 0;
+    END;
+    SELECT @today = COUNT(*) FROM [Edu] WHERE userid=@userid AND DATEDIFF(day, pubdate, GETDATE()) = 0;
+    IF @today >= 10
+    BEGIN
+        SET @identity = -2;
+        RETURN 0;
+    END;
+    INSERT INTO [Edu] ([userid], [cityid], [districtid], [trans], [bid], [cid], [title], [price], [agent], [content], [name], [mobile], [tel], [qq])
+        VALUES (@userid, @cityid, @districtid, @trans, @bid, @cid, @title, @price, @agent, @content, @name, @mobile, @tel, @qq);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_edu_Images]
+    @id int,
+    @igid int = 0,
+    @src varchar(255),
+    @tit nvarchar(50) = '',
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Edu_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_Mgmt_vehicle_EditLoad]
+    @id int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        SELECT * FROM [Vehicle] WHERE id=@id AND userid=@userid;
+        SELECT igid, src, id, tit FROM [Vehicle_Images] WHERE id=@id;
+    END;
+    SELECT userid, name, mobile, tel, qq FROM [Users] WHERE userid=@userid;
+END;
+
+CREATE PROCEDURE [sp_vehicle]
+    @id int,
+    @userid int,
+    @cityid int,
+    @districtid int,
+    @trans tinyint,
+    @bid int,
+    @cid int,
+    @title nvarchar(50),
+    @price varchar(20),
+    @agent tinyint,
+    @milliliter varchar(20),
+    @kilometre varchar(20),
+    @gearbox nvarchar(10),
+    @regtime varchar(10),
+    @color nvarchar(10),
+    @content ntext,
+    @name nvarchar(20),
+    @mobile varchar(20),
+    @tel varchar(30),
+    @qq varchar(20),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @today int = 0;
+    SET @identity = 0;
+    IF LEN(ISNULL(@title, '')) = 0 RETURN 0;
+    IF @id > 0
+    BEGIN
+        UPDATE [Vehicle] SET cityid=@cityid, districtid=@districtid, trans=@trans, bid=@bid, cid=@cid, title=@title, price=@price, agent=@agent, milliliter=@milliliter, kilometre=@kilometre, gearbox=@gearbox, regtime=@regtime, color=@color, content=@content, name=@name, mobile=@mobile, tel=@tel, qq=@qq
+            WHERE id=@id AND userid=@userid;
+        IF @@ROWCOUNT > 0 SET @identity = @id;
+        RETURN 0;
+    END;
+    IF EXISTS (SELECT id FROM [Vehicle] WHERE title=@title AND id IN (SELECT TOP 10 id FROM [Vehicle] ORDER BY id DESC))
+    BEGIN
+        SET @identity = -1;
+        RETURN 0;
+    END;
+    SELECT @today = COUNT(*) FROM [Vehicle] WHERE userid=@userid AND DATEDIFF(day, pubdate, GETDATE()) = 0;
+    IF @today >= 10
+    BEGIN
+        SET @identity = -2;
+        RETURN 0;
+    END;
+    INSERT INTO [Vehicle] ([userid], [cityid], [districtid], [trans], [bid], [cid], [title], [price], [agent], [milliliter], [kilometre], [gearbox], [regtime], [color], [content], [name], [mobile], [tel], [qq])
+        VALUES (@userid, @cityid, @districtid, @trans, @bid, @cid, @title, @price, @agent, @milliliter, @kilometre, @gearbox, @regtime, @color, @content, @name, @mobile, @tel, @qq);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_vehicle_Images]
+    @id int,
+    @igid int = 0,
+    @src varchar(255),
+    @tit nvarchar(50) = '',
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Vehicle_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_Mgmt_pet_EditLoad]
+    @id int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        SELECT * FROM [Pet] WHERE id=@id AND userid=@userid;
+        SELECT igid, src, id, tit FROM [Pet_Images] WHERE id=@id;
+    END;
+    SELECT userid, name, mobile, tel, qq FROM [Users] WHERE userid=@userid;
+END;
+
+CREATE PROCEDURE [sp_pet]
+    @id int,
+    @userid int,
+    @cityid int,
+    @districtid int,
+    @trans tinyint,
+    @bid int,
+    @cid int,
+    @title nvarchar(50),
+    @price varchar(20),
+    @agent tinyint,
+    @newold tinyint,
+    @content ntext,
+    @name nvarchar(20),
+    @mobile varchar(20),
+    @tel varchar(30),
+    @qq varchar(20),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @today int = 0;
+    SET @identity = 0;
+    IF LEN(ISNULL(@title, '')) = 0 RETURN 0;
+    IF @id > 0
+    BEGIN
+        UPDATE [Pet] SET cityid=@cityid, districtid=@districtid, trans=@trans, bid=@bid, cid=@cid, title=@title, price=@price, agent=@agent, newold=@newold, content=@content, name=@name, mobile=@mobile, tel=@tel, qq=@qq
+            WHERE id=@id AND userid=@userid;
+        IF @@ROWCOUNT > 0 SET @identity = @id;
+        RETURN 0;
+    END;
+    IF EXISTS (SELECT id FROM [Pet] WHERE title=@title AND id IN (SELECT TOP 10 id FROM [Pet] ORDER BY id DESC))
+    BEGIN
+        SET @identity = -1;
+        RETURN 0;
+    END;
+    SELECT @today = COUNT(*) FROM [Pet] WHERE userid=@userid AND DATEDIFF(day, pubdate, GETDATE()) = 0;
+    IF @today >= 10
+    BEGIN
+        SET @identity = -2;
+        RETURN 0;
+    END;
+    INSERT INTO [Pet] ([userid], [cityid], [districtid], [trans], [bid], [cid], [title], [price], [agent], [newold], [content], [name], [mobile], [tel], [qq])
+        VALUES (@userid, @cityid, @districtid, @trans, @bid, @cid, @title, @price, @agent, @newold, @content, @name, @mobile, @tel, @qq);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_pet_Images]
+    @id int,
+    @igid int = 0,
+    @src varchar(255),
+    @tit nvarchar(50) = '',
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Pet_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_Mgmt_hunting_EditLoad]
+    @id int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        SELECT * FROM [Hunting] WHERE userid=@id AND userid=@userid;
+        SELECT igid, src, id, tit FROM [Hunting_Images] WHERE id=@id;
+    END;
+    SELECT userid, name, mobile, tel, qq FROM [Users] WHERE userid=@userid;
+END;
+
+-- 简历：每个会员一份，编号即会员编号（/hunting/{userid}.htm，图片表 id = userid）
+CREATE PROCEDURE [sp_hunting]
+    @id int,
+    @userid int,
+    @cityid int,
+    @districtid int,
+    @bid int,
+    @cid int,
+    @title nvarchar(50),
+    @name nvarchar(20),
+    @sex nvarchar(2),
+    @age tinyint,
+    @degree tinyint,
+    @workyears tinyint,
+    @salary tinyint,
+    @introduce ntext,
+    @eduexperience ntext,
+    @workexperience ntext,
+    @content ntext,
+    @mobile varchar(20),
+    @tel varchar(30),
+    @email varchar(50),
+    @qq varchar(20),
+    @website varchar(100),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SET @identity = 0;
+    IF LEN(ISNULL(@title, '')) = 0 RETURN 0;
+    IF EXISTS (SELECT id FROM [Hunting] WHERE userid=@userid)
+    BEGIN
+        UPDATE [Hunting] SET cityid=@cityid, districtid=@districtid, bid=@bid, cid=@cid, title=@title, name=@name, sex=@sex, age=@age, degree=@degree, workyears=@workyears, salary=@salary, introduce=@introduce, eduexperience=@eduexperience, workexperience=@workexperience, content=@content, mobile=@mobile, tel=@tel, email=@email, qq=@qq, website=@website
+            WHERE userid=@userid;
+    END
+    ELSE
+    BEGIN
+        INSERT INTO [Hunting] ([userid], [cityid], [districtid], [bid], [cid], [title], [name], [sex], [age], [degree], [workyears], [salary], [introduce], [eduexperience], [workexperience], [content], [mobile], [tel], [email], [qq], [website])
+            VALUES (@userid, @cityid, @districtid, @bid, @cid, @title, @name, @sex, @age, @degree, @workyears, @salary, @introduce, @eduexperience, @workexperience, @content, @mobile, @tel, @email, @qq, @website);
+    END;
+    SET @identity = @userid;
+END;
+
+CREATE PROCEDURE [sp_hunting_Images]
+    @id int,
+    @igid int = 0,
+    @src varchar(255),
+    @tit nvarchar(50) = '',
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Hunting_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_Mgmt_Recruit_EditLoad]
+    @id int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        SELECT * FROM [Recruit] WHERE id=@id AND userid=@userid;
+        SELECT igid, src, id, tit FROM [Recruit_Images] WHERE id=@id;
+    END;
+    SELECT userid, name, mobile, tel, qq FROM [Users] WHERE userid=@userid;
+    SELECT company, mobile, name, tel, qq FROM [Users_Company] WHERE userid=@userid;
+END;
+
+CREATE PROCEDURE [sp_recruit]
+    @id int,
+    @userid int,
+    @cityid int,
+    @districtid int,
+    @bid int,
+    @cid int,
+    @title nvarchar(50),
+    @salary tinyint,
+    @workyears tinyint,
+    @degree tinyint,
+    @content ntext,
+    @name nvarchar(20),
+    @mobile varchar(20),
+    @tel varchar(30),
+    @qq varchar(20),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @today int = 0;
+    SET @identity = 0;
+    IF LEN(ISNULL(@title, '')) = 0 RETURN 0;
+    IF @id > 0
+    BEGIN
+        UPDATE [Recruit] SET cityid=@cityid, districtid=@districtid, bid=@bid, cid=@cid, title=@title, salary=@salary, workyears=@workyears, degree=@degree, content=@content, name=@name, mobile=@mobile, tel=@tel, qq=@qq
+            WHERE id=@id AND userid=@userid;
+        IF @@ROWCOUNT > 0 SET @identity = @id;
+        RETURN 0;
+    END;
+    IF EXISTS (SELECT id FROM [Recruit] WHERE title=@title AND id IN (SELECT TOP 10 id FROM [Recruit] ORDER BY id DESC))
+    BEGIN
+        SET @identity = -1;
+        RETURN 0;
+    END;
+    SELECT @today = COUNT(*) FROM [Recruit] WHERE userid=@userid AND DATEDIFF(day, pubdate, GETDATE()) = 0;
+    IF @today >= 10
+    BEGIN
+        SET @identity = -2;
+        RETURN 0;
+    END;
+    INSERT INTO [Recruit] ([userid], [cityid], [districtid], [bid], [cid], [title], [salary], [workyears], [degree], [content], [name], [mobile], [tel], [qq])
+        VALUES (@userid, @cityid, @districtid, @bid, @cid, @title, @salary, @workyears, @degree, @content, @name, @mobile, @tel, @qq);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_recruit_Images]
+    @id int,
+    @igid int = 0,
+    @src varchar(255),
+    @tit nvarchar(50) = '',
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Recruit_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_Mgmt_users_company_EditLoad]
+    @id int,
+    @userid int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF @id > 0
+    BEGIN
+        SELECT * FROM [Users_Company] WHERE id=@id AND userid=@userid;
+        SELECT igid, src, id, tit FROM [Users_Company_Images] WHERE id=@id;
+    END;
+    SELECT userid, name, mobile, tel, qq FROM [Users] WHERE userid=@userid;
+END;
+
+-- 公司资料：每个会员一份（公司名称、手机必填，招聘向导缺少它们时转到这里）
+CREATE PROCEDURE [sp_users_company]
+    @id int,
+    @userid int,
+    @cityid int,
+    @districtid int,
+    @type tinyint,
+    @scale tinyint,
+    @address nvarchar(100),
+    @website varchar(100),
+    @company nvarchar(50),
+    @introduce ntext,
+    @name nvarchar(20),
+    @mobile varchar(20),
+    @tel varchar(30),
+    @fax varchar(30),
+    @email varchar(50),
+    @qq varchar(20),
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SET @identity = 0;
+    IF LEN(ISNULL(@company, '')) = 0 OR LEN(ISNULL(@mobile, '')) = 0 RETURN 0;
+    IF EXISTS (SELECT id FROM [Users_Company] WHERE userid=@userid)
+    BEGIN
+        UPDATE [Users_Company] SET cityid=@cityid, districtid=@districtid, type=@type, scale=@scale, address=@address, website=@website, company=@company, introduce=@introduce, name=@name, mobile=@mobile, tel=@tel, fax=@fax, email=@email, qq=@qq
+            WHERE userid=@userid;
+        SELECT @identity = id FROM [Users_Company] WHERE userid=@userid;
+        RETURN 0;
+    END;
+    INSERT INTO [Users_Company] ([userid], [cityid], [districtid], [type], [scale], [address], [website], [company], [introduce], [name], [mobile], [tel], [fax], [email], [qq])
+        VALUES (@userid, @cityid, @districtid, @type, @scale, @address, @website, @company, @introduce, @name, @mobile, @tel, @fax, @email, @qq);
+    SET @identity = SCOPE_IDENTITY();
+END;
+
+CREATE PROCEDURE [sp_users_company_Images]
+    @id int,
+    @igid int = 0,
+    @src varchar(255),
+    @tit nvarchar(50) = '',
+    @identity int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO [Users_Company_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
+    SET @identity = SCOPE_IDENTITY();
+END;

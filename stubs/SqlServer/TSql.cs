@@ -1,6 +1,6 @@
 // 替身 (stand-in) for SQL Server, part 2: the T-SQL that the site and its schema send, run on SQLite.
 // Control flow (DECLARE, SET, IF [NOT] EXISTS, ELSE, BEGIN..END, RETURN, EXEC proc / EXEC(@sql)) is
-// interpreted here; each SELECT/INSERT/UPDATE/DELETE is translated (TOP n, N'..', GETDATE(), ISNULL, LEN,
+// interpreted here; each SELECT/INSERT/UPDATE/DELETE is translated (TOP n, N'..', GETDATE(), ISNULL, LEN, DATEDIFF(day,..),
 // SCOPE_IDENTITY(), @@IDENTITY, @@ROWCOUNT, OFFSET..FETCH) and handed to SQLite with @variables bound.
 // Tables, views and procedures come from CREATE statements (site/App_Data/PrilaRioSqlDb.sql).
 using System.Globalization;
@@ -50,6 +50,9 @@ public class Engine
     {
         this.db = db;
         procs = (Dictionary<string, Proc>)procStore[""];
+        // DATEDIFF(day, a, b): whole days from a's date to b's (the datepart goes in as a string; only day)
+        db.CreateFunction("DATEDIFF", (string part, string a, string b) =>
+            a == null || b == null ? (long?)null : (long)(ParseDate(b).Date - ParseDate(a).Date).TotalDays);
     }
 
     public static Dictionary<string, object> NewProcStore() =>
@@ -691,6 +694,7 @@ public class Engine
                         else if (call && u == "NEWID") { text = "lower(hex(randomblob(16)))"; i += 2; }
                         else if (call && u == "ISNULL") text = "IFNULL";
                         else if (call && u == "LEN") text = "LENGTH";
+                        else if (call && u == "DATEDIFF") { text = k.Text; t[i + 2] = new Tok { Kind = K.Str, Text = t[i + 2].Text }; }
                         else if (call && u == "RAND") text = "(abs(random())/9223372036854775807.0)";
                         else if (u == "WITH" && i + 2 < t.Count && t[i + 1].Kind == K.LParen && t[i + 2].Up == "NOLOCK") { i += 3; continue; }
                         else text = k.Text;

@@ -1,1 +1,45 @@
 <%@ Page Language="C#" Inherits="NorlaVia.Wizard.Hunting.Default" %>
+<!DOCTYPE html>
+<html>
+<head>
+<meta charset="utf-8" />
+<title><%=PostType%><%=PageTitle%></title>
+<script type="text/javascript" src="/js/subdomains.js"></script>
+<script type="text/javascript" src="/js/area_dist.js"></script>
+<script type="text/javascript" src="/js/category/<%=TableName%>.js"></script>
+<script type="text/javascript" src="/js/wizard.js"></script>
+</head>
+<body>
+<h1><%=PostType%><%=PageTitle%></h1>
+<p id="userinfo" style="<%=UpdateUserInfoPageDisplayValue%>">请先<a href="/_su/Users/UpdateUserInfo.aspx?spell=<%=Spell%>">完善您的联系资料</a>（姓名、手机）。</p>
+<script type="text/javascript"><% JavaScriptEditData(); %></script>
+<form id="wizard" method="post">
+<input type="hidden" name="act" value="sp_<%=TableName%>" />
+<input type="hidden" name="id" value="0" />
+<input type="hidden" name="userid" value="<%=o.UserId%>" />
+<input type="hidden" name="cityid" value="0" />
+<input type="hidden" name="igs" value="" />
+<dl><dt>区域：</dt><dd><select name="districtid"><option value="0">请选择</option></select></dd></dl>
+<dl><dt>求职类别：</dt><dd><select name="bid"><% Categories_B_DropDownList(2); %></select> <select name="cid"><option value="0">不限</option></select></dd></dl>
+<dl><dt>求职意向：</dt><dd><input type="text" name="title" maxlength="50" size="50" /></dd></dl>
+<dl><dt>姓名：</dt><dd><input type="text" name="name" maxlength="20" /></dd></dl>
+<dl><dt>性别：</dt><dd><select name="sex"><option>男</option><option>女</option></select></dd></dl>
+<dl><dt>年龄：</dt><dd><input type="text" name="age" maxlength="3" value="0" /></dd></dl>
+<dl><dt>学历：</dt><dd><% PrilaRio.Components.PageWriter.CreateDegreeDropDownList(0); %></dd></dl>
+<dl><dt>工作年限：</dt><dd><% PrilaRio.Components.PageWriter.CreateWorkyearsDropDownList(0, null); %></dd></dl>
+<dl><dt>月薪：</dt><dd><% PrilaRio.Components.PageWriter.CreateSalaryDropDownList(0, null); %></dd></dl>
+<dl><dt>个人简介：</dt><dd><textarea name="introduce" rows="5" cols="60"><%=Server.HtmlEncode(Introduce)%></textarea></dd></dl>
+<dl><dt>教育背景：</dt><dd><textarea name="eduexperience" rows="5" cols="60"><%=Server.HtmlEncode(EduExperience)%></textarea></dd></dl>
+<dl><dt>工作经验：</dt><dd><textarea name="workexperience" rows="5" cols="60"><%=Server.HtmlEncode(WorkExperience)%></textarea></dd></dl>
+<dl><dt>其他：</dt><dd><textarea name="content" rows="3" cols="60"></textarea></dd></dl>
+<dl><dt>图片：</dt><dd><input type="file" accept="image/*" onchange="upload(this);" /><div id="uploaded"><% Images_Load(); %></div></dd></dl>
+<dl><dt>手机：</dt><dd><input type="text" name="mobile" maxlength="20" /></dd></dl>
+<dl><dt>电话：</dt><dd><input type="text" name="tel" maxlength="30" /></dd></dl>
+<dl><dt>Email：</dt><dd><input type="text" name="email" maxlength="50" /></dd></dl>
+<dl><dt>QQ：</dt><dd><input type="text" name="qq" maxlength="20" /></dd></dl>
+<dl><dt>个人主页：</dt><dd><input type="text" name="website" maxlength="100" /></dd></dl>
+<p><input type="submit" value="<%=PostType%>" /> <% if (PrimaryKey > 0) { %><a href="?spell=<%=Spell%>&amp;act=del&amp;userid=<%=PrimaryKey%>" onclick="return confirm('删除？');">删除</a><% } %></p>
+</form>
+<script type="text/javascript">init('<%=Spell%>', window.<%=TableName%>_arraylist);</script>
+</body>
+</html>

@@ -532,7 +532,7 @@ namespace NorlaVia.Wizard.Realty
 				}
 				// 脚本：清除文本信息中的图片、视频、MP3等
 				// 获取图片地址，这是手机版的图片路径
-				string content = SqlDatabase.ExecuteScalar("SELECT content FROM [" + m_TableName + "] WHERE id=" + id).ToString().Trim();
+				string content = SqlDatabase.ExecuteScalar("SELECT content FROM [" + m_TableName + "] WHERE " + m_PrimaryKeyName + "=" + id).ToString().Trim();
 				if ("" != content)
 				{
 					srcFileRealPath = RegExpUtil.MatchSingle(content, @"<img src=""(.+?)"" id=""igMobile"" \/>", 1, RegexOptions.IgnoreCase);
@@ -545,7 +545,7 @@ namespace NorlaVia.Wizard.Realty
 
 
 				int retInt = 0;
-				retInt = SqlDatabase.ExecuteNonQuery("DELETE FROM [" + m_TableName + "] WHERE id=" + id);
+				retInt = SqlDatabase.ExecuteNonQuery("DELETE FROM [" + m_TableName + "] WHERE " + m_PrimaryKeyName + "=" + id);
 				if (retInt != 0) MessageUtil.Terminator("删除失败");
 
 				// 删除地图坐标图片

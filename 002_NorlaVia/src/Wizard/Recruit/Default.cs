@@ -181,7 +181,7 @@ namespace NorlaVia.Wizard.Recruit
 
             if (rows.Count == 0 || rows[0]["company"].ToString() == String.Empty || rows[0]["mobile"].ToString() == String.Empty)
             {
-                this.Response.Redirect("users_company/?spell=" + this.Spell, true);
+                this.Response.Redirect("/wizard/users_company/?spell=" + this.Spell, true);
             }
         }
 

@@ -1,0 +1,230 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Site.Tests
+{
+    /// <summary>The posting wizard /wizard/{table}/?spell= (W1-W7), signed in as a user of its own.</summary>
+    [Collection("site")]
+    public class WizardTests
+    {
+        const string Www = "www.portal.example";
+        readonly SiteFixture site;
+        public WizardTests(SiteFixture site) { this.site = site; }
+
+        static readonly string ConnectionString = System.Xml.Linq.XDocument.Load(SiteFixture.Root + "/site/Web.config")
+            .Root.Element("connectionStrings").Elements("add").ElementAt(1).Attribute("connectionString").Value;
+        static readonly string Port = Regex.Match(File.ReadAllText(SiteFixture.Root + "/conf/nginx.conf"), @"listen 127\.0\.0\.1:(\d+)").Groups[1].Value;
+
+        static object Scalar(string sql)
+        {
+            using (var conn = new SqlConnection(ConnectionString))
+            {
+                conn.Open();
+                return new SqlCommand(sql, conn).ExecuteScalar();
+            }
+        }
+
+        static string Unique(string s) { return s + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        /// <summary>Signs up a new user (captcha from cookie sn) and signs in; returns its cookies.</summary>
+        CookieContainer SignUp(out int userid)
+        {
+            var cookies = new CookieContainer();
+            string name = Unique("w");
+            site.Send("zz.portal.example", "/Tools/DrawImage/Default.aspx?n=1", null, cookies);
+            string sn = cookies.GetCookies(new Uri("http://zz.portal.example/"))["sn"].Value;
+            userid = int.Parse(site.Send("zz.portal.example", "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=" + sn, cookies).Text);
+            Assert.Equal(userid.ToString(), site.Send("zz.portal.example", "/login.aspx", "act=requestsignin&uid=" + name + "&pwd=pw", cookies).Text);
+            return cookies;
+        }
+
+        /// <summary>POSTs Filedata as a browser's file upload does.</summary>
+        string Upload(CookieContainer cookies, string fileName, byte[] bytes)
+        {
+            var request = (HttpWebRequest)WebRequest.Create("http://" + Www + ":" + Port + "/wizard/UploadFiles/Default.aspx");
+            request.Proxy = new WebProxy("http://127.0.0.1:" + Port);
+            request.Method = "POST";
+            request.CookieContainer = cookies;
+            request.ContentType = "multipart/form-data; boundary=XyZ";
+            byte[] head = Encoding.UTF8.GetBytes("--XyZ\r\nContent-Disposition: form-data; name=\"Filedata\"; filename=\"" + fileName + "\"\r\nContent-Type: image/png\r\n\r\n");
+            byte[] tail = Encoding.UTF8.GetBytes("\r\n--XyZ--\r\n");
+            using (var s = request.GetRequestStream()) { s.Write(head, 0, head.Length); s.Write(bytes, 0, bytes.Length); s.Write(tail, 0, tail.Length); }
+            using (var response = request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
+        }
+
+        static string Realty(int userid, int id, string title, string igs = "", int cityid = 26)
+        {
+            return "act=sp_realty&id=" + id + "&userid=" + userid + "&cityid=" + cityid + "&districtid=1&trans=1&bid=5&cid=5"
+                + "&title=" + Uri.EscapeDataString(title) + "&price=1200&agent=0&room=2&hall=1&toilet=1&kitchen=1&area=80"
+                + "&address=" + Uri.EscapeDataString("文化路1号") + "&content=" + Uri.EscapeDataString("南北通透") + "&name=Li&mobile=13900000000&tel=&qq=&igs=" + igs;
+        }
+
+        static int NewId(string reply, string table)
+        {
+            return int.Parse(Regex.Match(reply, "/" + table + @"/(\d+)\.htm").Groups[1].Value);
+        }
+
+        [Fact] // W1
+        public void ARealtyAdWithTwoPicturesIsSavedAndThenEdited()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            string form = site.Send(Www, "/wizard/realty/?spell=zz", null, cookies).Text;
+            Assert.Contains("e('userid'," + userid + ")", form);
+            string a = Upload(cookies, "a.png", new byte[] { 1 }), b = Upload(cookies, "b.png", new byte[] { 2 });
+            string title = Unique("两室一厅");
+            string reply = site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, title, a + "," + b), cookies).Text;
+            int id = NewId(reply, "realty");
+            Assert.Contains("http://zz.portal.example/realty/" + id + ".htm", reply);
+            Assert.Equal(title, Scalar("SELECT title FROM [v_realty] WHERE cityid=26 AND userid=" + userid));
+            Assert.Equal(2, Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + id));
+
+            string edit = site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, null, cookies).Text;
+            Assert.Contains("e('title','" + title + "')", edit);
+            Assert.Contains("<img src=\"" + b + "\"", edit);
+            site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(userid, id, title + "改"), cookies);
+            Assert.Equal(title + "改", Scalar("SELECT title FROM [Realty] WHERE id=" + id));
+        }
+
+        [Fact] // W2
+        public void AResumeIsSavedOncePerUserAndShownForEditing()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            string resume = "&cityid=26&districtid=1&bid=11&cid=10&name=Me&sex=" + Uri.EscapeDataString("男") + "&age=30&degree=3&workyears=2&salary=5"
+                + "&eduexperience=uni&workexperience=x&content=&mobile=139&tel=&email=&qq=&website=&igs=&act=sp_hunting&id=0&userid=" + userid;
+            string reply = site.Send(Www, "/wizard/hunting/?spell=zz", "title=Java&introduce=first" + resume, cookies).Text;
+            Assert.Contains("/hunting/" + userid + ".htm", reply);
+            site.Send(Www, "/wizard/hunting/?spell=zz", "title=Java&introduce=second" + resume, cookies);
+            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM [Hunting] WHERE userid=" + userid));
+            Assert.Contains(">second</textarea>", site.Send(Www, "/wizard/hunting/?spell=zz", null, cookies).Text);
+        }
+
+        [Fact] // W3
+        public void AJobOpeningNeedsTheCompanyProfileFirst()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            var redirect = site.Send(Www, "/wizard/recruit/?spell=zz", null, cookies);
+            Assert.Equal(302, redirect.Status);
+            Assert.EndsWith("/wizard/users_company/?spell=zz", redirect.Headers["Location"]);
+            site.Send(Www, "/wizard/users_company/?spell=zz", "act=sp_users_company&id=0&userid=" + userid
+                + "&cityid=26&districtid=1&type=1&scale=2&address=a&website=&company=ACME&introduce=i&name=Wang&mobile=138&tel=&fax=&email=&qq=&igs=", cookies);
+
+            Assert.Contains("e('company','ACME')", site.Send(Www, "/wizard/recruit/?spell=zz", null, cookies).Text);
+            string job = "&userid=" + userid + "&cityid=26&districtid=1&bid=11&cid=10&degree=3&workyears=2&salary=5&content=c&name=&mobile=&tel=&qq=&igs=";
+            int id = NewId(site.Send(Www, "/wizard/recruit/?spell=zz", "act=sp_recruit&id=0&title=" + Unique("dev") + job, cookies).Text, "recruit");
+            site.Send(Www, "/wizard/recruit/?spell=zz&id=" + id, "act=sp_recruit&id=" + id + "&title=lead" + job, cookies);
+            Assert.Equal("lead", Scalar("SELECT title FROM [Recruit] WHERE userid=" + userid));
+        }
+
+        [Fact] // W4
+        public void RemovingAnImageDeletesItsRowAndFile()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            string src = Upload(cookies, "x.png", new byte[] { 3 });
+            int id = NewId(site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("图"), src), cookies).Text, "realty");
+            int igid = (int)Scalar("SELECT igid FROM [Realty_Images] WHERE id=" + id);
+            Assert.Equal("0", site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, "act=removeimage&igid=" + igid, cookies).Text);
+            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + id));
+            Assert.False(File.Exists(SiteFixture.Root + "/site" + src));
+        }
+
+        [Fact] // W5
+        public void DeletingAnAdRemovesItsRowAndPicturesAndAResumeDeletesTheUsersOwn()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            string src = Upload(cookies, "d.png", new byte[] { 4 });
+            int id = NewId(site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("删"), src), cookies).Text, "realty");
+            Assert.Equal("删除完毕", site.Send(Www, "/wizard/realty/?spell=zz&act=del&id=" + id, null, cookies).Text);
+            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
+            Assert.False(File.Exists(SiteFixture.Root + "/site" + src));
+
+            // the résumé's key is the userid: the delete must hit the row of that user
+            site.Send(Www, "/wizard/hunting/?spell=zz", "act=sp_hunting&id=0&userid=" + userid + "&cityid=26&districtid=1&bid=11&cid=10&title=t&name=n&sex=&age=1"
+                + "&degree=0&workyears=0&salary=0&introduce=&eduexperience=&workexperience=&content=&mobile=1&tel=&email=&qq=&website=&igs=", cookies);
+            Assert.Equal("删除完毕", site.Send(Www, "/wizard/hunting/?spell=zz&act=del", null, cookies).Text);
+            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM [Hunting] WHERE userid=" + userid));
+        }
+
+        [Fact] // W6
+        public void AWizardPageWritesItsCategoryArraysOnce()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            string file = SiteFixture.Root + "/site/js/category/pet.js";
+            File.Delete(file);
+            site.Send(Www, "/wizard/pet/?spell=zz", null, cookies);
+            Assert.EndsWith("var pet_arraylist=[[27,27,27,28,28],[29,30,31,32,33],['泰迪','金毛','哈士奇','波斯猫','英国短毛猫']];", File.ReadAllText(file));
+        }
+
+        [Fact] // W7
+        public void AnUploadGoesToTheUsersFolderAndNeedsASignIn()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            Assert.Equal("/o/" + userid + "/0/photo.png", Upload(cookies, "photo.PNG", new byte[] { 5, 6 }));
+            Assert.Equal(new byte[] { 5, 6 }, File.ReadAllBytes(SiteFixture.Root + "/site/o/" + userid + "/0/photo.png"));
+            Assert.Matches(@"^/o/\d+/0/[0-9a-f-]{36}\.png$", Upload(cookies, "照片.png", new byte[] { 7 }));
+            Assert.Equal("请先登录再上传！", Upload(new CookieContainer(), "photo.png", new byte[] { 5 }));
+        }
+
+        [Fact]
+        public void APostIsRefusedWithoutSignInCityTitleOrOwnershipAndWhenRepeated()
+        {
+            int userid, other;
+            var cookies = SignUp(out userid);
+            var otherCookies = SignUp(out other);
+            Assert.Contains("/signin.html?done=", site.Send(Www, "/wizard/realty/?spell=zz", null).Text);
+
+            Assert.Equal("invalid cityid", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("c"), "", 0), cookies).Text);
+            Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, ""), cookies).Text);
+            string title = Unique("重复");
+            int id = NewId(site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, title), cookies).Text, "realty");
+            Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, title), cookies).Text);
+            // another user's ad: the edit changes nothing
+            Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(other, id, "x"), otherCookies).Text);
+            Assert.Equal(title, Scalar("SELECT title FROM [Realty] WHERE id=" + id));
+            // a form with fewer than 15 fields is not a post: the form comes back
+            Assert.Contains("<form id=\"wizard\"", site.Send(Www, "/wizard/realty/?spell=zz", "act=sp_realty&id=0&cityid=26&title=t", cookies).Text);
+            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM [Realty] WHERE userid=" + userid));
+        }
+
+        [Fact]
+        public void AUserPostsAtMostTenAdsOfAKindADay()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            for (int i = 0; i < 10; i++)
+                Assert.Contains("发布成功", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("第" + i)), cookies).Text);
+            Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("多")), cookies).Text);
+            Assert.Equal(10, Scalar("SELECT COUNT(*) FROM [Realty] WHERE userid=" + userid));
+        }
+
+        [Fact]
+        public void EveryWizardFormHasAFieldForEachParameterOfItsProcedure()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            site.Send(Www, "/wizard/users_company/?spell=zz", "act=sp_users_company&id=0&userid=" + userid
+                + "&cityid=26&districtid=1&type=1&scale=1&address=&website=&company=C&introduce=&name=&mobile=1&tel=&fax=&email=&qq=&igs=", cookies);
+            foreach (string table in new[] { "realty", "fleamarket", "edu", "pet", "vehicle", "hunting", "recruit", "users_company" })
+            {
+                string form = site.Send(Www, "/wizard/" + table + "/?spell=zz", null, cookies).Text;
+                var xml = System.Xml.Linq.XDocument.Load(SiteFixture.Root + "/site/wizard/" + table + "/xml/sp_" + table + ".xml");
+                Assert.Equal("sp_" + table, xml.Root.Attribute("storeProcedure").Value);
+                foreach (var column in xml.Root.Elements("node").Select(n => n.Element("columnName").Value))
+                    Assert.True(form.Contains("name=\"" + column + "\""), table + " has no field " + column);
+            }
+        }
+    }
+}

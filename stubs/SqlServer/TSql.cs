@@ -1,6 +1,6 @@
 // 替身 (stand-in) for SQL Server, part 2: the T-SQL that the site and its schema send, run on SQLite.
 // Control flow (DECLARE, SET, IF [NOT] EXISTS, ELSE, BEGIN..END, RETURN, EXEC proc / EXEC(@sql)) is
-// interpreted here; each SELECT/INSERT/UPDATE/DELETE is translated (TOP n, N'..', GETDATE(), ISNULL, LEN,
+// interpreted here; each SELECT/INSERT/UPDATE/DELETE is translated (TOP n, N'..', GETDATE(), ISNULL, LEN, DATEDIFF(day,..),
 // SCOPE_IDENTITY(), @@IDENTITY, @@ROWCOUNT, OFFSET..FETCH; IsNumeric and ParseName added as functions) and handed
 // to SQLite with @variables bound.
 // System objects the admin pages query: db..SysObjects (name, xtype), COL_LENGTH(), ::fn_ListExtendedProperty().
@@ -60,6 +60,9 @@ public class Engine
             var parts = s?.Split('.');
             return parts == null || parts.Length > 4 || part < 1 || part > parts.Length ? null : parts[parts.Length - part];
         });
+        // DATEDIFF(day, a, b): whole days from a's date to b's (the datepart goes in as a string; only day)
+        db.CreateFunction("DATEDIFF", (string part, string a, string b) =>
+            a == null || b == null ? (long?)null : (long)(ParseDate(b).Date - ParseDate(a).Date).TotalDays);
         db.CreateFunction<string, string, int?>("COL_LENGTH", ColumnLength);
     }
 
@@ -726,6 +729,7 @@ public class Engine
                         else if (call && u == "NEWID") { text = "lower(hex(randomblob(16)))"; i += 2; }
                         else if (call && u == "ISNULL") text = "IFNULL";
                         else if (call && u == "LEN") text = "LENGTH";
+                        else if (call && u == "DATEDIFF") { text = k.Text; t[i + 2] = new Tok { Kind = K.Str, Text = t[i + 2].Text }; }
                         else if (call && u == "RAND") text = "(abs(random())/9223372036854775807.0)";
                         else if (u == "WITH" && i + 2 < t.Count && t[i + 1].Kind == K.LParen && t[i + 2].Up == "NOLOCK") { i += 3; continue; }
                         else if (i + 2 < t.Count && t[i + 1].Kind == K.Dot && t[i + 2].Kind == K.Dot) { i += 2; continue; }   // database..object

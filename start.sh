@@ -31,6 +31,7 @@ stop
 dotnet build "$ROOT/Site.csproj" -nologo -v q || exit 1
 dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -nologo -v q || exit 1
 dotnet build "$ROOT/stubs/QZone/QZone.csproj" -nologo -v q || exit 1
+dotnet build "$ROOT/stubs/SMSGateway/SMSGateway.csproj" -nologo -v q || exit 1
 
 # SQL Server stand-in (stubs/SqlServer) on 127.0.0.1:14330, database built from site/App_Data/PrilaRioSqlDb.sql
 dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" 14330 "$ROOT/site/App_Data/PrilaRioSqlDb.db" \
@@ -42,6 +43,11 @@ wait_port 14330 sqlserver || exit 1
 dotnet "$ROOT/stubs/QZone/bin/Debug/net10.0/QZone.dll" 8091 > "$RUN/qzone.log" 2>&1 &
 echo $! > "$RUN/qzone.pid"
 wait_port 8091 qzone || exit 1
+
+# SMS gateway stand-in (stubs/SMSGateway) on 127.0.0.1:8092, for /Tools/SMSReceiver's posturl
+dotnet "$ROOT/stubs/SMSGateway/bin/Debug/net10.0/SMSGateway.dll" 8092 > "$RUN/smsgateway.log" 2>&1 &
+echo $! > "$RUN/smsgateway.pid"
+wait_port 8092 smsgateway || exit 1
 
 # FastCGI server (Mono) for the web root site/
 export MONO_IOMAP=all

@@ -1,4 +1,12 @@
+using System;
+using System.Data.SqlClient;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Site.Tests
@@ -39,6 +47,296 @@ namespace Site.Tests
             var r = site.Send("zz.portal.example", "/MapAbc.aspx");
             Assert.StartsWith("http://ditu.google.cn/maps?", r.Text);
             Assert.Contains("q=郑州", r.Text);
+        }
+
+        // ---- T1, T3, T4, T7-T16 ----
+
+        const string Host = "zz.portal.example";
+        const string Gateway = "http://127.0.0.1:8092/sms/send";   // stubs/SMSGateway, started by ./start.sh
+        static readonly int Port = int.Parse(Regex.Match(File.ReadAllText(SiteFixture.Root + "/conf/nginx.conf"), @"listen 127\.0\.0\.1:(\d+)").Groups[1].Value);
+        const string Tool = "/Tools/WriteTextOnImage/";
+
+        /// <summary>Posts a multipart form with one file, as a browser's file form does.</summary>
+        SiteFixture.Reply Upload(string path, string field, string fileName, string contentType, byte[] data, CookieContainer cookies = null, string viewState = null)
+        {
+            var request = (HttpWebRequest)WebRequest.Create("http://" + Host + ":" + Port + path);
+            request.Proxy = new WebProxy("http://127.0.0.1:" + Port);
+            request.AllowAutoRedirect = false;
+            request.CookieContainer = cookies ?? new CookieContainer();
+            request.Method = "POST";
+            string boundary = "----t15" + Guid.NewGuid().ToString("N");
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
+            var body = new MemoryStream();
+            Action<string> write = text => { byte[] b = Encoding.UTF8.GetBytes(text); body.Write(b, 0, b.Length); };
+            if (viewState != null)
+                write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"__VIEWSTATE\"\r\n\r\n" + viewState + "\r\n");
+            write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field + "\"; filename=\"" + fileName + "\"\r\nContent-Type: " + contentType + "\r\n\r\n");
+            body.Write(data, 0, data.Length);
+            write("\r\n--" + boundary + "--\r\n");
+            using (var s = request.GetRequestStream()) body.WriteTo(s);
+            HttpWebResponse response;
+            try { response = (HttpWebResponse)request.GetResponse(); }
+            catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
+            using (response)
+            using (var ms = new MemoryStream())
+            {
+                response.GetResponseStream().CopyTo(ms);
+                return new SiteFixture.Reply { Status = (int)response.StatusCode, Headers = response.Headers, Bytes = ms.ToArray(), Cookies = response.Cookies };
+            }
+        }
+
+        string ViewState(string path) { return Regex.Match(site.Send(Host, path).Text, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value; }
+
+        static byte[] Png(int w, int h)
+        {
+            using (var bmp = new Bitmap(w, h))
+            using (var g = Graphics.FromImage(bmp))
+            using (var ms = new MemoryStream())
+            {
+                g.Clear(Color.White);
+                bmp.Save(ms, ImageFormat.Png);
+                return ms.ToArray();
+            }
+        }
+
+        CookieContainer SignIn(string user, string password)
+        {
+            var cookies = new CookieContainer();
+            Assert.True(int.Parse(site.Send(Host, "/login.aspx", "act=requestsignin&uid=" + user + "&pwd=" + password, cookies).Text) > 0);
+            return cookies;
+        }
+
+        /// <summary>A new member (sign-up makes /o/{userid}/0..19), signed in.</summary>
+        CookieContainer NewMember(out int userid)
+        {
+            var cookies = new CookieContainer();
+            site.Send(Host, "/Tools/DrawImage/Default.aspx?n=1", null, cookies);
+            string sn = cookies.GetCookies(new Uri("http://" + Host + "/"))["sn"].Value, name = "t" + DateTime.Now.Ticks % 100000000;
+            userid = int.Parse(site.Send(Host, "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=" + sn, cookies).Text);
+            return SignIn(name, "pw");
+        }
+
+        /// <summary>Uploads a white picture through UploadImage.aspx and returns the editor link it hands back.</summary>
+        string UploadPicture(int w, int h)
+        {
+            var r = Upload(Tool + "UploadImage.aspx", "uploadFile", "white.png", "image/png", Png(w, h), null, ViewState(Tool + "UploadImage.aspx"));
+            return Regex.Match(r.Text, @"p\.asyncCompleted\('(designImage\.aspx\?src=ig/[0-9a-f-]+\.jpg&w=\d+&h=\d+)',''\)").Groups[1].Value;
+        }
+
+        static string Src(string editorLink) { return Regex.Match(editorLink, "src=([^&]+)").Groups[1].Value; }
+
+        [Fact] // T1
+        public void FileUploadSavesInTheMembersFolderAndRefusesAForbiddenExtension()
+        {
+            int userid;
+            var cookies = NewMember(out userid);
+            var r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "note.txt", "text/plain", Encoding.UTF8.GetBytes("hello"), cookies);
+            Assert.Contains("window.parent.uploadFileCompleted('/o/" + userid + "/0/note.txt');", r.Text);
+            Assert.Equal("hello", File.ReadAllText(SiteFixture.Root + "/site/o/" + userid + "/0/note.txt"));
+            r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "page.aspx", "text/plain", Encoding.UTF8.GetBytes("<%@ Page %>"), cookies);
+            Assert.Contains("window.parent.uploadFileCompleted('','System.ArgumentException: uploadFile", r.Text);
+            Assert.False(File.Exists(SiteFixture.Root + "/site/o/" + userid + "/0/page.aspx"));
+        }
+
+        [Fact] // T3
+        public void ExplorerListsAFolderAndHandsAPickedFileBack()
+        {
+            Directory.CreateDirectory(SiteFixture.Root + "/site/o/t15explorer/sub");
+            File.WriteAllText(SiteFixture.Root + "/site/o/t15explorer/sub/a.txt", "a");
+            string page = site.Send(Host, "/Tools/ServerExplorer.aspx?rootdir=/o/t15explorer&nodedir=sub&parentpagecontrolid=pic").Text;
+            Assert.Contains("<h3>/o/t15explorer/sub/</h3>", page);
+            Assert.Contains("<a href=\"/o/t15explorer/sub/a.txt\" onclick=\"(window.opener||window.parent).document.getElementById(&#39;pic&#39;).value=&#39;/o/t15explorer/sub/a.txt&#39;;", page);
+            Assert.Contains("<input name=\"UploadFile\" id=\"UploadFile\" type=\"file\" />", page);
+            page = site.Send(Host, "/Tools/ServerExplorer.aspx?rootdir=/o/t15explorer").Text;
+            Assert.Contains("<a href=\"?rootdir=%2fo%2ft15explorer&parentpagecontrolid=&nodedir=sub\">sub</a>", page);
+        }
+
+        [Fact] // T4
+        public void ExplorerUploadsAnAllowedFileForAnAdminOnly()
+        {
+            const string Page = "/Tools/ServerExplorer/Default.aspx?rootdir=/o/t15explorer&nodedir=up";
+            string folder = SiteFixture.Root + "/site/o/t15explorer/up/";
+            Directory.CreateDirectory(folder);
+            foreach (string f in Directory.GetFiles(folder)) File.Delete(f);
+            string viewState = ViewState(Page);
+            var admin = SignIn("admin", "admin");
+            var r = Upload(Page, "UploadFile", "b.txt", "text/plain", Encoding.UTF8.GetBytes("b"), admin, viewState);
+            Assert.Equal(302, r.Status);
+            Assert.Contains("<a href=\"/o/t15explorer/up/b.txt\">b.txt</a>", site.Send(Host, Page).Text);
+
+            r = Upload(Page, "UploadFile", "c.aspx", "text/plain", Encoding.UTF8.GetBytes("c"), admin, viewState);
+            Assert.Contains("<div class=\"message\">只允许上传以下格式的文件：gif|jpg|bmp|png|doc|xls|mdb|ppt|rar|zip|txt|swf</div>", r.Text);
+            r = Upload(Page, "UploadFile", "d.txt", "text/plain", Encoding.UTF8.GetBytes("d"), null, viewState);
+            Assert.Contains("<div class=\"message\">您不具备上传权限，请联系管理员！</div>", r.Text);
+            Assert.Equal(new[] { "b.txt" }, Directory.GetFiles(folder).Select(Path.GetFileName).ToArray());
+        }
+
+        [Fact] // T3, T4: the listing stays inside the root; an AJAX call gets the listing alone; pictures get a thumbnail
+        public void ExplorerStaysInsideItsRootAndAnswersAjaxWithTheListingAlone()
+        {
+            Directory.CreateDirectory(SiteFixture.Root + "/site/o/t15explorer/pics");
+            File.WriteAllBytes(SiteFixture.Root + "/site/o/t15explorer/pics/wide.png", Png(300, 100));
+            Assert.Contains("<h3>/o/t15explorer/</h3>", site.Send(Host, "/Tools/ServerExplorer/Default.aspx?rootdir=/o/t15explorer&nodedir=../../App_Data").Text);
+
+            var request = (HttpWebRequest)WebRequest.Create("http://" + Host + ":" + Port + "/Tools/ServerExplorer/Default.aspx?rootdir=/o/t15explorer&nodedir=pics");
+            request.Proxy = new WebProxy("http://127.0.0.1:" + Port);
+            request.Headers["X-Requested-With"] = "XMLHttpRequest";
+            string listing;
+            using (var response = request.GetResponse()) listing = new StreamReader(response.GetResponseStream()).ReadToEnd();
+            Assert.StartsWith("<div id=\"explorer\"><h3>/o/t15explorer/pics/</h3>", listing);
+            Assert.EndsWith("</ul></div>", listing);
+            Assert.Contains("<img src=\"ig/thumbnail/o_t15explorer_pics_wide.png\" alt=\"\" /> wide.png", listing);
+            using (var thumb = Image.FromFile(SiteFixture.Root + "/site/Tools/ServerExplorer/ig/thumbnail/o_t15explorer_pics_wide.png"))
+                Assert.Equal(100, thumb.Width);
+        }
+
+        [Fact] // T7
+        public void AnUnknownUrlGivesTheNotFoundPageOrMovesToItsStaticCopy()
+        {
+            var r = site.Send(Host, "/no/such/page.htm");
+            Assert.Equal(404, r.Status);
+            Assert.Contains("<title>按字母选择城市</title>", r.Text);
+            r = site.Send(Host, "/nosuch.aspx");
+            Assert.Equal("/wizard/customerrors.aspx?aspxerrorpath=/nosuch.aspx", r.Headers["Location"]);
+            Assert.Equal(404, site.Send(Host, r.Headers["Location"]).Status);
+
+            Directory.CreateDirectory(SiteFixture.Root + "/site/html/t15");
+            File.WriteAllText(SiteFixture.Root + "/site/html/t15/9.html", "copy");
+            try
+            {
+                r = site.Send(Host, "/t15/9.htm");
+                Assert.Equal(301, r.Status);
+                Assert.Equal("/html/t15/9.html", r.Headers["Location"]);
+            }
+            finally { Directory.Delete(SiteFixture.Root + "/site/html/t15", true); }
+        }
+
+        [Fact] // T8
+        public void FileNotFoundSendsTheVisitorToTheAlphabeticCityList()
+        {
+            var r = site.Send(Host, "/Help/FileNotFound.aspx");
+            Assert.Equal(302, r.Status);
+            Assert.Equal("http://www.portal.example/wizard/alphabetic.html?aspxerrorpath=/Help/FileNotFound.aspx", r.Headers["Location"]);
+        }
+
+        [Fact] // T9
+        public void UploadImageSavesAScaledJpegAndHandsBackTheEditorLink()
+        {
+            string link = UploadPicture(1070, 800);
+            Assert.EndsWith("&w=535&h=400", link);
+            using (var saved = Image.FromFile(SiteFixture.Root + "/site" + Tool + Src(link)))
+            {
+                Assert.Equal(ImageFormat.Jpeg, saved.RawFormat);
+                Assert.Equal(new Size(535, 400), saved.Size);
+            }
+            var r = Upload(Tool + "UploadImage.aspx", "uploadFile", "a.txt", "text/plain", Encoding.UTF8.GetBytes("a"), null, ViewState(Tool + "UploadImage.aspx"));
+            Assert.Contains("p.asyncCompleted('','图片格式错误，请上传后缀为 jpg 或 gif 或 png 或 bmp 的图片格式。');", r.Text);
+        }
+
+        [Fact] // T10
+        public void RemoteImageFetchesAPictureTheSiteServes()
+        {
+            string src = Src(UploadPicture(200, 300));
+            string reply = site.Send(Host, Tool + "RemoteImage.aspx?src=http://127.0.0.1:" + Port + Tool + src).Text;
+            Assert.Matches(@"^designImage\.aspx\?src=ig/[0-9a-f-]+\.jpg&w=200&h=300$", reply);
+            Assert.True(File.Exists(SiteFixture.Root + "/site" + Tool + Src(reply)));
+            Assert.Equal("输入的图片链接地址格式不正确！", site.Send(Host, Tool + "RemoteImage.aspx?src=http://127.0.0.1/a.txt").Text);
+        }
+
+        [Fact] // T11
+        public void GalleryShowsTheFoldersPictures()
+        {
+            string src = Src(UploadPicture(40, 30));
+            string page = site.Send(Host, Tool + "GalleryImage.aspx?dir=" + Tool + "ig").Text;
+            Assert.Contains("<img src=\"" + Tool + src + "\" />", page);
+            Assert.DoesNotContain(".gitignore", page);
+        }
+
+        [Fact] // T12
+        public void TheEditorCentresThePictureAndOffersTheInstalledFonts()
+        {
+            string link = UploadPicture(100, 50);
+            string page = site.Send(Host, Tool + link).Text;
+            Assert.Contains("background:url('ig\\00002F", page);
+            Assert.Contains("width:100px;height:50px;left:217px;top:175px;}", page);
+            Assert.Contains("<input type=\"hidden\" name=\"src\" id=\"src\" value=\"" + Src(link) + "\" />", page);
+            Assert.Contains("<option>WenQuanYi Zen Hei</option>", page);
+        }
+
+        [Fact] // T13
+        public void SuccessfullyDrawsChineseTextInTheChosenFontAndColour()
+        {
+            string src = Src(UploadPicture(300, 200));
+            string page = site.Send(Host, Tool + "Successfully.aspx", "textBox=" + Uri.EscapeDataString("中文字") + "&fontFamily=WenQuanYi+Zen+Hei"
+                + "&foreColor=%23ff0000&fontSize=40&Bold=1&Italic=&Underline=&x=10&y=10&w=300&h=200&src=" + src).Text;
+            string result = Regex.Match(page, "src=\"(ig/lanberen-[0-9a-f-]+\\.jpg)\"").Groups[1].Value;
+            Assert.Contains("图片格式：jpg", page);
+            using (var bmp = new Bitmap(SiteFixture.Root + "/site" + Tool + result))
+            {
+                int red = 0;
+                for (int x = 0; x < 150; x++)
+                    for (int y = 0; y < 60; y++)
+                    {
+                        Color c = bmp.GetPixel(x, y);
+                        if (c.R > 200 && c.G < 80 && c.B < 80) red++;
+                    }
+                Assert.True(red > 300, "red pixels: " + red);
+                Color corner = bmp.GetPixel(290, 190);
+                Assert.True(corner.R > 240 && corner.G > 240 && corner.B > 240);
+            }
+        }
+
+        [Fact] // T14
+        public void TheRelayPassesTheMessageToTheGatewayAndShowsItsAnswer()
+        {
+            string form = "username=u15&password=p&mobiles=13800000000&content=" + Uri.EscapeDataString("明天见") + "&targetdate=&xmlmode=&posturl=" + Gateway;
+            var r = site.Send(Host, "/Tools/SMSReceiver/Default.aspx", form);
+            Assert.Equal("0 发送成功 13800000000 明天见", r.Text);
+            Assert.StartsWith("text/html", r.Headers["Content-Type"]);
+            r = site.Send(Host, "/Tools/SMSReceiver/Default.aspx?" + form.Replace("xmlmode=", "xmlmode=1"));
+            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\"?><result><code>0</code><mobiles>13800000000</mobiles><content>明天见</content></result>", r.Text);
+            Assert.StartsWith("text/xml", r.Headers["Content-Type"]);
+            Assert.Contains("GET user=u15 to=13800000000 at=: 明天见", File.ReadAllText(SiteFixture.Root + "/run/smsgateway.log"));
+            Assert.Equal("", site.Send(Host, "/Tools/SMSReceiver/Default.aspx").Text);
+        }
+
+        [Fact] // T15
+        public void TheRelaysSourceIsShown()
+        {
+            string page = site.Send(Host, "/Tools/SMSReceiver/GetSMSReceiverCode.aspx").Text;
+            Assert.Contains("namespace&nbsp;&nbsp;NorlaVia.Tools.SMSReceiver<br/>", page);
+            Assert.Contains("PostMethodRequest", page);
+        }
+
+        [Fact] // T16
+        public void WebForm1ListsAPageOfRealtyAdsWithAPagingBar()
+        {
+            string connection = System.Xml.Linq.XDocument.Load(SiteFixture.Root + "/site/Web.config")
+                .Root.Element("connectionStrings").Elements("add").ElementAt(1).Attribute("connectionString").Value;
+            using (var db = new SqlConnection(connection))
+            {
+                db.Open();
+                var insert = new SqlCommand("INSERT INTO [Realty] (userid, cityid, districtid, trans, bid, cid, title, agent, pubdate)"
+                    + " VALUES (1, 26, 1, 1, 1, 1, @title, 0, @pubdate)", db);
+                insert.Parameters.Add("@title", System.Data.SqlDbType.NVarChar, 50);
+                insert.Parameters.Add("@pubdate", System.Data.SqlDbType.DateTime);
+                try
+                {
+                    for (int i = 0; i < 11; i++)
+                    {
+                        insert.Parameters["@title"].Value = "t16 房 " + i;
+                        insert.Parameters["@pubdate"].Value = new DateTime(2099, 1, 1).AddDays(i);
+                        insert.ExecuteNonQuery();
+                    }
+                    string page = site.Send(Host, "/WebForm1.aspx").Text;
+                    Assert.Contains("10=", page);
+                    Assert.Matches(@"\(\d+\) \[ 2099-1-11 0:00:00\] t16 房 10<br />", page);
+                    Assert.DoesNotContain("t16 房 0<br />", page);
+                    Assert.Contains("<div id=\"pagingStrip\"", page);
+                    Assert.Contains("t16 房 0<br />", site.Send(Host, "/WebForm1.aspx?pg=2").Text);
+                }
+                finally { new SqlCommand("DELETE FROM [Realty] WHERE title LIKE 't16 %'", db).ExecuteNonQuery(); }
+            }
         }
     }
 }

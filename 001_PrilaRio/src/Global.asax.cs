@@ -6,13 +6,12 @@ namespace PrilaRio
 {
     /// <summary>
     /// 应用程序: 全站日期格式为 yyyy-M-d (代码按 '-' 与 ' ' 拆分 DateTime.ToString())；
-    /// Mono 上每个线程的第一次 Thread.Abort 在 catch (ThreadAbortException) 之后不会再次抛出，
-    /// Response.End 因而不能结束请求：每个线程先中止一次并复位。
+    /// Mono 上线程的第一次 Thread.Abort 在 catch (ThreadAbortException) 之后不会再次抛出 (出错页的重定向之后又是如此)，
+    /// Response.End 因而不能结束请求：每个请求先中止一次并复位。
     /// </summary>
     public class Global : System.Web.HttpApplication
     {
         private static readonly CultureInfo m_Culture = CreateCulture();
-        [ThreadStatic] private static bool m_AbortPrimed;
 
         private static CultureInfo CreateCulture()
         {
@@ -25,8 +24,6 @@ namespace PrilaRio
         protected void Application_BeginRequest(object sender, EventArgs e)
         {
             Thread.CurrentThread.CurrentCulture = m_Culture;
-            if (m_AbortPrimed) return;
-            m_AbortPrimed = true;
             try { Thread.CurrentThread.Abort(); }
             catch (ThreadAbortException) { Thread.ResetAbort(); }
         }

@@ -1,1 +1,2 @@
 <%@ Page Language="C#" Inherits="NorlaVia.Tools.WriteTextOnImage.GalleryImage" %>
+<% GalleryDirectory(); %>

@@ -1,0 +1,1 @@
+../../../002_NorlaVia/src/Tools/SMSReceiver/Default.aspx.cs

@@ -236,6 +236,10 @@ namespace Site.Tests
         {
             const string dir = "/_sa/MgmtProvinces/";
             string referer = "http://" + Host + ":8080" + dir;
+            // the area scripts the pages regenerate are tracked (the wizard forms read them): put them back afterwards
+            string js = SiteFixture.Root + "/site/js/";
+            byte[] areaDist = System.IO.File.ReadAllBytes(js + "area_dist.js"), subdomains = System.IO.File.ReadAllBytes(js + "subdomains.js");
+            try {
             string p = Unique("省");
             int pid = Scalar(Post(dir + "Default.aspx", "provinceid", "0", "provincename", p, "alphabet", "S", "pri", "0", "state", "1"), "provinceid=(\\d+)");
             Assert.Contains("e('provincename','" + p + "');", Get(dir + "Default.aspx?act=update_area_province&provinceid=" + pid));
@@ -270,6 +274,10 @@ namespace Site.Tests
             Assert.DoesNotContain(p, Get(dir + "Default.aspx"));
             Assert.DoesNotContain("北区", Get(dir + "districts.aspx?provinceid=" + pid + "&cityid=" + other));
             Assert.DoesNotContain("<a href=\"districts.aspx", Get(dir + "cities.aspx?provinceid=" + pid));
+            } finally {
+                System.IO.File.WriteAllBytes(js + "area_dist.js", areaDist);
+                System.IO.File.WriteAllBytes(js + "subdomains.js", subdomains);
+            }
         }
 
         [Fact] // M29

@@ -195,7 +195,7 @@ namespace Site.Tests
         {
             var r = site.Send(Host, "/no/such/page.htm");
             Assert.Equal(404, r.Status);
-            Assert.Contains("<title>按字母选择城市</title>", r.Text);
+            Assert.Contains("<title>按字母选择城市 - ", r.Text);
             r = site.Send(Host, "/nosuch.aspx");
             Assert.Equal("/wizard/customerrors.aspx?aspxerrorpath=/nosuch.aspx", r.Headers["Location"]);
             Assert.Equal(404, site.Send(Host, r.Headers["Location"]).Status);

@@ -247,7 +247,7 @@ public class Engine
 
     #region statements
     static readonly HashSet<string> StatementStart = new(StringComparer.OrdinalIgnoreCase)
-        { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "EXEC", "EXECUTE", "RETURN", "BEGIN", "WHILE", "PRINT", "CREATE", "DROP", "ALTER", "TRUNCATE", "COMMIT", "ROLLBACK" };
+        { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "EXEC", "EXECUTE", "RETURN", "BEGIN", "PRINT", "CREATE", "DROP", "ALTER", "TRUNCATE", "COMMIT", "ROLLBACK" };
 
     static bool IsWord(List<Tok> t, int i, string w) => i < t.Count && t[i].Kind == K.Word && t[i].Up == w;
 
@@ -322,15 +322,8 @@ public class Engine
                 return;
             case "IF":
                 {
-                    i++;
-                    int s = i, depth = 0;
-                    while (i < t.Count)
-                    {
-                        if (t[i].Kind == K.LParen) depth++;
-                        else if (t[i].Kind == K.RParen) depth--;
-                        else if (depth == 0 && t[i].Kind == K.Word && StatementStart.Contains(t[i].Text) && i > s) break;
-                        i++;
-                    }
+                    int s = i + 1;
+                    i = ConditionEnd(t, s);
                     bool cond = Condition(t.GetRange(s, i - s), vars);
                     if (cond) Statement(t, ref i, vars, sink); else Skip(t, ref i);
                     while (i < t.Count && t[i].Kind == K.Semi) i++;
@@ -339,23 +332,6 @@ public class Engine
                         i++;
                         if (!cond) Statement(t, ref i, vars, sink); else Skip(t, ref i);
                     }
-                    return;
-                }
-            case "WHILE":
-                {
-                    i++;
-                    int s = i, depth = 0;
-                    while (i < t.Count)
-                    {
-                        if (t[i].Kind == K.LParen) depth++;
-                        else if (t[i].Kind == K.RParen) depth--;
-                        else if (depth == 0 && t[i].Kind == K.Word && StatementStart.Contains(t[i].Text) && i > s) break;
-                        i++;
-                    }
-                    var cond = t.GetRange(s, i - s);
-                    int body = i;
-                    while (Condition(cond, vars)) { i = body; Statement(t, ref i, vars, sink); }
-                    i = body; Skip(t, ref i);
                     return;
                 }
             case "DECLARE":
@@ -451,20 +427,12 @@ public class Engine
             }
             return;
         }
-        if (u == "IF" || u == "WHILE")
+        if (u == "IF")
         {
-            i++;
-            int depth = 0, s = i;
-            while (i < t.Count)
-            {
-                if (t[i].Kind == K.LParen) depth++;
-                else if (t[i].Kind == K.RParen) depth--;
-                else if (depth == 0 && t[i].Kind == K.Word && StatementStart.Contains(t[i].Text) && i > s) break;
-                i++;
-            }
+            i = ConditionEnd(t, i + 1);
             Skip(t, ref i);
             while (i < t.Count && t[i].Kind == K.Semi) i++;
-            if (u == "IF" && IsWord(t, i, "ELSE")) { i++; Skip(t, ref i); }
+            if (IsWord(t, i, "ELSE")) { i++; Skip(t, ref i); }
             return;
         }
         if (u == "DECLARE" || u == "SET" || u == "RETURN" || u == "PRINT")
@@ -486,6 +454,19 @@ public class Engine
             return;
         }
         i = StatementEnd(t, i);
+    }
+
+    /// <summary>End of an IF condition: the statement that starts at depth 0.</summary>
+    static int ConditionEnd(List<Tok> t, int s)
+    {
+        int i = s, depth = 0;
+        for (; i < t.Count; i++)
+        {
+            if (t[i].Kind == K.LParen) depth++;
+            else if (t[i].Kind == K.RParen) depth--;
+            else if (depth == 0 && t[i].Kind == K.Word && StatementStart.Contains(t[i].Text) && i > s) break;
+        }
+        return i;
     }
 
     static int DeclareEnd(List<Tok> t, int i)

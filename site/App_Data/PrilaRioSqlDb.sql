@@ -1938,3 +1938,38 @@ BEGIN
     INSERT INTO [Users_Company_Images] ([src], [id], [tit]) VALUES (@src, @id, @tit);
     SET @identity = SCOPE_IDENTITY();
 END;
+
+-- ============================================================
+-- 会员中心（/_su/，NorlaVia._SU.*，issue 11：U1-U5）
+-- sp_UpdatePassword：原密码对时改为新密码，@rowcount = 改动的行数（0 = 原密码不对）
+-- sp_UpdateUserInfo（参数见 /_su/Users/xml/sp_UpdateUserInfo.xml）：@rowcount < 1 为失败
+-- ============================================================
+
+CREATE PROCEDURE [sp_UpdatePassword]
+    @userid int,
+    @old_password varchar(50),
+    @new_password varchar(50),
+    @original nvarchar(50),
+    @rowcount int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    UPDATE [Users] SET password=@new_password, original=@original WHERE userid=@userid AND password=@old_password;
+    SET @rowcount = @@ROWCOUNT;
+END;
+
+CREATE PROCEDURE [sp_UpdateUserInfo]
+    @userid int,
+    @nickname nvarchar(50),
+    @gender varchar(1),
+    @name nvarchar(20),
+    @mobile varchar(20),
+    @tel varchar(30),
+    @qq varchar(20),
+    @rowcount int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON;
+    UPDATE [Users] SET nickname=@nickname, gender=@gender, name=@name, mobile=@mobile, tel=@tel, qq=@qq WHERE userid=@userid;
+    SET @rowcount = @@ROWCOUNT;
+END;

@@ -66,6 +66,7 @@ namespace NorlaVia._SU
             this.Word = Request.QueryString["wd"];
             this.Refresh_Click();
             this.Remove_Click();
+            this.ShowPaging();
         }
         protected void ShowPaging()
         {
@@ -194,7 +195,7 @@ namespace NorlaVia._SU
                 int result = 0;
                 result = WebUti.SqlDatabase.ExecuteNonQuery(
                         "DELETE FROM [" + this.m_TableName + "] WHERE id=" + id + " AND userid=" + o.UserId);
-                if (0 == result) MessageUtil.Terminator("删除失败");
+                if (0 != result) MessageUtil.Terminator("删除失败");
                 src = Server.MapPath("/o/1/" + id + ".png");
                 if (File.Exists(src)) File.Delete(src);
                 src = Server.MapPath("/o/a" + AId + "/" + id + ".png");

@@ -21,13 +21,11 @@ namespace Site.Tests
         public DetailPageTests(SiteFixture site)
         {
             this.site = site;
-            typeof(SqlDatabase).GetField("CONNECTIONSTRING").SetValue(null, ConnectionString);
+            typeof(SqlDatabase).GetField("CONNECTIONSTRING").SetValue(null, SiteFixture.ConnectionString);
             // ad-hoc SQL goes to sp_CustomProc as varchar: Chinese values travel as an nvarchar parameter instead
             SqlDatabase.ExecuteNonQuery("CREATE PROCEDURE [sp_Test_Detail_Exec] @sql nvarchar(max) AS BEGIN EXEC(@sql); END");
         }
 
-        static readonly string ConnectionString = System.Xml.Linq.XDocument.Load(SiteFixture.Root + "/site/Web.config")
-            .Root.Element("connectionStrings").Elements("add").ElementAt(1).Attribute("connectionString").Value;
 
         static DataTableCollection Sql(string sql)
         {

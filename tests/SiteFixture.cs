@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using Xunit;
@@ -11,6 +12,20 @@ namespace Site.Tests
     public class SiteFixture : IDisposable
     {
         public static readonly string Root = FindRoot();
+
+        /// <summary>The site's SQL Server connection string (site/Web.config, index 1) and nginx's port.</summary>
+        public static readonly string ConnectionString = System.Xml.Linq.XDocument.Load(Root + "/site/Web.config")
+            .Root.Element("connectionStrings").Elements("add").ElementAt(1).Attribute("connectionString").Value;
+        public static readonly string Port = System.Text.RegularExpressions.Regex.Match(File.ReadAllText(Root + "/conf/nginx.conf"), @"listen 127\.0\.0\.1:(\d+)").Groups[1].Value;
+
+        public static object Scalar(string sql)
+        {
+            using (var conn = new System.Data.SqlClient.SqlConnection(ConnectionString))
+            {
+                conn.Open();
+                return new System.Data.SqlClient.SqlCommand(sql, conn).ExecuteScalar();
+            }
+        }
 
         static string FindRoot()
         {

@@ -16,7 +16,7 @@ namespace Site.Tests
         public SqlDatabaseTests(SiteFixture site)
         {
             // the test host reads no config file: give SqlDatabase the site's connection string (site/Web.config, index 1)
-            typeof(SqlDatabase).GetField("CONNECTIONSTRING").SetValue(null, ConnectionString);
+            typeof(SqlDatabase).GetField("CONNECTIONSTRING").SetValue(null, SiteFixture.ConnectionString);
             // the request these classes read (?pg=2); /xml/ holds this test's procedure description
             TestRequest.Begin(SiteFixture.Root + "/tests", "pg=2");
             SqlDatabase.ExecuteNonQuery("CREATE PROCEDURE [sp_Test_City] @spell varchar(20), @identity int OUTPUT AS BEGIN"
@@ -24,8 +24,6 @@ namespace Site.Tests
                 + " SELECT cityname FROM [Area_City] WHERE spell=@spell; SELECT COUNT(*) FROM [Area_Province]; RETURN 0; END");
         }
 
-        static readonly string ConnectionString = System.Xml.Linq.XDocument.Load(SiteFixture.Root + "/site/Web.config")
-            .Root.Element("connectionStrings").Elements("add").ElementAt(1).Attribute("connectionString").Value;
 
         [Fact]
         public void TextQueriesReturnSeveralTablesWithSqlServerTypes()

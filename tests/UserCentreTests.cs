@@ -18,18 +18,6 @@ namespace Site.Tests
         readonly SiteFixture site;
         public UserCentreTests(SiteFixture site) { this.site = site; }
 
-        static readonly string ConnectionString = System.Xml.Linq.XDocument.Load(SiteFixture.Root + "/site/Web.config")
-            .Root.Element("connectionStrings").Elements("add").ElementAt(1).Attribute("connectionString").Value;
-        static readonly string Port = Regex.Match(File.ReadAllText(SiteFixture.Root + "/conf/nginx.conf"), @"listen 127\.0\.0\.1:(\d+)").Groups[1].Value;
-
-        static object Scalar(string sql)
-        {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                conn.Open();
-                return new SqlCommand(sql, conn).ExecuteScalar();
-            }
-        }
 
         static string Unique(string s) { return s + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
@@ -63,8 +51,8 @@ namespace Site.Tests
         /// <summary>POSTs Filedata to the wizard's upload page as a browser's file upload does.</summary>
         string Upload(CookieContainer cookies, byte[] bytes)
         {
-            var request = (HttpWebRequest)WebRequest.Create("http://" + Www + ":" + Port + "/wizard/UploadFiles/Default.aspx");
-            request.Proxy = new WebProxy("http://127.0.0.1:" + Port);
+            var request = (HttpWebRequest)WebRequest.Create("http://" + Www + ":" + SiteFixture.Port + "/wizard/UploadFiles/Default.aspx");
+            request.Proxy = new WebProxy("http://127.0.0.1:" + SiteFixture.Port);
             request.Method = "POST";
             request.CookieContainer = cookies;
             request.ContentType = "multipart/form-data; boundary=XyZ";
@@ -97,7 +85,7 @@ namespace Site.Tests
             int userid;
             var cookies = SignUp(out userid);
             int first = Post(cookies, userid, Unique("先")), second = Post(cookies, userid, Unique("后"));
-            Scalar("UPDATE [Realty] SET pubdate='2020-01-01 00:00:00' WHERE id=" + first + ";UPDATE [Realty] SET pubdate='2020-01-02 00:00:00' WHERE id=" + second);
+            SiteFixture.Scalar("UPDATE [Realty] SET pubdate='2020-01-01 00:00:00' WHERE id=" + first + ";UPDATE [Realty] SET pubdate='2020-01-02 00:00:00' WHERE id=" + second);
             string page = site.Send(Www, List, null, cookies).Text;
             Assert.True(page.IndexOf("refresh(this," + second + ")") < page.IndexOf("refresh(this," + first + ")"));
 
@@ -116,7 +104,7 @@ namespace Site.Tests
             Assert.True(File.Exists(SiteFixture.Root + "/site" + src));
 
             Assert.Equal(id.ToString(), site.Send(Www, List, "act=remove&id=" + id, cookies).Text);
-            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
+            Assert.Equal(0, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
             Assert.False(File.Exists(SiteFixture.Root + "/site" + src));
         }
 
@@ -160,18 +148,18 @@ namespace Site.Tests
             var cookies = SignUp(out userid);
             var otherCookies = SignUp(out other);
             int id = Post(cookies, userid, Unique("守"));
-            Scalar("UPDATE [Realty] SET pubdate='2020-01-01 00:00:00' WHERE id=" + id);
+            SiteFixture.Scalar("UPDATE [Realty] SET pubdate='2020-01-01 00:00:00' WHERE id=" + id);
 
             site.Send(Www, List, "act=refresh&id=" + id, otherCookies);
-            Assert.Equal(new DateTime(2020, 1, 1), Scalar("SELECT pubdate FROM [Realty] WHERE id=" + id));
+            Assert.Equal(new DateTime(2020, 1, 1), SiteFixture.Scalar("SELECT pubdate FROM [Realty] WHERE id=" + id));
             Assert.Equal("删除失败", site.Send(Www, List, "act=remove&id=" + id, otherCookies).Text);
-            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
+            Assert.Equal(1, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
             // the other user has no ads of that kind: the list says so and links to the wizard
             Assert.Contains("您没有发布出租，<a href=\"/wizard/realty/?spell=zz\">", site.Send(Www, List, null, otherCookies).Text);
 
             var visitor = site.Send(Www, List, "act=remove&id=" + id);
             Assert.Equal(404, visitor.Status);
-            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
+            Assert.Equal(1, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
         }
 
         [Fact]
@@ -179,9 +167,9 @@ namespace Site.Tests
         {
             int userid;
             var cookies = SignUp(out userid);
-            object hash = Scalar("SELECT password FROM [Users] WHERE userid=" + userid);
+            object hash = SiteFixture.Scalar("SELECT password FROM [Users] WHERE userid=" + userid);
             Assert.Equal("两次密码不一样", site.Send(Www, "/_su/Users/UpdatePassword.aspx", "act=UpdatePassword&old_password=pw&new_password=a&rep_password=b", cookies).Text);
-            Assert.Equal(hash, Scalar("SELECT password FROM [Users] WHERE userid=" + userid));
+            Assert.Equal(hash, SiteFixture.Scalar("SELECT password FROM [Users] WHERE userid=" + userid));
         }
     }
 }

@@ -17,18 +17,6 @@ namespace Site.Tests
         readonly SiteFixture site;
         public WizardTests(SiteFixture site) { this.site = site; }
 
-        static readonly string ConnectionString = System.Xml.Linq.XDocument.Load(SiteFixture.Root + "/site/Web.config")
-            .Root.Element("connectionStrings").Elements("add").ElementAt(1).Attribute("connectionString").Value;
-        static readonly string Port = Regex.Match(File.ReadAllText(SiteFixture.Root + "/conf/nginx.conf"), @"listen 127\.0\.0\.1:(\d+)").Groups[1].Value;
-
-        static object Scalar(string sql)
-        {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                conn.Open();
-                return new SqlCommand(sql, conn).ExecuteScalar();
-            }
-        }
 
         static string Unique(string s) { return s + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
@@ -47,8 +35,8 @@ namespace Site.Tests
         /// <summary>POSTs Filedata as a browser's file upload does.</summary>
         string Upload(CookieContainer cookies, string fileName, byte[] bytes)
         {
-            var request = (HttpWebRequest)WebRequest.Create("http://" + Www + ":" + Port + "/wizard/UploadFiles/Default.aspx");
-            request.Proxy = new WebProxy("http://127.0.0.1:" + Port);
+            var request = (HttpWebRequest)WebRequest.Create("http://" + Www + ":" + SiteFixture.Port + "/wizard/UploadFiles/Default.aspx");
+            request.Proxy = new WebProxy("http://127.0.0.1:" + SiteFixture.Port);
             request.Method = "POST";
             request.CookieContainer = cookies;
             request.ContentType = "multipart/form-data; boundary=XyZ";
@@ -83,14 +71,14 @@ namespace Site.Tests
             string reply = site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, title, a + "," + b), cookies).Text;
             int id = NewId(reply, "realty");
             Assert.Contains("http://zz.portal.example/realty/" + id + ".htm", reply);
-            Assert.Equal(title, Scalar("SELECT title FROM [v_realty] WHERE cityid=26 AND userid=" + userid));
-            Assert.Equal(2, Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + id));
+            Assert.Equal(title, SiteFixture.Scalar("SELECT title FROM [v_realty] WHERE cityid=26 AND userid=" + userid));
+            Assert.Equal(2, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + id));
 
             string edit = site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, null, cookies).Text;
             Assert.Contains("e('title','" + title + "')", edit);
             Assert.Contains("<img src=\"" + b + "\"", edit);
             site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(userid, id, title + "改"), cookies);
-            Assert.Equal(title + "改", Scalar("SELECT title FROM [Realty] WHERE id=" + id));
+            Assert.Equal(title + "改", SiteFixture.Scalar("SELECT title FROM [Realty] WHERE id=" + id));
         }
 
         [Fact] // W2
@@ -103,7 +91,7 @@ namespace Site.Tests
             string reply = site.Send(Www, "/wizard/hunting/?spell=zz", "title=Java&introduce=first" + resume, cookies).Text;
             Assert.Contains("/hunting/" + userid + ".htm", reply);
             site.Send(Www, "/wizard/hunting/?spell=zz", "title=Java&introduce=second" + resume, cookies);
-            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM [Hunting] WHERE userid=" + userid));
+            Assert.Equal(1, SiteFixture.Scalar("SELECT COUNT(*) FROM [Hunting] WHERE userid=" + userid));
             Assert.Contains(">second</textarea>", site.Send(Www, "/wizard/hunting/?spell=zz", null, cookies).Text);
         }
 
@@ -122,7 +110,7 @@ namespace Site.Tests
             string job = "&userid=" + userid + "&cityid=26&districtid=1&bid=11&cid=10&degree=3&workyears=2&salary=5&content=c&name=&mobile=&tel=&qq=&igs=";
             int id = NewId(site.Send(Www, "/wizard/recruit/?spell=zz", "act=sp_recruit&id=0&title=" + Unique("dev") + job, cookies).Text, "recruit");
             site.Send(Www, "/wizard/recruit/?spell=zz&id=" + id, "act=sp_recruit&id=" + id + "&title=lead" + job, cookies);
-            Assert.Equal("lead", Scalar("SELECT title FROM [Recruit] WHERE userid=" + userid));
+            Assert.Equal("lead", SiteFixture.Scalar("SELECT title FROM [Recruit] WHERE userid=" + userid));
         }
 
         [Fact] // W4
@@ -132,9 +120,9 @@ namespace Site.Tests
             var cookies = SignUp(out userid);
             string src = Upload(cookies, "x.png", new byte[] { 3 });
             int id = NewId(site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("图"), src), cookies).Text, "realty");
-            int igid = (int)Scalar("SELECT igid FROM [Realty_Images] WHERE id=" + id);
+            int igid = (int)SiteFixture.Scalar("SELECT igid FROM [Realty_Images] WHERE id=" + id);
             Assert.Equal("0", site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, "act=removeimage&igid=" + igid, cookies).Text);
-            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + id));
+            Assert.Equal(0, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + id));
             Assert.False(File.Exists(SiteFixture.Root + "/site" + src));
         }
 
@@ -146,14 +134,14 @@ namespace Site.Tests
             string src = Upload(cookies, "d.png", new byte[] { 4 });
             int id = NewId(site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("删"), src), cookies).Text, "realty");
             Assert.Equal("删除完毕", site.Send(Www, "/wizard/realty/?spell=zz&act=del&id=" + id, null, cookies).Text);
-            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
+            Assert.Equal(0, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
             Assert.False(File.Exists(SiteFixture.Root + "/site" + src));
 
             // the résumé's key is the userid: the delete must hit the row of that user
             site.Send(Www, "/wizard/hunting/?spell=zz", "act=sp_hunting&id=0&userid=" + userid + "&cityid=26&districtid=1&bid=11&cid=10&title=t&name=n&sex=&age=1"
                 + "&degree=0&workyears=0&salary=0&introduce=&eduexperience=&workexperience=&content=&mobile=1&tel=&email=&qq=&website=&igs=", cookies);
             Assert.Equal("删除完毕", site.Send(Www, "/wizard/hunting/?spell=zz&act=del", null, cookies).Text);
-            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM [Hunting] WHERE userid=" + userid));
+            Assert.Equal(0, SiteFixture.Scalar("SELECT COUNT(*) FROM [Hunting] WHERE userid=" + userid));
         }
 
         [Fact] // W6
@@ -193,10 +181,10 @@ namespace Site.Tests
             Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, title), cookies).Text);
             // another user's ad: the edit changes nothing
             Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(other, id, "x"), otherCookies).Text);
-            Assert.Equal(title, Scalar("SELECT title FROM [Realty] WHERE id=" + id));
+            Assert.Equal(title, SiteFixture.Scalar("SELECT title FROM [Realty] WHERE id=" + id));
             // a form with fewer than 15 fields is not a post: the form comes back
             Assert.Contains("<form id=\"wizard\"", site.Send(Www, "/wizard/realty/?spell=zz", "act=sp_realty&id=0&cityid=26&title=t", cookies).Text);
-            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM [Realty] WHERE userid=" + userid));
+            Assert.Equal(1, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE userid=" + userid));
         }
 
         [Fact]
@@ -207,7 +195,7 @@ namespace Site.Tests
             for (int i = 0; i < 10; i++)
                 Assert.Contains("发布成功", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("第" + i)), cookies).Text);
             Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("多")), cookies).Text);
-            Assert.Equal(10, Scalar("SELECT COUNT(*) FROM [Realty] WHERE userid=" + userid));
+            Assert.Equal(10, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE userid=" + userid));
         }
 
         [Fact]

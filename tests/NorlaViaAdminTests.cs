@@ -159,6 +159,13 @@ namespace Site.Tests
             Sql("DELETE FROM [Realty] WHERE id=" + id);
         }
 
+        [Fact] // M34
+        public void TheGeneratorPreviewsAFieldForEachColumnOfATable()
+        {
+            string page = Get("/_sa/CreateStoreProcedure/Default.aspx?tableName=Area_City");
+            Assert.Equal(8, System.Text.RegularExpressions.Regex.Matches(page, "<dl><dt>").Count);
+        }
+
         [Fact] // M35
         public void TheLogFolderIsBrowsed()
         {

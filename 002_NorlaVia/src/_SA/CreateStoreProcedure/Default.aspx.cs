@@ -20,6 +20,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
         {
             BntSubmit_Click();
             Response.Write(GetSqlDatabaseTableNmaes());
+            if (!string.IsNullOrEmpty(Request.QueryString["tableName"])) PostFormElements(Request.QueryString["tableName"]);
         }
 
         private void BntSubmit_Click()

@@ -55,23 +55,20 @@ namespace Site.Tests
             public string Text { get { return Encoding.UTF8.GetString(Bytes); } }
         }
 
-        /// <summary>GET (form == null) or POST a form to http://{host}:8080{path}; nginx on 127.0.0.1 serves as the proxy, so no name lookup is needed.</summary>
-        public Reply Send(string host, string path, string form = null, CookieContainer cookies = null, string forwardedFor = null, string referer = null)
+        /// <summary>A browser's request for http://{host}:{Port}{path}; nginx on 127.0.0.1 serves as the proxy, so no name lookup is needed.</summary>
+        public static HttpWebRequest NewRequest(string host, string path, CookieContainer cookies = null)
         {
-            var request = (HttpWebRequest)WebRequest.Create("http://" + host + ":8080" + path);
-            request.Proxy = new WebProxy("http://127.0.0.1:8080");
+            var request = (HttpWebRequest)WebRequest.Create("http://" + host + ":" + Port + path);
+            request.Proxy = new WebProxy("http://127.0.0.1:" + Port);
             request.AllowAutoRedirect = false;
             request.UserAgent = "Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0 Safari/537.36";
             request.CookieContainer = cookies ?? new CookieContainer();
-            if (referer != null) request.Referer = referer;
-            if (forwardedFor != null) { request.Headers["Via"] = "1.1 proxy"; request.Headers["X-Forwarded-For"] = forwardedFor; }
-            if (form != null)
-            {
-                byte[] body = Encoding.UTF8.GetBytes(form);
-                request.Method = "POST";
-                request.ContentType = "application/x-www-form-urlencoded";
-                using (var s = request.GetRequestStream()) s.Write(body, 0, body.Length);
-            }
+            return request;
+        }
+
+        /// <summary>The reply to a request, whatever its status.</summary>
+        public static Reply Read(HttpWebRequest request)
+        {
             HttpWebResponse response;
             try { response = (HttpWebResponse)request.GetResponse(); }
             catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
@@ -81,6 +78,52 @@ namespace Site.Tests
                 response.GetResponseStream().CopyTo(ms);
                 return new Reply { Status = (int)response.StatusCode, Headers = response.Headers, Bytes = ms.ToArray(), Cookies = response.Cookies };
             }
+        }
+
+        /// <summary>GET (form == null) or POST a form.</summary>
+        public Reply Send(string host, string path, string form = null, CookieContainer cookies = null, string forwardedFor = null, string referer = null)
+        {
+            var request = NewRequest(host, path, cookies);
+            if (referer != null) request.Referer = referer;
+            if (forwardedFor != null) { request.Headers["Via"] = "1.1 proxy"; request.Headers["X-Forwarded-For"] = forwardedFor; }
+            if (form != null)
+            {
+                byte[] body = Encoding.UTF8.GetBytes(form);
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                using (var s = request.GetRequestStream()) s.Write(body, 0, body.Length);
+            }
+            return Read(request);
+        }
+
+        /// <summary>POSTs a multipart form with one file (and the page's __VIEWSTATE when given), as a browser's file form does.</summary>
+        public Reply SendFile(string host, string path, string field, string fileName, string contentType, byte[] data, CookieContainer cookies = null, string viewState = null)
+        {
+            var request = NewRequest(host, path, cookies);
+            request.Method = "POST";
+            string boundary = "----" + Guid.NewGuid().ToString("N");
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
+            var body = new MemoryStream();
+            Action<string> write = text => { byte[] b = Encoding.UTF8.GetBytes(text); body.Write(b, 0, b.Length); };
+            if (viewState != null)
+                write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"__VIEWSTATE\"\r\n\r\n" + viewState + "\r\n");
+            write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field + "\"; filename=\"" + fileName + "\"\r\nContent-Type: " + contentType + "\r\n\r\n");
+            body.Write(data, 0, data.Length);
+            write("\r\n--" + boundary + "--\r\n");
+            using (var s = request.GetRequestStream()) body.WriteTo(s);
+            return Read(request);
+        }
+
+        /// <summary>Signs a new user up (captcha from cookie sn) and in, as the sign-in page does; returns the user's cookies.</summary>
+        public CookieContainer SignUp(string prefix, out int userid, out string name)
+        {
+            var cookies = new CookieContainer();
+            name = prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Send("zz.portal.example", "/Tools/DrawImage/Default.aspx?n=1", null, cookies);
+            string sn = cookies.GetCookies(new Uri("http://zz.portal.example/"))["sn"].Value;
+            userid = int.Parse(Send("zz.portal.example", "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=" + sn, cookies).Text);
+            Assert.Equal(userid.ToString(), Send("zz.portal.example", "/login.aspx", "act=requestsignin&uid=" + name + "&pwd=pw", cookies).Text);
+            return cookies;
         }
     }
 

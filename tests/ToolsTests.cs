@@ -53,36 +53,11 @@ namespace Site.Tests
 
         const string Host = "zz.portal.example";
         const string Gateway = "http://127.0.0.1:8092/sms/send";   // stubs/SMSGateway, started by ./start.sh
-        static readonly int Port = int.Parse(Regex.Match(File.ReadAllText(SiteFixture.Root + "/conf/nginx.conf"), @"listen 127\.0\.0\.1:(\d+)").Groups[1].Value);
         const string Tool = "/Tools/WriteTextOnImage/";
 
-        /// <summary>Posts a multipart form with one file, as a browser's file form does.</summary>
         SiteFixture.Reply Upload(string path, string field, string fileName, string contentType, byte[] data, CookieContainer cookies = null, string viewState = null)
         {
-            var request = (HttpWebRequest)WebRequest.Create("http://" + Host + ":" + Port + path);
-            request.Proxy = new WebProxy("http://127.0.0.1:" + Port);
-            request.AllowAutoRedirect = false;
-            request.CookieContainer = cookies ?? new CookieContainer();
-            request.Method = "POST";
-            string boundary = "----t15" + Guid.NewGuid().ToString("N");
-            request.ContentType = "multipart/form-data; boundary=" + boundary;
-            var body = new MemoryStream();
-            Action<string> write = text => { byte[] b = Encoding.UTF8.GetBytes(text); body.Write(b, 0, b.Length); };
-            if (viewState != null)
-                write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"__VIEWSTATE\"\r\n\r\n" + viewState + "\r\n");
-            write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field + "\"; filename=\"" + fileName + "\"\r\nContent-Type: " + contentType + "\r\n\r\n");
-            body.Write(data, 0, data.Length);
-            write("\r\n--" + boundary + "--\r\n");
-            using (var s = request.GetRequestStream()) body.WriteTo(s);
-            HttpWebResponse response;
-            try { response = (HttpWebResponse)request.GetResponse(); }
-            catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
-            using (response)
-            using (var ms = new MemoryStream())
-            {
-                response.GetResponseStream().CopyTo(ms);
-                return new SiteFixture.Reply { Status = (int)response.StatusCode, Headers = response.Headers, Bytes = ms.ToArray(), Cookies = response.Cookies };
-            }
+            return site.SendFile(Host, path, field, fileName, contentType, data, cookies, viewState);
         }
 
         string ViewState(string path) { return Regex.Match(site.Send(Host, path).Text, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value; }
@@ -106,16 +81,6 @@ namespace Site.Tests
             return cookies;
         }
 
-        /// <summary>A new member (sign-up makes /o/{userid}/0..19), signed in.</summary>
-        CookieContainer NewMember(out int userid)
-        {
-            var cookies = new CookieContainer();
-            site.Send(Host, "/Tools/DrawImage/Default.aspx?n=1", null, cookies);
-            string sn = cookies.GetCookies(new Uri("http://" + Host + "/"))["sn"].Value, name = "t" + DateTime.Now.Ticks % 100000000;
-            userid = int.Parse(site.Send(Host, "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=" + sn, cookies).Text);
-            return SignIn(name, "pw");
-        }
-
         /// <summary>Uploads a white picture through UploadImage.aspx and returns the editor link it hands back.</summary>
         string UploadPicture(int w, int h)
         {
@@ -129,7 +94,9 @@ namespace Site.Tests
         public void FileUploadSavesInTheMembersFolderAndRefusesAForbiddenExtension()
         {
             int userid;
-            var cookies = NewMember(out userid);
+            string name;
+            var cookies = site.SignUp("t", out userid, out name);
+            File.Delete(SiteFixture.Root + "/site/o/" + userid + "/0/note.txt");   // left by an earlier database's user of this id
             var r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "note.txt", "text/plain", Encoding.UTF8.GetBytes("hello"), cookies);
             Assert.Contains("window.parent.uploadFileCompleted('/o/" + userid + "/0/note.txt');", r.Text);
             Assert.Equal("hello", File.ReadAllText(SiteFixture.Root + "/site/o/" + userid + "/0/note.txt"));
@@ -178,11 +145,9 @@ namespace Site.Tests
             File.WriteAllBytes(SiteFixture.Root + "/site/o/t15explorer/pics/wide.png", Png(300, 100));
             Assert.Contains("<h3>/o/t15explorer/</h3>", site.Send(Host, "/Tools/ServerExplorer/Default.aspx?rootdir=/o/t15explorer&nodedir=../../App_Data").Text);
 
-            var request = (HttpWebRequest)WebRequest.Create("http://" + Host + ":" + Port + "/Tools/ServerExplorer/Default.aspx?rootdir=/o/t15explorer&nodedir=pics");
-            request.Proxy = new WebProxy("http://127.0.0.1:" + Port);
+            var request = SiteFixture.NewRequest(Host, "/Tools/ServerExplorer/Default.aspx?rootdir=/o/t15explorer&nodedir=pics");
             request.Headers["X-Requested-With"] = "XMLHttpRequest";
-            string listing;
-            using (var response = request.GetResponse()) listing = new StreamReader(response.GetResponseStream()).ReadToEnd();
+            string listing = SiteFixture.Read(request).Text;
             Assert.StartsWith("<div id=\"explorer\"><h3>/o/t15explorer/pics/</h3>", listing);
             Assert.EndsWith("</ul></div>", listing);
             Assert.Contains("<img src=\"ig/thumbnail/o_t15explorer_pics_wide.png\" alt=\"\" /> wide.png", listing);
@@ -237,7 +202,7 @@ namespace Site.Tests
         public void RemoteImageFetchesAPictureTheSiteServes()
         {
             string src = Src(UploadPicture(200, 300));
-            string reply = site.Send(Host, Tool + "RemoteImage.aspx?src=http://127.0.0.1:" + Port + Tool + src).Text;
+            string reply = site.Send(Host, Tool + "RemoteImage.aspx?src=http://127.0.0.1:" + SiteFixture.Port + Tool + src).Text;
             Assert.Matches(@"^designImage\.aspx\?src=ig/[0-9a-f-]+\.jpg&w=200&h=300$", reply);
             Assert.True(File.Exists(SiteFixture.Root + "/site" + Tool + Src(reply)));
             Assert.Equal("输入的图片链接地址格式不正确！", site.Send(Host, Tool + "RemoteImage.aspx?src=http://127.0.0.1/a.txt").Text);

@@ -20,31 +20,15 @@ namespace Site.Tests
 
         static string Unique(string s) { return s + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        /// <summary>Signs up a new user (captcha from cookie sn) and signs in; returns its cookies.</summary>
         CookieContainer SignUp(out int userid)
         {
-            var cookies = new CookieContainer();
-            string name = Unique("w");
-            site.Send("zz.portal.example", "/Tools/DrawImage/Default.aspx?n=1", null, cookies);
-            string sn = cookies.GetCookies(new Uri("http://zz.portal.example/"))["sn"].Value;
-            userid = int.Parse(site.Send("zz.portal.example", "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=" + sn, cookies).Text);
-            Assert.Equal(userid.ToString(), site.Send("zz.portal.example", "/login.aspx", "act=requestsignin&uid=" + name + "&pwd=pw", cookies).Text);
-            return cookies;
+            string name;
+            return site.SignUp("w", out userid, out name);
         }
 
-        /// <summary>POSTs Filedata as a browser's file upload does.</summary>
         string Upload(CookieContainer cookies, string fileName, byte[] bytes)
         {
-            var request = (HttpWebRequest)WebRequest.Create("http://" + Www + ":" + SiteFixture.Port + "/wizard/UploadFiles/Default.aspx");
-            request.Proxy = new WebProxy("http://127.0.0.1:" + SiteFixture.Port);
-            request.Method = "POST";
-            request.CookieContainer = cookies;
-            request.ContentType = "multipart/form-data; boundary=XyZ";
-            byte[] head = Encoding.UTF8.GetBytes("--XyZ\r\nContent-Disposition: form-data; name=\"Filedata\"; filename=\"" + fileName + "\"\r\nContent-Type: image/png\r\n\r\n");
-            byte[] tail = Encoding.UTF8.GetBytes("\r\n--XyZ--\r\n");
-            using (var s = request.GetRequestStream()) { s.Write(head, 0, head.Length); s.Write(bytes, 0, bytes.Length); s.Write(tail, 0, tail.Length); }
-            using (var response = request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
+            return site.SendFile(Www, "/wizard/UploadFiles/Default.aspx", "Filedata", fileName, "image/png", bytes, cookies).Text;
         }
 
         static string Realty(int userid, int id, string title, string igs = "", int cityid = 26)

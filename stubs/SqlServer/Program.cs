@@ -15,20 +15,17 @@ string schema = Path.GetFullPath(args[2]);
 string connectionString = "Data Source=" + dbFile + ";Default Timeout=30";
 var procStore = Engine.NewProcStore();
 
-if (!File.Exists(dbFile) || File.GetLastWriteTimeUtc(schema) > File.GetLastWriteTimeUtc(dbFile))
-{
-    File.Delete(dbFile);
-    using var db = new SqliteConnection(connectionString);
-    db.Open();
-    using (var wal = db.CreateCommand()) { wal.CommandText = "PRAGMA journal_mode=WAL"; wal.ExecuteNonQuery(); }
-    var engine = new Engine(db, procStore);
-    engine.LoadProcedures();
-    engine.RunBatch(File.ReadAllText(schema), new(StringComparer.OrdinalIgnoreCase), new NullSink());
-}
+bool build = !File.Exists(dbFile) || File.GetLastWriteTimeUtc(schema) > File.GetLastWriteTimeUtc(dbFile);
+if (build)
+    foreach (var file in new[] { dbFile, dbFile + "-wal", dbFile + "-shm" }) File.Delete(file);
 using (var db = new SqliteConnection(connectionString))
 {
     db.Open();
-    new Engine(db, procStore).LoadProcedures();
+    var engine = new Engine(db, procStore);
+    if (build)
+        using (var wal = db.CreateCommand()) { wal.CommandText = "PRAGMA journal_mode=WAL"; wal.ExecuteNonQuery(); }
+    engine.LoadProcedures();   // the procedures stored in the file (none in a new one)
+    if (build) engine.RunBatch(File.ReadAllText(schema), new(StringComparer.OrdinalIgnoreCase), new NullSink());
 }
 
 var listener = new TcpListener(IPAddress.Loopback, port);

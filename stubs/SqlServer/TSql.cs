@@ -42,16 +42,16 @@ class Proc
 
 class ReturnSignal : Exception { public long Value; }
 
-public class Engine
+class Engine
 {
     readonly SqliteConnection db;
     readonly Dictionary<string, Proc> procs;
     long rowCount;
 
-    public Engine(SqliteConnection db, Dictionary<string, object> procStore)
+    public Engine(SqliteConnection db, Dictionary<string, Proc> procs)
     {
         this.db = db;
-        procs = (Dictionary<string, Proc>)procStore[""];
+        this.procs = procs;
         // IsNumeric and ParseName (the list pages' price filter, Realty.Default.CreatePriceQuery); SQLite has the rest
         db.CreateFunction("IsNumeric", (object v) => v is long || v is double
             || v is string s && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? 1 : 0);
@@ -88,8 +88,8 @@ public class Engine
         }
     }
 
-    public static Dictionary<string, object> NewProcStore() =>
-        new() { [""] = new Dictionary<string, Proc>(StringComparer.OrdinalIgnoreCase) };
+    /// <summary>The procedures, shared by every connection.</summary>
+    public static Dictionary<string, Proc> NewProcStore() => new(StringComparer.OrdinalIgnoreCase);
 
     #region values
     public static string FormatDate(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);

@@ -28,7 +28,7 @@ public interface IResultSink
     void Done(long? rowCount, int command);
 }
 
-public class TdsConnection : IResultSink
+class TdsConnection : IResultSink
 {
     const int PacketSize = 4096;
     readonly NetworkStream stream;

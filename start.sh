@@ -50,7 +50,6 @@ echo $! > "$RUN/smsgateway.pid"
 wait_port 8092 smsgateway || exit 1
 
 # FastCGI server (Mono) for the web root site/
-export MONO_IOMAP=all
 fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 \
     > "$RUN/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"

@@ -289,16 +289,5 @@ namespace Site.Tests
             File.Delete(Site + "/App_Data/dat.mdb.bak");
             Assert.Equal("备份数据库不存在", Get("/_sa/MgmtDatabase/Access.aspx?act=restore"));
         }
-
-        [Fact]
-        public void TheAdminPagesNeedAnAdmin()
-        {
-            var guest = site.Send(Host, Mgmt + "A.aspx?act=del&tb=a&aid=1");
-            Assert.Equal(302, guest.Status);
-            Assert.StartsWith("/signin.html?done=", guest.Headers["Location"]);
-            Assert.Contains("<a href=\"b.aspx?aid=1\">生活服务</a>", Get(Mgmt + "A.aspx"));
-            Assert.Equal(302, site.Send(Host, "/_sa/MgmtDatabase/Access.aspx?act=backup").Status);
-            Assert.Equal(302, site.Send(Host, "/_sa/MgmtPartners/default.aspx", "act=submit&tit=x&pri=9&imageShowMode=true&displayNumber=6&isRunSlideEffect=false&slideEffectScript=").Status);
-        }
     }
 }

@@ -88,20 +88,26 @@ namespace Site.Tests
         }
 
         [Fact] // A8, A9
-        public void QQSignInSignsANewQQUserUpAndIn()
+        public void QQSignInSignsANewQQUserUpThenTheSameAccountInAgain()
         {
-            var cookies = new CookieContainer();
-            var start = site.Send(Host, "/OAuth/QZone/Get_Request_Token.aspx", null, cookies);
-            Assert.Contains("/oauth/qzoneoauth_authorize?oauth_consumer_key=", start.Headers["Location"]);
-            var request = (HttpWebRequest)WebRequest.Create(start.Headers["Location"]);
-            request.AllowAutoRedirect = false;
-            string callback;
-            using (var response = (HttpWebResponse)request.GetResponse()) callback = response.Headers["Location"];
-            var done = site.Send(Host, callback.Replace("http://" + Host + "/", "/"), null, cookies);
-            Assert.Equal(302, done.Status);
-            CookieCollection set = cookies.GetCookies(new Uri("http://" + Host + "/"));
-            Assert.True(int.Parse(set["userid"].Value) > 1);
-            Assert.Contains("欢迎您，QQ用户", SignBar(cookies));
+            string account = new Random().Next(100000000, 999999999).ToString();
+            int first = 0;
+            for (int time = 0; time < 2; time++)
+            {
+                var cookies = new CookieContainer();
+                var start = site.Send(Host, "/OAuth/QZone/Get_Request_Token.aspx", null, cookies);
+                Assert.Contains("/oauth/qzoneoauth_authorize?oauth_consumer_key=", start.Headers["Location"]);
+                var request = (HttpWebRequest)WebRequest.Create(start.Headers["Location"] + "&account=" + account);
+                request.AllowAutoRedirect = false;
+                string callback;
+                using (var response = (HttpWebResponse)request.GetResponse()) callback = response.Headers["Location"];
+                var done = site.Send(Host, callback.Replace("http://" + Host + "/", "/"), null, cookies);
+                Assert.Equal(302, done.Status);
+                int userid = int.Parse(cookies.GetCookies(new Uri("http://" + Host + "/"))["userid"].Value);
+                Assert.True(userid > 1);
+                if (time == 0) first = userid; else Assert.Equal(first, userid);
+                Assert.Contains("欢迎您，QQ用户" + account, SignBar(cookies));
+            }
         }
     }
 }

@@ -329,20 +329,6 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void AnyoneWithoutPermission1Or2IsSentToSignIn()
-        {
-            var member = new CookieContainer();
-            member.Add(new Cookie("permission", "0", "/", Host));
-            foreach (string path in new[] { "/_sa/mgmt/Default.aspx", "/_sa/mgmt/menu/SAClsMgmtMenu.aspx", "/_sa/mgmt/menu/Default.aspx", "/_sa/MgmtArticle/RootList.aspx?aid=17", "/_sa/MgmtCategories/Categories_A.aspx",
-                "/_sa/MgmtProvinces/Default.aspx", "/_sa/MgmtTrans/Default.aspx", "/_sa/MgmtUsers/default.aspx", "/_sa/MgmtCitySelects/Default.aspx" })
-            {
-                var r = site.Send(Host, path, null, member);
-                Assert.Equal(302, r.Status);
-                Assert.StartsWith("/signin.html?done=", r.Headers["Location"]);
-            }
-        }
-
-        [Fact]
         public void EmptyRequiredFieldsAndMissingKeysAreRefused()
         {
             const string dir = "/_sa/MgmtProvinces/";

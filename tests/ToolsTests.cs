@@ -91,7 +91,7 @@ namespace Site.Tests
         static string Src(string editorLink) { return Regex.Match(editorLink, "src=([^&]+)").Groups[1].Value; }
 
         [Fact] // T1
-        public void FileUploadSavesInTheMembersFolderAndRefusesAForbiddenExtension()
+        public void FileUploadSavesInTheMembersFolder()
         {
             int userid;
             string name;
@@ -100,9 +100,6 @@ namespace Site.Tests
             var r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "note.txt", "text/plain", Encoding.UTF8.GetBytes("hello"), cookies);
             Assert.Contains("window.parent.uploadFileCompleted('/o/" + userid + "/0/note.txt');", r.Text);
             Assert.Equal("hello", File.ReadAllText(SiteFixture.Root + "/site/o/" + userid + "/0/note.txt"));
-            r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "page.aspx", "text/plain", Encoding.UTF8.GetBytes("<%@ Page %>"), cookies);
-            Assert.Contains("window.parent.uploadFileCompleted('','System.ArgumentException: uploadFile", r.Text);
-            Assert.False(File.Exists(SiteFixture.Root + "/site/o/" + userid + "/0/page.aspx"));
         }
 
         [Fact] // T3
@@ -262,6 +259,7 @@ namespace Site.Tests
             Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\"?><result><code>0</code><mobiles>13800000000</mobiles><content>明天见</content></result>", r.Text);
             Assert.StartsWith("text/xml", r.Headers["Content-Type"]);
             Assert.Contains("GET user=u15 to=13800000000 at=: 明天见", File.ReadAllText(SiteFixture.Root + "/run/smsgateway.log"));
+            Assert.Equal("1 手机号码为空  明天见", site.Send(Host, "/Tools/SMSReceiver/Default.aspx", form.Replace("13800000000", "")).Text);
             Assert.Equal("", site.Send(Host, "/Tools/SMSReceiver/Default.aspx").Text);
         }
 

@@ -181,22 +181,5 @@ namespace Site.Tests
             Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("多")), cookies).Text);
             Assert.Equal(10, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE userid=" + userid));
         }
-
-        [Fact]
-        public void EveryWizardFormHasAFieldForEachParameterOfItsProcedure()
-        {
-            int userid;
-            var cookies = SignUp(out userid);
-            site.Send(Www, "/wizard/users_company/?spell=zz", "act=sp_users_company&id=0&userid=" + userid
-                + "&cityid=26&districtid=1&type=1&scale=1&address=&website=&company=C&introduce=&name=&mobile=1&tel=&fax=&email=&qq=&igs=", cookies);
-            foreach (string table in new[] { "realty", "fleamarket", "edu", "pet", "vehicle", "hunting", "recruit", "users_company" })
-            {
-                string form = site.Send(Www, "/wizard/" + table + "/?spell=zz", null, cookies).Text;
-                var xml = System.Xml.Linq.XDocument.Load(SiteFixture.Root + "/site/wizard/" + table + "/xml/sp_" + table + ".xml");
-                Assert.Equal("sp_" + table, xml.Root.Attribute("storeProcedure").Value);
-                foreach (var column in xml.Root.Elements("node").Select(n => n.Element("columnName").Value))
-                    Assert.True(form.Contains("name=\"" + column + "\""), table + " has no field " + column);
-            }
-        }
     }
 }

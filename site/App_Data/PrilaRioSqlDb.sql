@@ -91,7 +91,7 @@ CREATE TABLE [Trans] (
 -- 会员
 -- ============================================================
 
--- 会员：MgmtUsers 分页读 userid..realtycount（按字段名）；update.aspx 显示 SELECT * 除最后一列外的所有列
+-- 会员：MgmtUsers 分页读 userid..realtycount（按字段名）；update.aspx 显示 SELECT * 的各列
 -- password = SHA1 大写十六进制（FormsAuthentication.HashPasswordForStoringInConfigFile(pwd,"SHA1")）
 -- original = 注册时 Utility.ReverseString(pwd)
 -- locked 按 (bool) 读取；signupdate/signincount/points 由 sp_SignUp 的 INSERT 省略
@@ -1024,7 +1024,7 @@ BEGIN
     SET @identity = SCOPE_IDENTITY();
 END;
 -- ============================================================
--- 分类信息列表页（Realty.Default 及其子类，issue 7：L1-L10）
+-- 分类信息列表页（Realty.Default 及其子类）
 -- ============================================================
 
 -- 文章、整合信息列表（aid > 16，GetPaging："userid,trans,bid,id,title,agent,price,pubdate"，trans 按 (byte) 读取，
@@ -1067,7 +1067,7 @@ BEGIN
     END;
 END;
 
--- 收藏（L7）：列表页传 userid, cityid, id, tit, url；engine 传 userid, aid, bid, cid, id, tit, url（id 恒为 0）
+-- 收藏：列表页传 userid, cityid, id, tit, url；engine 传 userid, aid, bid, cid, id, tit, url（id 恒为 0）
 -- 该会员已收藏同一网址时 @identity = 0，否则为新收藏的编号
 CREATE PROCEDURE [sp_User_Favorite]
     @userid int,
@@ -1325,7 +1325,7 @@ BEGIN
     SET @identity = @id;
 END;
 -- ============================================================
--- 后台引擎（Module/Backroom/engine.cs，issue 9：E1-E10）
+-- 后台引擎（Module/Backroom/engine.cs）
 -- ============================================================
 
 -- 求职者应聘公司职位（engine act=users_company_interviewee）：记录一行，返回新编号
@@ -1940,7 +1940,7 @@ BEGIN
 END;
 
 -- ============================================================
--- 会员中心（/_su/，NorlaVia._SU.*，issue 11：U1-U5）
+-- 会员中心（/_su/，NorlaVia._SU.*）
 -- sp_UpdatePassword：原密码对时改为新密码，@rowcount = 改动的行数（0 = 原密码不对）
 -- sp_UpdateUserInfo（参数见 /_su/Users/xml/sp_UpdateUserInfo.xml）：@rowcount < 1 为失败
 -- ============================================================

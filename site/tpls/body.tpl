@@ -1,5 +1,5 @@
 <div id="body">
-<h2>[@CityName]分类信息</h2>
+<h2>(@)分类信息</h2>
 <div class="block" id="realty">[@Realty]</div>
 <div class="block" id="fleamarket">[@FleaMarket]</div>
 <div class="block" id="edu">[@Edu]</div>

@@ -2,7 +2,7 @@
 // /Tools/SMSReceiver/Default.aspx posts (or, when called by GET, gets) username, password, mobiles, content,
 // targetdate, xmlmode to the URL its caller gives in posturl; point posturl at this program.
 // It sends nothing: it writes each message to its log and answers "0" (sent) with the mobiles and content,
-// as XML when xmlmode is not empty.
+// or refuses a message with no mobiles ("1") or no content ("2"); as XML when xmlmode is not empty.
 // Usage: SMSGateway <port>
 using System.Net;
 using System.Security;
@@ -25,9 +25,11 @@ while (true)
     var f = HttpUtility.ParseQueryString(data, Encoding.UTF8);
     Console.WriteLine(DateTime.Now + " " + context.Request.HttpMethod + " user=" + f["username"] + " to=" + f["mobiles"]
         + " at=" + f["targetdate"] + ": " + f["content"]);
+    string code = string.IsNullOrWhiteSpace(f["mobiles"]) ? "1" : string.IsNullOrWhiteSpace(f["content"]) ? "2" : "0";
+    string message = code == "1" ? "手机号码为空" : code == "2" ? "短信内容为空" : "发送成功";
     string body = string.IsNullOrEmpty(f["xmlmode"])
-        ? "0 发送成功 " + f["mobiles"] + " " + f["content"]
-        : "<?xml version=\"1.0\" encoding=\"utf-8\"?><result><code>0</code><mobiles>" + SecurityElement.Escape(f["mobiles"])
+        ? code + " " + message + " " + f["mobiles"] + " " + f["content"]
+        : "<?xml version=\"1.0\" encoding=\"utf-8\"?><result><code>" + code + "</code><mobiles>" + SecurityElement.Escape(f["mobiles"])
             + "</mobiles><content>" + SecurityElement.Escape(f["content"]) + "</content></result>";
     byte[] bytes = Encoding.UTF8.GetBytes(body);
     context.Response.ContentType = "text/plain; charset=utf-8";

@@ -247,7 +247,7 @@ class Engine
 
     #region statements
     static readonly HashSet<string> StatementStart = new(StringComparer.OrdinalIgnoreCase)
-        { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "EXEC", "EXECUTE", "RETURN", "BEGIN", "PRINT", "CREATE", "DROP", "ALTER", "TRUNCATE", "COMMIT", "ROLLBACK" };
+        { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "EXEC", "EXECUTE", "RETURN", "BEGIN", "CREATE" };
 
     static bool IsWord(List<Tok> t, int i, string w) => i < t.Count && t[i].Kind == K.Word && t[i].Up == w;
 
@@ -272,8 +272,6 @@ class Engine
                 else if (u == "VALUES") values = true;
                 else if (u == "SELECT")
                 {
-                    string prev = t[j - 1].Up;
-                    if (prev == "UNION" || prev == "ALL" || prev == "EXCEPT" || prev == "INTERSECT") continue;
                     if (first == "INSERT" && !values) continue;
                     return j;
                 }
@@ -307,7 +305,6 @@ class Engine
         switch (u)
         {
             case "BEGIN":
-                if (IsWord(t, i + 1, "TRAN") || IsWord(t, i + 1, "TRANSACTION")) { i += 2; return; }
                 i++;
                 while (true)
                 {
@@ -316,9 +313,6 @@ class Engine
                     Statement(t, ref i, vars, sink);
                 }
                 i++;
-                return;
-            case "COMMIT": case "ROLLBACK":
-                i++; if (IsWord(t, i, "TRAN") || IsWord(t, i, "TRANSACTION")) i++;
                 return;
             case "IF":
                 {
@@ -373,8 +367,6 @@ class Engine
                     i++;
                     return;
                 }
-            case "PRINT":
-                i = ExpressionEnd(t, i + 1); return;
             case "RETURN":
                 {
                     i++;
@@ -385,24 +377,8 @@ class Engine
                 }
             case "EXEC": case "EXECUTE":
                 Exec(t, ref i, vars, sink); return;
-            case "CREATE": case "ALTER":
+            case "CREATE":
                 Create(t, ref i); return;
-            case "DROP":
-                if (IsWord(t, i + 1, "PROC") || IsWord(t, i + 1, "PROCEDURE"))
-                {
-                    int e = StatementEnd(t, i);
-                    string name = t[e - 1].Text;
-                    procs.Remove(name);
-                    Sql("DELETE FROM __procedures WHERE name=@n", ("@n", name));
-                    i = e; return;
-                }
-                break;
-            case "TRUNCATE":
-                {
-                    int e = StatementEnd(t, i);
-                    Sql("DELETE FROM [" + t[e - 1].Text + "]");
-                    i = e; return;
-                }
         }
         int end = StatementEnd(t, i);
         Plain(t.GetRange(i, end - i), vars, sink);
@@ -415,7 +391,7 @@ class Engine
         while (i < t.Count && t[i].Kind == K.Semi) i++;
         if (i >= t.Count) return;
         string u = t[i].Up;
-        if (u == "BEGIN" && !(IsWord(t, i + 1, "TRAN") || IsWord(t, i + 1, "TRANSACTION")))
+        if (u == "BEGIN")
         {
             int depth = 0, cases = 0;
             for (; i < t.Count; i++)
@@ -435,7 +411,7 @@ class Engine
             if (IsWord(t, i, "ELSE")) { i++; Skip(t, ref i); }
             return;
         }
-        if (u == "DECLARE" || u == "SET" || u == "RETURN" || u == "PRINT")
+        if (u == "DECLARE" || u == "SET" || u == "RETURN")
         {
             i++;
             if (u == "SET" && i < t.Count && t[i].Kind != K.Var)
@@ -707,12 +683,9 @@ class Engine
                         if (u == "DBO" && i + 1 < t.Count && t[i + 1].Kind == K.Dot) { i++; continue; }
                         if (call && u == "GETDATE") { text = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')"; i += 2; }
                         else if (call && u == "SCOPE_IDENTITY") { text = "last_insert_rowid()"; i += 2; }
-                        else if (call && u == "NEWID") { text = "lower(hex(randomblob(16)))"; i += 2; }
                         else if (call && u == "ISNULL") text = "IFNULL";
                         else if (call && u == "LEN") text = "LENGTH";
                         else if (call && u == "DATEDIFF") { text = k.Text; t[i + 2] = new Tok { Kind = K.Str, Text = t[i + 2].Text }; }
-                        else if (call && u == "RAND") text = "(abs(random())/9223372036854775807.0)";
-                        else if (u == "WITH" && i + 2 < t.Count && t[i + 1].Kind == K.LParen && t[i + 2].Up == "NOLOCK") { i += 3; continue; }
                         else if (i + 2 < t.Count && t[i + 1].Kind == K.Dot && t[i + 2].Kind == K.Dot) { i += 2; continue; }   // database..object
                         else if (u == "SYSOBJECTS")   // the catalogue's tables (U) and views (V)
                             text = " (SELECT name, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS xtype FROM sqlite_master"
@@ -720,7 +693,6 @@ class Engine
                         else if (call && u == "FN_LISTEXTENDEDPROPERTY")   // no extended properties (MS_Description) are kept
                         { text = "(SELECT NULL AS objtype, NULL AS objname, NULL AS name, NULL AS value WHERE 0)"; i = Close(t, i + 1); }
                         else text = k.Text;
-                        if (u == "RAND" && call) i += 2;
                         break;
                     }
                 case K.Op when k.Text == ":" && i + 1 < t.Count && t[i + 1].Text == ":": i++; continue;   // ::fn_...
@@ -743,7 +715,7 @@ class Engine
         return t.Count - 1;
     }
 
-    /// <summary>Where the SELECT at i ends: its closing parenthesis, a UNION, ';' or the end.</summary>
+    /// <summary>Where the SELECT at i ends: its closing parenthesis, ';' or the end.</summary>
     static int ScopeEnd(List<Tok> t, int i)
     {
         int d = 0;
@@ -751,7 +723,7 @@ class Engine
         {
             if (t[j].Kind == K.LParen) d++;
             else if (t[j].Kind == K.RParen) { if (d == 0) return j; d--; }
-            else if (d == 0 && (t[j].Kind == K.Semi || t[j].Up == "UNION")) return j;
+            else if (d == 0 && t[j].Kind == K.Semi) return j;
         }
         return t.Count;
     }

@@ -1,6 +1,6 @@
 // 替身 (stand-in) for SQL Server, part 1: the TDS 7.4 protocol, as much of it as Mono's System.Data.SqlClient
 // speaks: PRELOGIN (no encryption), LOGIN7, SQL batches, RPC calls (by name, and sp_executesql by id 10),
-// transaction-manager requests and attention. Replies carry COLMETADATA/ROW, DONE*, RETURNSTATUS,
+// and attention. Replies carry COLMETADATA/ROW, DONE*, RETURNSTATUS,
 // RETURNVALUE and ERROR tokens. The T-SQL itself runs in TSql.cs.
 using System.Net.Sockets;
 using System.Text;
@@ -54,7 +54,6 @@ class TdsConnection : IResultSink
                 case 0x10: Login(); break;
                 case 0x01: Batch(data); break;
                 case 0x03: Rpc(data); break;
-                case 0x0E: Transaction(data); break;
                 case 0x06: DoneToken(0xFD, 0x20, 0, null); break;
                 default: DoneToken(0xFD, 0, 0, null); break;
             }
@@ -182,21 +181,6 @@ class TdsConnection : IResultSink
             Error(e.Message, e.Number);
             DoneToken(0xFD, 0x02, 0, null);
         }
-    }
-
-    void Transaction(byte[] data)
-    {
-        int off = SkipAllHeaders(data);
-        int req = BitConverter.ToUInt16(data, off);
-        if (req == 5)   // begin: new descriptor
-        {
-            U8(0xE3); U16(1 + 1 + 8 + 1); U8(8); U8(8); U64(1); U8(0);
-        }
-        else if (req == 7 || req == 8)   // commit / rollback
-        {
-            U8(0xE3); U16(1 + 1 + 1 + 8); U8(req == 7 ? 9 : 10); U8(0); U8(8); U64(1);
-        }
-        DoneToken(0xFD, 0, 0, null);
     }
 
     void Rpc(byte[] data)

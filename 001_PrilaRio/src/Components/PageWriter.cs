@@ -44,7 +44,7 @@ namespace PrilaRio.Components
             string getServices = xml_rows[10][1].ToString();
             string signInBar = xml_rows[6][1].ToString();
             string head = WebUti.FileUtil.ReadFileToEnd("/tpls/head.tpl");
-            head = head.Replace("[@PageTitle]", pageTitle.Replace("@", "(@)")).Replace("[@Domain]", "." + _host);
+            head = head.Replace("[@PageTitle]", pageTitle.Replace("@", "(@)"));
             head = head.Replace("[@Keywords]", keywords);
             head = head.Replace("[@Description]", description);
             head = head.Replace("[@HeadScript]", headScript);
@@ -98,7 +98,7 @@ namespace PrilaRio.Components
             string hunting = GetIndex(tbs[7].Rows, 2, 2, cityname + "人才求职");
             pageData = pageData.Replace("[@Hunting]", hunting);
 
-            pageData = pageData.Replace("(@)", cityname).Replace("[@CityName]", cityname).Replace("[@Spell]", spell).Replace("[@CityID]", cityid.ToString());
+            pageData = pageData.Replace("(@)", cityname).Replace("[@Spell]", spell).Replace("[@CityID]", cityid.ToString());
             pageData = pageData.Replace("[@SiteName]", cityname + siteName);
 
             string savepath = "/cities/" + spell;

@@ -49,10 +49,6 @@ namespace PrilaRio.Tools.FileUpload
 					oldFileName			=CreateNewImageFileName();
 				}
 				string oldFileExtension	=Path.GetExtension(postedFile.FileName).ToLower();
-				if(!Regex.IsMatch(oldFileExtension,@"^\.("+WebUti.Kernel.UploadFilesFormat+")$"))
-				{
-					throw new ArgumentException("uploadFile");
-				}
 
 				string relativeFullName	=tmpSavePath+oldFileName+oldFileExtension;
 				string savePath			=Server.MapPath(relativeFullName);

@@ -56,8 +56,9 @@ fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 \
 echo $! > "$RUN/fastcgi.pid"
 wait_port 9000 fastcgi || exit 1
 
-# nginx on 127.0.0.1:8080
-nginx -p "$ROOT/" -c "$ROOT/conf/nginx.conf" -e "$RUN/nginx-error.log" -g "daemon off;" \
+# nginx on 127.0.0.1:8080 and :80 (the code's absolute links have no port); its workers run as the user who starts
+# the site, so they can read what the site writes (Mono writes some files mode 0600)
+nginx -p "$ROOT/" -c "$ROOT/conf/nginx.conf" -e "$RUN/nginx-error.log" -g "daemon off; user $(id -un) $(id -gn);" \
     > "$RUN/nginx.log" 2>&1 &
 echo $! > "$RUN/nginx.pid"
 wait_port 8080 nginx || exit 1

@@ -75,8 +75,10 @@ namespace ServerExplorer
 				if(o.IsPermissions(i)) m_CanUpload=true;
 			}
 
-			// 目录限于根目录之内
+			// 根目录限于网站之内 (同 IIS 的 MapPath)，目录限于根目录之内
 			m_Root			=("/"+(m_RootDir??"").Trim('/')+"/").Replace("//","/");
+			string webPath	=Path.GetFullPath(m_Server.MapPath("/")).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
+			if(!(Path.GetFullPath(m_Server.MapPath(m_Root)).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar).StartsWith(webPath)) m_Root="/";
 			m_Node			=(m_NodeDir??"").Trim('/');
 			m_Folder		=(m_Root+m_Node+"/").Replace("//","/");
 			string rootPath	=Path.GetFullPath(m_Server.MapPath(m_Root)).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;

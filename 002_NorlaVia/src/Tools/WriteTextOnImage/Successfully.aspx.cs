@@ -167,7 +167,7 @@ namespace NorlaVia.Tools.WriteTextOnImage
                 Font font = new Font(fontFamily, fontSize, fontStyle, GraphicsUnit.Pixel);
                 RectangleF drawRect = new RectangleF(x, y, w, h); //画笔刷矩形对象大小要大于画的文字，打印时才不会出现省略号。打印文字方向垂直
                 StringFormat format = new StringFormat();
-                format.FormatFlags = StringFormatFlags.DirectionVertical;  //选择垂直打印文字
+                format.LineAlignment = StringAlignment.Far;  //垂直打印文字：Mono 排不了 DirectionVertical，下面把画布转 90° 横排，文字靠 x 一侧
 
                 //载入原图图片
                 imgPhoto = System.Drawing.Image.FromFile(originalImagePath); //实际图片是上个控件上传处理的原图图片
@@ -180,7 +180,8 @@ namespace NorlaVia.Tools.WriteTextOnImage
                         g.SmoothingMode = SmoothingMode.HighQuality;
                         g.CompositingQuality = CompositingQuality.HighQuality;
                         g.DrawImage(imgPhoto, 0, 0, imgPhoto.Width, imgPhoto.Height);
-                        g.DrawString(text, font, foreColor, drawRect, format); //在原始图片上打印文字
+                        g.TranslateTransform(x, y); g.RotateTransform(90);
+                        g.DrawString(text, font, foreColor, new RectangleF(0, -w, h, w), format); //在原始图片上打印文字
                         b.Save(thumbnailPath, imgPhoto.RawFormat);
                     }
                 }

@@ -144,6 +144,7 @@ namespace Site.Tests
             Directory.CreateDirectory(SiteFixture.Root + "/site/o/t15explorer/pics");
             File.WriteAllBytes(SiteFixture.Root + "/site/o/t15explorer/pics/wide.png", Png(300, 100));
             Assert.Contains("<h3>/o/t15explorer/</h3>", site.Send(Host, "/Tools/ServerExplorer/Default.aspx?rootdir=/o/t15explorer&nodedir=../../App_Data").Text);
+            Assert.Contains("<h3>/</h3>", site.Send(Host, "/Tools/ServerExplorer.aspx?rootdir=/../../").Text);
 
             var request = SiteFixture.NewRequest(Host, "/Tools/ServerExplorer/Default.aspx?rootdir=/o/t15explorer&nodedir=pics");
             request.Headers["X-Requested-With"] = "XMLHttpRequest";
@@ -248,6 +249,28 @@ namespace Site.Tests
                 Assert.True(red > 300, "red pixels: " + red);
                 Color corner = bmp.GetPixel(290, 190);
                 Assert.True(corner.R > 240 && corner.G > 240 && corner.B > 240);
+            }
+        }
+
+        [Fact] // T13: a GIF picked from the gallery (w=0) gets the text drawn vertically from x, y; the GIF written is served
+        public void SuccessfullyDrawsVerticalTextOnAGifFromTheGallery()
+        {
+            using (var gif = new Bitmap(new MemoryStream(Png(100, 200)))) gif.Save(SiteFixture.Root + "/site" + Tool + "ig/t13.gif", ImageFormat.Gif);
+            Assert.Contains("name=\"w\" id=\"w\" value=\"100\"", site.Send(Host, Tool + "designImage.aspx?src=ig/t13.gif&w=0&h=0").Text);
+            string page = site.Send(Host, Tool + "Successfully.aspx", "textBox=" + Uri.EscapeDataString("中文字") + "&fontFamily=WenQuanYi+Zen+Hei"
+                + "&foreColor=%23ff0000&fontSize=40&Bold=&Italic=&Underline=&x=10&y=10&w=100&h=200&src=ig/t13.gif").Text;
+            var r = site.Send(Host, Tool + Regex.Match(page, "src=\"(ig/lanberen-[0-9a-f-]+\\.gif)\"").Groups[1].Value);
+            Assert.Equal(200, r.Status);
+            using (var bmp = new Bitmap(new MemoryStream(r.Bytes)))
+            {
+                int inColumn = 0, beside = 0;
+                for (int x = 0; x < 100; x++)
+                    for (int y = 0; y < 200; y++)
+                    {
+                        Color c = bmp.GetPixel(x, y);
+                        if (c.R > 200 && c.G < 80 && c.B < 80) { if (x < 60 && y < 140) inColumn++; else beside++; }
+                    }
+                Assert.True(inColumn > 300 && beside < 20, "red pixels in the column: " + inColumn + ", beside it: " + beside);
             }
         }
 

@@ -3,7 +3,8 @@
 // interpreted here; each SELECT/INSERT/UPDATE/DELETE is translated (TOP n, N'..', GETDATE(), ISNULL, LEN, DATEDIFF(day,..),
 // SCOPE_IDENTITY(), @@IDENTITY, @@ROWCOUNT, OFFSET..FETCH; IsNumeric and ParseName added as functions) and handed
 // to SQLite with @variables bound.
-// System objects the admin pages query: db..SysObjects (name, xtype), COL_LENGTH(), ::fn_ListExtendedProperty().
+// System objects the admin pages query: db..SysObjects (name, xtype), COL_LENGTH(), ::fn_ListExtendedProperty() (of
+// what the schema's sp_addextendedproperty calls stored).
 // Tables, views and procedures come from CREATE statements (site/App_Data/PrilaRioSqlDb.sql).
 using System.Globalization;
 using System.Text;
@@ -717,8 +718,19 @@ class Engine
                         else if (u == "SYSOBJECTS")   // the catalogue's tables (U) and views (V)
                             text = " (SELECT name, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS xtype FROM sqlite_master"
                                 + " WHERE type IN ('table','view') AND substr(name,1,2)<>'__' AND name NOT LIKE 'sqlite%')";
-                        else if (call && u == "FN_LISTEXTENDEDPROPERTY")   // no extended properties (MS_Description) are kept
-                        { text = "(SELECT NULL AS objtype, NULL AS objname, NULL AS name, NULL AS value WHERE 0)"; i = Close(t, i + 1); }
+                        else if (call && u == "FN_LISTEXTENDEDPROPERTY")   // the properties sp_addextendedproperty kept, matched on the seven arguments
+                        {
+                            int e = Close(t, i + 1), a = i + 2;
+                            var where = new List<string>();
+                            foreach (var c in new[] { "name", "level0type", "level0name", "level1type", "level1name", "level2type", "level2name" })
+                            {
+                                int z = a; while (z < e && t[z].Kind != K.Comma) z++;
+                                where.Add(c + " = " + Translate(t.GetRange(a, z - a), used) + " COLLATE NOCASE");
+                                a = z + 1;
+                            }
+                            text = "(SELECT level2type AS objtype, level2name AS objname, name, value FROM __extendedproperties WHERE " + string.Join(" AND ", where) + ")";
+                            i = e;
+                        }
                         else text = k.Text;
                         if (u == "RAND" && call) i += 2;
                         break;
@@ -978,6 +990,14 @@ class Engine
     public void LoadProcedures()
     {
         Sql("CREATE TABLE IF NOT EXISTS __procedures(name TEXT PRIMARY KEY, body TEXT)");
+        // the system procedure sp_addextendedproperty (MS_Description of a column): kept for ::fn_ListExtendedProperty
+        Sql("CREATE TABLE IF NOT EXISTS __extendedproperties(name, value, level0type, level0name, level1type, level1name, level2type, level2name)");
+        var sp = Lex("CREATE PROCEDURE sp_addextendedproperty @name nvarchar(128), @value nvarchar(4000) = NULL, @level0type varchar(128) = NULL,"
+            + " @level0name nvarchar(128) = NULL, @level1type varchar(128) = NULL, @level1name nvarchar(128) = NULL, @level2type varchar(128) = NULL,"
+            + " @level2name nvarchar(128) = NULL AS INSERT INTO __extendedproperties VALUES (@name, @value, @level0type, @level0name, @level1type,"
+            + " @level1name, @level2type, @level2name)");
+        int at = 0;
+        Create(sp, ref at);
         var bodies = new List<string>();
         using (var cmd = db.CreateCommand())
         {

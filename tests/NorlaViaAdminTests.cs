@@ -135,7 +135,10 @@ namespace Site.Tests
         [Fact] // M33
         public void TheGeneratorWritesTheSaveMapTheWizardReads()
         {
-            Assert.Contains("<option>Realty</option><option>Realty_Images</option>", Get("/_sa/CreateStoreProcedure/Default.aspx"));
+            string form = Get("/_sa/CreateStoreProcedure/Default.aspx");   // the page's own form posts the fields the code reads
+            Assert.Contains("<option>Realty</option><option>Realty_Images</option>", form);
+            foreach (string field in new[] { "select name=\"tableName\"", "name=\"spTargetUrl\"", "name=\"storeProcedureSqlURL\"", "name=\"storeProcedureTxtURL\"", "type=\"submit\"" })
+                Assert.Contains(field, form.Substring(0, form.IndexOf("</form>")));
             object id = Sql("INSERT INTO [Realty] (userid,cityid,districtid,trans,bid,cid,title,agent) VALUES (1,26,0,1,5,0,N'生成器测试',0); SELECT SCOPE_IDENTITY();");
             Restoring(() =>
             {
@@ -152,7 +155,7 @@ namespace Site.Tests
                 Assert.Equal("tinyint 1", nodes["trans"]);
                 Assert.Equal("datetime 8", nodes["pubdate"]);
                 string sql = Read("/wizard/realty/sql/sp_realty.sql");
-                Assert.Contains("@address nvarchar (100), --", sql);
+                Assert.Contains("@address nvarchar (100), --地址", sql);   // the column's MS_Description
                 Assert.Contains("@content ntext , --", sql);   // a text column gets no length of the column before it
                 Assert.Contains("INSERT INTO [realty]", sql);
             }, "/wizard/realty/xml/sp_realty.xml", "/wizard/realty/sql/sp_realty.sql");
@@ -160,10 +163,13 @@ namespace Site.Tests
         }
 
         [Fact] // M34
-        public void TheGeneratorPreviewsAFieldForEachColumnOfATable()
+        public void TheGeneratorPreviewsAFieldForEachColumnOfATableWithItsDescription()
         {
-            string page = Get("/_sa/CreateStoreProcedure/Default.aspx?tableName=Area_City");
-            Assert.Equal(8, System.Text.RegularExpressions.Regex.Matches(page, "<dl><dt>").Count);
+            object id = Sql("INSERT INTO [Realty] (userid,cityid,districtid,trans,bid,cid,title,agent) VALUES (1,26,0,1,5,0,N'预览测试',0); SELECT SCOPE_IDENTITY();");
+            string page = Get("/_sa/CreateStoreProcedure/Default.aspx?tableName=Realty");
+            Sql("DELETE FROM [Realty] WHERE id=" + id);
+            Assert.Equal(23, System.Text.RegularExpressions.Regex.Matches(page, "<dl><dt>").Count);
+            Assert.Contains("<dl><dt>标题：</dt>", page);
         }
 
         [Fact] // M35
@@ -180,7 +186,7 @@ namespace Site.Tests
             string page = Get("/_sa/MgmtLogFiles/Default.aspx?act=logdetails&url=%2fLogFiles%2fW3SVC1/ex110501.log");
             Assert.Contains("<a href=\"http://zz.portal.example/\" target=\"_blank\">http://zz.portal.example/</a>", page);
             Assert.Contains("<a href=\"\" onclick=\"ipv(this);\">123.118.2.3</a>", page);
-            Assert.Contains("<b class=\"404\">404</b> 0 2<br />", page);
+            Assert.Contains("<b class=\"404\">404</b> 0 2\r<br />", page);   // an IIS log ends its lines in CRLF
             Assert.False(File.Exists(Site + "/LogFiles/tmp.log.txt"));
         }
 

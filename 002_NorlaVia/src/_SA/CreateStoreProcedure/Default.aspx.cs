@@ -19,8 +19,6 @@ namespace NorlaVia._SA.CreateStoreProcedure
         protected void Page_Load(object sender, EventArgs e)
         {
             BntSubmit_Click();
-            Response.Write(GetSqlDatabaseTableNmaes());
-            if (!string.IsNullOrEmpty(Request.QueryString["tableName"])) PostFormElements(Request.QueryString["tableName"]);
         }
 
         private void BntSubmit_Click()

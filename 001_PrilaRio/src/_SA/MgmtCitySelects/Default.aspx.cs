@@ -62,6 +62,7 @@ namespace PrilaRio._SA.MgmtCitySelects
 						.Replace("[@CityName]",cityName)
 						.Replace("[@url]","http://"+spell+"."+o.RootDomain);
 
+					FileUtil.CreateDirectory("/cities/"+spell);
 					FileUtil.CreateFile(pageListHeader,"/cities/"+spell+"/index.html",Encoding.Default);
 				}
 

@@ -143,6 +143,10 @@ namespace WebUti {
                 /*  优化版 */
                 if (this.m_CurrentPage == 1) {
                     s = "SELECT TOP " + this.m_PageSize + " " + this.m_Fields + " FROM " + this.m_TbName + WHERE + " ORDER BY " + this.m_Column + this.m_PrimaryKey + " " + (this.m_Ascending ? "" : "DESC") + "";
+                } else if (!string.IsNullOrEmpty(this.m_Column)) {
+                    //按排序字段：跳过前几页的主键，select top 20 * from UserInfo where 条件 and id not in (select top 40 id from UserInfo where 条件 order by 字段,id) order by 字段,id
+                    string order = " ORDER BY " + this.m_Column + this.m_PrimaryKey + " " + (this.m_Ascending ? "" : "DESC");
+                    s = "SELECT TOP " + this.m_PageSize + " " + this.m_Fields + " FROM " + this.m_TbName + frWHERE + " " + this.m_PrimaryKey + " NOT IN (SELECT TOP " + (this.m_PageSize * (this.m_CurrentPage - 1)) + " " + this.m_PrimaryKey + " FROM " + this.m_TbName + WHERE + order + ")" + order;
                 } else {
                     if (this.m_Ascending) {
                         //单条件、升序、select * from UserInfo where (id>(select max(id) from (select top 40 id from UserInfo where 条件  order by id asc)T)) order by id asc  

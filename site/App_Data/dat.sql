@@ -54,8 +54,8 @@ INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (2, 6, '
 INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (2, 7, '城市选择页', '/_sa/MgmtCitySelects/Default.aspx', 8);
 INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (2, 8, '信息分类', '/_sa/MgmtCategories/Categories_A.aspx', 7);
 INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (2, 9, '交易类型', '/_sa/MgmtTrans/Default.aspx', 6);
-INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (3, 10, '文章', '/_sa/MgmtArticle/RootList.aspx', 9);
-INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (3, 11, '生活资讯', '/_sa/MgmtIntegrated/RootList.aspx', 8);
+INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (3, 10, '文章', '/_sa/MgmtArticle/RootList.aspx?aid=17', 9);
+INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (3, 11, '生活资讯', '/_sa/MgmtIntegrated/RootList.aspx?aid=18', 8);
 INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (4, 12, '服务分类', '/_sa/MgmtAccessData/A.aspx', 9);
 INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (4, 13, '合作伙伴', '/_sa/MgmtPartners/default.aspx', 8);
 INSERT INTO [SASubMgmtMenus] ([aid], [bid], [tit], [url], [pri]) VALUES (5, 14, '用户', '/_sa/MgmtUsers/default.aspx', 9);

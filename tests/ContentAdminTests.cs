@@ -229,6 +229,20 @@ namespace Site.Tests
             Assert.Contains("<dt>河南</dt><dd><a href=\"http://zz.portal.example\">郑州</a>", File("/wizard/province.html"));
             Assert.Contains("location='http://kf.portal.example'", site.Send("www.portal.example", "/cities/kf/").Text);
             Assert.Contains("<title>开封分类信息", site.Send("kf.portal.example", "/").Text);
+            // a city added since: its folder under /cities/ is made for its redirect page
+            string spell = Unique("t");
+            object cityid = SiteFixture.Scalar("INSERT INTO [Area_City] (provinceid,cityname,spell,alphabet,pri,state) VALUES (16,N'新城','" + spell + "','T',0,1); SELECT SCOPE_IDENTITY();");
+            try
+            {
+                Assert.Equal("buildStaticCitiesPage", Post("/_sa/MgmtCitySelects/Default.aspx", "act", "buildStaticCitiesPage"));
+                Assert.Contains("location='http://" + spell + ".portal.example'", site.Send("www.portal.example", "/cities/" + spell + "/").Text);
+            }
+            finally
+            {
+                SiteFixture.Scalar("DELETE FROM [Area_City] WHERE cityid=" + cityid);
+                Post("/_sa/MgmtCitySelects/Default.aspx", "act", "buildStaticCitiesPage");   // the tracked city pages as they were
+                if (Directory.Exists(SiteFixture.Root + "/site/cities/" + spell)) Directory.Delete(SiteFixture.Root + "/site/cities/" + spell, true);
+            }
         }
 
         [Fact] // M25, M26, M27, M28
@@ -297,6 +311,18 @@ namespace Site.Tests
             string record = Get("/_sa/MgmtUsers/update.aspx?id=1");
             Assert.Contains("<dt>username：</dt><dd>admin</dd>", record);
             Assert.Contains("<dt>original：</dt>", record);
+        }
+
+        [Fact] // M30
+        public void TheMembersListPageTwoGoesOnInTheOrderOfPageOne()
+        {
+            // eleven members sign in, then admin (userid 1): page 1 (ten, latest sign-in first) ends before the first of them
+            int first = 0, id;
+            string name;
+            for (int i = 0; i < 11; i++) { site.SignUp("pg", out id, out name); if (i == 0) first = id; }
+            site.Send(Host, "/login.aspx", "act=requestsignin&uid=admin&pwd=admin", admin);
+            Assert.Contains("href=\"update.aspx?id=1\">", Get("/_sa/MgmtUsers/default.aspx"));
+            Assert.Contains("href=\"update.aspx?id=" + first + "\">", Get("/_sa/MgmtUsers/default.aspx?pg=2"));
         }
 
         [Fact] // M32 (PrilaRio's page)

@@ -47,10 +47,9 @@ namespace PrilaRio._SA.Mgmt.Menu
 			AjaxSubmitDatClick();
 			ShowMenus();
 		}
-		protected virtual void ShowMenus()//输出管理菜单表格和当前父管理菜单的菜单条
+		protected virtual void ShowMenus()//输出管理菜单表格（菜单条由页面的脚本输出）
 		{
 			ClsBindGrid();
-			ShowMenuStripJavaScriptArrayList(m_ClsId);
 		}
 		protected virtual string GetIdentifier()
 		{

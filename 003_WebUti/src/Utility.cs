@@ -76,7 +76,7 @@ namespace WebUti
             return new string(chars);
         }
         /// <summary>
-        /// 优先级下拉框，改变时以 act=ajaxpost 提交该列的新值
+        /// 优先级下拉框，key 为表名(a/b/c)时改变即以 act=ajaxpost 提交该列的新值
         /// </summary>
         /// <param name="id">记录编号</param>
         /// <param name="pri">当前优先级</param>
@@ -88,7 +88,7 @@ namespace WebUti
             return GetDropDownList(id, pri, key, "pri", texts);
         }
         /// <summary>
-        /// 显示状态下拉框，改变时以 act=ajaxpost 提交该列的新值
+        /// 显示状态下拉框，key 为表名(a/b/c)时改变即以 act=ajaxpost 提交该列的新值
         /// </summary>
         /// <param name="id">记录编号</param>
         /// <param name="state">当前状态</param>
@@ -104,7 +104,8 @@ namespace WebUti
             string identityName = key.Length == 1 ? key + "id" : key;
             string data = "tb=" + tb + "&identityName=" + identityName + "&identityValue=" + id + "&updateColumnName=" + columnName + "&updateColumnValue=";
             StringBuilder sb = new StringBuilder();
-            sb.Append("<select onchange=\"var x=new XMLHttpRequest();x.open('POST','?act=ajaxpost',false);x.setRequestHeader('Content-Type','application/x-www-form-urlencoded');x.send('" + data + "'+this.value);\">");
+            // 只有 Access 表(a/b/c)的页面处理 act=ajaxpost，其他列表的下拉框只显示
+            sb.Append(tb == "" ? "<select>" : "<select onchange=\"var x=new XMLHttpRequest();x.open('POST','?act=ajaxpost',false);x.setRequestHeader('Content-Type','application/x-www-form-urlencoded');x.send('" + data + "'+this.value);\">");
             for (int i = 0; i < texts.Length; i++)
                 sb.Append("<option value=\"" + i + "\"" + (i == value ? " selected" : null) + ">" + texts[i] + "</option>");
             return sb.Append("</select>").ToString();

@@ -47,6 +47,7 @@ CREATE TABLE [Area_District] (
 -- 一级分类（sp_Categories_A 参数序：aid, tit, dir, pri, spell, state）
 -- aid：1 房产 realty，2 招聘/求职 recruit|hunting，3 跳骚市场 fleamarket，4 教育培训 edu，
 --      5 车辆 vehicle，7 宠物 pet，17 文章 article，18-20 整合信息 integrated
+-- spell：文章、整合信息的为后台 RootList「动态」链接的前缀（其后接 &bid=N）
 CREATE TABLE [Categories_A] (
     [aid] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [tit] nvarchar(20) NOT NULL,
@@ -552,10 +553,10 @@ INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES
 INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (4, N'教育培训', 'edu', 17, 'jiaoyu', 1);
 INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (5, N'车辆买卖', 'vehicle', 16, 'cheliang', 1);
 INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (7, N'宠物', 'pet', 15, 'chongwu', 1);
-INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (17, N'文章', 'article', 14, 'wenzhang', 1);
-INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (18, N'生活资讯', 'integrated', 13, 'shenghuo', 1);
-INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (19, N'商家电话', 'integrated', 12, 'dianhua', 1);
-INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (20, N'专题', 'integrated', 11, 'zhuanti', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (17, N'文章', 'article', 14, '/article/a17.htm?', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (18, N'生活资讯', 'integrated', 13, '/integrated/a18.htm?', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (19, N'商家电话', 'integrated', 12, '/integrated/a19.htm?', 1);
+INSERT INTO [Categories_A] ([aid], [tit], [dir], [pri], [spell], [state]) VALUES (20, N'专题', 'integrated', 11, '/integrated/a20.htm?', 1);
 SET IDENTITY_INSERT [Categories_A] OFF;
 
 -- 二级分类（车辆 bid 1 = 汽车；宠物 bid 32-34 为用品类，显示新旧；教育培训按 trans 分家教/培训）

@@ -27,7 +27,6 @@ namespace PrilaRio._SA.MgmtBasicinfo
             {
                 DeleteAllCache();
             }
-            DataListShow();
         }
 
         /// <summary>

@@ -20,7 +20,6 @@ namespace PrilaRio._SA.XmlRotator
         protected void Page_Load(object sender, EventArgs e)
         {
             Xml_Remove();
-            BindGrid1();
         }
 
         protected void Xml_Remove() {

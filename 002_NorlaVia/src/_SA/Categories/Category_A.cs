@@ -13,7 +13,6 @@ namespace NorlaVia._SA.Categories
         {
             if (!Page.IsPostBack)
             {
-                ShowPaging();
             }
         }
 

@@ -9,5 +9,5 @@
 function ms(o){}
 function del(o,n){return confirm('确定删除吗？');}
 function e(n,v){var o=document.getElementsByName(n)[0];if(o)o.value=v;}
-if(/act=update_area_province/.test(location.search))e('provinceid',location.search.match(/provinceid=(\d+)/)[1]);
+<% EditStatus_Load(); %>
 </script>

@@ -11,5 +11,5 @@ function del(o,n){return confirm('确定删除吗？');}
 function submitBoxHandler(){document.getElementById('submitBox').style.display='';}
 function e(n,v){var o=document.getElementsByName(n)[0];if(o)o.value=v;}
 e('provinceid',location.search.match(/provinceid=(\d+)/)[1]);
-if(/act=update_area_city/.test(location.search))e('cityid',location.search.match(/cityid=(\d+)/)[1]);
+<% EditStatus_Load(); %>
 </script>

@@ -10,5 +10,5 @@ function ms(o){}
 function del(o,n){return confirm('确定删除吗？');}
 function submitBoxHandler(){document.getElementById('submitBox').style.display='';}
 function e(n,v){var o=document.getElementsByName(n)[0];if(o)o.value=v;}
-if(/act=update_area_distric/.test(location.search))e('districtid',location.search.match(/districtid=(\d+)/)[1]);
+<% EditStatus_Load(); %>
 </script>

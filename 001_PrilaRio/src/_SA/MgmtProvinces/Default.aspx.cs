@@ -75,7 +75,6 @@ namespace PrilaRio._SA.MgmtProvinces
                 // This is called on a plain request too. It returns at once when the request
                 // carries no form fields.
                 BntSubmit_Click();
-                EditStatus_Load();
                 ShowPaging();
             }
         }

@@ -14,8 +14,8 @@
  OnDeleteCommand="OnDeleteCommand_Event" OnItemCreated="OnItemCreated_Event">
 <Columns>
 <asp:BoundColumn DataField="c" HeaderText="规则" ReadOnly="true" />
-<asp:TemplateColumn HeaderText="d"><ItemTemplate><%# Eval("d") %></ItemTemplate><EditItemTemplate> <asp:TextBox runat="server" Text='<%# Eval("d") %>' /></EditItemTemplate></asp:TemplateColumn>
-<asp:TemplateColumn HeaderText="e"><ItemTemplate><%# Eval("e") %></ItemTemplate><EditItemTemplate> <asp:TextBox runat="server" Text='<%# Eval("e") %>' /></EditItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="d"><ItemTemplate><%# HttpUtility.HtmlEncode(Eval("d")) %></ItemTemplate><EditItemTemplate> <asp:TextBox runat="server" Text='<%# Eval("d") %>' /></EditItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="e"><ItemTemplate><%# HttpUtility.HtmlEncode(Eval("e")) %></ItemTemplate><EditItemTemplate> <asp:TextBox runat="server" Text='<%# Eval("e") %>' /></EditItemTemplate></asp:TemplateColumn>
 <asp:EditCommandColumn EditText="编辑" UpdateText="保存" CancelText="取消" HeaderText="编辑" />
 <asp:ButtonColumn CommandName="Delete" Text="删除" HeaderText="删除" />
 </Columns>

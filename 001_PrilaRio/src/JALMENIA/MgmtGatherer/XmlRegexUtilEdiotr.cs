@@ -96,6 +96,7 @@ namespace PrilaRio.JALMENIA.MgmtGatherer
 			s.AppendLine("</a>");
 			
 			FileUtil.CreateFile(s.ToString(), this.m_RegexXmlPath, Encoding.UTF8);
+			this.m_DataSet = XmlUtil.GetDataSet(this.m_RegexXmlPath);//重新读取，显示保存后的规则
 			
 			this.dataGrid1.EditItemIndex = -1;
 			BindGrid();

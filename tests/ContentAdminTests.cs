@@ -74,7 +74,7 @@ namespace Site.Tests
             Assert.Equal("SUB_UPDATE卍" + bid + "卍子改", Post(page, "act", "SUB_UPDATE", "text", "子改", "clsid", aid, "subid", bid, "link", "/y.aspx", "pri", "2"));
             string list = Get(page + "?aid=" + aid);
             Assert.Contains("<td>" + aid + "</td><td><a href=\"?aid=" + aid + "\"><b>" + name + "改</b></a></td><td>4</td>", list);
-            Assert.Contains("[['/y.aspx','子改'],['" + name + "改']]", list);
+            Assert.Contains("s=[[['/y.aspx','子改'],['" + name + "改']]][0];", list);   // the strip, inside the page's script
             Assert.Contains("'/y.aspx'", File("/_sa/mgmt/js/SA_b.js"));
             Post(page, "act", "SUB_INSERT", "text", "子二", "clsid", aid, "subid", "0", "link", "/z.aspx", "pri", "1");
             Assert.Equal("SUB_DELETE卍" + aid + "卍子改卍" + bid, Post(page, "act", "SUB_DELETE", "text", "子改", "clsid", aid, "subid", bid));
@@ -126,6 +126,9 @@ namespace Site.Tests
             string list = Get(page + "?aid=17");
             int bid = Scalar(list, "dataList.aspx\\?aid=17&bid=(\\d+)\" title=\"" + name);
             Assert.Contains("'" + name + "'", File("/js/categories.js"));
+            Assert.Contains("href=\"/article/a17.htm?&bid=" + bid + "\" target=\"_blank\">动态</a>", list);
+            Assert.Equal(200, site.Send(Host, "/article/a17.htm?&bid=" + bid, null, admin).Status);
+            Assert.DoesNotContain("ajaxpost", list);   // no page of the SQL lists handles it
             Assert.Contains("var act='editstatus',aid=17,bid=" + bid + ",tit='" + name + "',trans=0,pri=3", Get(page + "?act=editstatus&aid=17&bid=" + bid));
             Assert.Contains(name + "改修改成功！", Post(page + "?act=editstatus&aid=17&bid=" + bid, "aid", "17", "tit", name + "改", "pri", "1"));
             Assert.Contains(">" + name + "改(0)</a>", Get(page + "?aid=17"));
@@ -170,7 +173,7 @@ namespace Site.Tests
         public void TheCacheListShowsTheEntriesAndDeletesOne()
         {
             Get("/_sa/MgmtArticle/RootList.aspx?aid=17");
-            Assert.Contains("<td>cfgs</td>", Get("/_sa/MgmtBasicinfo/Default.aspx"));
+            Assert.Matches("<table[^>]*><tr[^>]*><td>缓存名称</td>.*<td>cfgs</td>.*</table>", Get("/_sa/MgmtBasicinfo/Default.aspx"));
             Assert.Contains("缓存 cfgs 已删除。", Get("/_sa/MgmtBasicinfo/Default.aspx?act=delSingleCache&key=cfgs"));
             Assert.DoesNotContain("<td>cfgs</td>", Get("/_sa/MgmtBasicinfo/Default.aspx"));
         }
@@ -242,7 +245,7 @@ namespace Site.Tests
             try {
             string p = Unique("省");
             int pid = Scalar(Post(dir + "Default.aspx", "provinceid", "0", "provincename", p, "alphabet", "S", "pri", "0", "state", "1"), "provinceid=(\\d+)");
-            Assert.Contains("e('provincename','" + p + "');", Get(dir + "Default.aspx?act=update_area_province&provinceid=" + pid));
+            Assert.Contains("if(o)o.value=v;}\ne('provinceid','" + pid + "');e('provincename','" + p + "');", Get(dir + "Default.aspx?act=update_area_province&provinceid=" + pid));
             Assert.Contains("修改" + p + "成功！", Post(dir + "Default.aspx", "provinceid", pid.ToString(), "provincename", p, "alphabet", "SS", "pri", "0", "state", "1"));
             Assert.Contains(p + "</a></td><td>SS</td>", Get(dir + "Default.aspx"));
             Assert.Contains("<d>" + p + "</d>", File("/xml/area.province.xml"));
@@ -305,7 +308,7 @@ namespace Site.Tests
             string path = SiteFixture.Root + "/site/xml/viewerData.xml";
             string before = System.IO.File.ReadAllText(path);
             System.IO.File.WriteAllText(path, before.Replace("</viewer>", "  <item id=\"99\" title=\"测试图片\" src=\"/a.jpg\" smallsrc=\"/b.jpg\" link=\"/c.htm\" />\n</viewer>"));
-            Assert.Contains("<td>测试图片</td>", Get("/_sa/XmlRotator/Default.aspx"));
+            Assert.Matches("<table[^>]*><tr><th>.*<td>测试图片</td>.*</table>", Get("/_sa/XmlRotator/Default.aspx"));
             Assert.Contains("删除成功", Get("/_sa/XmlRotator/Default.aspx?removexml=1&id=99"));
             Assert.DoesNotContain("测试图片", Get("/_sa/XmlRotator/Default.aspx"));
             Assert.Equal(before, System.IO.File.ReadAllText(path));
@@ -319,8 +322,10 @@ namespace Site.Tests
             try
             {
                 string page = "/JALMENIA/MgmtGatherer/XmlRegexUtilEdiotr.aspx?xmlurl=/App_Data/rules-test.xml&title=t&targeturl=u";
-                Assert.Contains("<td>body</td><td>x</td><td>y</td>", Get(page));
-                GridEdit(page, "<td>body</td>", "<p>", "<p>(.*?)</p>");
+                string rows = Get(page);
+                Assert.Contains("<td>body</td><td>x</td><td>y</td>", rows);
+                Assert.Contains("<td>title</td><td>&lt;h1&gt;</td><td>&lt;h1&gt;(.*?)&lt;/h1&gt;</td>", rows);
+                Assert.Contains("<td>body</td><td>&lt;p&gt;</td>", GridEdit(page, "<td>body</td>", "<p>", "<p>(.*?)</p>"));
                 string rules = System.IO.File.ReadAllText(path);
                 Assert.Contains("<c>body</c>\r\n<d><![CDATA[<p>]]></d>\r\n<e><![CDATA[<p>(.*?)</p>]]></e>".Replace("\r\n", Environment.NewLine), rules);
                 Assert.Contains("<e><![CDATA[<h1>(.*?)</h1>]]></e>", rules);

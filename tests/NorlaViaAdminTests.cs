@@ -59,7 +59,9 @@ namespace Site.Tests
                 Assert.Equal("SUB_INSERT卍" + bid + "卍测试项", sub);   // one reply, with the new id
                 Assert.Equal("SUB_UPDATE卍" + bid + "卍测试项二", Post(page, "act=SUB_UPDATE&clsid=" + aid + "&subid=" + bid + "&text=测试项二&link=/test2.aspx"));
                 Assert.Contains("'/test2.aspx'", Read("/_sa/mgmt/js/sa_b.js"));
-                Assert.Contains("测试项二", Get(page + "?aid=" + aid));
+                string list = Get(page + "?aid=" + aid);
+                Assert.Contains("测试项二", list);
+                Assert.Contains("function sub_d(", list);   // the rows' delete call
 
                 Assert.Equal("SUB_DELETE卍" + aid + "卍x卍" + bid, Post(page, "act=SUB_DELETE&clsid=" + aid + "&subid=" + bid + "&text=x&link=x"));
                 Assert.DoesNotContain("/test2.aspx", Read("/App_Data/mgmt/_saSubMgmtMenu.xml") + Read("/_sa/mgmt/js/sa_b.js"));
@@ -94,14 +96,16 @@ namespace Site.Tests
         [Fact] // M22
         public void TopLevelCategoriesAreListedWithTheirSubCategoryCount()
         {
-            Assert.Contains("<td><a href=\"TransList.aspx?aid=1\">房产 (6)</a></td><td>realty</td>", Get("/_sa/Categories/Category_A.aspx"));
+            Assert.Matches("<table[^>]*><tr><th>.*<td><a href=\"TransList.aspx\\?aid=1\">房产 \\(6\\)</a></td><td>realty</td>.*</table>", Get("/_sa/Categories/Category_A.aspx"));
+            Assert.Equal("/_sa/MgmtTrans/Default.aspx?aid=1", new Uri(site.Send(Host, "/_sa/Categories/TransList.aspx?aid=1", null, Admin()).Headers["Location"]).PathAndQuery);
         }
 
         [Fact] // M23
         public void TheSubCategoriesOfOneCategoryAreListed()
         {
             string page = Get("/_sa/Categories/Category_B.aspx?aid=1&trans=0");
-            Assert.Contains("<a href=\"Category_C.aspx?aid=1&bid=5&trans=0\">住宅 (3)</a>", page);
+            Assert.Matches("<table[^>]*><tr><th>.*<a href=\"Category_C.aspx\\?aid=1&bid=5&trans=0\">住宅 \\(3\\)</a>.*</table>", page);
+            Assert.Equal("/_sa/MgmtCategories/Categories_C.aspx?aid=1&bid=5&trans=0", new Uri(site.Send(Host, "/_sa/Categories/Category_C.aspx?aid=1&bid=5&trans=0", null, Admin()).Headers["Location"]).PathAndQuery);
             Assert.DoesNotContain("招聘", page);
         }
 

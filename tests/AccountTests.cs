@@ -106,6 +106,7 @@ namespace Site.Tests
                 int userid = int.Parse(cookies.GetCookies(new Uri("http://" + Host + "/"))["userid"].Value);
                 Assert.True(userid > 1);
                 if (time == 0) first = userid; else Assert.Equal(first, userid);
+                Assert.True(System.IO.Directory.Exists(SiteFixture.Root + "/site/o/" + userid + "/19"));
                 Assert.Contains("欢迎您，QQ用户" + account, SignBar(cookies));
             }
         }

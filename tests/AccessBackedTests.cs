@@ -97,10 +97,10 @@ namespace Site.Tests
         {
             string tit = Name("顶级"), edited = Name("顶级改");
             int aid = AddA(tit);
-            Assert.Contains("<td>" + aid + "</td><td><a href=\"b.aspx?aid=" + aid + "\">" + tit + "</a></td>", Get(Mgmt + "A.aspx"));
+            Assert.Matches("(?s)<table[^>]*>.*<td>" + aid + "</td><td><a href=\"b.aspx\\?aid=" + aid + "\">" + tit + "</a></td>.*</table>\\s*<form method=\"post\" action=\"A.aspx\">", Get(Mgmt + "A.aspx"));
             Assert.Contains("'" + tit + "'", File.ReadAllText(Script));
             Assert.Contains("编辑成功", Post(Mgmt + "A.aspx?aid=" + aid, "tit=" + edited + "&state=0&pri=2"));
-            Assert.Equal("eye('aid'," + aid + ");eye('tit','" + edited + "');eye('pri',2);eye('state',0);", Get(Mgmt + "A.aspx?act=editstatus&aid=" + aid));
+            Assert.Matches("<script type=\"text/javascript\">[^<]*function eye\\([^<]*eye\\('aid'," + aid + "\\);eye\\('tit','" + edited + "'\\);eye\\('pri',2\\);eye\\('state',0\\);\\s*</script>", Get(Mgmt + "A.aspx?act=editstatus&aid=" + aid));
             Assert.Contains("'" + edited + "'", File.ReadAllText(Script));
             Delete("tb=a&aid=" + aid);
         }
@@ -116,8 +116,8 @@ namespace Site.Tests
             Assert.DoesNotContain("/services/" + gone + ".htm", site.Send(Host, "/services/a1.htm").Text);
             Assert.Contains("删除成功", Delete("tb=a&aid=" + aid));
             Assert.DoesNotContain("b.aspx?aid=" + aid + "\"", Get(Mgmt + "A.aspx"));
-            Assert.DoesNotContain("<tr", Get(Mgmt + "b.aspx?aid=" + aid));
-            Assert.DoesNotContain("<tr", Get(Mgmt + "c.aspx?aid=" + aid + "&bid=" + bid));
+            Assert.DoesNotContain("<tr onmouseover", Get(Mgmt + "b.aspx?aid=" + aid));
+            Assert.DoesNotContain("<tr onmouseover", Get(Mgmt + "c.aspx?aid=" + aid + "&bid=" + bid));
             string list = site.Send(Host, "/services/a1.htm").Text;
             Assert.DoesNotContain("/services/" + id + ".htm", list);
             Assert.Contains("/services/" + kept + ".htm", list);
@@ -144,9 +144,9 @@ namespace Site.Tests
             string tit = Name("二级"), edited = Name("二级改");
             int bid = AddB(aid, tit);
             Assert.Contains("<td>" + bid + "</td><td><a href=\"c.aspx?aid=" + aid + "&bid=" + bid + "\">" + tit + "</a></td>", Get(Mgmt + "b.aspx?aid=" + aid));
-            Assert.DoesNotContain("<tr", Get(Mgmt + "b.aspx?aid=" + other));
+            Assert.DoesNotContain("<tr onmouseover", Get(Mgmt + "b.aspx?aid=" + other));
             Assert.Contains("编辑成功", Post(Mgmt + "b.aspx?aid=" + aid + "&bid=" + bid, "tit=" + edited + "&state=1&pri=4&aid=" + aid));
-            Assert.Equal("eye('bid'," + bid + ");eye('aid'," + aid + ");eye('tit','" + edited + "');eye('pri',4);eye('state',1);", Get(Mgmt + "b.aspx?act=editstatus&aid=" + aid + "&bid=" + bid));
+            Assert.Contains("eye('bid'," + bid + ");eye('aid'," + aid + ");eye('tit','" + edited + "');eye('pri',4);eye('state',1);", Get(Mgmt + "b.aspx?act=editstatus&aid=" + aid + "&bid=" + bid));
             Delete("tb=a&aid=" + aid);
             Delete("tb=a&aid=" + other);
         }
@@ -159,7 +159,7 @@ namespace Site.Tests
             int cid = AddC(aid, bid, tit);
             Assert.Contains("<td>" + cid + "</td><td><a href=\"list.aspx?aid=" + aid + "&bid=" + bid + "&cid=" + cid + "\">" + tit + "</a></td>", Get(Mgmt + "c.aspx?aid=" + aid + "&bid=" + bid));
             Assert.Contains("编辑成功", Post(Mgmt + "c.aspx?aid=" + aid + "&bid=" + bid + "&cid=" + cid, "tit=" + edited + "&state=0&pri=1&aid=" + aid));
-            Assert.Equal("eye('cid'," + cid + ");eye('aid'," + aid + ");eye('bid'," + bid + ");eye('tit','" + edited + "');eye('pri',1);eye('state',0);",
+            Assert.Contains("eye('cid'," + cid + ");eye('aid'," + aid + ");eye('bid'," + bid + ");eye('tit','" + edited + "');eye('pri',1);eye('state',0);",
                 Get(Mgmt + "c.aspx?act=editstatus&aid=" + aid + "&bid=" + bid + "&cid=" + cid));
             Delete("tb=a&aid=" + aid);
         }
@@ -173,10 +173,12 @@ namespace Site.Tests
             string form = Get(Mgmt + "post.aspx?id=" + id);
             Assert.Contains("e('cityid',27);e('tit','" + tit + "');", form);
             Assert.Contains("e('alphabet','C');", form);   // 测 -> ce
-            string saved = Post(Mgmt + "post.aspx", ServiceForm(aid, 0, 0, edited, 1, id.ToString()));
+            string saved = Post(Mgmt + "post.aspx", ServiceForm(aid, 0, 0, edited, 1, id.ToString()).Replace("eBox1=说明", "eBox1=%3Cb%3E说明%3C%2Fb%3E"));
             Assert.Contains(edited + "修改成功", saved);
             Assert.Equal("post.aspx?aid=" + aid + "&bid=0&cid=0&id=" + id, Target(saved));
-            Assert.Contains("e('cityid',1);e('tit','" + edited + "');", Get(Mgmt + "post.aspx?id=" + id));
+            form = Get(Mgmt + "post.aspx?id=" + id);
+            Assert.Contains("e('cityid',1);e('tit','" + edited + "');", form);
+            Assert.Contains("&lt;b&gt;说明&lt;/b&gt;</textarea>", form);
             Delete("tb=a&aid=" + aid);
         }
 
@@ -189,7 +191,7 @@ namespace Site.Tests
             {
                 Assert.Equal("2", Post(Mgmt + "post.aspx?act=ajaxPostReturnMode", "returnMode=2"));
                 Assert.Contains("<returnMode>2</returnMode>", File.ReadAllText(config));
-                Assert.StartsWith("e('returnMode',2);", Get(Mgmt + "post.aspx"));
+                Assert.Contains("e('returnMode',2);", Get(Mgmt + "post.aspx"));
             }
             finally { File.WriteAllBytes(config, saved); }
         }

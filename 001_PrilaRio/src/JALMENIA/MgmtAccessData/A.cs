@@ -21,7 +21,6 @@ namespace PrilaRio._SA.MgmtAccessData
 		}
 		
 		internal override void Startup() {
-			UpdateShow(); PagingShow();
 		}
 		
 		internal override void Initialize() {

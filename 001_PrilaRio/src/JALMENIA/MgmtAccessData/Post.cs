@@ -20,10 +20,6 @@ namespace PrilaRio._SA.MgmtAccessData
 			base.Page_Load(sender, e);
 		}
 		
-		internal override void Startup() {
-			XmlConfig_Load(); Fields_Load(true);
-		}
-		
 		protected void XmlConfig_Load() {
             DataRowCollection rowCollection = XmlUtil.GetDataSet(Server.MapPath("config.xml")).Tables[0].Rows;
             Response.Write(string.Concat("e('returnMode',", rowCollection[0][1], ");"));

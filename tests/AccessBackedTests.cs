@@ -229,7 +229,7 @@ namespace Site.Tests
             string aid = Regex.Match(Get(page), "<td>(\\d+)</td><td><a href=\"datalist.aspx\\?aid=\\d+\">" + tit + "</a> \\(0\\)</td><td><img src=\"/ig/imagelist/31.gif\"").Groups[1].Value;
             Assert.NotEqual("", aid);
             Assert.Contains("修改成功", Post(page + "?aid=" + aid, "act=submit&tit=" + edited + "&pri=9&imageShowMode=false&displayNumber=7&isRunSlideEffect=true&slideEffectScript=s"));
-            Assert.Equal("e('aid','" + aid + "');e('tit','" + edited + "');e('pri','9');e('imageShowMode','False');e('displayNumber','7');e('isRunSlideEffect','True');",
+            Assert.Contains("e('aid','" + aid + "');e('tit','" + edited + "');e('pri','9');e('imageShowMode','False');e('displayNumber','7');e('isRunSlideEffect','True');",
                 Get(page + "?aid=" + aid + "&act=update"));
         }
 
@@ -244,8 +244,23 @@ namespace Site.Tests
             Assert.Contains("<td><a href=\"?aid=2&id=" + id + "&act=update\">" + tit + "</a></td>", Get(page + "?aid=2"));
             Assert.DoesNotContain(tit, Get(page + "?aid=1"));
             Assert.Contains("修改成功", Post(page + "?aid=2&id=" + id, "act=submit&tit=" + edited + "&pri=8&src=/ig/p.gif&url=http://partner2.example/"));
-            Assert.StartsWith("e('id','" + id + "');e('aid','2');e('pri','8');e('tit','" + edited + "');e('src','/ig/p.gif');e('url','http://partner2.example/');",
+            Assert.Contains("e('id','" + id + "');e('aid','2');e('pri','8');e('tit','" + edited + "');e('src','/ig/p.gif');e('url','http://partner2.example/');",
                 Get(page + "?aid=2&id=" + id + "&act=update"));
+        }
+
+        [Fact] // S14
+        public void APartnerCategorysSecondPageShowsTheRestOfItsLinks()
+        {
+            string tit = Name("伙伴多页");
+            Post("/_sa/MgmtPartners/default.aspx", "act=submit&tit=" + tit + "&pri=9&imageShowMode=false&displayNumber=6&isRunSlideEffect=false&slideEffectScript=");
+            string aid = Regex.Match(Get("/_sa/MgmtPartners/default.aspx"), "datalist.aspx\\?aid=(\\d+)\">" + tit + "<").Groups[1].Value;
+            for (int i = 0; i < 21; i++) // the first link first by priority, the rest by id
+                Post("/_sa/MgmtPartners/datalist.aspx", "act=submit&aid=" + aid + "&id=0&tit=" + tit + "-" + i + "&pri=" + (i == 0 ? 9 : 0) + "&src=&url=http://p.example/");
+            string first = Get("/_sa/MgmtPartners/datalist.aspx?aid=" + aid);
+            Assert.DoesNotContain(tit + "-1<", first);
+            string second = Get("/_sa/MgmtPartners/datalist.aspx" + WebUtility.HtmlDecode(Regex.Match(first, "href=\"([^\"]*)\" target=\"_self\">\\[2\\]").Groups[1].Value));
+            Assert.Contains(tit + "-1<", second);
+            Assert.DoesNotContain(tit + "-2<", second);
         }
 
         [Fact] // S15

@@ -283,7 +283,13 @@ namespace WebUti
                 }
                 else
                 {
-                    if (m_Ascending)
+                    if (!string.IsNullOrEmpty(m_Column))
+                    {
+                        // 按 Column 排序时主键的大小不随次序：取同一次序下前几页以外的记录
+                        string order = " ORDER BY " + m_Column + m_PrimaryKey + (m_Ascending ? " ASC" : " DESC");
+                        sql = "SELECT TOP " + m_PageSize + " " + m_Fields + " FROM " + m_TbName + prewhere + " " + m_PrimaryKey + " NOT IN (SELECT TOP " + (m_PageSize * (m_CurrentPage - 1)) + " " + m_PrimaryKey + " FROM " + m_TbName + whereTotal + order + ")" + order;
+                    }
+                    else if (m_Ascending)
                     {
                         sql = "SELECT TOP " + m_PageSize + " " + m_Fields + " FROM " + m_TbName + prewhere + " " + m_PrimaryKey + ">(select max(" + m_PrimaryKey + ") from (SELECT TOP " + (m_PageSize * (m_CurrentPage - 1)) + " " + m_PrimaryKey + " FROM " + m_TbName + whereTotal + " ORDER BY " + m_Column + m_PrimaryKey + " ASC) t ) ORDER BY " + m_Column + m_PrimaryKey + " ASC";
                     }

@@ -70,7 +70,7 @@ namespace NorlaVia._SA.MgmtPartners
 
                     Response.Write("<tr style=\"text-align:center;background:#799AE1;color:white;\">");                        
                     Response.Write("<td colspan=\"6\">");
-                    myPaging.ShowPagingBar(null);
+                    myPaging.ShowPagingBar("?aid=" + AId);
                     Response.Write("共[" + myPaging.RecordCount + "]条，合计[" + myPaging.PageCount + "]页，每页显示[" + myPaging.PageSize + "]条，当前第[" + myPaging.CurrentPage + "]页");
                     Response.Write("</td>");
                     Response.Write("</tr>");

@@ -20,7 +20,6 @@ namespace NorlaVia._SA.MgmtPartners
             this.AId = Utility.GetInt32("aid");
             this.Action = Request["act"];
             base.Page_Load(sender, e);
-            BindGrid(); ShowUpdateData();
         }
 
         protected internal override void Initialize()

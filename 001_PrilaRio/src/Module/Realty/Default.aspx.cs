@@ -402,6 +402,7 @@ namespace PrilaRio.Module.Realty
                                   "</a> <span class=\"f12 foreGray\">(" + ParseTransTitle(trans) + ")</span></dt>" +
                                   "<dd class=\"agent\">" + ((agent == "0") ? "个人" : "商家") + "</dd>" +
                                   "<dd class=\"pub\">" + formatDate + "</dd>" +
+                                  "<dd class=\"fav\"><a href=\"javascript:;\" onclick=\"" + caller + "\">收藏</a></dd>" +
                                   "</dl>";
                   }//End For
                   var linkText = String.Join("", data);
@@ -1111,7 +1112,7 @@ namespace PrilaRio.Module.Realty
                                     //添加类别<&'"toprank无效
                                     Keywords += "," + title;
                                     Description += "、" + title;
-                                    m_QueryWhere += " AND " + GetPriceQuery(m_Price_ColumnName, arrayLevel);
+                                    m_QueryWhere += " AND (" + GetPriceQuery(m_Price_ColumnName, arrayLevel) + ")";
                                     title = "<b>" + title + "</b>";
                               }
                               result = rawUrl1;

@@ -9,6 +9,8 @@ namespace PrilaRio.Module.Article
 		protected override void Reinitialize()
 		{
 			AId = 17;
+			// 文章地址不带 a17（PageWriter.GetRewriteUrl），而查询栏的链接按 a\d+ 拼接：补上
+			RawUrl = System.Text.RegularExpressions.Regex.Replace(RawUrl, @"^/article/(?=[b-g]\d)", "/article/a17");
 		}
 	}
 }

@@ -10,5 +10,13 @@ namespace PrilaRio.Module.Integrated
 		{
 			AId = WebUti.Utility.GetInt32("a");
 		}
+
+		/// <summary>只列出地址中 aid 的信息</summary>
+		protected override string SetMiddleToolBar()
+		{
+			string bar = base.SetMiddleToolBar();
+			QueryWhere += " AND (aid=" + AId + ")";
+			return bar;
+		}
 	}
 }

@@ -35,8 +35,8 @@ namespace Site.Tests
             sql.Append("INSERT INTO [FleaMarket] ([userid],[cityid],[districtid],[trans],[bid],[cid],[title],[price],[agent],[newold],[pubdate]) VALUES (7001,26,1,1,16,21,N'列跳甲 手机','900',0,9,'2024-05-01 10:00:00'),(7001,26,1,2,17,23,N'列跳乙 求购笔记本','',0,0,'2024-05-02 10:00:00');");
             sql.Append("INSERT INTO [Edu] ([userid],[cityid],[districtid],[trans],[bid],[cid],[title],[price],[agent],[pubdate]) VALUES (7001,26,1,1,21,25,N'列教甲 小学数学','50',0,'2024-05-01 10:00:00'),(7001,26,1,2,24,27,N'列教乙 英语培训','3000',1,'2024-05-02 10:00:00');");
             sql.Append("INSERT INTO [Recruit] ([userid],[cityid],[districtid],[bid],[cid],[title],[salary],[workyears],[degree],[pubdate]) VALUES (7001,26,1,11,10,N'列招甲 软件工程师',5,3,2,'2024-05-01 10:00:00'),(7001,26,2,13,15,N'列招乙 服务员',2,0,1,'2024-05-02 10:00:00');");
-            sql.Append("INSERT INTO [Users_Company] ([userid],[cityid],[districtid],[company]) VALUES (7001,26,1,N'L7测试公司');");
-            sql.Append("INSERT INTO [Hunting] ([userid],[cityid],[districtid],[bid],[cid],[title],[sex],[age],[degree],[workyears],[salary],[pubdate]) VALUES (7002,26,1,11,10,N'列求甲 软件开发',N'男',25,3,2,5,'2024-05-01 10:00:00'),(7003,26,2,13,16,N'列求乙 厨师',N'女',30,1,5,3,'2024-05-02 10:00:00');");
+            sql.Append("INSERT INTO [Users_Company] ([id],[userid],[cityid],[districtid],[company]) VALUES (7001,7001,26,1,N'L7测试公司');");
+            sql.Append("INSERT INTO [Hunting] ([id],[userid],[cityid],[districtid],[bid],[cid],[title],[sex],[age],[degree],[workyears],[salary],[pubdate]) VALUES (7002,7002,26,1,11,10,N'列求甲 软件开发',N'男',25,3,2,5,'2024-05-01 10:00:00'),(7003,7003,26,2,13,16,N'列求乙 厨师',N'女',30,1,5,3,'2024-05-02 10:00:00');");
             sql.Append("INSERT INTO [Article] ([userid],[cityid],[aid],[bid],[cid],[tit],[pri],[pubdate],[fontBold]) VALUES (7001,26,17,35,0,N'列文甲 本地新闻',0,'2024-05-01 10:00:00',0),(7001,26,17,36,0,N'列文乙 生活常识',0,'2024-05-02 10:00:00',0);");
             sql.Append("INSERT INTO [Integrated] ([userid],[cityid],[aid],[bid],[cid],[tit],[pri],[pubdate],[fontBold]) VALUES (7001,26,18,37,0,N'列整甲 便民',0,'2024-05-01 10:00:00',0),(7001,26,19,38,0,N'列整乙 电话',0,'2024-05-02 10:00:00',0);");
             SqlDatabase.ExecuteNonQuery(sql.ToString());
@@ -64,6 +64,7 @@ namespace Site.Tests
             Assert.Equal(new[] { "列乙 二七经济适用房" }, Ads(Zz, "/realty/a1b5c6.htm?uid=7001"));
             Assert.Equal(new[] { "列乙 二七经济适用房" }, Ads(Zz, "/realty/a1e1.htm?uid=7001"));
             Assert.Equal(new[] { "列甲 中原住宅出租" }, Ads(Zz, "/realty/a1f8.htm?uid=7001"));
+            Assert.Empty(Ads(Ly, "/realty/a1f5.htm?uid=7001")); // 郑州's ranged price 900-1000 stays in 郑州
             Assert.Equal(new[] { "列乙 二七经济适用房" }, Ads(Zz, "/realty/a1g3.htm?uid=7001"));
             Assert.Equal(new[] { "列甲 中原住宅出租" }, Ads(Zz, "/realty/a0.htm?uid=7001&wd=" + Uri.EscapeDataString("中原")));
             string page = site.Send(Zz, "/realty/a1d1.htm").Text;
@@ -124,6 +125,10 @@ namespace Site.Tests
             Assert.True(id > 0);
             Assert.Equal("0", site.Send(Ly, "/realty/a1.htm", "act=addfavorite&t=列丁&u=/realty/70001.htm", cookies).Text);
             Assert.Equal(27, (int)SqlDatabase.ExecuteScalar("SELECT cityid FROM [User_Favorite] WHERE id=" + id));
+            // the list row's link calls addFavorite, which the list's own script defines
+            string list = site.Send(Ly, "/realty/a1.htm?uid=7001").Text;
+            Assert.Matches("<dd class=\"fav\"><a href=\"javascript:;\" onclick=\"return addFavorite\\(this,7001,\\d+\\)\">", list);
+            Assert.Contains("function addFavorite(", site.Send(Ly, System.Text.RegularExpressions.Regex.Match(list, "src=\"(/js/module/uti\\.js[^\"]*)\"").Groups[1].Value).Text);
             const string engine = "/module/backroom/engine.aspx";
             const string form = "act=useraddfavorite&aid=5&bid=1&cid=1&tit=列车甲&url=/vehicle/70002.htm";
             id = int.Parse(site.Send(Zz, engine, form, cookies).Text);
@@ -152,6 +157,8 @@ namespace Site.Tests
         public void ArticleAndIntegratedListsShowACategorysItems()
         {
             Assert.Equal(new[] { "列文甲 本地新闻" }, Ads(Zz, "/article/b35.htm?uid=7001"));
+            Assert.Contains("<a href=\"/article/a17b36.htm\">生活常识</a>", site.Send(Zz, "/article/b35.htm").Text);
+            Assert.Equal(new[] { "列整甲 便民" }, Ads(Zz, "/integrated/a18.htm?uid=7001"));
             string page = site.Send(Zz, "/integrated/a19b38.htm?uid=7001").Text;
             Assert.Contains("<a href=\"/integrated/a19b38.htm\"><b>常用电话</b></a>", page);
             Assert.Equal(new[] { "列整乙 电话" }, Ads(Zz, "/integrated/a19b38.htm?uid=7001"));

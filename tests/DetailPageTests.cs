@@ -47,6 +47,13 @@ namespace Site.Tests
             return Convert.ToInt32(Sql(sql)[0].Rows[0][0]);
         }
 
+        /// <summary>The text of every script the page loads.</summary>
+        string Scripts(string host, string page)
+        {
+            return string.Concat(System.Text.RegularExpressions.Regex.Matches(page, "<script type=\"text/javascript\" src=\"([^\"]+)\"")
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => site.Send(host, m.Groups[1].Value).Text));
+        }
+
         static CookieContainer SignedIn(string host, int userid)
         {
             var cookies = new CookieContainer();
@@ -66,7 +73,8 @@ namespace Site.Tests
             Assert.Contains("<a href=\"/realty/a1.htm\">郑州出租</a> &gt;&gt; <a href=\"/realty/a1d4.htm\">金水区出租</a>", page);
             Assert.Contains("户型：2室1厅1卫1厨　面积：90平米<br />\n价格：1500元/月　来源：个人", page);
             Assert.Contains("联系人：王先生<br />手　机：13800000001<br />", page);
-            Assert.Contains("<img src=\"http://www.portal.example//o/8801/0/" + id + "b.jpg\"", page);
+            Assert.Contains("<img src=\"http://www.portal.example//o/8801/0/" + id + "b.jpg\" onload=\"ig(this);\"", page);
+            Assert.Contains("function ig(", Scripts(Zz, page));
             Assert.Contains("温馨提示：联系时请说明是在郑州分类信息网看到的", page);
 
             int ly = Insert("Realty", RealtyColumns, "8801,27,0,4,6,0,N'洛阳公寓出售','80',1,N'',N'李女士','','0379-1234567','',1,0,1,0,50,N'中州路'");
@@ -171,9 +179,9 @@ namespace Site.Tests
         public void AResumeIsShownAtItsOwnersUserid()
         {
             Sql("DELETE FROM [Hunting] WHERE [userid]=8830;");
-            int id = Insert("Hunting", "[userid],[cityid],[districtid],[bid],[cid],[title],[name],[sex],[age],[degree],[workyears],[salary],[introduce],[eduexperience],[workexperience],[mobile],[tel],[email],[qq],[website]",
-                "8830,26,1,11,10,N'求职软件开发',N'吴九',N'男',28,4,5,9,N'踏实肯干',N'计算机专业',N'三年开发',N'13300000001','','wu@example.com','','http://wu.example'");
-            Image("Hunting", id, "/o/8830/0/h.jpg");
+            Insert("Hunting", "[id],[userid],[cityid],[districtid],[bid],[cid],[title],[name],[sex],[age],[degree],[workyears],[salary],[introduce],[eduexperience],[workexperience],[mobile],[tel],[email],[qq],[website]",
+                "8830,8830,26,1,11,10,N'求职软件开发',N'吴九',N'男',28,4,5,9,N'踏实肯干',N'计算机专业',N'三年开发',N'13300000001','','wu@example.com','','http://wu.example'");
+            Image("Hunting", 8830, "/o/8830/0/h.jpg");
             string page = site.Send(Zz, "/hunting/8830.htm").Text;
             Assert.Contains("<title>郑州个人求职求职软件开发</title>", page);
             Assert.Contains("期望薪资：2000-3000元　经验：5年　学历：本科及以上", page);
@@ -197,15 +205,16 @@ namespace Site.Tests
         public void ACompanyShowsItsProfileAndItsPositionsInEveryCity()
         {
             Sql("DELETE FROM [Users_Company] WHERE [userid]=8820; DELETE FROM [Recruit] WHERE [userid]=8820;");
-            int company = Insert("Users_Company", "[userid],[cityid],[districtid],[type],[scale],[address],[website],[company],[introduce],[name],[mobile],[tel],[fax],[email],[qq]",
-                "8820,26,4,4,2,N'金水路8号','www.acme.example',N'某某科技有限公司',N'专注软件',N'人事部','','0371-1111111','','hr@acme.example',''");
-            Image("Users_Company", company, "/o/8820/0/logo.png");
+            Insert("Users_Company", "[id],[userid],[cityid],[districtid],[type],[scale],[address],[website],[company],[introduce],[name],[mobile],[tel],[fax],[email],[qq]",
+                "8820,8820,26,4,4,2,N'金水路8号','www.acme.example',N'某某科技有限公司',N'专注软件',N'人事部','','0371-1111111','','hr@acme.example',''");
+            Image("Users_Company", 8820, "/o/8820/0/logo.png");
             int zz = Insert("Recruit", RecruitColumns, "8820,26,4,11,10,N'软件工程师',9,3,3,N'',N'','','',''");
             int ly = Insert("Recruit", RecruitColumns, "8820,27,0,12,13,N'销售代表',6,0,2,N'',N'','','',''");
             string page = site.Send(Zz, "/company/8820.htm").Text;
             Assert.Contains("<title>某某科技有限公司</title>", page);
             Assert.Contains("公司性质：私营企业　公司规模：20-99人", page);
-            Assert.Contains("<img src=\"/o/8820/0/logo.png\"", page);
+            Assert.Contains("<img src=\"/o/8820/0/logo.png\" onload=\"igDetail_load(this);\"", page);
+            Assert.Contains("function igDetail_load(", Scripts(Zz, page));
             Assert.Contains("<a href=\"http://zz.portal.example/recruit/" + zz + ".htm\" target=\"_blank\">软件工程师</a>", page);
             Assert.Contains("<a href=\"http://ly.portal.example/recruit/" + ly + ".htm\" target=\"_blank\">销售代表</a></dt><dd class=\"cityname\">河南 洛阳</dd><dd class=\"salary\">1000-1200元</dd>", page);
         }
@@ -214,7 +223,7 @@ namespace Site.Tests
         public void ACompanyInvitesAJobSeekerOnceAndAGuestIsRefused()
         {
             Sql("DELETE FROM [Hunting] WHERE [userid]=8831; DELETE FROM [Users_Company_Interviewee] WHERE [interviewee_userid]=8831;");
-            Insert("Hunting", "[userid],[cityid],[districtid],[bid],[cid],[title],[degree],[workyears],[salary]", "8831,26,1,11,10,N'求职前台',2,1,3");
+            Insert("Hunting", "[id],[userid],[cityid],[districtid],[bid],[cid],[title],[degree],[workyears],[salary]", "8831,8831,26,1,11,10,N'求职前台',2,1,3");
             const string form = "act=hunting_interviewer&interviewee_userid=8831";
             Assert.Equal("invlaid interviewer_userid", site.Send(Zz, "/hunting/8831.htm", form).Text);
             string identity = site.Send(Zz, "/hunting/8831.htm", form, SignedIn(Zz, 8820)).Text;

@@ -72,11 +72,21 @@ namespace Site.Tests
             var cookies = SignUp(out userid);
             string resume = "&cityid=26&districtid=1&bid=11&cid=10&name=Me&sex=" + Uri.EscapeDataString("男") + "&age=30&degree=3&workyears=2&salary=5"
                 + "&eduexperience=uni&workexperience=x&content=&mobile=139&tel=&email=&qq=&website=&igs=&act=sp_hunting&id=0&userid=" + userid;
-            string reply = site.Send(Www, "/wizard/hunting/?spell=zz", "title=Java&introduce=first" + resume, cookies).Text;
+            string src = Upload(cookies, "cv.png", new byte[] { 8 });
+            string reply = site.Send(Www, "/wizard/hunting/?spell=zz", "title=Java&introduce=first" + resume.Replace("&igs=", "&igs=" + src), cookies).Text;
             Assert.Contains("/hunting/" + userid + ".htm", reply);
             site.Send(Www, "/wizard/hunting/?spell=zz", "title=Java&introduce=second" + resume, cookies);
             Assert.Equal(1, SiteFixture.Scalar("SELECT COUNT(*) FROM [Hunting] WHERE userid=" + userid));
             Assert.Contains(">second</textarea>", site.Send(Www, "/wizard/hunting/?spell=zz", null, cookies).Text);
+
+            // the résumé's number is the userid: its page shows its picture, the user centre links it, the admin deletes it
+            Assert.Contains("<img src=\"http://www.portal.example/" + src + "\"", site.Send("zz.portal.example", "/hunting/" + userid + ".htm").Text);
+            Assert.Contains("<a href=\"http://zz.portal.example/hunting/" + userid + ".htm\"", site.Send(Www, "/_su/?a=2&t=2&spell=zz", null, cookies).Text);
+            var admin = new CookieContainer();
+            admin.Add(new Cookie("userid", "1", "/", ".portal.example"));
+            Assert.Equal("remove file successfully ", site.Send("zz.portal.example", "/hunting/" + userid + ".htm?del=1", null, admin).Text);
+            Assert.Equal(0, SiteFixture.Scalar("SELECT COUNT(*) FROM [Hunting] WHERE userid=" + userid));
+            Assert.False(File.Exists(SiteFixture.Root + "/site" + src));
         }
 
         [Fact] // W3
@@ -87,14 +97,32 @@ namespace Site.Tests
             var redirect = site.Send(Www, "/wizard/recruit/?spell=zz", null, cookies);
             Assert.Equal(302, redirect.Status);
             Assert.EndsWith("/wizard/users_company/?spell=zz", redirect.Headers["Location"]);
-            site.Send(Www, "/wizard/users_company/?spell=zz", "act=sp_users_company&id=0&userid=" + userid
-                + "&cityid=26&districtid=1&type=1&scale=2&address=a&website=&company=ACME&introduce=i&name=Wang&mobile=138&tel=&fax=&email=&qq=&igs=", cookies);
+            string form = site.Send(Www, "/wizard/users_company/?spell=zz", null, cookies).Text;
+            Assert.Contains("<input type=\"hidden\" name=\"title\" value=\"公司资料\" />", form);
+            Assert.Contains("<option value=\"4\">私营企业</option>", form);
+            string saved = site.Send(Www, "/wizard/users_company/?spell=zz", "act=sp_users_company&id=0&userid=" + userid + "&title=" + Uri.EscapeDataString("公司资料")
+                + "&cityid=26&districtid=1&type=4&scale=2&address=a&website=&company=ACME&introduce=i&name=Wang&mobile=138&tel=&fax=&email=&qq=&igs=", cookies).Text;
+            Assert.Contains("公司资料发布成功！", saved);
+            // the page it sends to is the company page, keyed by the userid
+            Assert.Contains("http://zz.portal.example/users_company/" + userid + ".htm", saved);
+            Assert.Contains("公司性质：私营企业　公司规模：20-99人", site.Send("zz.portal.example", "/users_company/" + userid + ".htm").Text);
 
             Assert.Contains("e('company','ACME')", site.Send(Www, "/wizard/recruit/?spell=zz", null, cookies).Text);
             string job = "&userid=" + userid + "&cityid=26&districtid=1&bid=11&cid=10&degree=3&workyears=2&salary=5&content=c&name=&mobile=&tel=&qq=&igs=";
             int id = NewId(site.Send(Www, "/wizard/recruit/?spell=zz", "act=sp_recruit&id=0&title=" + Unique("dev") + job, cookies).Text, "recruit");
             site.Send(Www, "/wizard/recruit/?spell=zz&id=" + id, "act=sp_recruit&id=" + id + "&title=lead" + job, cookies);
             Assert.Equal("lead", SiteFixture.Scalar("SELECT title FROM [Recruit] WHERE userid=" + userid));
+        }
+
+        [Fact] // W1: the pet form's newness is shown as chosen
+        public void APetsNewnessIsShownAsChosen()
+        {
+            int userid;
+            var cookies = SignUp(out userid);
+            string newold = Regex.Match(site.Send(Www, "/wizard/pet/?spell=zz", null, cookies).Text, "<option value=\"(\\d+)\">五成新").Groups[1].Value;
+            string reply = site.Send(Www, "/wizard/pet/?spell=zz", "act=sp_pet&id=0&userid=" + userid + "&cityid=26&districtid=1&trans=1&bid=34&cid=0&title=" + Unique("cage")
+                + "&price=50&agent=0&newold=" + newold + "&content=&name=&mobile=1&tel=&qq=&igs=", cookies).Text;
+            Assert.Contains("新旧：5成新", site.Send("zz.portal.example", "/pet/" + NewId(reply, "pet") + ".htm").Text);
         }
 
         [Fact] // W4

@@ -125,9 +125,9 @@ CREATE TABLE [Users] (
     [original] nvarchar(50) NULL
 );
 
--- 公司资料（向导 /wizard/users_company/）：Company.Details 按下标读 [8] = 公司名称
+-- 公司资料（向导 /wizard/users_company/）：每个会员一份，编号即会员编号（/company/{userid}.htm）；Company.Details 按下标读 [8] = 公司名称
 CREATE TABLE [Users_Company] (
-    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [id] int NOT NULL PRIMARY KEY,
     [userid] int NOT NULL,
     [cityid] int NOT NULL,
     [districtid] int NOT NULL,
@@ -357,9 +357,9 @@ CREATE TABLE [Recruit_Images] (
     [tit] nvarchar(50) NULL
 );
 
--- 个人求职/简历（aid 2, trans 2；每个会员一份，详细页 /hunting/{userid}.htm）
+-- 个人求职/简历（aid 2, trans 2；每个会员一份，编号即会员编号，详细页 /hunting/{userid}.htm）
 CREATE TABLE [Hunting] (
-    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [id] int NOT NULL PRIMARY KEY,
     [userid] int NOT NULL,
     [cityid] int NOT NULL,
     [districtid] int NOT NULL,
@@ -1783,8 +1783,10 @@ BEGIN
     END
     ELSE
     BEGIN
-        INSERT INTO [Hunting] ([userid], [cityid], [districtid], [bid], [cid], [title], [name], [sex], [age], [degree], [workyears], [salary], [introduce], [eduexperience], [workexperience], [content], [mobile], [tel], [email], [qq], [website])
-            VALUES (@userid, @cityid, @districtid, @bid, @cid, @title, @name, @sex, @age, @degree, @workyears, @salary, @introduce, @eduexperience, @workexperience, @content, @mobile, @tel, @email, @qq, @website);
+        -- 编号会再用：删掉的旧简历留下的图片行不归新简历
+        DELETE FROM [Hunting_Images] WHERE id=@userid;
+        INSERT INTO [Hunting] ([id], [userid], [cityid], [districtid], [bid], [cid], [title], [name], [sex], [age], [degree], [workyears], [salary], [introduce], [eduexperience], [workexperience], [content], [mobile], [tel], [email], [qq], [website])
+            VALUES (@userid, @userid, @cityid, @districtid, @bid, @cid, @title, @name, @sex, @age, @degree, @workyears, @salary, @introduce, @eduexperience, @workexperience, @content, @mobile, @tel, @email, @qq, @website);
     END;
     SET @identity = @userid;
 END;
@@ -1921,9 +1923,10 @@ BEGIN
         SELECT @identity = id FROM [Users_Company] WHERE userid=@userid;
         RETURN 0;
     END;
-    INSERT INTO [Users_Company] ([userid], [cityid], [districtid], [type], [scale], [address], [website], [company], [introduce], [name], [mobile], [tel], [fax], [email], [qq])
-        VALUES (@userid, @cityid, @districtid, @type, @scale, @address, @website, @company, @introduce, @name, @mobile, @tel, @fax, @email, @qq);
-    SET @identity = SCOPE_IDENTITY();
+    DELETE FROM [Users_Company_Images] WHERE id=@userid;
+    INSERT INTO [Users_Company] ([id], [userid], [cityid], [districtid], [type], [scale], [address], [website], [company], [introduce], [name], [mobile], [tel], [fax], [email], [qq])
+        VALUES (@userid, @userid, @cityid, @districtid, @type, @scale, @address, @website, @company, @introduce, @name, @mobile, @tel, @fax, @email, @qq);
+    SET @identity = @userid;
 END;
 
 CREATE PROCEDURE [sp_users_company_Images]

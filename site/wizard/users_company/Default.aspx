@@ -18,10 +18,11 @@
 <input type="hidden" name="userid" value="<%=o.UserId%>" />
 <input type="hidden" name="cityid" value="0" />
 <input type="hidden" name="igs" value="" />
+<input type="hidden" name="title" value="公司资料" />
 <dl><dt>区域：</dt><dd><select name="districtid"><option value="0">请选择</option></select></dd></dl>
 <dl><dt>公司名称：</dt><dd><input type="text" name="company" maxlength="50" size="50" /></dd></dl>
-<dl><dt>性质：</dt><dd><select name="type"><option value="1">私营企业</option><option value="2">国有企业</option><option value="3">外资企业</option><option value="4">合资企业</option><option value="5">其他</option></select></dd></dl>
-<dl><dt>规模：</dt><dd><select name="scale"><option value="1">1-49人</option><option value="2">50-99人</option><option value="3">100-499人</option><option value="4">500人以上</option></select></dd></dl>
+<dl><dt>性质：</dt><dd><select name="type"><option value="1">国有企业</option><option value="2">外资企业</option><option value="3">合资企业</option><option value="4">私营企业</option><option value="5">事业单位</option><option value="6">个体经营</option><option value="7">其他</option></select></dd></dl>
+<dl><dt>规模：</dt><dd><select name="scale"><option value="1">20人以下</option><option value="2">20-99人</option><option value="3">100-499人</option><option value="4">500-999人</option><option value="5">1000人以上</option></select></dd></dl>
 <dl><dt>地址：</dt><dd><input type="text" name="address" maxlength="100" size="50" /></dd></dl>
 <dl><dt>网址：</dt><dd><input type="text" name="website" maxlength="100" /></dd></dl>
 <dl><dt>公司简介：</dt><dd><textarea name="introduce" rows="8" cols="60"></textarea></dd></dl>

@@ -24,7 +24,7 @@
 <dl><dt>标题：</dt><dd><input type="text" name="title" maxlength="50" size="50" /></dd></dl>
 <dl><dt>价格：</dt><dd><input type="text" name="price" maxlength="20" value="0" />（元；0 为面议）</dd></dl>
 <dl><dt>来源：</dt><dd><select name="agent"><option value="0">个人</option><option value="1">商家</option></select></dd></dl>
-<dl><dt>新旧：</dt><dd><select name="newold"><option value="0">全新</option><option value="1">九成新</option><option value="2">七成新</option><option value="3">五成新以下</option></select></dd></dl>
+<dl><dt>新旧：</dt><dd><select name="newold"><option value="0">全新</option><option value="9">九成新</option><option value="7">七成新</option><option value="5">五成新</option></select></dd></dl>
 <dl><dt>描述：</dt><dd><textarea name="content" rows="8" cols="60"><%=Server.HtmlEncode(Content)%></textarea></dd></dl>
 <dl><dt>图片：</dt><dd><input type="file" accept="image/*" onchange="upload(this);" /><div id="uploaded"><% Images_Load(); %></div></dd></dl>
 <dl><dt>联系人：</dt><dd><input type="text" name="name" maxlength="20" /></dd></dl>

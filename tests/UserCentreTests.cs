@@ -119,6 +119,8 @@ namespace Site.Tests
                 + "&gender=0&name=" + Uri.EscapeDataString("王五") + "&mobile=13800000000&tel=0371-1&qq=123", cookies).Text;
             Assert.Contains("联系方式修改成功！", reply);
             Assert.Contains("<a href=\"/_su/?spell=zz\">", reply);
+            string select = site.Send(Www, Regex.Match(reply, "<li><a href=\"([^\"]+)\"").Groups[1].Value).Text;
+            Assert.Contains("<a href=\"/wizard/hunting/\">", select);
             form = site.Send(Www, Page, null, cookies).Text;
             Assert.Contains("e('name','王五');e('mobile','13800000000');e('tel','0371-1');e('qq','123');", form);
             Assert.Contains("e('nickname','小王');e('gender','0');", form);

@@ -158,8 +158,14 @@ namespace Site.Tests
             string dir = SiteFixture.Root + "/site/cities/zz/realty/";
             try
             {
-                Assert.Equal("5", site.Send(Zz, Engine, "act=staticpagerewriter&bid=5&cid=6").Text);
+                // a member starts the rewrite: the page everybody is served carries the visitor's sign bar
+                int member;
+                string name;
+                var cookies = site.SignUp("e", out member, out name);
+                Assert.Contains("<div class=\"signbar\">欢迎您，" + name + " | ", site.Send(Zz, "/realty/a1.htm", null, cookies).Text);
+                Assert.Equal("5", site.Send(Zz, Engine, "act=staticpagerewriter&bid=5&cid=6", cookies).Text);
                 string page = File.ReadAllText(dir + "b5c6.html");
+                Assert.Contains("<div class=\"signbar\"><a href=\"/login.aspx\">登录</a>", page);
                 Assert.Contains("<title>经济适用房_郑州住宅_郑州租房售房</title>", page);
                 Assert.Contains("E10 zz b5c6", page);
                 Assert.DoesNotContain("E10 zz b5c5", page);

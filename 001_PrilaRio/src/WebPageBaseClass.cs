@@ -840,7 +840,8 @@ namespace PrilaRio
         protected string GetSignBar(string bodyCache)
         {
             string s = null;
-            if (o.UserId > 0)
+            // 生成的静态页面人人可见：用游客登录条
+            if (o.UserId > 0 && !m_IsBuildHtml)
             {
                 s = m_Cfgs[7][1].ToString().Replace("[@Nickname]", o.Nickname).Replace("[@Gender]", o.Gender);
                 if (!string.IsNullOrEmpty(bodyCache)) { s = bodyCache.Replace("[@SignBar]", s); }

@@ -170,7 +170,8 @@ namespace Site.Tests
                 Assert.Contains("E10 zz b5c6", page);
                 Assert.DoesNotContain("E10 zz b5c5", page);
                 Assert.DoesNotContain("E10 ly", page);
-                Assert.Contains("<a href=\"/realty/b5c6d2.htm\">二七区</a>", page);
+                Assert.Contains("<a href=\"/realty/a0b5c6d2.htm\">二七区</a>", page);
+                Assert.Contains("<a href=\"/realty/a1b5c6.htm\">出租</a>", page);
                 Assert.Contains("E10 zz b5c5", File.ReadAllText(dir + "b5.html"));
 
                 var served = site.Send(Zz, "/realty/b5c6.htm");

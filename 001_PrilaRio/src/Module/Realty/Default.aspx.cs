@@ -686,6 +686,8 @@ namespace PrilaRio.Module.Realty
                   try
                   {
                         rawUrl = RawUrl.Split('?')[0].Trim().ToLower();
+                        // 静态列表页的地址不带 a（PageWriter.GetRewriteUrl）：查询栏的链接按 a\d+ 拼接，补上 a{Trans}
+                        rawUrl = System.Text.RegularExpressions.Regex.Replace(rawUrl, @"^(/\w+/)(?=[b-g]\d)", "${1}a" + Trans);
                         #region 任何查询页面必须校验查询字符串<code>...</code></summary>
                         if (!string.IsNullOrEmpty(Word))
                         {

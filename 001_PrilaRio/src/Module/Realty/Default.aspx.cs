@@ -402,6 +402,7 @@ namespace PrilaRio.Module.Realty
                                   "</a> <span class=\"f12 foreGray\">(" + ParseTransTitle(trans) + ")</span></dt>" +
                                   "<dd class=\"agent\">" + ((agent == "0") ? "个人" : "商家") + "</dd>" +
                                   "<dd class=\"pub\">" + formatDate + "</dd>" +
+                                  "<dd class=\"fav\"><a href=\"javascript:;\" onclick=\"" + caller + "\">收藏</a></dd>" +
                                   "</dl>";
                   }//End For
                   var linkText = String.Join("", data);
@@ -685,6 +686,8 @@ namespace PrilaRio.Module.Realty
                   try
                   {
                         rawUrl = RawUrl.Split('?')[0].Trim().ToLower();
+                        // 静态列表页的地址不带 a（PageWriter.GetRewriteUrl）：查询栏的链接按 a\d+ 拼接，补上 a{Trans}
+                        rawUrl = System.Text.RegularExpressions.Regex.Replace(rawUrl, @"^(/\w+/)(?=[b-g]\d)", "${1}a" + Trans);
                         #region 任何查询页面必须校验查询字符串<code>...</code></summary>
                         if (!string.IsNullOrEmpty(Word))
                         {
@@ -1111,7 +1114,7 @@ namespace PrilaRio.Module.Realty
                                     //添加类别<&'"toprank无效
                                     Keywords += "," + title;
                                     Description += "、" + title;
-                                    m_QueryWhere += " AND " + GetPriceQuery(m_Price_ColumnName, arrayLevel);
+                                    m_QueryWhere += " AND (" + GetPriceQuery(m_Price_ColumnName, arrayLevel) + ")";
                                     title = "<b>" + title + "</b>";
                               }
                               result = rawUrl1;

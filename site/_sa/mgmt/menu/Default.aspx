@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="PrilaRio._SA.Mgmt.Menu.Default" %>
+<style>.e:before{content:"编辑"}.d:before{content:"删除"}.e,.d{cursor:pointer;color:#00c}</style>
 <p><a href="javascript:a_e(null,0);">添加父管理菜单</a></p>
 <script type="text/javascript">
 function m(o){}

@@ -94,9 +94,8 @@ namespace WebUti
 			if (path !=null && path.Length >4)
 			{
 				// Anything not starting with a drive letter and backslash, nor with the site's folder,
-				// is treated as a virtual path. That needs HttpContext.Current, so it only works during a request.
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
-					path = HttpContext.Current.Server.MapPath(path);
+				// is treated as a virtual path (ParseUtil.Path). That needs HttpContext.Current, so it only works during a request.
+				path = ParseUtil.Path(path);
 				// If the folder already exists, nothing happens. Directory.CreateDirectory also
 				// creates any missing parent folders.
 				if (!Directory.Exists(path))
@@ -118,8 +117,7 @@ namespace WebUti
 			StreamWriter stream = null;
 			try
 			{
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
-					path = HttpContext.Current.Server.MapPath(path);
+				path = ParseUtil.Path(path);
 				// Passing false overwrites an existing file. Encoding.Default is the system ANSI
 				// code page, so the same text can produce different bytes on different machines.
 				stream = new StreamWriter(path, false, Encoding.Default);
@@ -153,8 +151,7 @@ namespace WebUti
 			StreamWriter stream = null;
 			try
 			{
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
-					path = HttpContext.Current.Server.MapPath(path);
+				path = ParseUtil.Path(path);
 				stream = new StreamWriter(path, append, Encoding.Default);
 				stream.Write(content);
 				stream.Flush();
@@ -192,8 +189,7 @@ namespace WebUti
 			StreamWriter stream = null;
 			try
 			{
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
-					path = HttpContext.Current.Server.MapPath(path);
+				path = ParseUtil.Path(path);
 				stream = new StreamWriter(path, false, encoding);
 				stream.Write(content);
 				stream.Flush();
@@ -227,8 +223,7 @@ namespace WebUti
 			StreamWriter stream = null;
 			try
 			{
-				if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
-					path = HttpContext.Current.Server.MapPath(path);
+				path = ParseUtil.Path(path);
 				stream = new StreamWriter(path, append, encoding);
 				stream.Write(content);
 				stream.Flush();
@@ -431,8 +426,7 @@ namespace WebUti
 		public static string ReadFileToEnd(string path)
 		{
 			// Relative or virtual paths go through MapPath, which needs a current request.
-			if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
-				path = HttpContext.Current.Server.MapPath(path);
+			path = ParseUtil.Path(path);
 			using (StreamReader reader = new StreamReader(path, Encoding.Default))
 			{
 				try

@@ -50,7 +50,7 @@ echo $! > "$RUN/smsgateway.pid"
 wait_port 8092 smsgateway || exit 1
 
 # FastCGI server (Mono) for the web root site/; MONO_IOMAP lets the code's Windows paths ("\\" as separator,
-# e.g. the QQ sign-in's /o/{userid}\\{n} folders) stand as they are
+# e.g. the QQ sign-in's /o/{userid}\{n} folders) stand as they are
 export MONO_IOMAP=all
 fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:9000 \
     > "$RUN/fastcgi.log" 2>&1 &

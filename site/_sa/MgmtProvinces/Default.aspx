@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="PrilaRio._SA.MgmtProvinces.Default" %>
+<script type="text/javascript" src="/js/paging.js"></script>
 <form method="post" action="">
 <input type="hidden" name="provinceid" value="0" />
 省份名称：<input type="text" name="provincename" /> 英文拼音：<input type="text" name="alphabet" />

@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="PrilaRio._SA.MgmtProvinces.Cities" %>
+<script type="text/javascript" src="/js/paging.js"></script>
 <form method="post" action="" id="submitBox">
 <input type="hidden" name="provinceid" value="0" /><input type="hidden" name="cityid" value="0" />
 城市名称：<input type="text" name="cityname" /> 英文：<input type="text" name="alphabet" /> 拼音：<input type="text" name="spell" />

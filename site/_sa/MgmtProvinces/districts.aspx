@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="PrilaRio._SA.MgmtProvinces.Districts" %>
+<script type="text/javascript" src="/js/paging.js"></script>
 <form method="post" action="" id="submitBox">
 <input type="hidden" name="districtid" value="0" />
 区县名称（多个以空格分开）：<input type="text" name="districtname" /> 拼音：<input type="text" name="alphabet" />

@@ -15,11 +15,11 @@ namespace Site.Tests
 
         static string NewName() { return "u" + DateTime.Now.Ticks % 100000000; }
 
-        /// <summary>Fetches a captcha like the sign-up page does and returns its code from cookie sn.</summary>
+        /// <summary>Fetches a captcha like the sign-up page does and returns its code, kept in the session item sn.</summary>
         string Captcha(CookieContainer cookies)
         {
             site.Send(Host, "/Tools/DrawImage/Default.aspx?n=1", null, cookies);
-            return cookies.GetCookies(new Uri("http://" + Host + "/"))["sn"].Value;
+            return site.SessionItem(Host, cookies, "sn");
         }
 
         string SignBar(CookieContainer cookies)
@@ -52,13 +52,20 @@ namespace Site.Tests
         {
             var cookies = new CookieContainer();
             string sn = Captcha(cookies), name = NewName();
-            Assert.StartsWith("验证码输入不正确！", site.Send(Host, "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=zzzz", cookies).Text);
+            Assert.Equal("验证码输入不正确！", site.Send(Host, "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=zzzz", cookies).Text);
+            var chosen = new CookieContainer();   // a code the client picks itself, in cookie and field alike, is no captcha
+            chosen.Add(new Cookie("sn", "abcd", "/", Host));
+            Assert.Equal("验证码输入不正确！", site.Send(Host, "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=abcd", chosen).Text);
+            Assert.Equal("验证码输入不正确！", site.Send(Host, Engine, "act=signup&un=" + name + "&pd=pw&p2=pw&gn=0&sn=abcd", chosen).Text);
             Assert.Equal("请输入确认密码！", site.Send(Host, "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=&sex=1&sn=" + sn, cookies).Text);
             int userid = int.Parse(site.Send(Host, "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=" + sn, cookies).Text);
             Assert.True(Directory.Exists(SiteFixture.Root + "/site/o/" + userid + "/19"));
+            Assert.Equal(DBNull.Value, SiteFixture.Scalar("SELECT original FROM [Users] WHERE userid=" + userid));   // no recoverable password
             Assert.Equal("用户名已经存在，请重新选择！", site.Send(Host, "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=" + sn, cookies).Text);
             string other = NewName() + "e";
-            Assert.True(int.Parse(site.Send(Host, Engine, "act=signup&un=" + other + "&pd=pw&p2=pw&gn=0&sn=" + Captcha(cookies), cookies).Text) > userid);
+            int second = int.Parse(site.Send(Host, Engine, "act=signup&un=" + other + "&pd=pw&p2=pw&gn=0&sn=" + Captcha(cookies), cookies).Text);
+            Assert.True(second > userid);
+            Assert.Equal(DBNull.Value, SiteFixture.Scalar("SELECT original FROM [Users] WHERE userid=" + second));
         }
 
         [Fact] // A4, A5

@@ -77,12 +77,17 @@ namespace Site.Tests
             int id = Ad(9502, 26, 5, 5, "E3", "<img src=\"/o/9502/0/m.png\" id=\"igMobile\" />");
             SqlDatabase.ExecuteNonQuery("INSERT INTO [Realty_Images] ([src],[id]) VALUES ('/o/9502/0/" + id + ".jpg', " + id + ")");
             string[] files = { MakeFile("/o/9502/0/" + id + ".jpg"), MakeFile("/o/9502/0/m.png"), MakeFile("/o/1/" + id + ".png") };
-            Assert.Equal("0", site.Send(Zz, Engine, "act=removesingledatandimages&v=Realty&aid=1&bid=5&id=" + id).Text);
+            const string form = "act=removesingledatandimages&v=Realty&aid=1&bid=5&id=";
+            Assert.Equal("删除失败", site.Send(Zz, Engine, form + id).Text);                  // a visitor
+            Assert.Equal("删除失败", site.Send(Zz, Engine, form + id, SignedIn(9501)).Text);  // another member
+            Assert.Equal(1, (int)Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
+            Assert.All(files, f => Assert.True(File.Exists(f)));
+            Assert.Equal("0", site.Send(Zz, Engine, form + id, SignedIn(9502)).Text);
             Assert.Equal(0, (int)Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
             Assert.DoesNotContain(files, File.Exists);
 
             int a = Ad(9502, 26, 5, 5, "E3 a"), b = Ad(9502, 26, 5, 5, "E3 b");
-            Assert.Equal("2", site.Send(Zz, Engine, "act=removemultirealty&v=Realty&aid=1&bid=5&ids=" + a + "|" + b).Text);
+            Assert.Equal("2", site.Send(Zz, Engine, "act=removemultirealty&v=Realty&aid=1&bid=5&ids=" + a + "|" + b, SignedIn(9502)).Text);
             Assert.Equal(0, (int)Scalar("SELECT COUNT(*) FROM [Realty] WHERE id IN (" + a + "," + b + ")"));
         }
 
@@ -101,6 +106,8 @@ namespace Site.Tests
         {
             int id = Insert("User_Favorite", "[userid],[cityid],[tit],[url]", "9503,26,N'E5',N'/realty/1.htm'");
             Assert.Equal("请先登录后再进行收藏！", site.Send(Zz, Engine, "act=removeuserfavorite&id=" + id).Text);
+            Assert.Equal(1, (int)Scalar("SELECT COUNT(*) FROM [User_Favorite] WHERE id=" + id));
+            site.Send(Zz, Engine, "act=removeuserfavorite&id=" + id, SignedIn(9501));   // another member's
             Assert.Equal(1, (int)Scalar("SELECT COUNT(*) FROM [User_Favorite] WHERE id=" + id));
             Assert.Equal("0", site.Send(Zz, Engine, "act=removeuserfavorite&id=" + id, SignedIn(9503)).Text);
             Assert.Equal(0, (int)Scalar("SELECT COUNT(*) FROM [User_Favorite] WHERE id=" + id));
@@ -206,7 +213,7 @@ namespace Site.Tests
             Assert.Equal("invalid primarykey", site.Send(Zz, Engine, "act=refreshsinglepubdate&v=Realty&aid=1&id=0").Text);
             Assert.Equal("invalid tbname", site.Send(Zz, Engine, "act=refreshsinglepubdate&v=Realty];--&aid=1&id=1").Text);
             Assert.Equal("Invalid bid", site.Send(Zz, Engine, "act=removesingledatandimages&v=Realty&aid=1&id=1").Text);
-            Assert.StartsWith("RemoveSingleDatAndImages exception:", site.Send(Zz, Engine, "act=removesingledatandimages&v=Realty&aid=1&bid=5&id=999999").Text);
+            Assert.Equal("删除失败", site.Send(Zz, Engine, "act=removesingledatandimages&v=Realty&aid=1&bid=5&id=999999", SignedIn(9502)).Text);
             Assert.Equal("aid is null", site.Send(Zz, Engine, "act=hitsupdate&id=1").Text);
             Assert.Equal("id is null", site.Send(Zz, Engine, "act=hitsupdate&aid=1").Text);
             Assert.StartsWith("HitsUpdate exception:", site.Send(Zz, Engine, "act=hitsupdate&aid=1&id=999999").Text);

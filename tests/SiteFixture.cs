@@ -114,13 +114,24 @@ namespace Site.Tests
             return Read(request);
         }
 
-        /// <summary>Signs a new user up (captcha from cookie sn) and in, as the sign-in page does; returns the user's cookies.</summary>
+        /// <summary>A visitor's session item as the admin's session list shows it: the visitor's session cookie and the
+        /// admin's permission, sent in a container of their own.</summary>
+        public string SessionItem(string host, CookieContainer visitor, string key)
+        {
+            var admin = new CookieContainer();
+            admin.Add(new Cookie("ASP.NET_SessionId", visitor.GetCookies(new Uri("http://" + host + "/"))["ASP.NET_SessionId"].Value, "/", host));
+            admin.Add(new Cookie("permission", "1", "/", host));
+            string list = Send(host, "/_sa/MgmtBasicinfo/Default.aspx?act=sessionlist", null, admin).Text;
+            return System.Text.RegularExpressions.Regex.Match(list, "<tr><td>" + key + "</td><td>([^<]*)</td>").Groups[1].Value;
+        }
+
+        /// <summary>Signs a new user up (captcha from the session item sn) and in, as the sign-in page does; returns the user's cookies.</summary>
         public CookieContainer SignUp(string prefix, out int userid, out string name)
         {
             var cookies = new CookieContainer();
             name = prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
             Send("zz.portal.example", "/Tools/DrawImage/Default.aspx?n=1", null, cookies);
-            string sn = cookies.GetCookies(new Uri("http://zz.portal.example/"))["sn"].Value;
+            string sn = SessionItem("zz.portal.example", cookies, "sn");
             userid = int.Parse(Send("zz.portal.example", "/login.aspx", "act=requestsignup&uid=" + name + "&pwd=pw&pd2=pw&sex=1&sn=" + sn, cookies).Text);
             Assert.Equal(userid.ToString(), Send("zz.portal.example", "/login.aspx", "act=requestsignin&uid=" + name + "&pwd=pw", cookies).Text);
             return cookies;

@@ -75,11 +75,10 @@ namespace PrilaRio
                 if (sn == "")
                     WebUti.MessageUtil.Terminator("请输入验证码！");
 
-                string cookie = Request.Cookies["sn"].Value.Trim().ToLower();
+                string cookie = Convert.ToString(Session["sn"]).Trim().ToLower();
 
                 if (!sn.Equals(cookie))
-                    WebUti.MessageUtil.Terminator("验证码输入不正确！("
-                        + sn + "=" + cookie + ")");
+                    WebUti.MessageUtil.Terminator("验证码输入不正确！");
 
                 #endregion
 
@@ -126,7 +125,7 @@ namespace PrilaRio
                 
                 #endregion
 
-                object[] values = new object[] { uid, md5, ip, addr, si, sex, Utility.ReverseString(pwd) };
+                object[] values = new object[] { uid, md5, ip, addr, si, sex, DBNull.Value };
 
                 SqlDbType[] dbt = new SqlDbType[] { SqlDbType.NVarChar, SqlDbType.VarChar
                     , SqlDbType.VarChar, SqlDbType.NVarChar, SqlDbType.VarChar, SqlDbType.VarChar, SqlDbType.NVarChar };               
@@ -161,7 +160,7 @@ namespace PrilaRio
             string sn = Request.Form["sn"];
             if (!string.IsNullOrEmpty(sn))
             {
-                string cscode = Request.Cookies["sn"].Value.Trim().ToLower();
+                string cscode = Convert.ToString(Session["sn"]).Trim().ToLower();
                 if (!sn.Trim().ToLower().Equals(cscode))
                     WebUti.MessageUtil.Terminator("验证码输入不正确！");
             }

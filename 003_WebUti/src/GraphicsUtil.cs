@@ -556,7 +556,7 @@ namespace WebUti
         }
 
         /// <summary>
-        /// 根据Cookie名称生成4位随机数
+        /// 根据Cookie名称生成4位随机数，存入同名的Session项（验证码只留在服务器端）
         /// </summary>
         /// <param name="cookieName"></param>
         /// <returns></returns>
@@ -578,8 +578,8 @@ namespace WebUti
                     c = (char)('A' + (char)(i % 26));
 
                 serialNumber = serialNumber + c.ToString();
-                HttpContext.Current.Response.Cookies.Add( new HttpCookie( cookieName, serialNumber ) );
             }
+            HttpContext.Current.Session[cookieName] = serialNumber;
             return serialNumber;
         }
 

@@ -94,7 +94,7 @@ CREATE TABLE [Trans] (
 
 -- 会员：MgmtUsers 分页读 userid..realtycount（按字段名）；update.aspx 显示 SELECT * 的各列
 -- password = SHA1 大写十六进制（FormsAuthentication.HashPasswordForStoringInConfigFile(pwd,"SHA1")）
--- original = 注册时 Utility.ReverseString(pwd)
+-- original：注册时不再写入（NULL），库中不留明文或可还原的密码
 -- locked 按 (bool) 读取；signupdate/signincount/points 由 sp_SignUp 的 INSERT 省略
 -- QQ 登录（sp_QQ_OAuth_SignUpAndSignIn）建立的会员没有登录名和密码，故二者可为空
 CREATE TABLE [Users] (
@@ -811,10 +811,10 @@ INSERT INTO [Trans] ([aid], [trans], [tit], [spell], [id], [pri]) VALUES (7, 2, 
 SET IDENTITY_INSERT [Trans] OFF;
 
 -- 管理员：userid 1，登录名 admin，密码 admin
--- password = SHA1("admin") 大写十六进制（登录时代码以同样方式散列后比较）；original = 反转的明文（同注册）
+-- password = SHA1("admin") 大写十六进制（登录时代码以同样方式散列后比较）；original 为 NULL（同注册）
 -- priorities '1'：Kernel 以 permission Cookie 含 1 或 2 判定管理权限
 SET IDENTITY_INSERT [Users] ON;
-INSERT INTO [Users] ([userid], [username], [nickname], [gender], [usergroups], [priorities], [locked], [points], [realtycount], [signupip], [signuplocation], [signupsys], [signincount], [password], [original]) VALUES (1, N'admin', N'管理员', '1', N'1', '1', 0, 0, 0, '127.0.0.1', N'本机', '', 0, 'D033E22AE348AEB5660FC2140AEC35850C4DA997', N'nimda');
+INSERT INTO [Users] ([userid], [username], [nickname], [gender], [usergroups], [priorities], [locked], [points], [realtycount], [signupip], [signuplocation], [signupsys], [signincount], [password], [original]) VALUES (1, N'admin', N'管理员', '1', N'1', '1', 0, 0, 0, '127.0.0.1', N'本机', '', 0, 'D033E22AE348AEB5660FC2140AEC35850C4DA997', NULL);
 SET IDENTITY_INSERT [Users] OFF;
 
 -- ============================================================

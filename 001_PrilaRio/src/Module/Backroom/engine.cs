@@ -259,7 +259,7 @@ namespace PrilaRio.Module.Backroom
                 if (o.UserId < 1) WebUti.MessageUtil.Terminator("请先登录后再进行收藏！");
                 int id = WebUti.Utility.GetInt32("id");
                 if (id < 1) WebUti.MessageUtil.Terminator("Invalid identity");
-                int rd = WebUti.SqlDatabase.ExecuteNonQuery("DELETE FROM [User_Favorite] WHERE id="+id);
+                int rd = WebUti.SqlDatabase.ExecuteNonQuery("DELETE FROM [User_Favorite] WHERE id="+id+" AND userid="+o.UserId);
                 WebUti.MessageUtil.Terminator(rd);
             }
             catch (System.Threading.ThreadAbortException) { }
@@ -322,8 +322,8 @@ namespace PrilaRio.Module.Backroom
             {
                 string VerifyCodeText = Request.Form["sn"].Trim().ToLower();
                 if (VerifyCodeText == "") WebUti.MessageUtil.Terminator("请输入验证码！");
-                string VerifyCodeSession = Request.Cookies["sn"].Value.Trim().ToLower();
-                if (!VerifyCodeText.Equals(VerifyCodeSession)) WebUti.MessageUtil.Terminator("验证码输入不正确！(" + VerifyCodeText + "=" + VerifyCodeSession + ")");
+                string VerifyCodeSession = Convert.ToString(Session["sn"]).Trim().ToLower();
+                if (!VerifyCodeText.Equals(VerifyCodeSession)) WebUti.MessageUtil.Terminator("验证码输入不正确！");
                 string username = Request.Form["un"].Trim();
                 if (username == "") WebUti.MessageUtil.Terminator("请输入登录帐号！");
                 string password = Request.Form["pd"].Trim();
@@ -357,7 +357,7 @@ namespace PrilaRio.Module.Backroom
                         iploc,
                         sys,
                         gender,
-                        WebUti.Utility.ReverseString(password)
+                        DBNull.Value
                     },
                     new int[]
                     {
@@ -392,7 +392,7 @@ namespace PrilaRio.Module.Backroom
             string VerifyCodeText = Request.Form["sn"];
             if (!string.IsNullOrEmpty(VerifyCodeText))
             {
-                string VerifyCodeSession = Request.Cookies["sn"].Value.Trim().ToLower();
+                string VerifyCodeSession = Convert.ToString(Session["sn"]).Trim().ToLower();
                 if (!VerifyCodeText.Trim().ToLower().Equals(VerifyCodeSession)) WebUti.MessageUtil.Terminator("验证码输入不正确！");
             }
 
@@ -609,6 +609,7 @@ namespace PrilaRio.Module.Backroom
                 if (cid < 1 && null != Request.Form["cid"]) cid = int.Parse(Request.Form["cid"].Trim());
                 if (id < 1) id = int.Parse(Request.Form["id"].Trim());
                 if (id < 1) WebUti.MessageUtil.Terminator("invalid primarykey");
+                if (null == WebUti.SqlDatabase.ExecuteScalar("SELECT id FROM [" + tbname + "] WHERE id=" + id + " AND userid=" + o.UserId)) WebUti.MessageUtil.Terminator("删除失败");
                 DataTable dt = WebUti.SqlDatabase.GetDataSet("SELECT src FROM [" + tbname + "_Images] WHERE id=" + id).Tables[0];
                 for (int i = 0; i < dt.Rows.Count; ++i)
                 {

@@ -24,14 +24,17 @@ namespace Site.Tests
             Assert.Equal(200, r.Status);
             Assert.Contains("IP查询结果：北京市联通 [123.118.2.3]", r.Text);
             Assert.Contains("您的IP属地：河南省郑州市本机地址 [127.0.0.1]", r.Text);
+            Assert.Contains(" [123.118.2.3&#39;]</div>", site.Send("zz.portal.example", "/Tools/IPSearch/Default.aspx?ip=123.118.2.3'").Text);
         }
 
         [Fact] // A7
-        public void CaptchaIsAGifAndItsCodeGoesToCookieSn()
+        public void CaptchaIsAGifAndItsCodeStaysInTheSession()
         {
-            var r = site.Send("zz.portal.example", "/Tools/DrawImage/Default.aspx?n=1");
+            var cookies = new CookieContainer();
+            var r = site.Send("zz.portal.example", "/Tools/DrawImage/Default.aspx?n=1", null, cookies);
             Assert.Equal("GIF8", Encoding.ASCII.GetString(r.Bytes, 0, 4));
-            Assert.Contains("sn=", r.Headers["Set-Cookie"]);
+            Assert.Null(cookies.GetCookies(new Uri("http://zz.portal.example/"))["sn"]);
+            Assert.Matches("^[1-9A-Z]{4}$", site.SessionItem("zz.portal.example", cookies, "sn"));
         }
 
         [Fact] // T5
@@ -39,6 +42,7 @@ namespace Site.Tests
         {
             var r = site.Send("zz.portal.example", "/Tools/Uploadify/Default.aspx", "timestamp=123&token=abc");
             Assert.Equal("123,abc,2", r.Text);
+            Assert.Equal("123,a&amp;b,2", site.Send("zz.portal.example", "/Tools/Uploadify/Default.aspx", "timestamp=123&token=a%26b").Text);
         }
 
         [Fact] // T6
@@ -91,15 +95,23 @@ namespace Site.Tests
         static string Src(string editorLink) { return Regex.Match(editorLink, "src=([^&]+)").Groups[1].Value; }
 
         [Fact] // T1
-        public void FileUploadSavesInTheMembersFolder()
+        public void FileUploadSavesAPictureInTheMembersFolder()
         {
             int userid;
             string name;
             var cookies = site.SignUp("t", out userid, out name);
-            File.Delete(SiteFixture.Root + "/site/o/" + userid + "/0/note.txt");   // left by an earlier database's user of this id
-            var r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "note.txt", "text/plain", Encoding.UTF8.GetBytes("hello"), cookies);
-            Assert.Contains("window.parent.uploadFileCompleted('/o/" + userid + "/0/note.txt');", r.Text);
-            Assert.Equal("hello", File.ReadAllText(SiteFixture.Root + "/site/o/" + userid + "/0/note.txt"));
+            string folder = SiteFixture.Root + "/site/o/" + userid + "/0/";
+            foreach (string f in new[] { "note.txt", "it's.png" }) File.Delete(folder + f);   // left by an earlier database's user of this id
+            byte[] png = Png(2, 2);
+            var r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "it's.png", "image/png", png, cookies);
+            Assert.Contains("window.parent.uploadFileCompleted('/o/" + userid + "/0/it\\u0027s.png');", r.Text);
+            Assert.Equal(png, File.ReadAllBytes(folder + "it's.png"));
+            r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "note.txt", "text/plain", Encoding.UTF8.GetBytes("hello"), cookies);
+            Assert.Contains("window.parent.uploadFileCompleted('','uploadFile');", r.Text);   // only pictures
+            Assert.False(File.Exists(folder + "note.txt"));
+            r = Upload("/Tools/FileUpload/default.aspx", "uploadFile", "a.png", "image/png", png);   // not signed in
+            Assert.Matches(@"uploadFileCompleted\('','[^']+'\);", r.Text);
+            Assert.DoesNotContain("PrilaRio.Tools", r.Text);   // no stack trace
         }
 
         [Fact] // T3

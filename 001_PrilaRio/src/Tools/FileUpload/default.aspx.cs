@@ -49,6 +49,10 @@ namespace PrilaRio.Tools.FileUpload
 					oldFileName			=CreateNewImageFileName();
 				}
 				string oldFileExtension	=Path.GetExtension(postedFile.FileName).ToLower();
+				if(!Regex.IsMatch(oldFileExtension,@"^\.(jpg|jpeg|gif|png|bmp)$"))
+				{
+					throw new ArgumentException("uploadFile");
+				}
 
 				string relativeFullName	=tmpSavePath+oldFileName+oldFileExtension;
 				string savePath			=Server.MapPath(relativeFullName);
@@ -74,11 +78,11 @@ namespace PrilaRio.Tools.FileUpload
 
 				postedFile.SaveAs(savePath);
 
-				m_UploadFileCompletedScript="window.parent.uploadFileCompleted('"+relativeFullName+"');";
+				m_UploadFileCompletedScript="window.parent.uploadFileCompleted('"+HttpUtility.JavaScriptStringEncode(relativeFullName)+"');";
 			}
 			catch(Exception error)
 			{
-				m_UploadFileCompletedScript="window.parent.uploadFileCompleted('','"+error.ToString().Replace(Environment.NewLine," ")+"');";
+				m_UploadFileCompletedScript="window.parent.uploadFileCompleted('','"+HttpUtility.JavaScriptStringEncode(error.Message.Replace(Environment.NewLine," "))+"');";
 			}
 		}
 		#endregion

@@ -18,14 +18,14 @@ namespace PrilaRio.Tools.IPSearch
                 : this.Context.Request.UserHostAddress;
 
             Response.Write("<div id=\"myselfip\">您的IP属地：" +
-                    GetIPRegion(IpOrg) + " [" + IpOrg + "]</div>");
+                    GetIPRegion(IpOrg) + " [" + HttpUtility.HtmlEncode(IpOrg) + "]</div>");
 
             
             string ip = Request.QueryString["ip"];
             if (!string.IsNullOrEmpty(ip))
             {
                 Response.Write("<div id=\"searchip\">IP查询结果：" +                        
-                        GetIPRegion(ip) + " [" + ip + "]</div>");            
+                        GetIPRegion(ip) + " [" + HttpUtility.HtmlEncode(ip) + "]</div>");            
             }
         }
 

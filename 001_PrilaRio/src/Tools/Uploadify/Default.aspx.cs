@@ -13,7 +13,7 @@ namespace PrilaRio.Tools.Uploadify
             string timestamp = Request["timestamp"];
             string token = Request["token"];
             if (!string.IsNullOrEmpty(timestamp)) {
-                Response.Write(timestamp + "," + token + "," + Request.Form.Count);                
+                Response.Write(HttpUtility.HtmlEncode(timestamp) + "," + HttpUtility.HtmlEncode(token) + "," + Request.Form.Count);                
             }
         }
     }

@@ -1,6 +1,7 @@
 extern alias site;
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -78,6 +79,26 @@ namespace Site.Tests
             Delete("tb=a&aid=" + aid);
         }
 
+        [Fact] // S1
+        public void PageTwoOfTheDirectoryGoesOnInPageOnesOrder()
+        {
+            using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Site + "/App_Data/dat.mdb"))
+            {
+                db.Open();
+                try
+                {
+                    // sixty-one old entries: the newest ids, dated last
+                    for (int i = 0; i < 61; i++)
+                        new OleDbCommand("INSERT INTO [Services] (aid,bid,cid,cityid,tit,pri,state,fontBold,pubdate) VALUES (1,0,0,26,'翻页" + i + "',0,1,0,'2001-01-01 10:00:00')", db).ExecuteNonQuery();
+                    var pages = new[] { "", "?pg=2" }.Select(q => Regex.Matches(site.Send(Host, "/services/a1.htm" + q).Text, "<li><a href=\"/services/(\\d+)\\.htm\">")
+                        .Cast<Match>().Select(m => m.Groups[1].Value).ToArray()).ToArray();
+                    Assert.Equal(60, pages[0].Length);
+                    Assert.Empty(pages[0].Intersect(pages[1]));
+                }
+                finally { new OleDbCommand("DELETE * FROM [Services] WHERE tit LIKE '翻页%'", db).ExecuteNonQuery(); }
+            }
+        }
+
         [Fact] // S2
         public void AnEntryShowsItsCategoriesAndCountsAGuestsVisitOnly()
         {
@@ -89,6 +110,8 @@ namespace Site.Tests
             Assert.Contains("浏览：0", page);
             Assert.Contains("浏览：1", Get("/services/" + id + ".htm"));               // the guest's visit counted
             Assert.Contains("浏览：1", site.Send(Host, "/services/" + id + ".htm").Text); // the admin's did not
+            id = IdIn(Target(Post(Mgmt + "post.aspx", ServiceForm(aid, bid, 0, tit).Replace("summary=电话：0371-1", "summary=%3Cb%3E电话%3C%2Fb%3E"))), "id");
+            Assert.Contains("<div class=\"info\">&lt;b&gt;电话&lt;/b&gt;　网址：", site.Send(Host, "/services/" + id + ".htm").Text);
             Delete("tb=a&aid=" + aid);
         }
 
@@ -102,6 +125,10 @@ namespace Site.Tests
             Assert.Contains("编辑成功", Post(Mgmt + "A.aspx?aid=" + aid, "tit=" + edited + "&state=0&pri=2"));
             Assert.Matches("<script type=\"text/javascript\">[^<]*function eye\\([^<]*eye\\('aid'," + aid + "\\);eye\\('tit','" + edited + "'\\);eye\\('pri',2\\);eye\\('state',0\\);\\s*</script>", Get(Mgmt + "A.aspx?act=editstatus&aid=" + aid));
             Assert.Contains("'" + edited + "'", File.ReadAllText(Script));
+            string quoted = Name("顶'级");   // an apostrophe in the list and in the edit view's script
+            Post(Mgmt + "A.aspx?aid=" + aid, "tit=" + quoted + "&state=0&pri=2");
+            Assert.Contains("\">" + quoted.Replace("'", "&#39;") + "</a></td>", Get(Mgmt + "A.aspx"));
+            Assert.Contains("eye('tit','" + quoted.Replace("'", "\\u0027") + "');", Get(Mgmt + "A.aspx?act=editstatus&aid=" + aid));
             Delete("tb=a&aid=" + aid);
         }
 
@@ -141,12 +168,12 @@ namespace Site.Tests
         public void ASecondLevelCategoryIsAddedListedAndEdited()
         {
             int aid = AddA(Name("二级上")), other = AddA(Name("二级旁"));
-            string tit = Name("二级"), edited = Name("二级改");
+            string tit = Name("二'级"), edited = Name("二'级改");
             int bid = AddB(aid, tit);
-            Assert.Contains("<td>" + bid + "</td><td><a href=\"c.aspx?aid=" + aid + "&bid=" + bid + "\">" + tit + "</a></td>", Get(Mgmt + "b.aspx?aid=" + aid));
+            Assert.Contains("<td>" + bid + "</td><td><a href=\"c.aspx?aid=" + aid + "&bid=" + bid + "\">" + tit.Replace("'", "&#39;") + "</a></td>", Get(Mgmt + "b.aspx?aid=" + aid));
             Assert.DoesNotContain("<tr onmouseover", Get(Mgmt + "b.aspx?aid=" + other));
             Assert.Contains("编辑成功", Post(Mgmt + "b.aspx?aid=" + aid + "&bid=" + bid, "tit=" + edited + "&state=1&pri=4&aid=" + aid));
-            Assert.Contains("eye('bid'," + bid + ");eye('aid'," + aid + ");eye('tit','" + edited + "');eye('pri',4);eye('state',1);", Get(Mgmt + "b.aspx?act=editstatus&aid=" + aid + "&bid=" + bid));
+            Assert.Contains("eye('bid'," + bid + ");eye('aid'," + aid + ");eye('tit','" + edited.Replace("'", "\\u0027") + "');eye('pri',4);eye('state',1);", Get(Mgmt + "b.aspx?act=editstatus&aid=" + aid + "&bid=" + bid));
             Delete("tb=a&aid=" + aid);
             Delete("tb=a&aid=" + other);
         }
@@ -155,11 +182,11 @@ namespace Site.Tests
         public void AThirdLevelCategoryIsAddedListedAndEdited()
         {
             int aid = AddA(Name("三级上")), bid = AddB(aid, Name("三级中"));
-            string tit = Name("三级"), edited = Name("三级改");
+            string tit = Name("三'级"), edited = Name("三'级改");
             int cid = AddC(aid, bid, tit);
-            Assert.Contains("<td>" + cid + "</td><td><a href=\"list.aspx?aid=" + aid + "&bid=" + bid + "&cid=" + cid + "\">" + tit + "</a></td>", Get(Mgmt + "c.aspx?aid=" + aid + "&bid=" + bid));
+            Assert.Contains("<td>" + cid + "</td><td><a href=\"list.aspx?aid=" + aid + "&bid=" + bid + "&cid=" + cid + "\">" + tit.Replace("'", "&#39;") + "</a></td>", Get(Mgmt + "c.aspx?aid=" + aid + "&bid=" + bid));
             Assert.Contains("编辑成功", Post(Mgmt + "c.aspx?aid=" + aid + "&bid=" + bid + "&cid=" + cid, "tit=" + edited + "&state=0&pri=1&aid=" + aid));
-            Assert.Contains("eye('cid'," + cid + ");eye('aid'," + aid + ");eye('bid'," + bid + ");eye('tit','" + edited + "');eye('pri',1);eye('state',0);",
+            Assert.Contains("eye('cid'," + cid + ");eye('aid'," + aid + ");eye('bid'," + bid + ");eye('tit','" + edited.Replace("'", "\\u0027") + "');eye('pri',1);eye('state',0);",
                 Get(Mgmt + "c.aspx?act=editstatus&aid=" + aid + "&bid=" + bid + "&cid=" + cid));
             Delete("tb=a&aid=" + aid);
         }
@@ -168,7 +195,7 @@ namespace Site.Tests
         public void AListingKeepsThePostedCityAndIsEdited()
         {
             int aid = AddA(Name("发布"));
-            string tit = Name("测试条目"), edited = Name("修改条目");
+            string tit = Name("测试条目"), edited = Name("修'改条目");
             int id = AddService(aid, 0, 0, tit, 27);
             string form = Get(Mgmt + "post.aspx?id=" + id);
             Assert.Contains("e('cityid',27);e('tit','" + tit + "');", form);
@@ -177,7 +204,7 @@ namespace Site.Tests
             Assert.Contains(edited + "修改成功", saved);
             Assert.Equal("post.aspx?aid=" + aid + "&bid=0&cid=0&id=" + id, Target(saved));
             form = Get(Mgmt + "post.aspx?id=" + id);
-            Assert.Contains("e('cityid',1);e('tit','" + edited + "');", form);
+            Assert.Contains("e('cityid',1);e('tit','" + edited.Replace("'", "\\u0027") + "');", form);
             Assert.Contains("&lt;b&gt;说明&lt;/b&gt;</textarea>", form);
             Delete("tb=a&aid=" + aid);
         }
@@ -292,6 +319,7 @@ namespace Site.Tests
             Assert.Equal("aid is null", Get(Mgmt + "b.aspx"));
             Assert.Equal("invalid request", Get(Mgmt + "c.aspx?aid=1"));
             Assert.Equal(404, site.Send(Host, "/services/0.htm").Status);
+            Assert.Equal(404, site.Send(Host, "/services/99999999.htm").Status);
             Assert.StartsWith("System.NullReferenceException", site.Send(Host, "/Tools/BankQuery/Default.aspx?pov=16&cty=26&bnk=1").Text);
 
             // a listing with neither title nor initial, and a partner link with no category, are not saved

@@ -173,6 +173,13 @@ namespace Site.Tests
             var r = site.Send(Zz, "/integrated/" + topic + ".htm");
             Assert.Equal(302, r.Status);
             Assert.Equal("http://topic.example/x", r.Headers["Location"]);
+            int secure = Insert("Integrated", columns, "8801,26,20,39,0,N'安全专题',N'https://topic.example/y',N'',0,GETDATE(),0,N'',N''");
+            Assert.Equal("https://topic.example/y", site.Send(Zz, "/integrated/" + secure + ".htm").Headers["Location"]);
+            // the side list shows the newest ads of one kind, their titles encoded
+            foreach (string t in new[] { "Realty", "Vehicle", "Pet", "FleaMarket", "Edu" })
+                Insert(t, AdColumns, "8801,26,1,1,5,5,N'D7\"引号\"','1',0,N'',N'',N'','',''");
+            page = site.Send(Zz, "/integrated/" + news + ".htm").Text;
+            Assert.Contains(".htm\" title=\"D7&quot;引号&quot;\">D7&quot;引号&quot;</a>", page);
         }
 
         [Fact] // D8
@@ -180,7 +187,7 @@ namespace Site.Tests
         {
             Sql("DELETE FROM [Hunting] WHERE [userid]=8830;");
             Insert("Hunting", "[id],[userid],[cityid],[districtid],[bid],[cid],[title],[name],[sex],[age],[degree],[workyears],[salary],[introduce],[eduexperience],[workexperience],[mobile],[tel],[email],[qq],[website]",
-                "8830,8830,26,1,11,10,N'求职软件开发',N'吴九',N'男',28,4,5,9,N'踏实肯干',N'计算机专业',N'三年开发',N'13300000001','','wu@example.com','','http://wu.example'");
+                "8830,8830,26,1,11,10,N'求职软件开发',N'吴<i>九</i>',N'男',28,4,5,9,N'踏实<b>肯干</b>',N'计算机专业',N'三年开发',N'13300000001','','wu@example.com','','http://wu.example'");
             Image("Hunting", 8830, "/o/8830/0/h.jpg");
             string page = site.Send(Zz, "/hunting/8830.htm").Text;
             Assert.Contains("<title>郑州个人求职求职软件开发</title>", page);
@@ -188,6 +195,8 @@ namespace Site.Tests
             Assert.Contains("主页：<a href=\"http://wu.example\" target=\"_blank\">http://wu.example</a>", page);
             Assert.Contains("<img src=\"http://www.portal.example//o/8830/0/h.jpg\"", page);
             Assert.Contains("name=\"interviewee_userid\" value=\"8830\"", page);
+            Assert.Contains("姓名：吴&lt;i&gt;九&lt;/i&gt;", page);
+            Assert.Contains("<div class=\"content\">踏实&lt;b&gt;肯干&lt;/b&gt;</div>", page);
         }
 
         [Fact] // D9

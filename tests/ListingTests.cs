@@ -67,6 +67,8 @@ namespace Site.Tests
             Assert.Empty(Ads(Ly, "/realty/a1f5.htm?uid=7001")); // 郑州's ranged price 900-1000 stays in 郑州
             Assert.Equal(new[] { "列乙 二七经济适用房" }, Ads(Zz, "/realty/a1g3.htm?uid=7001"));
             Assert.Equal(new[] { "列甲 中原住宅出租" }, Ads(Zz, "/realty/a0.htm?uid=7001&wd=" + Uri.EscapeDataString("中原")));
+            SqlDatabase.ExecuteNonQuery("DELETE FROM [Realty] WHERE userid=7005;INSERT INTO [Realty] ([userid],[cityid],[districtid],[trans],[bid],[cid],[title],[price],[agent]) VALUES (7005,26,1,1,5,5,N'列戊 <b>粗体</b>住宅','1',0);");
+            Assert.Equal(new[] { "列戊 &lt;b&gt;粗体&lt;/b&gt;住宅" }, Ads(Zz, "/realty/a1.htm?uid=7005&wd=" + Uri.EscapeDataString("粗体")));
             string page = site.Send(Zz, "/realty/a1d1.htm").Text;
             Assert.Contains("<title>中原区_郑州出租_郑州租房售房</title>", page);
             Assert.Contains("<a href=\"/realty/a1b5d1.htm\">住宅</a>", page);
@@ -95,6 +97,11 @@ namespace Site.Tests
             string page = site.Send(Zz, "/recruit/a1.htm?uid=7001").Text;
             Assert.Contains("<a href=\"/company/7001.htm\" target=\"_blank\">L7测试公司</a>", page);
             Assert.Equal(new[] { "列招甲 软件工程师" }, Ads(Zz, "/recruit/a1f5g3.htm?uid=7001"));
+            SqlDatabase.ExecuteNonQuery("DELETE FROM [Users_Company] WHERE userid=7005;DELETE FROM [Recruit] WHERE userid=7005;INSERT INTO [Users_Company] ([id],[userid],[cityid],[districtid],[company]) VALUES (7005,7005,26,1,N'L7<b>公司</b>');"
+                + "INSERT INTO [Recruit] ([userid],[cityid],[districtid],[bid],[cid],[title],[salary],[workyears],[degree]) VALUES (7005,26,1,11,10,N'列招丙 <b>前台</b>',5,3,2);");
+            page = site.Send(Zz, "/recruit/a1.htm?uid=7005&wd=" + Uri.EscapeDataString("前台")).Text;
+            Assert.Contains("target=\"_blank\">列招丙 &lt;b&gt;<span class=\"wd\">前台</span>&lt;/b&gt;</a>", page);
+            Assert.Contains("target=\"_blank\">L7&lt;b&gt;公司&lt;/b&gt;</a>", page);
             var empty = site.Send(Ly, "/recruit/a1.htm?uid=7001");
             Assert.Equal(302, empty.Status);
             Assert.Equal("http://www.portal.example/wizard/recruit/Default.aspx?spell=ly", empty.Headers["Location"]);

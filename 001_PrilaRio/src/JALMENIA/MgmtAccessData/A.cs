@@ -37,7 +37,7 @@ namespace PrilaRio._SA.MgmtAccessData
 			for ( int i = 0; i < l; i++ )
 			{
 				if ( dt.Rows[0][i] is string )
-				    Response.Write(string.Concat("eye('", dt.Columns[i].ColumnName, "','", dt.Rows[0][i], "');"));
+				    Response.Write(string.Concat("eye('", dt.Columns[i].ColumnName, "','", System.Web.HttpUtility.JavaScriptStringEncode(dt.Rows[0][i].ToString()), "');"));
 				else
 				    Response.Write(string.Concat("eye('", dt.Columns[i].ColumnName, "',", dt.Rows[0][i], ");"));
 			}
@@ -63,7 +63,7 @@ namespace PrilaRio._SA.MgmtAccessData
 				
 				Response.Write("<tr onmouseover=\"ms(this);\" style=\"color:#215DC6;background-color:White;\">");
 				Response.Write(string.Concat("<td>", id, "</td>"));
-				Response.Write(string.Concat("<td><a href=\"b.aspx?", parameter, "\">", t, "</a></td>"));
+				Response.Write(string.Concat("<td><a href=\"b.aspx?", parameter, "\">", System.Web.HttpUtility.HtmlEncode(t), "</a></td>"));
 				Response.Write("<td>" + Utility.GetPrioritiesDropDownList(id, pri, "a") + "</td>");
 				Response.Write("<td>" + Utility.GetShowStateDropDownList(id, state, "a") + "</td>");
 				Response.Write("<td><a href=\"?act=editstatus&" + parameter + "\" style=\"color:#215DC6;\">编辑</a></td>");
@@ -188,7 +188,7 @@ namespace PrilaRio._SA.MgmtAccessData
 					"\"",
 					selected,
 					">",
-					rowCollection[i][1],
+					System.Web.HttpUtility.HtmlEncode(rowCollection[i][1].ToString()),
 					"</option>"
 				));
 			}
@@ -209,7 +209,7 @@ namespace PrilaRio._SA.MgmtAccessData
 					"\"",
 					selected,
 					">",
-					rowCollection[i][1],
+					System.Web.HttpUtility.HtmlEncode(rowCollection[i][1].ToString()),
 					"</option>"
 				));
 			}

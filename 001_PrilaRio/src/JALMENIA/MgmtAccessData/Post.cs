@@ -28,7 +28,7 @@ namespace PrilaRio._SA.MgmtAccessData
 		protected void Fields_Load(bool outputFields) {
 			if ( Request.Form.Count > 0 ) return;
 			if ( !outputFields )
-			    Response.Write(string.Concat("var act='", this.Action,
+			    Response.Write(string.Concat("var act='", System.Web.HttpUtility.JavaScriptStringEncode(this.Action),
                    "',aid=", AId, ",bid=", BId, ",cid=", CId, ",id=", this.PrimaryKey, ";"));
 			else
 			{
@@ -52,7 +52,7 @@ namespace PrilaRio._SA.MgmtAccessData
 						if ( dr[i] is int ) {
 							Response.Write(string.Concat("e('", cName, "',", value, ");"));
 						} else {
-							Response.Write(string.Concat("e('", cName, "','", value, "');"));
+							Response.Write(string.Concat("e('", cName, "','", System.Web.HttpUtility.JavaScriptStringEncode(value), "');"));
 						}
 					}
 				}

@@ -103,6 +103,7 @@ namespace PrilaRio.Module.Hunting {
 						case "introduce":
 						case "eduexperience":
 						case "workexperience":
+							columnValue = System.Web.HttpUtility.HtmlEncode(columnValue);
 							columnValue = columnValue.Replace(Environment.NewLine, "<br/>");
 							columnValue = Regex.Replace(columnValue, @"\s+?", "　");
 							columnValue = columnValue.Replace("img　src", "img src").Replace("　id=", " id=").Replace("　/>", " />");
@@ -143,6 +144,9 @@ namespace PrilaRio.Module.Hunting {
 									? "主页：<a href=\"" + websiteText + "\" target=\"_blank\">" + websiteText + "</a><br />"
 									: "主页：" + websiteText + "<br />";
 							}
+							break;
+						default:
+							columnValue = System.Web.HttpUtility.HtmlEncode(columnValue);
 							break;
 					}
 

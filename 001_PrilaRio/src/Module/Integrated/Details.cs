@@ -16,7 +16,7 @@ namespace PrilaRio.Module.Integrated {
             if(AId==20) {
                 String link=dr[10].ToString();//专题链接
                 if(link!="") {
-                    if(!link.StartsWith("http://"))link="http://"+link;
+                    if(!link.StartsWith("http://")&&!link.StartsWith("https://"))link="http://"+link;
                     Response.Redirect(link,true);
                 }
             }
@@ -90,7 +90,7 @@ namespace PrilaRio.Module.Integrated {
             for(Int32 i=0;i<c;i++) {
                 String aid=dra[i][0].ToString();
                 String btitle=dra[i][1].ToString();
-                li[i]="<a href=\"/"+tableName+"/"+aid+".htm\" title=\""+btitle+"\">"+Utility.Truncate(btitle,20,"..")+"</a>";
+                li[i]="<a href=\"/"+tableName+"/"+aid+".htm\" title=\""+HttpUtility.HtmlAttributeEncode(btitle)+"\">"+HttpUtility.HtmlEncode(Utility.Truncate(btitle,20,".."))+"</a>";
             }
             return String.Join("<br />",li);
         }

@@ -356,7 +356,7 @@ namespace PrilaRio.Module.Realty
                         var trans  = (byte) item[1];
                         var bid    = (int) item[2];
                         var id     = (int) item[3];
-                        var title  = item[4].ToString();
+                        var title  = System.Web.HttpUtility.HtmlEncode(item[4].ToString());
                         var agent  = item[5].ToString();
                         var price  = item[6].ToString();
                         var pubdate  = item[7].ToString();
@@ -391,7 +391,7 @@ namespace PrilaRio.Module.Realty
                         var url = "/" + className + "/" + id + ".htm";
                         if (!String.IsNullOrEmpty(keyword))
                         {
-                              title = title.Replace(keyword, "<span class=\"wd\">" + System.Web.HttpUtility.HtmlEncode(keyword) + "</span>");
+                              title = title.Replace(System.Web.HttpUtility.HtmlEncode(keyword), "<span class=\"wd\">" + System.Web.HttpUtility.HtmlEncode(keyword) + "</span>");
                         }
                         var caller = "return addFavorite(this," + userid + "," + id + ")";
 

@@ -55,15 +55,15 @@ namespace PrilaRio.Module.Recruit
 				DataRow row			=rows[i];
 
 				districtname		=row[0].ToString();
-				company				=row[1].ToString();
+				company				=HttpUtility.HtmlEncode(row[1].ToString());
 				userid				=row[2].ToString();
 				id					=(int)row[3]+"";
-				title				=row[4].ToString();
+				title				=HttpUtility.HtmlEncode(row[4].ToString());
 				price				=PageWriter.ParsePrice(AId,0,row[5]);
 				pubdate				=row[6].ToString();
 				cssStyle			=(i%2==0) ? "" : " alt";
 
-				if(!string.IsNullOrEmpty(Word))title=title.Replace(Word,"<span class=\"wd\">"+Word+"</span>");
+				if(!string.IsNullOrEmpty(Word))title=title.Replace(HttpUtility.HtmlEncode(Word),"<span class=\"wd\">"+HttpUtility.HtmlEncode(Word)+"</span>");
 				recordList[i]		="<dl class=\"lst jobtit"+cssStyle+"\">"+
 					"<dd class=\"salary\">"+price+"</dd>"+
 					"<dt class=\"recruit_pos\"><a href=\"/recruit/"+id+".htm\" target=\"_blank\">"+title+"</a></dt>"+

@@ -41,10 +41,7 @@ namespace PrilaRio.Module.Services
 			ap.Fields = "id,tit";
 			ap.PrimaryKey = "id";
 			ap.Where = m_QueryString;
-			if (ap.CurrentPage == 1)
-			{
-				ap.Column = "pubdate DESC";
-			}
+			ap.Column = "pubdate DESC";
 			ap.Ascending = false;
 			ap.PageSize = 60;
 			ap.PageNumber = 5;

@@ -19,6 +19,12 @@ namespace PrilaRio.Module.Services {
 
             string sql="SELECT [A].tit,[B].tit,[C].tit,[S].* FROM ((([services] AS [S] INNER JOIN [A] ON [S].aid=[A].aid) LEFT JOIN [B] ON [B].bid=[S].bid) LEFT JOIN [C] ON [C].cid=[S].cid) WHERE [S].id="+PrimaryKey;
             m_DataTable=WebUti.AccDatabase.GetDataSet(sql).Tables[0];
+            if(m_DataTable.Rows.Count<1) {
+                Response.StatusCode=404;
+                Response.StatusDescription="Not found";
+                Response.Write("Page Not Found");
+                Response.End();
+            }
             DataRow dr=m_DataTable.Rows[0];
             AId=(int)dr[4];
             BId=(int)dr[5];
@@ -65,6 +71,11 @@ namespace PrilaRio.Module.Services {
                         }
                         break;
                     case "tit":
+                        val=HttpUtility.HtmlEncode(val);
+                        break;
+                    case "content": //发布页编辑器的正文，按HTML输出
+                        break;
+                    default:
                         val=HttpUtility.HtmlEncode(val);
                         break;
                 }

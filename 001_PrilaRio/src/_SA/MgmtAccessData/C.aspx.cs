@@ -27,7 +27,7 @@ namespace PrilaRio._SA.MgmtAccessData
 			for (int i = 0; i < dt.Columns.Count; i++)
 			{
 				if (dt.Rows[0][i] is string)
-					Response.Write("eye('"+dt.Columns[i].ColumnName+"','"+dt.Rows[0][i]+"');");
+					Response.Write("eye('"+dt.Columns[i].ColumnName+"','"+System.Web.HttpUtility.JavaScriptStringEncode(dt.Rows[0][i].ToString())+"');");
 				else
 					Response.Write("eye('"+dt.Columns[i].ColumnName+"',"+dt.Rows[0][i]+");");
 			}
@@ -53,7 +53,7 @@ namespace PrilaRio._SA.MgmtAccessData
 				flag = "aid="+AId+"&bid="+BId+"&cid="+bid+"";
 				Response.Write("<tr onmouseover=\"ms(this);\" style=\"color:#215DC6;background-color:White;\">");
 				Response.Write("<td>"+bid+"</td>");
-				Response.Write("<td><a href=\"list.aspx?"+flag+"\">"+tit+"</a></td>");
+				Response.Write("<td><a href=\"list.aspx?"+flag+"\">"+System.Web.HttpUtility.HtmlEncode(tit)+"</a></td>");
 				Response.Write("<td>"+Utility.GetPrioritiesDropDownList(bid, pri, "c")+"</td>");
 				Response.Write("<td>"+Utility.GetShowStateDropDownList(bid, state, "c")+"</td>");
 				Response.Write("<td><a href=\"?act=editstatus&"+flag+"\" style=\"color:#215DC6;\">编辑</a></td>");

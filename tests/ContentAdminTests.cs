@@ -77,6 +77,8 @@ namespace Site.Tests
             Assert.Contains("s=[[['/y.aspx','子改'],['" + name + "改']]][0];", list);   // the strip, inside the page's script
             Assert.Contains("'/y.aspx'", File("/_sa/mgmt/js/SA_b.js"));
             Post(page, "act", "SUB_INSERT", "text", "子二", "clsid", aid, "subid", "0", "link", "/z.aspx", "pri", "1");
+            Post(page, "act", "SUB_INSERT", "text", "子三", "clsid", aid, "subid", "0", "link", "/w.aspx?n=<3>", "pri", "1");
+            Assert.Contains("<td>/w.aspx?n=&lt;3&gt;</td>", Get(page + "?aid=" + aid));
             Assert.Equal("SUB_DELETE卍" + aid + "卍子改卍" + bid, Post(page, "act", "SUB_DELETE", "text", "子改", "clsid", aid, "subid", bid));
             Assert.DoesNotContain("'/y.aspx'", File("/_sa/mgmt/js/SA_b.js"));
             Assert.Equal("CLS_DELETE卍" + aid + "卍" + name, Post(page, "act", "CLS_DELETE", "text", name, "clsid", aid));
@@ -110,6 +112,8 @@ namespace Site.Tests
             Assert.Equal("SUB_UPDATE卍" + bid + "卍" + name + "改", Post(page, "act", "SUB_UPDATE", "text", name + "改", "clsid", aid, "subid", bid, "link", "/y.aspx"));
             Assert.Contains(">" + name + "改</a></td><td>/y.aspx</td>", Get(page + "?aid=" + aid));
             Assert.Contains("'/y.aspx'", File("/_sa/mgmt/js/b.js"));
+            Assert.Matches("^SUB_INSERT卍\\d+卍子&lt;3&gt;$", Post(page, "act", "SUB_INSERT", "text", "子<3>", "clsid", aid, "subid", "0", "link", "/w.aspx?n=<3>"));
+            Assert.Contains(">子&lt;3&gt;</a></td><td>/w.aspx?n=&lt;3&gt;</td>", Get(page + "?aid=" + aid));
             Assert.Equal("SUB_DELETE卍" + aid + "卍" + name + "改卍" + bid, Post(page, "act", "SUB_DELETE", "text", name + "改", "clsid", aid, "subid", bid, "link", "/y.aspx"));
             Assert.DoesNotContain("'/y.aspx'", File("/_sa/mgmt/js/b.js"));
             Assert.Equal("CLS_DELETE卍" + aid + "卍" + name, Post(page, "act", "CLS_DELETE", "text", name, "clsid", aid));
@@ -314,6 +318,11 @@ namespace Site.Tests
             string record = Get("/_sa/MgmtUsers/update.aspx?id=1");
             Assert.Contains("<dt>username：</dt><dd>admin</dd>", record);
             Assert.Contains("<dt>original：</dt>", record);
+            int id;
+            string name;
+            site.SignUp("o'", out id, out name);   // an apostrophe in the name
+            Assert.Contains("href=\"update.aspx?id=" + id + "\">" + name.Replace("'", "&#39;") + "</a>", Get("/_sa/MgmtUsers/default.aspx"));
+            Assert.Contains("<dt>username：</dt><dd>" + name.Replace("'", "&#39;") + "</dd>", Get("/_sa/MgmtUsers/update.aspx?id=" + id));
         }
 
         [Fact] // M30

@@ -65,7 +65,7 @@ namespace PrilaRio._SA.MgmtCategories {
 				if ("" == instit) { continue; }
 				BId = Sp_Categories_B(AId, 0, instit, pri, inspell);
 				if (BId < 1) {
-					MessageUtil.Terminator("Insert failed by 【" + instit + "】");
+					MessageUtil.Terminator("Insert failed by 【" + HttpUtility.HtmlEncode(instit) + "】");
 				}
 
 				SubmitRecordCount++;

@@ -75,7 +75,7 @@ namespace PrilaRio._SA.MgmtCategories
 
                 CId = Sp_Categories_C( AId, BId, 0, tit, pri, spell );
                 if ( CId < 1 )
-                    Response.Write( "Insert failed by 【" + tit + "】" );
+                    Response.Write( "Insert failed by 【" + System.Web.HttpUtility.HtmlEncode( tit ) + "】" );
                 RESULT++;
             }
 

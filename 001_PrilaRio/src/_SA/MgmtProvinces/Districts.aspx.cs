@@ -158,7 +158,7 @@ namespace PrilaRio._SA.MgmtProvinces {
 				if ("" == pstrAlphabet) { pstrAlphabet = SpellUtil.Convert(pstrDistrictName); }
 				//提交数据,如果错误,输出提示
 				int _districtid = Sp_Area_District(pstrDistrictName, pstrAlphabet, pri);
-				if (_districtid < 1) { Response.Write("Insert failed by 【" + pstrDistrictName + "】"); }
+				if (_districtid < 1) { Response.Write("Insert failed by 【" + HttpUtility.HtmlEncode(pstrDistrictName) + "】"); }
 				//增加计数
 				SubmitRecordCount++;
 			}

@@ -85,15 +85,15 @@ namespace PrilaRio._SA.MgmtUsers {
 						realtycount = dr[13].ToString();//realtycount
 
 						Response.Write("<tr onmouseover=\"ms(this);\">");
-						Response.Write("<td><a style=\"background:url(/ig/small/" + priorities + ".gif) no-repeat;padding-left:15px;\" href=\"update.aspx?id=" + userid + "\">" + username + "</a></td>");
+						Response.Write("<td><a style=\"background:url(/ig/small/" + priorities + ".gif) no-repeat;padding-left:15px;\" href=\"update.aspx?id=" + userid + "\">" + HttpUtility.HtmlEncode(username) + "</a></td>");
 						Response.Write("<td>" + signupdate + "</td>");
 						Response.Write("<td>" + signindate + "</td>");
-						Response.Write("<td title=\"IP:" + signinip + "，系统信息：" + signinsys + "\">" + signinlocation + "</td>");
+						Response.Write("<td title=\"IP:" + HttpUtility.HtmlAttributeEncode(signinip) + "，系统信息：" + HttpUtility.HtmlAttributeEncode(signinsys) + "\">" + HttpUtility.HtmlEncode(signinlocation) + "</td>");
 						Response.Write("<td>" + signincount + "</td>");
-						Response.Write("<td title=\"用户组：" + usergroups + "\">" + priorities + "</td>");
+						Response.Write("<td title=\"用户组：" + HttpUtility.HtmlAttributeEncode(usergroups) + "\">" + priorities + "</td>");
 						Response.Write("<td>" + locked + "</td>");
 						Response.Write("<td>" + points + "</td>");
-						Response.Write("<td><a href=\"?act=remove&id=" + userid + "&t=" + username + "\" onclick=\"return del(this,0);\">删除</a></td>");
+						Response.Write("<td><a href=\"?act=remove&id=" + userid + "&t=" + HttpUtility.UrlEncode(username) + "\" onclick=\"return del(this,0);\">删除</a></td>");
 						Response.Write("</tr>");
 					}
 

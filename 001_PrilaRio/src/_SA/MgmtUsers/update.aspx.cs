@@ -48,7 +48,7 @@ namespace PrilaRio._SA.MgmtUsers
                 Response.Write( "<dl class=\"datLst\">" );
                 Response.Write( "<dd>" );
                 Response.Write( "<dt>" + colName + "：</dt>" );
-                Response.Write( "<dd>" + colValue + "</dd>" );
+                Response.Write( "<dd>" + System.Web.HttpUtility.HtmlEncode( colValue ) + "</dd>" );
                 Response.Write( "</dl>" );
             }
         }

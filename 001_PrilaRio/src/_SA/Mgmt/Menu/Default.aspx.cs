@@ -151,7 +151,7 @@ namespace PrilaRio._SA.Mgmt.Menu
             if ( string.IsNullOrEmpty(sText) )
                 return;
             
-            sText = sText.Replace("'", "&#39;").Replace("\"", "&#34;");
+            sText = sText.Replace("'", "&#39;").Replace("\"", "&#34;").Replace("<", "&lt;").Replace(">", "&gt;");
 
 
             string sClsId = Utility.GetRequestString( "clsid" );
@@ -186,7 +186,7 @@ namespace PrilaRio._SA.Mgmt.Menu
 
                         XmlUtil.Delete( CLS_XML_PATH, "aid", sClsId );
                         RewriteClsJs();
-                        Response.Write( sCommand + "卍" + sClsId + "卍" + sText );
+                        Response.Write( sCommand + "卍" + System.Web.HttpUtility.HtmlEncode( sClsId ) + "卍" + sText );
                     }
                     else
                     {
@@ -202,7 +202,7 @@ namespace PrilaRio._SA.Mgmt.Menu
                     string sLink = Utility.GetRequestString( "link" );
                     if ( string.IsNullOrEmpty(sLink) )
                         return;
-                    sLink = sLink.Replace("'", "&#39;").Replace("\"", "&#34;");
+                    sLink = sLink.Replace("'", "&#39;").Replace("\"", "&#34;").Replace("<", "&lt;").Replace(">", "&gt;");
 
                     if ( sCommand == "SUB_DELETE" )
                     {
@@ -216,7 +216,7 @@ namespace PrilaRio._SA.Mgmt.Menu
                     RewriteSubJs();
 
                     if ( sCommand == "SUB_DELETE" )
-                        Response.Write( sCommand + "卍" + sClsId + "卍" + sText + "卍" + sBId );
+                        Response.Write( sCommand + "卍" + System.Web.HttpUtility.HtmlEncode( sClsId ) + "卍" + sText + "卍" + System.Web.HttpUtility.HtmlEncode( sBId ) );
                 }
             }
             catch ( System.Threading.ThreadAbortException )

@@ -236,7 +236,7 @@ namespace PrilaRio._SA.Mgmt.Menu
 					case "SUB_DELETE":
 						string subid=Utility.GetRequestString("subid");
 						string url=Utility.GetRequestString("link");
-						if(url!="")url=url.Replace("'","&#39;").Replace("\"","&#34;");
+						if(url!="")url=url.Replace("'","&#39;").Replace("\"","&#34;").Replace("<","&lt;").Replace(">","&gt;");
 						if(act=="SUB_DELETE")
 						{
 							int delSubId;

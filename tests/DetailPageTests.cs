@@ -76,6 +76,10 @@ namespace Site.Tests
             Assert.Contains("<img src=\"http://www.portal.example//o/8801/0/" + id + "b.jpg\" onload=\"ig(this);\"", page);
             Assert.Contains("function ig(", Scripts(Zz, page));
             Assert.Contains("温馨提示：联系时请说明是在郑州分类信息网看到的", page);
+            int marked = Insert("Realty", RealtyColumns, "8801,26,4,1,5,5,N'<b>粗体</b>两室','1500',0,N'',N'\"王\"先生','13800000001','','',2,1,1,1,90,N''");
+            page = site.Send(Zz, "/realty/" + marked + ".htm").Text;   // the title and name in the page's head, encoded
+            Assert.Contains("<title>&lt;b&gt;粗体&lt;/b&gt;两室 - 郑州住宅</title>", page);
+            Assert.Contains("<meta name=\"keywords\" content=\"郑州&quot;王&quot;先生,", page);
 
             int ly = Insert("Realty", RealtyColumns, "8801,27,0,4,6,0,N'洛阳公寓出售','80',1,N'',N'李女士','','0379-1234567','',1,0,1,0,50,N'中州路'");
             page = site.Send(Ly, "/realty/" + ly + ".htm").Text;

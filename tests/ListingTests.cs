@@ -69,6 +69,7 @@ namespace Site.Tests
             Assert.Equal(new[] { "列甲 中原住宅出租" }, Ads(Zz, "/realty/a0.htm?uid=7001&wd=" + Uri.EscapeDataString("中原")));
             SqlDatabase.ExecuteNonQuery("DELETE FROM [Realty] WHERE userid=7005;INSERT INTO [Realty] ([userid],[cityid],[districtid],[trans],[bid],[cid],[title],[price],[agent]) VALUES (7005,26,1,1,5,5,N'列戊 <b>粗体</b>住宅','1',0);");
             Assert.Equal(new[] { "列戊 &lt;b&gt;粗体&lt;/b&gt;住宅" }, Ads(Zz, "/realty/a1.htm?uid=7005&wd=" + Uri.EscapeDataString("粗体")));
+            Assert.Contains("name=\"wd\" value=\"&quot;粗体&quot;\"", site.Send(Zz, "/realty/a1.htm?uid=7005&wd=" + Uri.EscapeDataString("\"粗体\"")).Text);
             string page = site.Send(Zz, "/realty/a1d1.htm").Text;
             Assert.Contains("<title>中原区_郑州出租_郑州租房售房</title>", page);
             Assert.Contains("<a href=\"/realty/a1b5d1.htm\">住宅</a>", page);

@@ -683,14 +683,14 @@ namespace PrilaRio
             if (string.IsNullOrEmpty(m_Navigate)) m_Navigate = m_Cfgs[8][1].ToString();
 
             head = head.Replace("[@Domain]", m_Domain);
-            head = head.Replace("[@PageTitle]", m_PageTitle);
-            head = head.Replace("[@Keywords]", m_Keywords);
-            head = head.Replace("[@Description]", m_Description);
+            head = head.Replace("[@PageTitle]", HttpUtility.HtmlEncode(m_PageTitle));
+            head = head.Replace("[@Keywords]", HttpUtility.HtmlAttributeEncode(m_Keywords));
+            head = head.Replace("[@Description]", HttpUtility.HtmlAttributeEncode(m_Description));
 
             head = head.Replace("[@HeadScript]", m_HeadScripts);
             head = head.Replace("[@HeadStyles]", m_HeadStyles);
 
-            head = head.Replace("[@Word]", m_Word);
+            head = head.Replace("[@Word]", HttpUtility.HtmlAttributeEncode(m_Word));
 
             // 获取签名登录条
             head = GetSignBar(head);

@@ -101,6 +101,7 @@ namespace Site.Tests
             Assert.Contains("name=\"rep_password\"", site.Send(Www, Page, null, cookies).Text);
             Assert.Equal("0", site.Send(Www, Page, "act=UpdatePassword&old_password=wrong&new_password=new&rep_password=new", cookies).Text);
             Assert.Equal("1", site.Send(Www, Page, "act=UpdatePassword&old_password=pw&new_password=new&rep_password=new", cookies).Text);
+            Assert.Equal(DBNull.Value, SiteFixture.Scalar("SELECT original FROM [Users] WHERE userid=" + userid));   // the new password is kept only hashed
             Assert.Equal("您的帐号或密码错误，请重新输入！", site.Send("zz.portal.example", "/login.aspx", "act=requestsignin&uid=" + name + "&pwd=pw").Text);
             Assert.Equal(userid.ToString(), site.Send("zz.portal.example", "/login.aspx", "act=requestsignin&uid=" + name + "&pwd=new").Text);
         }
@@ -145,6 +146,13 @@ namespace Site.Tests
             var visitor = site.Send(Www, List, "act=remove&id=" + id);
             Assert.Equal(404, visitor.Status);
             Assert.Equal(1, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
+
+            // the other user's ad shows the first user's picture as its mobile image: deleting the ad leaves that picture
+            string src = Upload(cookies, new byte[] { 7 });
+            int theirs = Post(otherCookies, other, Unique("借图"));
+            SiteFixture.Scalar("UPDATE [Realty] SET content=N'<img src=\"" + src + "\" id=\"igMobile\" />' WHERE id=" + theirs);
+            Assert.Equal(theirs.ToString(), site.Send(Www, List, "act=remove&id=" + theirs, otherCookies).Text);
+            Assert.True(File.Exists(SiteFixture.Root + "/site" + src));
         }
 
         [Fact]

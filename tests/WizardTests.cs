@@ -61,8 +61,11 @@ namespace Site.Tests
             string edit = site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, null, cookies).Text;
             Assert.Contains("e('title','" + title + "')", edit);
             Assert.Contains("<img src=\"" + b + "\"", edit);
-            site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(userid, id, title + "改"), cookies);
-            Assert.Equal(title + "改", SiteFixture.Scalar("SELECT title FROM [Realty] WHERE id=" + id));
+            string saved = site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(userid, id, title + "'s & 改"), cookies).Text;
+            Assert.Equal(title + "'s & 改", SiteFixture.Scalar("SELECT title FROM [Realty] WHERE id=" + id));
+            // a title with an apostrophe and an ampersand: encoded in the reply's links and in the edit page's script
+            Assert.Contains("<a href=\"/wizard/realty/?spell=zz&amp;id=" + id + "\">修改【" + title + "&#39;s &amp; 改】</a>", saved);
+            Assert.Contains("e('title','" + title + "\\u0027s & 改')", site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, null, cookies).Text);
         }
 
         [Fact] // W2
@@ -101,17 +104,18 @@ namespace Site.Tests
             Assert.Contains("<input type=\"hidden\" name=\"title\" value=\"公司资料\" />", form);
             Assert.Contains("<option value=\"4\">私营企业</option>", form);
             string saved = site.Send(Www, "/wizard/users_company/?spell=zz", "act=sp_users_company&id=0&userid=" + userid + "&title=" + Uri.EscapeDataString("公司资料")
-                + "&cityid=26&districtid=1&type=4&scale=2&address=a&website=&company=ACME&introduce=i&name=Wang&mobile=138&tel=&fax=&email=&qq=&igs=", cookies).Text;
+                + "&cityid=26&districtid=1&type=4&scale=2&address=a&website=&company=ACME's&introduce=i&name=Wang&mobile=138&tel=&fax=&email=&qq=&igs=", cookies).Text;
             Assert.Contains("公司资料发布成功！", saved);
             // the page it sends to is the company page, keyed by the userid
             Assert.Contains("http://zz.portal.example/users_company/" + userid + ".htm", saved);
             Assert.Contains("公司性质：私营企业　公司规模：20-99人", site.Send("zz.portal.example", "/users_company/" + userid + ".htm").Text);
 
-            Assert.Contains("e('company','ACME')", site.Send(Www, "/wizard/recruit/?spell=zz", null, cookies).Text);
+            Assert.Contains("e('company','ACME\\u0027s')", site.Send(Www, "/wizard/recruit/?spell=zz", null, cookies).Text);
             string job = "&userid=" + userid + "&cityid=26&districtid=1&bid=11&cid=10&degree=3&workyears=2&salary=5&content=c&name=&mobile=&tel=&qq=&igs=";
             int id = NewId(site.Send(Www, "/wizard/recruit/?spell=zz", "act=sp_recruit&id=0&title=" + Unique("dev") + job, cookies).Text, "recruit");
-            site.Send(Www, "/wizard/recruit/?spell=zz&id=" + id, "act=sp_recruit&id=" + id + "&title=lead" + job, cookies);
-            Assert.Equal("lead", SiteFixture.Scalar("SELECT title FROM [Recruit] WHERE userid=" + userid));
+            site.Send(Www, "/wizard/recruit/?spell=zz&id=" + id, "act=sp_recruit&id=" + id + "&title=lead's" + job, cookies);
+            Assert.Equal("lead's", SiteFixture.Scalar("SELECT title FROM [Recruit] WHERE userid=" + userid));
+            Assert.Contains("e('title','lead\\u0027s')", site.Send(Www, "/wizard/recruit/?spell=zz&id=" + id, null, cookies).Text);
         }
 
         [Fact] // W1: the pet form's newness is shown as chosen
@@ -133,6 +137,14 @@ namespace Site.Tests
             string src = Upload(cookies, "x.png", new byte[] { 3 });
             int id = NewId(site.Send(Www, "/wizard/realty/?spell=zz", Realty(userid, 0, Unique("图"), src), cookies).Text, "realty");
             int igid = (int)SiteFixture.Scalar("SELECT igid FROM [Realty_Images] WHERE id=" + id);
+            // another user can neither put this picture in his ad nor remove it from this one
+            int other;
+            var otherCookies = SignUp(out other);
+            int theirs = NewId(site.Send(Www, "/wizard/realty/?spell=zz", Realty(other, 0, Unique("借图"), src), otherCookies).Text, "realty");
+            Assert.Equal(0, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + theirs));
+            site.Send(Www, "/wizard/realty/?spell=zz", "act=removeimage&igid=" + igid, otherCookies);
+            Assert.Equal(1, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + id));
+            Assert.True(File.Exists(SiteFixture.Root + "/site" + src));
             Assert.Equal("0", site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, "act=removeimage&igid=" + igid, cookies).Text);
             Assert.Equal(0, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE id=" + id));
             Assert.False(File.Exists(SiteFixture.Root + "/site" + src));
@@ -176,6 +188,8 @@ namespace Site.Tests
             Assert.Equal(new byte[] { 5, 6 }, File.ReadAllBytes(SiteFixture.Root + "/site/o/" + userid + "/0/photo.png"));
             Assert.Matches(@"^/o/\d+/0/[0-9a-f-]{36}\.png$", Upload(cookies, "照片.png", new byte[] { 7 }));
             Assert.Equal("请先登录再上传！", Upload(new CookieContainer(), "photo.png", new byte[] { 5 }));
+            Assert.Equal("只能上传 jpg、jpeg、gif、png、bmp 格式的图片！", Upload(cookies, "page.aspx", new byte[] { 5 }));
+            Assert.False(File.Exists(SiteFixture.Root + "/site/o/" + userid + "/0/page.aspx"));
         }
 
         [Fact]
@@ -194,6 +208,8 @@ namespace Site.Tests
             // another user's ad: the edit changes nothing
             Assert.Equal("请不要发布重复数据，谢谢！", site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(other, id, "x"), otherCookies).Text);
             Assert.Equal(title, SiteFixture.Scalar("SELECT title FROM [Realty] WHERE id=" + id));
+            // nor does its delete
+            Assert.Equal("删除失败", site.Send(Www, "/wizard/realty/?spell=zz&act=del&id=" + id, null, otherCookies).Text);
             // a form with fewer than 15 fields is not a post: the form comes back
             Assert.Contains("<form id=\"wizard\"", site.Send(Www, "/wizard/realty/?spell=zz", "act=sp_realty&id=0&cityid=26&title=t", cookies).Text);
             Assert.Equal(1, SiteFixture.Scalar("SELECT COUNT(*) FROM [Realty] WHERE userid=" + userid));

@@ -189,7 +189,8 @@ namespace NorlaVia._SU
                     if (!string.IsNullOrEmpty(src) && Regex.IsMatch(src, @"\.(jpg|gif|bmp|png|jpeg)$", RegexOptions.IgnoreCase))
                     {
                         src = Server.MapPath(src.Trim());
-                        if (File.Exists(src)) File.Delete(src);
+                        // 只删除当前用户上传目录 /o/{userid}/ 中的图片
+                        if (File.Exists(src) && Path.GetFullPath(src).StartsWith(Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(src);
                     }
                 }
                 int result = 0;

@@ -214,7 +214,7 @@ namespace NorlaVia.Wizard.Realty
 
 					if (columnValue is string || columnValue is bool || columnValue is DateTime || columnValue is DBNull)
 					{
-						Response.Write("e('" + columnName + "','" + columnValue + "');");
+						Response.Write("e('" + columnName + "','" + HttpUtility.JavaScriptStringEncode(columnValue.ToString()) + "');");
 					}
 					else
 					{
@@ -277,7 +277,7 @@ namespace NorlaVia.Wizard.Realty
 
 					if (columnValue is string || columnValue is bool || columnValue is DateTime || columnValue is DBNull)
 					{
-						Response.Write("e('" + columnName + "','" + columnValueString + "');");
+						Response.Write("e('" + columnName + "','" + HttpUtility.JavaScriptStringEncode(columnValueString) + "');");
 					}
 					else
 					{
@@ -358,9 +358,9 @@ namespace NorlaVia.Wizard.Realty
 
 					// 主题内容（主要是统计和显示一些相关链接）
 					string messageContent = "<ol>";
-					messageContent += "<li><a href=\"" + postSuccessUrl + "\">查看发布的信息</a></li>";
-					messageContent += "<li><a href=\"" + editUrl + "\">修改【" + postTitle + "】</a></li>";
-					messageContent += "<li><a href=\"/wizard/" + m_TableName + "/?spell=" + Spell + "\">继续发布</a></li>";
+					messageContent += "<li><a href=\"" + HttpUtility.HtmlAttributeEncode(postSuccessUrl) + "\">查看发布的信息</a></li>";
+					messageContent += "<li><a href=\"" + HttpUtility.HtmlAttributeEncode(editUrl) + "\">修改【" + HttpUtility.HtmlEncode(postTitle) + "】</a></li>";
+					messageContent += "<li><a href=\"/wizard/" + m_TableName + "/?spell=" + HttpUtility.HtmlAttributeEncode(Spell) + "\">继续发布</a></li>";
 					messageContent += "</ol>";
 
 					// 显示消息
@@ -400,10 +400,10 @@ namespace NorlaVia.Wizard.Realty
 				src = dataRowCollection[i][1].ToString();
 
 				Response.Write("<dl>");
-				Response.Write("<dt><img src=\"" + src + "\" onload=\"igload(this," + imageId + ");\" /></dt>");
+				Response.Write("<dt><img src=\"" + HttpUtility.HtmlAttributeEncode(src) + "\" onload=\"igload(this," + imageId + ");\" /></dt>");
 				Response.Write("<dd>大小：<span id=\"kb" + imageId + "\">000</span> KB<br />");
 				Response.Write("<a href=\"javascript:;\" onclick=\"removeImage(this," + imageId + ");\">删除</a> | ");
-				Response.Write("<a href=\"" + src + "\" target=\"_blank\">浏览</a></dd>");
+				Response.Write("<a href=\"" + HttpUtility.HtmlAttributeEncode(src) + "\" target=\"_blank\">浏览</a></dd>");
 				Response.Write("</dl>");
 			}
 		}
@@ -426,7 +426,9 @@ namespace NorlaVia.Wizard.Realty
 			for (int i = 0; i < imageSrcArray.Length; i++)
 			{
 				string imageSrc = imageSrcArray[i].Trim();
-				if (imageSrc == "") continue;
+				// 只保存当前用户上传目录 /o/{userid}/ 中的图片
+				string folder = "/o/" + o.UserId + "/";
+				if (imageSrc == "" || !imageSrc.StartsWith(folder) || !Path.GetFullPath(Server.MapPath(imageSrc)).StartsWith(Server.MapPath(folder))) continue;
 				
 				int ret = SqlDatabase.UpdateReturnInteger(spId, "identity",
 					new string[] { "id", "igid", "src", "tit" },
@@ -448,8 +450,10 @@ namespace NorlaVia.Wizard.Realty
 			try
 			{
 				int igid = int.Parse(Request.Form["igid"].Trim());
-				object storedSrc = SqlDatabase.ExecuteScalar("SELECT src FROM [" + m_TableName + "_Images] WHERE igid=" + igid);
-				int retInt = SqlDatabase.ExecuteNonQuery("DELETE FROM [" + m_TableName + "_Images] WHERE igid=" + igid);
+				// 只删除当前用户自己信息的图片
+				string owned = " AND id IN (SELECT " + m_PrimaryKeyName + " FROM [" + m_TableName + "] WHERE userid=" + o.UserId + ")";
+				object storedSrc = SqlDatabase.ExecuteScalar("SELECT src FROM [" + m_TableName + "_Images] WHERE igid=" + igid + owned);
+				int retInt = SqlDatabase.ExecuteNonQuery("DELETE FROM [" + m_TableName + "_Images] WHERE igid=" + igid + owned);
 				// 删除数据表记录成功，也可以更新数值
 				if (retInt == 0)
 				{
@@ -487,6 +491,8 @@ namespace NorlaVia.Wizard.Realty
 			try
 			{
 				int id = PrimaryKey;
+				// 只能删除当前用户自己的信息
+				if (SqlDatabase.ExecuteScalar("SELECT userid FROM [" + m_TableName + "] WHERE " + m_PrimaryKeyName + "=" + id + " AND userid=" + o.UserId) == null) MessageUtil.Terminator("删除失败");
 				if (AId < 1)
 				{
 					switch (m_TableName.ToLower())
@@ -539,7 +545,8 @@ namespace NorlaVia.Wizard.Realty
 					if ( !string.IsNullOrEmpty(srcFileRealPath) && Regex.IsMatch(srcFileRealPath, @"\.(jpg|gif|bmp|png|jpeg)$", RegexOptions.IgnoreCase))
 					{
 						srcFileRealPath = Server.MapPath(srcFileRealPath.Trim());
-						if (File.Exists(srcFileRealPath)) File.Delete(srcFileRealPath);
+						// 只删除当前用户上传目录 /o/{userid}/ 中的图片
+						if (File.Exists(srcFileRealPath) && Path.GetFullPath(srcFileRealPath).StartsWith(Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(srcFileRealPath);
 					}
 				}
 

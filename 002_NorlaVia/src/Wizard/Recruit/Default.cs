@@ -62,7 +62,7 @@ namespace NorlaVia.Wizard.Recruit
 
                     if (cValue is String || cValue is Boolean || cValue is DateTime || cValue is DBNull)
                     {
-                        this.Response.Write("e('" + cName + "','" + cValue_String + "');");
+                        this.Response.Write("e('" + cName + "','" + System.Web.HttpUtility.JavaScriptStringEncode(cValue_String) + "');");
                     }
                     else
                     {
@@ -140,7 +140,7 @@ namespace NorlaVia.Wizard.Recruit
 
                     if (cValue is String || cValue is Boolean || cValue is DateTime || cValue is DBNull)
                     {
-                        this.Response.Write("e('" + cName + "','" + cValue_String + "');");
+                        this.Response.Write("e('" + cName + "','" + System.Web.HttpUtility.JavaScriptStringEncode(cValue_String) + "');");
                     }
                     else
                     {

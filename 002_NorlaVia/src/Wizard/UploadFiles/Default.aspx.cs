@@ -50,8 +50,13 @@ namespace NorlaVia.Wizard.UploadFiles
                     String fileName = postFile.FileName;
                     String file = og + ParseFileName(System.IO.Path.GetFileNameWithoutExtension(fileName)) + System.IO.Path.GetExtension(fileName).ToLower();
                     
-                    postFile.SaveAs(Server.MapPath(file));                    
-                    Response.Write(file);
+                    //只接收图片
+                    if (System.Text.RegularExpressions.Regex.IsMatch(file, @"\.(jpg|jpeg|gif|png|bmp)$"))
+                    {
+                        postFile.SaveAs(Server.MapPath(file));
+                        Response.Write(file);
+                    }
+                    else Response.Write("只能上传 jpg、jpeg、gif、png、bmp 格式的图片！");
                 }
                 catch (System.Exception ex)
                 {

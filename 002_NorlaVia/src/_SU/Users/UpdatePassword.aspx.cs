@@ -29,7 +29,6 @@ namespace NorlaVia._SU.Users
                 if (OldPassword == "") MessageUtil.Terminator("invalid old_password");
                 if (NewPassword == "") MessageUtil.Terminator("invalid new_password");
                 if (NewPassword != NewPasswordA) MessageUtil.Terminator("两次密码不一样");
-                string original = NewPassword;
                 OldPassword = FormsAuthentication.HashPasswordForStoringInConfigFile(OldPassword, "SHA1");
                 NewPassword = FormsAuthentication.HashPasswordForStoringInConfigFile(NewPassword, "SHA1");
 
@@ -38,7 +37,7 @@ namespace NorlaVia._SU.Users
                 string[] arrParamName = new string[]{"userid",
 													"old_password","new_password","original"};
                 object[] arrParamVlaue = new object[]{o.UserId,
-													OldPassword,NewPassword,original};
+													OldPassword,NewPassword,DBNull.Value};
                 int[] arrParamSize = new int[]{4,50,50,50};
                 SqlDbType[] arrDbType = new SqlDbType[]{SqlDbType.Int,
 													SqlDbType.VarChar,SqlDbType.VarChar,SqlDbType.NVarChar};

@@ -41,7 +41,7 @@ namespace NorlaVia._SU.Users
 
 				if (obj is string || obj is bool || obj is System.DateTime || obj is System.DBNull)
 				{
-					string Value = obj.ToString().Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
+					string Value = System.Web.HttpUtility.JavaScriptStringEncode(obj.ToString());
 					Response.Write("e('" + ColumnName + "','" + Value + "');");
 				}
 				else

@@ -237,15 +237,16 @@ namespace Site.Tests
         public void APartnerLinkIsAddedListedAndEditedInItsCategory()
         {
             const string page = "/_sa/MgmtPartners/datalist.aspx";
-            string tit = Name("伙伴链接"), edited = Name("伙伴链接改");
+            string tit = Name("伙伴链接"), edited = Name("伙伴's链接改");   // an apostrophe in the title: the edit script and the list keep it
             string saved = Post(page + "?aid=2", "act=submit&tit=" + tit + "&pri=9&src=&url=http://partner.example/");
             Assert.Contains(tit + "发布成功", saved);
             int id = IdIn(Target(saved), "id");
             Assert.Contains("<td><a href=\"?aid=2&id=" + id + "&act=update\">" + tit + "</a></td>", Get(page + "?aid=2"));
             Assert.DoesNotContain(tit, Get(page + "?aid=1"));
             Assert.Contains("修改成功", Post(page + "?aid=2&id=" + id, "act=submit&tit=" + edited + "&pri=8&src=/ig/p.gif&url=http://partner2.example/"));
-            Assert.Contains("e('id','" + id + "');e('aid','2');e('pri','8');e('tit','" + edited + "');e('src','/ig/p.gif');e('url','http://partner2.example/');",
+            Assert.Contains("e('id','" + id + "');e('aid','2');e('pri','8');e('tit','" + edited.Replace("'", "\\u0027") + "');e('src','/ig/p.gif');e('url','http://partner2.example/');",
                 Get(page + "?aid=2&id=" + id + "&act=update"));
+            Assert.Contains("&act=update\">" + edited.Replace("'", "&#39;") + "</a></td>", Get(page + "?aid=2"));
         }
 
         [Fact] // S14
@@ -279,6 +280,9 @@ namespace Site.Tests
                     Assert.Contains("中国银行郑州大学路支行", other);
                     Assert.DoesNotContain(name, other);
                     Assert.Equal("Sorry, No Records Matched.", site.Send(Host, "/Tools/BankQuery/Default.aspx?pov=16&cty=27&bnk=3&dst=4").Text);
+                    // no district, or one that is not a number: every district of the city
+                    Assert.Contains(name, site.Send(Host, "/Tools/BankQuery/Default.aspx?pov=16&cty=26&bnk=3").Text);
+                    Assert.Contains(name, site.Send(Host, "/Tools/BankQuery/Default.aspx?pov=16&cty=26&bnk=3&dst=x").Text);
                     Assert.Equal("河南省郑州市本机地址", site.Send(Host, "/Tools/BankQuery/Default.aspx", "act=provincequery").Text);
                 }
                 finally { new OleDbCommand("DELETE * FROM [Banks] WHERE netkName='" + name + "'", db).ExecuteNonQuery(); }
@@ -292,7 +296,7 @@ namespace Site.Tests
             Assert.Equal("aid is null", Get(Mgmt + "b.aspx"));
             Assert.Equal("invalid request", Get(Mgmt + "c.aspx?aid=1"));
             Assert.Equal(404, site.Send(Host, "/services/0.htm").Status);
-            Assert.StartsWith("System.NullReferenceException", site.Send(Host, "/Tools/BankQuery/Default.aspx?pov=16&cty=26&bnk=1").Text);
+            Assert.Equal("Sorry, No Records Matched.", site.Send(Host, "/Tools/BankQuery/Default.aspx").Text);
 
             // a listing with neither title nor initial, and a partner link with no category, are not saved
             int aid = AddA(Name("拒绝"));

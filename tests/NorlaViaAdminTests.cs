@@ -162,6 +162,14 @@ namespace Site.Tests
                 Assert.Contains("@address nvarchar (100), --地址", sql);   // the column's MS_Description
                 Assert.Contains("@content ntext , --", sql);   // a text column gets no length of the column before it
                 Assert.Contains("INSERT INTO [realty]", sql);
+
+                // the files go inside /wizard/ only, the templates come from the page's tpls folder only
+                const string refused = "生成目录须在 /wizard/ 之内，模板须在 /_sa/CreateStoreProcedure/tpls/ 之内";
+                Assert.Equal(refused, Post("/_sa/CreateStoreProcedure/Default.aspx", "tableName=realty&spTargetUrl=/"
+                    + "&storeProcedureSqlURL=/_sa/CreateStoreProcedure/tpls/storeProcedure.sql&storeProcedureTxtURL=/_sa/CreateStoreProcedure/tpls/storeProcedure.txt"));
+                Assert.False(File.Exists(Site + "/xml/sp_realty.xml"));
+                Assert.Equal(refused, Post("/_sa/CreateStoreProcedure/Default.aspx", "tableName=realty&spTargetUrl=/wizard/realty/"
+                    + "&storeProcedureSqlURL=/_sa/CreateStoreProcedure/tpls/storeProcedure.sql&storeProcedureTxtURL=/Web.config"));
             }, "/wizard/realty/xml/sp_realty.xml", "/wizard/realty/sql/sp_realty.sql");
             Sql("DELETE FROM [Realty] WHERE id=" + id);
         }
@@ -192,6 +200,14 @@ namespace Site.Tests
             Assert.Contains("<a href=\"\" onclick=\"ipv(this);\">123.118.2.3</a>", page);
             Assert.Contains("<b class=\"404\">404</b> 0 2\r<br />", page);   // an IIS log ends its lines in CRLF
             Assert.False(File.Exists(Site + "/LogFiles/tmp.log.txt"));
+
+            // a visitor's query with markup is shown as text; only files inside /LogFiles are shown
+            Restoring(() =>
+            {
+                File.WriteAllText(Site + "/LogFiles/W3SVC1/ex110502.log", "2011-05-02 00:00:01 W3SVC1 192.168.0.2 GET /realty/a1.htm wd=<b>新房</b> 80 - 1.193.2.3 Mozilla/4.0 - 200 0 0\r\n");
+                Assert.Contains(" wd=&lt;b&gt;新房&lt;/b&gt; 80 ", Get("/_sa/MgmtLogFiles/Default.aspx?act=logdetails&url=%2fLogFiles%2fW3SVC1/ex110502.log"));
+            }, "/LogFiles/W3SVC1/ex110502.log");
+            Assert.Equal("只能查看 /LogFiles 之内的日志文件", Get("/_sa/MgmtLogFiles/Default.aspx?act=logdetails&url=/Web.config"));
         }
 
         [Fact] // guard of M7-M9, M22, M23, M32, M35, M36

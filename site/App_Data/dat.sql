@@ -150,7 +150,7 @@ INSERT INTO [Services] ([id], [aid], [bid], [cid], [cityid], [tit], [url], [src]
 
 -- ============================================================
 -- 合作伙伴（NorlaVia _SA/MgmtPartners）：分类与链接
--- DataList 的导航读 "...,slideEffect FROM [Partners_Category]"：表中没有这一列，Jet 把它当作参数（替身也如此）
+-- DataList 的导航读 slideEffectScript：不为空时显示滚动效果图标
 -- AccPaging 第 2 页起只按主键续页（忽略 pri 排序），所以链接的 pri 与 id 同序，后加的排在前面
 -- ============================================================
 

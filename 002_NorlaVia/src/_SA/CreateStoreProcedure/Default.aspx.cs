@@ -44,6 +44,13 @@ namespace NorlaVia._SA.CreateStoreProcedure
                 spTargetUrl += "/";
             }
 
+            //生成的文件只写在向导目录 /wizard/ 之内，模板只读 tpls 目录之内的文件
+            if (!IsInsideFolder("/wizard/", spTargetUrl, spTargetUrl + "xml/sp_" + tableName + ".xml", spTargetUrl + "sql/sp_" + tableName + ".sql")
+                || !IsInsideFolder("/_sa/CreateStoreProcedure/tpls/", storeProcedureSqlURL, storeProcedureTxtURL))
+            {
+                return "生成目录须在 /wizard/ 之内，模板须在 /_sa/CreateStoreProcedure/tpls/ 之内";
+            }
+
             FileUtil.CreateDirectory(spTargetUrl + "xml");
             FileUtil.CreateDirectory(spTargetUrl + "sql");
 
@@ -133,6 +140,16 @@ namespace NorlaVia._SA.CreateStoreProcedure
             source = source.Replace(Environment.NewLine, "<br/>");
             source = Regex.Replace(source, "\t", "　");
             return source;
+        }
+
+        private bool IsInsideFolder(string folder, params string[] urls)
+        {
+            string root = Path.GetFullPath(ParseUtil.Path(folder));
+            foreach (string url in urls)
+            {
+                if (!Path.GetFullPath(ParseUtil.Path(url)).StartsWith(root, StringComparison.OrdinalIgnoreCase)) return false;
+            }
+            return true;
         }
 
         protected string GetSqlDatabaseTableNmaes()

@@ -50,6 +50,8 @@ namespace NorlaVia._SA.MgmtLogFiles
 				string regexUtiH3C1 = dataRowCollection[2][2].ToString().Trim();
 
 				filePath = Server.MapPath(Request.QueryString["url"].Trim());
+				// 只查看日志主目录之内的文件
+				if (!Path.GetFullPath(filePath).StartsWith(Server.MapPath(m_SourceURL) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)) MessageUtil.Terminator("只能查看 " + m_SourceURL + " 之内的日志文件");
 				string fileBackup = Server.MapPath("/LogFiles/tmp.log.txt");
 
 				// 拷贝文件并查看拷贝文件，广告系统会每5分钟写入文件一次，站点访问搜索记录太多
@@ -58,7 +60,7 @@ namespace NorlaVia._SA.MgmtLogFiles
 				File.Copy(filePath, fileBackup);
 
 				// 过滤日志文本：替换链接
-				string CleanText = FileUtil.ReadUTF8File(fileBackup);
+				string CleanText = Server.HtmlEncode(FileUtil.ReadUTF8File(fileBackup));
 				if ("" != regexUtiH1C1) CleanText = System.Text.RegularExpressions.Regex.Replace(CleanText, regexUtiH1C1, "<a href=\"$1\" target=\"_blank\">$1</a>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
 				// 替换换行符

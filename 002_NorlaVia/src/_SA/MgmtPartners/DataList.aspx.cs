@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.OleDb;
+using System.Web;
 using WebUti;
 
 namespace NorlaVia._SA.MgmtPartners
@@ -55,13 +56,13 @@ namespace NorlaVia._SA.MgmtPartners
                         pubdate = myRow[7] + "";
                         iconSrc = null;
                         if (src != "")
-                            iconSrc = "<img src=\"" + src + "\" height=\"22\" onclick=\"window.open(this.src);\" />";
+                            iconSrc = "<img src=\"" + HttpUtility.HtmlAttributeEncode(src) + "\" height=\"22\" onclick=\"window.open(this.src);\" />";
 
                         allEditUpdateRemove = "?aid=" + aid + "&id=" + id + "&act=";
                         Response.Write("<tr onmouseover=\"ms(this);\" title=\"浏览["+hits+"]次，发表："+pubdate+"\">");
-                        Response.Write("<td><a href=\"" + allEditUpdateRemove + "update\">" + tit + "</a></td>");
+                        Response.Write("<td><a href=\"" + allEditUpdateRemove + "update\">" + HttpUtility.HtmlEncode(tit) + "</a></td>");
                         Response.Write("<td>"+iconSrc+"</td>");
-                        Response.Write("<td><a href=\"" + urlTarget + "\" target=\"_blank\">" + urlTarget + "</a></td>");
+                        Response.Write("<td><a href=\"" + HttpUtility.HtmlAttributeEncode(urlTarget) + "\" target=\"_blank\">" + HttpUtility.HtmlEncode(urlTarget) + "</a></td>");
                         Response.Write("<td>" + pri + "</td>");
                         Response.Write("<td><a href=\"" + allEditUpdateRemove + "update\">编辑</a></td>");
                         Response.Write("<td><a href=\"" + allEditUpdateRemove + "remove\" onclick=\"return del(this,1);\">删除</a></td>");
@@ -92,7 +93,7 @@ namespace NorlaVia._SA.MgmtPartners
             for (int i = 0; i < numberOfRows; i++)
             {
                 Int32 aid = (Int32)table.Rows[i][0];//遍历匹配 aid
-                options[i] = "<option value=\"" + aid + "\"" + (aid == AId ? " selected" : null) + ">" + table.Rows[i][1] + "</option>";
+                options[i] = "<option value=\"" + aid + "\"" + (aid == AId ? " selected" : null) + ">" + HttpUtility.HtmlEncode(table.Rows[i][1]) + "</option>";
             }
             OptionsString = String.Join("", options);
             //修改数据准备
@@ -101,7 +102,7 @@ namespace NorlaVia._SA.MgmtPartners
             numberOfRows = table.Columns.Count;
             for (int i = 0; i < numberOfRows; i++)
             {
-                Response.Write("e('" + table.Columns[i].ColumnName + "','" + table.Rows[0][i] + "');");
+                Response.Write("e('" + table.Columns[i].ColumnName + "','" + HttpUtility.JavaScriptStringEncode(table.Rows[0][i].ToString()) + "');");
             }
         }
         
@@ -110,12 +111,12 @@ namespace NorlaVia._SA.MgmtPartners
         /// </summary>
         protected void ShowNavigate()
         {
-            DataRow row = AccDatabase.GetDataSet("SELECT aid,tit,pri,imageShowMode,displayNumber,slideEffect FROM [Partners_Category] WHERE aid=" + AId).Tables[0].Rows[0];
+            DataRow row = AccDatabase.GetDataSet("SELECT aid,tit,pri,imageShowMode,displayNumber,slideEffectScript FROM [Partners_Category] WHERE aid=" + AId).Tables[0].Rows[0];
             String slideEffect = row[5].ToString().Trim();
             if (slideEffect != "") slideEffect = "<img src=\"/ig/imagelist/11.gif\" />";
             else slideEffect = "无";
             Response.Write("当前分类：显示模式『" + SetImageShowMode((bool)row[3]) + "』，显示条数『" + row[4] + "』，滚动效果『" + slideEffect + "』");
-            Response.Write("《<a href=\"default.aspx?aid=" + AId + "\" style=\"color:white\">" + row[1] + "</a>》");
+            Response.Write("《<a href=\"default.aspx?aid=" + AId + "\" style=\"color:white\">" + HttpUtility.HtmlEncode(row[1]) + "</a>》");
         }
 
         protected override void BtnSubmit_Click()
@@ -146,7 +147,7 @@ namespace NorlaVia._SA.MgmtPartners
                 Object[] obj = { pri, AId, tit, src, url };
                 Int32 id = AccDatabase.InsertAndUpdate(sql, PrimaryKey, col, len, dbType, obj);
                 if (id < 1) MessageUtil.Terminator(actionWord + "失败！");
-                MessageUtil.Warning("", tit + actionWord + "成功！", "?aid=" + AId + "&id=" + id, 0);
+                MessageUtil.Warning("", HttpUtility.HtmlEncode(tit) + actionWord + "成功！", "?aid=" + AId + "&id=" + id, 0);
             }
         }
     }

@@ -189,7 +189,7 @@ namespace NorlaVia._SA.MgmtPartners
             );
             if (sucs < 1)
                 MessageUtil.Terminator(act + "失败！");
-            MessageUtil.Warning("", tit + act + "成功！", "?a=" + this.AId, 0);
+            MessageUtil.Warning("", HttpUtility.HtmlEncode(tit) + act + "成功！", "?a=" + this.AId, 0);
         }
     }
 }

@@ -26,6 +26,7 @@ namespace Site.Tests
             var build = site.Send("www.portal.example", "/default.aspx");
             Assert.Equal(302, build.Status);
             Assert.Equal("/", build.Headers["Location"]);
+            Assert.DoesNotContain("Exception", build.Text);
             Assert.Contains("<a href=\"http://ly.portal.example\">洛阳</a>", site.Send("www.portal.example", "/").Text);
             Assert.Contains("洛阳", site.Send("www.portal.example", "/province.html").Text);
             Assert.True(File.Exists(SiteFixture.Root + "/site/cities/kf/default.html"));

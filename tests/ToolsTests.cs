@@ -194,6 +194,8 @@ namespace Site.Tests
             }
             var r = Upload(Tool + "UploadImage.aspx", "uploadFile", "a.txt", "text/plain", Encoding.UTF8.GetBytes("a"), null, ViewState(Tool + "UploadImage.aspx"));
             Assert.Contains("p.asyncCompleted('','图片格式错误，请上传后缀为 jpg 或 gif 或 png 或 bmp 的图片格式。');", r.Text);
+            r = Upload(Tool + "UploadImage.aspx", "uploadFile", "a.png", "image/png", Encoding.UTF8.GetBytes("a"), null, ViewState(Tool + "UploadImage.aspx"));   // not a picture
+            Assert.Contains("p.asyncCompleted('','图片格式错误，请上传后缀为 jpg 或 gif 或 png 或 bmp 的图片格式。');", r.Text);
         }
 
         [Fact] // T10
@@ -204,6 +206,12 @@ namespace Site.Tests
             Assert.Matches(@"^designImage\.aspx\?src=ig/[0-9a-f-]+\.jpg&w=200&h=300$", reply);
             Assert.True(File.Exists(SiteFixture.Root + "/site" + Tool + Src(reply)));
             Assert.Equal("输入的图片链接地址格式不正确！", site.Send(Host, Tool + "RemoteImage.aspx?src=http://127.0.0.1/a.txt").Text);
+            // an address that names a picture but answers with text: nothing is kept
+            File.WriteAllText(SiteFixture.Root + "/site/o/t10.png", "not a picture");
+            int kept = Directory.GetFiles(SiteFixture.Root + "/site" + Tool + "ig").Length;
+            Assert.Equal("图片下载失败，请检查图片地址是否正确。", site.Send(Host, Tool + "RemoteImage.aspx?src=http://127.0.0.1:" + SiteFixture.Port + "/o/t10.png").Text);
+            Assert.Equal(kept, Directory.GetFiles(SiteFixture.Root + "/site" + Tool + "ig").Length);
+            File.Delete(SiteFixture.Root + "/site/o/t10.png");
         }
 
         [Fact] // T11
@@ -283,6 +291,7 @@ namespace Site.Tests
             Assert.StartsWith("text/xml", r.Headers["Content-Type"]);
             Assert.Contains("GET user=u15 to=13800000000 at=: 明天见", File.ReadAllText(SiteFixture.Root + "/run/smsgateway.log"));
             Assert.Equal("1 手机号码为空  明天见", site.Send(Host, "/Tools/SMSReceiver/Default.aspx", form.Replace("13800000000", "")).Text);
+            Assert.Equal("0 发送成功 13800000000 1&lt;2 &amp; 3&gt;2", site.Send(Host, "/Tools/SMSReceiver/Default.aspx", form.Replace("%E6%98%8E%E5%A4%A9%E8%A7%81", "1%3C2%20%26%203%3E2")).Text);   // the answer as text in HTML
             Assert.Equal("", site.Send(Host, "/Tools/SMSReceiver/Default.aspx").Text);
         }
 

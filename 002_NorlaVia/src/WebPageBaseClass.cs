@@ -249,6 +249,7 @@ namespace NorlaVia
                     Components.PageWriter.BuildCitiesPage("生成静态页面后重定向至静态首页");
                     Response.Redirect("/", true);
                 }
+                catch (System.Threading.ThreadAbortException) { }
                 catch (Exception ex) { WebUti.MessageUtil.Terminator(ex.ToString()); }
             }
             if (!this.Page.IsPostBack) { Initialize(); Startup(); }

@@ -21,10 +21,10 @@ namespace NorlaVia.Tools.BankQuery
                 AjaxSubmit_CurrentProvinceId();
 
                 //查询字符串
-                m_ProvinceId = Request.QueryString["pov"].Trim();
-                m_CityId = Request.QueryString["cty"].Trim();
-                m_BankTypeId = Request.QueryString["bnk"].Trim();
-                m_Districtid = int.Parse(Request.QueryString["dst"].Trim()); //可能会有溢出异常
+                m_ProvinceId = (Request.QueryString["pov"] ?? "").Trim();
+                m_CityId = (Request.QueryString["cty"] ?? "").Trim();
+                m_BankTypeId = (Request.QueryString["bnk"] ?? "").Trim();
+                int.TryParse(Request.QueryString["dst"], out m_Districtid); //缺少或无效时为 0（不限区域）
                 ShowPaging();
             }
             catch (System.Threading.ThreadAbortException) { }

@@ -66,7 +66,7 @@ namespace NorlaVia.Tools.SMSReceiver
             Response.Clear();
             Response.Charset = "utf-8";
             Response.ContentType = !string.IsNullOrEmpty(xmlmode) ? "text/xml" : "text/html";
-            Response.Write(result);
+            Response.Write(!string.IsNullOrEmpty(xmlmode) ? result : HttpUtility.HtmlEncode(result));
             Response.End();
         }
 

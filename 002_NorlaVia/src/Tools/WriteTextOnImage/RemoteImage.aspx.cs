@@ -60,7 +60,18 @@ namespace NorlaVia.Tools.WriteTextOnImage
                     return;
                 }
 
-                System.Drawing.Image oldIMG = System.Drawing.Image.FromFile(fileurl);//原图
+                System.Drawing.Image oldIMG;//原图
+                try
+                {
+                    oldIMG = System.Drawing.Image.FromFile(fileurl);
+                }
+                catch (OutOfMemoryException)
+                {
+                    //下载的内容不是图片：删除，不留给调用者
+                    File.Delete(fileurl);
+                    this.ResponseEnd("图片下载失败，请检查图片地址是否正确。");
+                    return;
+                }
 
                 try
                 {

@@ -79,7 +79,19 @@ namespace NorlaVia.Tools.WriteTextOnImage
                         return;
                     }
 
-                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(postedFile.InputStream))
+                    System.Drawing.Image posted;
+                    try
+                    {
+                        posted = System.Drawing.Image.FromStream(postedFile.InputStream);
+                    }
+                    catch (ArgumentException)
+                    {
+                        //上传的内容不是图片
+                        this.UploadNotifyJavaScript = String.Format(SCRIPT_TEMPLATE, "", InvalidImageFileFormt);
+                        return;
+                    }
+
+                    using (System.Drawing.Image img = posted)
                     {
                         #region 按照圆心缩放图片
                         int width = img.Width;

@@ -81,7 +81,9 @@ namespace Site.Tests
             Assert.Contains("登录", site.Send(Host, "/login.aspx", "act=logout", cookies).Text);
             Assert.DoesNotContain("欢迎您", SignBar(cookies));
 
-            Assert.Equal("1", site.Send(Host, Engine, "act=signin&un=admin&pd=admin", cookies).Text);
+            string sn = Captcha(cookies);   // a code used to sign in is used up
+            Assert.Equal("1", site.Send(Host, Engine, "act=signin&un=admin&pd=admin&sn=" + sn, cookies).Text);
+            Assert.Equal("", site.SessionItem(Host, cookies, "sn"));
             Assert.Contains("欢迎您，管理员", SignBar(cookies));
             Assert.Equal("0", site.Send(Host, Engine, "act=logout&url=http://zz.portal.example:8080/a.htm", cookies, null, "http://zz.portal.example:8080/a.htm").Text);
             Assert.DoesNotContain("欢迎您", SignBar(cookies));

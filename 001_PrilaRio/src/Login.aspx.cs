@@ -247,7 +247,7 @@ namespace PrilaRio
                 if (userid < 1)
                     MessageUtil.Terminator("登录失败！" + userid);
 
-                CookieUtil.RemoveSingleCooke("sn", uri);
+                Session.Remove("sn");
  
                 string usrdir = Server.MapPath("/o/" + userid);
                 if (!Directory.Exists(usrdir))

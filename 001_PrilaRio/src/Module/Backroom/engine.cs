@@ -471,7 +471,7 @@ namespace PrilaRio.Module.Backroom
 
                 userid = WebUti.CookieUtil.GetCookieInt32("userid");
                 if (userid < 1) WebUti.MessageUtil.Terminator("登录失败！" + userid);
-                WebUti.CookieUtil.RemoveSingleCooke("sn", url);
+                Session.Remove("sn");
 
                 string directory_user_id = Server.MapPath("/o/" + userid);
                 if (!Directory.Exists(directory_user_id))

@@ -118,7 +118,7 @@ namespace PrilaRio.OAuth.QZone
                 if (userid < 1)
                     WebUti.MessageUtil.Terminator("登录失败！" + userid);
 
-                WebUti.CookieUtil.RemoveSingleCooke("sn", uri);
+                Session.Remove("sn");
 
                 string folder = Server.MapPath("/o/" + userid);
                 if (!Directory.Exists(folder))

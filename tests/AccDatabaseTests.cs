@@ -64,6 +64,21 @@ namespace Site.Tests
             string bar = paging.GetPagingBar("/services/a1.htm?");
             Assert.Contains("<a href=\"/services/a1.htm?pg=3\" target=\"_self\">下一页</a>", bar);
             Assert.Contains("共[6]条数据，合计[3]页，每页显示[2]条，当前第[2]页", bar);
+            TestRequest.Begin(files.Root, "pg=2&wd=搬家"); // without a URL the bar links the request's own
+            Assert.Contains("wd=搬家&amp;pg=3\"", paging.GetPagingBar(null));
+        }
+
+        [Fact]
+        public void AccPagingsReaderPagesInTheColumnOrderAsItsDataSetDoes()
+        {
+            foreach (int pg in new[] { 1, 2, 9 }) // pg=9: a link from when there were more pages, the last page
+            {
+                TestRequest.Begin(files.Root, "pg=" + pg);
+                var paging = new AccPaging { TbName = "Services", Fields = "id", PrimaryKey = "id", Column = "pri", Ascending = false, PageSize = 2 };
+                var ids = new System.Collections.Generic.List<int>();
+                using (var reader = paging.GetDataReader()) while (reader.Read()) ids.Add(Convert.ToInt32(reader.GetValue(0)));
+                Assert.Equal(pg == 1 ? new[] { 6, 5 } : pg == 2 ? new[] { 4, 3 } : new[] { 1, 2 }, ids);
+            }
         }
 
         [Fact]

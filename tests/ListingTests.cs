@@ -172,6 +172,16 @@ namespace Site.Tests
             Assert.Equal("列翻页21号", first[0]);
             Assert.Contains("<a href=\"/realty/a2.htm?uid=7004&amp;pg=2\"", site.Send(Zz, "/realty/a2.htm?uid=7004").Text);
             Assert.Equal(new[] { "列翻页1号" }, Ads(Zz, "/realty/a2.htm?uid=7004&pg=2"));
+            Assert.Equal(new[] { "列翻页1号" }, Ads(Zz, "/realty/a2.htm?uid=7004&pg=5")); // a link from when there were more pages: the last page
+            Assert.DoesNotContain("下一页", site.Send(Zz, "/realty/a2.htm?uid=7004&pg=5").Text);
+            foreach (string pg in new[] { "pg=2", "pg=5" }) // SqlPaging, as the admin lists use it: the last page ends at the last record
+            {
+                TestRequest.Begin(SiteFixture.Root + "/site", pg);
+                var paging = new SqlPaging { TbName = "[Realty]", Fields = "id", Where = "userid=7004" };
+                Assert.Equal(1, paging.GetDataSet().Tables[0].Rows.Count);
+                Assert.Equal(new[] { 2, 20, 21 }, new[] { paging.CurrentPage, paging.RecordBegin, paging.RecordEnd });
+            }
+            System.Web.HttpContext.Current = null;
         }
 
         [Fact]

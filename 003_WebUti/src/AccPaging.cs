@@ -267,6 +267,7 @@ namespace WebUti
             if (RecordCount > 0)
             {
                 m_PageCount = (int)Math.Ceiling((double)m_RecordCount / (double)m_PageSize);
+                if (m_CurrentPage > m_PageCount) m_CurrentPage = m_PageCount; // 页码超出总页数 (旧链接) 时取最后一页
                 m_ListBegin = m_CurrentPage - (int)Math.Ceiling(m_PageNumber / 2.0);
                 m_ListEnd = m_CurrentPage + m_PageNumber / 2;
                 if (m_ListBegin < 1) m_ListBegin = 1;
@@ -326,7 +327,11 @@ namespace WebUti
             {
                 if (!m_Column.EndsWith(","))
                 {
-                    m_Column += ",";
+                    if (!m_Column.ToUpper().EndsWith("DESC"))
+                    {
+                        m_Column = m_Column + " " + (m_Ascending ? null : "DESC") + ",";
+                    }
+                    else m_Column += ",";
                 }
             }
             string sql = "SELECT COUNT(*) FROM " + m_TbName + whereTotal;
@@ -334,6 +339,7 @@ namespace WebUti
             if (RecordCount > 0)
             {
                 m_PageCount = (int)Math.Ceiling((double)m_RecordCount / (double)m_PageSize);
+                if (m_CurrentPage > m_PageCount) m_CurrentPage = m_PageCount; // 页码超出总页数 (旧链接) 时取最后一页
                 m_ListBegin = m_CurrentPage - (int)Math.Ceiling(m_PageNumber / 2.0);
                 m_ListEnd = m_CurrentPage + m_PageNumber / 2;
                 if (m_ListBegin < 1) m_ListBegin = 1;
@@ -350,7 +356,13 @@ namespace WebUti
                 }
                 else
                 {
-                    if (m_Ascending)
+                    if (!string.IsNullOrEmpty(m_Column))
+                    {
+                        // 按 Column 排序时主键的大小不随次序：取同一次序下前几页以外的记录 (同 GetDataSet)
+                        string order = " ORDER BY " + m_Column + m_PrimaryKey + (m_Ascending ? " ASC" : " DESC");
+                        sql = "SELECT TOP " + m_PageSize + " " + m_Fields + " FROM " + m_TbName + prewhere + " " + m_PrimaryKey + " NOT IN (SELECT TOP " + (m_PageSize * (m_CurrentPage - 1)) + " " + m_PrimaryKey + " FROM " + m_TbName + whereTotal + order + ")" + order;
+                    }
+                    else if (m_Ascending)
                     {
                         sql = "SELECT TOP " + m_PageSize + " " + m_Fields + " FROM " + m_TbName + prewhere + " " + m_PrimaryKey + ">(select max(" + m_PrimaryKey + ") from (SELECT TOP " + (m_PageSize * (m_CurrentPage - 1)) + " " + m_PrimaryKey + " FROM " + m_TbName + whereTotal + " ORDER BY " + m_Column + m_PrimaryKey + " ASC) t ) ORDER BY " + m_Column + m_PrimaryKey + " ASC";
                     }
@@ -434,7 +446,7 @@ namespace WebUti
                         url = "?pg=";
                     }
                 }
-
+                url = HttpUtility.HtmlAttributeEncode(url);
 
                 StringBuilder backresut = new StringBuilder();
                 backresut.Append("<div id=\"pagingStrip\">");

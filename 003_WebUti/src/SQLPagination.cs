@@ -288,6 +288,12 @@ namespace WebUti
                 // Partial pages count as a whole page. For example, 45 records at 20 per page give
                 // 3 pages.
                 m_PageCount = (int)Math.Ceiling((double)m_RecordCount / (double)m_PageSize);
+                // 页码超出总页数 (如记录删除后的旧链接) 时取最后一页
+                if (m_CurrentPage > m_PageCount)
+                {
+                    m_CurrentPage = m_PageCount;
+                    return GetDataRows();
+                }
                 // The page-number window is centred on the current page. ListEnd is exclusive,
                 // because the bar loops while i < ListEnd. For example, with PageNumber 10,
                 // current page 12 and 30 pages, ListBegin is 7 and ListEnd is 17, so pages 7 to 16

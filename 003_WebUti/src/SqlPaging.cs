@@ -127,6 +127,7 @@ namespace WebUti {
             if (this.m_RecordCount > 0) {
                 /* 计算总页数 */
                 this.m_PageCount = (int)Math.Ceiling((double)this.m_RecordCount / (double)this.m_PageSize);
+                if (this.m_CurrentPage > this.m_PageCount) this.m_CurrentPage = this.m_PageCount; // 页码超出总页数 (旧链接) 时取最后一页
                 this.m_ListBegin = this.m_CurrentPage - (int)Math.Ceiling((double)this.m_PageNumber / 2d);
                 this.m_ListEnd = this.m_CurrentPage + this.m_PageNumber / 2;
                 if (this.m_ListBegin < 1)
@@ -138,7 +139,7 @@ namespace WebUti {
                 this.m_RecordBegin = (this.m_CurrentPage - 1) * this.m_PageSize;
                 this.m_RecordEnd = this.m_RecordBegin + this.m_PageSize;
                 if (this.m_CurrentPage == this.m_PageCount) {
-                    this.m_RecordEnd = (int)(this.m_RecordBegin + this.m_PageSize * (this.m_RecordCount % this.m_PageSize) * 0.1);
+                    this.m_RecordEnd = this.m_RecordCount;
                 }
                 /*  优化版 */
                 if (this.m_CurrentPage == 1) {

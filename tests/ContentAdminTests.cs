@@ -107,6 +107,8 @@ namespace Site.Tests
             Assert.Contains("'" + name + "'", File("/_sa/mgmt/js/a.js"));
             reply = Post(page, "act", "SUB_INSERT", "text", name + "子", "clsid", aid, "subid", "0", "link", "/x.aspx");
             string bid = Regex.Match(reply, "^SUB_INSERT卍(\\d+)卍" + name + "子$").Groups[1].Value;
+            Assert.Equal("SUB_UPDATE卍" + bid + "卍0371", Post(page, "act", "SUB_UPDATE", "text", "0371", "clsid", aid, "subid", bid, "link", "/y.aspx"));
+            Assert.Contains(">0371</a></td><td>/y.aspx</td>", Get(page + "?aid=" + aid));
             Assert.Equal("SUB_UPDATE卍" + bid + "卍" + name + "改", Post(page, "act", "SUB_UPDATE", "text", name + "改", "clsid", aid, "subid", bid, "link", "/y.aspx"));
             Assert.Contains(">" + name + "改</a></td><td>/y.aspx</td>", Get(page + "?aid=" + aid));
             Assert.Contains("'/y.aspx'", File("/_sa/mgmt/js/b.js"));
@@ -305,6 +307,17 @@ namespace Site.Tests
             Assert.Contains("<c>7</c><d>2</d><e>求购改</e><f>pet</f>", File("/xml/trans.xml"));
             Assert.Contains("'求购改'", File("/js/trans.js"));
             Assert.DoesNotContain(">求购改<", GridEdit(page, "<td>15</td><td>7</td>", "7", "2", "求购", "pet", "1"));
+        }
+
+        [Fact]
+        public void AHostWithoutADotIsSentToSignInLikeAnyOther()
+        {
+            foreach (string host in new[] { "portal", Host })
+            {
+                var reply = site.Send(host, "/_sa/MgmtUsers/default.aspx");
+                Assert.Equal(302, reply.Status);
+                Assert.StartsWith("/signin.html?done=", reply.Headers["Location"]);
+            }
         }
 
         [Fact] // M30, M31

@@ -151,7 +151,7 @@ namespace WebUti
                 string path = this.m_Uri.AbsolutePath;
                 string[] topparts = this.m_Host.Split('.');
                 int topnamelen = topparts[0].Length;
-                this.m_RootDomain = this.m_Host.Substring(topnamelen + 1, (this.m_Host.Length - topnamelen) - 1);
+                this.m_RootDomain = topparts.Length > 1 ? this.m_Host.Substring(topnamelen + 1, (this.m_Host.Length - topnamelen) - 1) : this.m_Host; // 无点的主机 (如 localhost) 本身即根域
 
                 this.m_GuestId = CookieUtil.GetCookieStr(m_RootDomain);
                 if(String.IsNullOrEmpty(this.m_GuestId)) CookieUtil.CreateSingleCooke(m_RootDomain, m_RootDomain, m_RootDomain, CITY_COOKIE_EXPIRES);
@@ -181,9 +181,9 @@ namespace WebUti
                     }
                 }
             }
-            catch (ArgumentOutOfRangeException) //非法
+            catch (ArgumentOutOfRangeException) //非法：不授予任何权限
             {
-                this.m_Permission = "1";
+                this.m_Permission = null;
             }
         }
         #endregion

@@ -74,7 +74,7 @@ namespace WebUti
                     {
                         if (Regex.IsMatch(fieldValue, @"^[\d\.]+$"))
                         {
-                            node[tagName].InnerText = Int32.Parse(fieldValue).ToString();
+                            node[tagName].InnerText = fieldValue; //原样保存 (邮编、电话等的前导 0 不丢)
                         }
                         else
                         {
@@ -199,17 +199,17 @@ namespace WebUti
             sb.Append("<channel>");
 
             //通道标题
-            sb.Append("<title>" + pageTitle + "</title>");
+            sb.Append("<title>" + HttpUtility.HtmlEncode(pageTitle) + "</title>");
             //网站标志
             sb.Append("<image>");
-            sb.Append("<title>" + siteName + "</title>");
+            sb.Append("<title>" + HttpUtility.HtmlEncode(siteName) + "</title>");
             sb.Append("<link>http://" + serverName + "</link>");
             sb.Append("<url>http://" + serverName + "/ig/logo.gif</url>");
             sb.Append("</image>");
 
             sb.Append("<description></description>");
             //通道链接
-            sb.Append("<link>" + pageLink + "</link>");
+            sb.Append("<link>" + HttpUtility.HtmlEncode(pageLink) + "</link>");
             sb.Append("<language>zh-cn</language>");
             sb.Append("<docs></docs>");
             sb.Append("<generator>" + serverName + "</generator>");

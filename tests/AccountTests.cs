@@ -78,6 +78,13 @@ namespace Site.Tests
             Assert.Contains("欢迎您，管理员", SignBar(cookies));
             Assert.Equal("0", site.Send(Host, Engine, "act=logout&url=http://zz.portal.example:8080/a.htm", cookies, null, "http://zz.portal.example:8080/a.htm").Text);
             Assert.DoesNotContain("欢迎您", SignBar(cookies));
+
+            var noAgent = SiteFixture.NewRequest(Host, "/login.aspx"); // a client that sends no User-Agent
+            noAgent.UserAgent = null;
+            noAgent.Method = "POST";
+            noAgent.ContentType = "application/x-www-form-urlencoded";
+            using (var s = noAgent.GetRequestStream()) { byte[] body = System.Text.Encoding.UTF8.GetBytes("act=requestsignin&uid=admin&pwd=admin"); s.Write(body, 0, body.Length); }
+            Assert.Equal("1", SiteFixture.Read(noAgent).Text);
         }
 
         [Fact] // A6

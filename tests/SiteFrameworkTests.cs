@@ -42,6 +42,13 @@ namespace Site.Tests
             Assert.Equal("郑州|zz", site.Send("ly.portal.example", "/default.aspx", form).Text);
             Assert.Equal("洛阳|ly", site.Send("zz.portal.example", "/default.aspx", form, null, "1.193.2.3").Text);
             Assert.Equal("开封|kf", site.Send("zz.portal.example", "/default.aspx", form, null, "8.8.8.8").Text);
+            Assert.Equal("洛阳|ly", site.Send("zz.portal.example", "/default.aspx", form, null, "1.193.2.3, 127.0.0.1").Text);
+            var viaOnly = SiteFixture.NewRequest("ly.portal.example", "/default.aspx"); // a proxy that names itself but not the client
+            viaOnly.Headers["Via"] = "1.1 proxy";
+            viaOnly.Method = "POST";
+            viaOnly.ContentType = "application/x-www-form-urlencoded";
+            using (var s = viaOnly.GetRequestStream()) { byte[] body = System.Text.Encoding.UTF8.GetBytes(form); s.Write(body, 0, body.Length); }
+            Assert.Equal("郑州|zz", SiteFixture.Read(viaOnly).Text);
             Assert.Equal("洛阳|ly", site.Send("www.portal.example", "/wizard/cities.aspx", "dftName=开封&dftSpell=kf", null, "1.193.2.3").Text);
         }
 

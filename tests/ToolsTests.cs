@@ -24,6 +24,7 @@ namespace Site.Tests
             Assert.Equal(200, r.Status);
             Assert.Contains("IP查询结果：北京市联通 [123.118.2.3]", r.Text);
             Assert.Contains("您的IP属地：河南省郑州市本机地址 [127.0.0.1]", r.Text);
+            Assert.Contains("IP查询结果：北京市联通 [123.118.2]", site.Send("zz.portal.example", "/Tools/IPSearch/Default.aspx?ip=123.118.2").Text);
         }
 
         [Fact] // A7

@@ -63,6 +63,8 @@ namespace Site.Tests
             Assert.Contains("<img src=\"" + b + "\"", edit);
             site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(userid, id, title + "改"), cookies);
             Assert.Equal(title + "改", SiteFixture.Scalar("SELECT title FROM [Realty] WHERE id=" + id));
+            site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(userid, id, title).Replace("&qq=", ""), cookies); // a form without the QQ field
+            Assert.Equal("", SiteFixture.Scalar("SELECT qq FROM [Realty] WHERE id=" + id));
         }
 
         [Fact] // W2

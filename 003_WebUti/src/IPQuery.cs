@@ -90,7 +90,8 @@ namespace WebUti
             }
             if (string.IsNullOrEmpty(m_IPAddress))
             {
-                m_IPAddress = Context.Request.ServerVariables["HTTP_VIA"] != null ? Context.Request.ServerVariables["HTTP_X_Forwarded_For"] : Context.Request.UserHostAddress;
+                string forwardedFor = Context.Request.ServerVariables["HTTP_X_Forwarded_For"]; // 经过代理时取列表中的第一个 (客户端) 地址
+                m_IPAddress = Context.Request.ServerVariables["HTTP_VIA"] != null && !string.IsNullOrEmpty(forwardedFor) ? forwardedFor.Split(',')[0].Trim() : Context.Request.UserHostAddress;
             }
             m_FileStream = new FileStream(m_QQWryDotDatPath, FileMode.Open, FileAccess.Read, FileShare.Read);
             m_FileStream.Seek(0, SeekOrigin.Begin);
@@ -260,7 +261,7 @@ namespace WebUti
             int vInt = vClientIP.GetUpperBound(0);
             if (vInt != 3)
             {
-                vClientIP = new String[4];
+                Array.Resize(ref vClientIP, 4); // 保留已有的各段 (多于四段时取前四段)，不足四段的补 0
                 for (int i = 1; i <= (3 - vInt); i++)
                     vClientIP[vInt + i] = "0";
             }

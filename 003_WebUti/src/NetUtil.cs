@@ -70,7 +70,7 @@ namespace WebUti
         {
             get
             {
-                return Context.Request.ServerVariables["http_user_agent"].Trim();
+                return (Context.Request.ServerVariables["http_user_agent"] ?? "").Trim();
             }
         }
 

@@ -49,7 +49,8 @@ namespace WebUti
 		/// </SUMMARY>
 		public static DataRow GetDataRow(string query)
 		{
-			return ( GetDataRows(query)[0] );
+			DataRowCollection rows = GetDataRows(query);
+			return ( rows.Count > 0 ? rows[0] : null );  //无记录时返回 null
 		}
 		
 		/// <SUMMARY>
@@ -57,7 +58,8 @@ namespace WebUti
 		/// </SUMMARY>
 		public static DataRow GetDataRow(string spName, string[] columnNames, object[] values, int[] sizes, SqlDbType[] sqlDbTypes)
 		{
-			return ( GetDataRows(spName, columnNames, values, sizes, sqlDbTypes)[0] );
+			DataRowCollection rows = GetDataRows(spName, columnNames, values, sizes, sqlDbTypes);
+			return ( rows.Count > 0 ? rows[0] : null );  //无记录时返回 null
 		}
 		
 		/// <SUMMARY>
@@ -495,7 +497,20 @@ namespace WebUti
 		public static object GetPostData(string sqlDbTypeName, string columnName)
 		{
 			string postData = Utility.Context.Request.Form[columnName];
-			if ( ! ( postData is string ) ) return "0";  //当 POSTDATA为空时 自建立返回
+			if ( ! ( postData is string ) )  //当 POSTDATA为空时 自建立返回：数值为 0，bit 为 false，日期为 NULL，文本为空
+			{
+				switch ( sqlDbTypeName.ToLower() )
+				{
+					case "int": case "tinyint": case "money": case "numeric": case "bigint": case "decimal": case "float": case "real": case "smallint": case "smallmoney":
+						return "0";
+					case "bit":
+						return false;
+					case "datetime": case "smalldatetime":
+						return DBNull.Value;
+					default:
+						return "";
+				}
+			}
 			switch ( sqlDbTypeName.ToLower() )
 			{
 				case "int":

@@ -74,7 +74,6 @@ namespace WebUti
                 if (idx == cacheKeyName.ToLower() || idx.IndexOf(cacheKeyName.ToLower()) > -1)
                 {
                     RemovSingleeCache(de.Key.ToString());
-                    break;
                 }
             }
         }

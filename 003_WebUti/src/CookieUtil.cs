@@ -57,10 +57,10 @@ namespace WebUti
         /// <param name="cookie"></param>
         public static void ConfigDomainForSecondDomain(HttpCookie cookie)
         {
-            string host = Context.Request.ServerVariables["HTTP_HOST"].ToLower().Trim();
+            string host = Context.Request.ServerVariables["HTTP_HOST"].ToLower().Trim().Split(':')[0];
             if (host.IndexOf("localhost") == -1)
             {
-                cookie.Domain = host.Substring(3, host.Length - 3);
+                cookie.Domain = host.Substring(host.Split('.')[0].Length);
             }
         }
 
@@ -183,7 +183,7 @@ namespace WebUti
                 Uri uri = new Uri(Context.Request.Url.ToString());
                 string host = uri.Host;
                 string head = host.Split('.')[0];
-                domain = host.Substring(head.Length + 1, host.Length - head.Length - 1);
+                domain = host.Substring(head.Length).TrimStart('.');
             }
 
             HttpCookie c = new HttpCookie(cookieName);

@@ -126,11 +126,11 @@ namespace WebUti
             }
             else
             {
-                if (now.Day - 1 == dt.Day)
+                if (now.Date.AddDays( -1 ) == dt.Date)
                 {
                     s = "昨天" + " " + dt.TimeOfDay.ToString();
                 }
-                else if (now.Day - 2 == dt.Day)
+                else if (now.Date.AddDays( -2 ) == dt.Date)
                 {
                     s = "前天" + "  " + dt.TimeOfDay.ToString();
                 }

@@ -334,7 +334,7 @@ namespace WebUti
 		{
 			string sysPath = Environment.SystemDirectory;
 			string rootPiont = sysPath.Split(':')[0];
-			string tempPath = rootPiont + ":Documents and Settings\\" + Environment.UserName + "\\Local Settings\\Temp";
+			string tempPath = Path.GetTempPath(); // 当前用户的临时文件夹 (XP 上即 Documents and Settings\用户\Local Settings\Temp)
 
 			// Each entry below is written as a "name == value" line ending in CRLF.
 			StringBuilder temporaryPath = new StringBuilder();
@@ -374,7 +374,7 @@ namespace WebUti
 			temporaryPath.Append( "UserInteractive == "             + System.Environment.UserInteractive.ToString() + "\r\n");
 			temporaryPath.Append( "Version == "                     + System.Environment.Version.ToString() + "\r\n");
 
-			string opentempPath = @"F:\DOCUME~1\ADMINI~1\LOCALS~1\Temp\temporary.tmp";
+			string opentempPath = Path.Combine(tempPath, "temporary.tmp");
 
 			CreateFile(temporaryPath.ToString(), opentempPath);
 		}

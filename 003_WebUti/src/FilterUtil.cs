@@ -38,11 +38,13 @@ namespace WebUti
         {
             if (!string.IsNullOrEmpty( s ))
             {
-                return Regex.Replace(
+                // 关键字按整词去掉，普通词中的同样字母不动；连字符只去注释符 --；去掉后拼出的新字符或关键字再去一遍，直到不再变化
+                string r = Regex.Replace(
                     s,
-                    @"'|\-|;|<|>|\(|\)|=|\*|\%|and|or|exec|insert|select|delete|update|count|chr|mid|master|truncate|char|declare",
+                    @"'|\-\-|;|<|>|\(|\)|=|\*|\%|\b(and|or|exec|insert|select|delete|update|count|chr|mid|master|truncate|char|declare)\b",
                     "",
                     RegexOptions.IgnoreCase );
+                return r == s ? r : SqlQueryValue( r );
             }
             return s;
         }

@@ -348,8 +348,8 @@ namespace WebUti
 
             try
             {
-                //获得原图的宽度和高度
-                src_image = System.Drawing.Image.FromFile( sourceImagePath );
+                //获得原图的宽度和高度 (读入内存，原图文件不被占用，缩放后可以覆盖保存)
+                src_image = System.Drawing.Image.FromStream( new MemoryStream( File.ReadAllBytes( sourceImagePath ) ) );
 
                 int old_w = src_image.Width;
                 int old_h = src_image.Height;
@@ -700,7 +700,7 @@ namespace WebUti
         public static ImageFormat GetImageFormat( string src )
         {
             string[] pictureType = src.Split( '.' );
-            string extension = pictureType[pictureType.Length - 1];
+            string extension = pictureType[pictureType.Length - 1].ToLower();
             if (Regex.IsMatch( extension.Trim(), "jpe?(e|g)?" ))
             {
                 return ImageFormat.Jpeg;

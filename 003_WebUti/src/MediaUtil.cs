@@ -15,19 +15,19 @@ namespace WebUti
 				if( Regex.IsMatch( src , @"\.(gif|jpg|png|bmp)$" , options)) 
 				{
 					if( String.IsNullOrEmpty(url) ) url = src;
-					src = "<a href=\"" + url + "\" target=\"_blank\"><img src=\"" + src + "\" onload=\"igload(this);\" alt=\"" + alt + "\" /></a>";
+					src = "<a href=\"" + HttpUtility.HtmlAttributeEncode(url) + "\" target=\"_blank\"><img src=\"" + HttpUtility.HtmlAttributeEncode(src) + "\" onload=\"igload(this);\" alt=\"" + HttpUtility.HtmlAttributeEncode(alt) + "\" /></a>";
 				}
                 else if (Regex.IsMatch(src, @"\.docx?$", options))
                 {
-                    src = "<a href=\"" + src + "\"><img src=\"/ig/ext/doc.jpg\" /></a>";
+                    src = "<a href=\"" + HttpUtility.HtmlAttributeEncode(src) + "\"><img src=\"/ig/ext/doc.jpg\" /></a>";
                 }
                 else if (Regex.IsMatch(src, @"\.xlsx?$", options))
                 {
-                    src = "<a href=\"" + src + "\"><img src=\"/ig/ext/xls.jpg\" /></a>";
+                    src = "<a href=\"" + HttpUtility.HtmlAttributeEncode(src) + "\"><img src=\"/ig/ext/xls.jpg\" /></a>";
                 }
                 else if (Regex.IsMatch(src, @"\.(rar|zip)?$", options))
                 {
-                    src = "<a href=\"" + src + "\"><img src=\"/ig/ext/rar.jpg\" /></a>";
+                    src = "<a href=\"" + HttpUtility.HtmlAttributeEncode(src) + "\"><img src=\"/ig/ext/rar.jpg\" /></a>";
                 }
                 else if (Regex.IsMatch(src, @"\.(wmv|wav|avi|asx|wax|m3u|mp3|mp4|wpl|mid|asf)?$", options))
 				{					
@@ -48,7 +48,7 @@ namespace WebUti
 		        + "standby=\"Loading Microsoft Windows Media Player components...\" type=\"application/x-oleobject\" "
 				+ "hspace=\"5\" style=\"border:3px solid #000;\">"
 				+ "<param name=\"AutoRewind\" value=\"1\" />"
-		        + "<param name=\"FileName\" value=\"" + value + "\" />"
+		        + "<param name=\"FileName\" value=\"" + HttpUtility.HtmlAttributeEncode(value) + "\" />"
 		        + "</object>";
 		}
 
@@ -56,9 +56,9 @@ namespace WebUti
 		{
 			return "<object classid=\"clsid:D27CDB6E-AE6D-11cf-96B8-444553540000\" "
                 + "codebase=\"http://download.macromedia.com/pub/shockwave/cabs/flash/swflash.cab#version=6,0,29,0\" width=\"" + w + "\" height=\"" + h + "\">"
-				+ "<param name=\"movie\" value=\"" + src + "\" />"
+				+ "<param name=\"movie\" value=\"" + HttpUtility.HtmlAttributeEncode(src) + "\" />"
                 + "<param name=\"quality\" value=\"high\" />"
-				+ "<embed src=\"" + src + "\" quality=\"high\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\" "
+				+ "<embed src=\"" + HttpUtility.HtmlAttributeEncode(src) + "\" quality=\"high\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\" "
                 + "type=\"application/x-shockwave-flash\" width=\"" + w + "\" height=\"" + h + "\"></embed>"
 				+ "</object>";
 		}

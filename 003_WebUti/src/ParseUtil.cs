@@ -69,7 +69,7 @@ namespace WebUti
             dotNetCLRs = null;
             string userAgent = userAgentObject as string;
             if (string.IsNullOrEmpty(userAgent))
-                userAgent = Context.Request.ServerVariables["Http_User_Agent"].Trim();
+                userAgent = (Context.Request.ServerVariables["Http_User_Agent"] ?? "").Trim();
             MatchCollection m = null;
             // The browser checks run in order and the first hit wins, so a Firefox agent that also
             // contains "rv:" is reported as Firefox, not Mozilla.
@@ -206,12 +206,12 @@ namespace WebUti
         /// <returns>返回浏览器信息字符串</returns>
         public static string GetOperatingSystemInfo(string userAgent)
         {
-            // The OS text is built only when no agent is passed, and it is never returned; the
-            // method always returns the agent string it read or was given.
+            // The OS name is worked out only when no agent is passed, from the request's agent, and
+            // returned; a given agent string is returned as it is.
             if (string.IsNullOrEmpty(userAgent))
             {
                 StringBuilder oString = new StringBuilder();
-                userAgent = Context.Request.ServerVariables["Http_User_Agent"].Trim();
+                userAgent = (Context.Request.ServerVariables["Http_User_Agent"] ?? "").Trim();
                 if (Regex.IsMatch(userAgent, @"NT 5\.1"))
                     oString.Append("Windows XP");
                 else if (Regex.IsMatch(userAgent, @"NT 5\.2"))
@@ -230,11 +230,9 @@ namespace WebUti
                     oString.Append("Mac");
                 else if (Regex.IsMatch(userAgent, @"Linux"))
                     oString.Append("Linux");
-                else
-                    oString.Append("unknown");
-                // The second chain appends another name after the first, so the built text holds
-                // two names, such as "Windows XPWindows XP".
-                if (Regex.IsMatch(userAgent, @"MSIE 7\.0"))
+                // When the first tests find no name, the second ones give it, so the text holds
+                // one name.
+                else if (Regex.IsMatch(userAgent, @"MSIE 7\.0"))
                     oString.Append("Windows XP");
                 else if (Regex.IsMatch(userAgent, @"NT 4.0"))
                     oString.Append("Windows NT");
@@ -252,6 +250,7 @@ namespace WebUti
                     oString.Append("Linux");
                 else
                     oString.Append("unknown");
+                return oString.ToString();
             }
             return userAgent;
         }
@@ -307,10 +306,11 @@ namespace WebUti
                     googleDomain = "";
                 if (googleDomain.Length > 11)
                 {
-                    googleDomain = googleDomain.Replace("http://", "");
+                    string scheme = googleDomain.Substring(0, googleDomain.IndexOf("://") + 3); //保留原协议 (http/https/ftp/news)
+                    googleDomain = googleDomain.Substring(scheme.Length);
                     if (googleDomain.IndexOf("/") > -1)  //截取url
                         googleDomain = googleDomain.Split('/')[0];
-                    googleDomain = "http://" + googleDomain;
+                    googleDomain = scheme + googleDomain;
                     if (!Regex.IsMatch(googleDomain, @"^(https?|ftp|news):\/\/(.+?)\.(com(\.cn)?|cn|net(\.cn)?|org(\.cn)?|gov\.cn|com\.cn|cc|info|biz|mobi|asia|中国|公司|网络)", RegexOptions.IgnoreCase))
                         googleDomain = "";//无效地址
                 }

@@ -101,7 +101,7 @@ namespace WebUti
 		/// <SUMMARY>
 		/// (超链接符)
 		/// </SUMMARY>
-		public const string HREF = @"href\s*=\s*(?:(?:\""(?<url>[^\""]*)\"")|(?<url>[^\+\s]* ))";
+		public const string HREF = @"href\s*=\s*(?:(?:\""(?<url>[^\""]*)\"")|(?:'(?<url>[^']*)')|(?<url>[^\+\s>]+))";
 		
 		public const string CHARACTERS = @"(([\u4e00-\u9fa5]+)|([\w]+))";
 		

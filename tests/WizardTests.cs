@@ -66,6 +66,8 @@ namespace Site.Tests
             // a title with an apostrophe and an ampersand: encoded in the reply's links and in the edit page's script
             Assert.Contains("<a href=\"/wizard/realty/?spell=zz&amp;id=" + id + "\">修改【" + title + "&#39;s &amp; 改】</a>", saved);
             Assert.Contains("e('title','" + title + "\\u0027s & 改')", site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, null, cookies).Text);
+            site.Send(Www, "/wizard/realty/?spell=zz&id=" + id, Realty(userid, id, title).Replace("&qq=", ""), cookies); // a form without the QQ field
+            Assert.Equal("", SiteFixture.Scalar("SELECT qq FROM [Realty] WHERE id=" + id));
         }
 
         [Fact] // W2

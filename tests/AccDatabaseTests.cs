@@ -84,7 +84,8 @@ namespace Site.Tests
         [Fact]
         public void BankQueryPagingReadsTheGivenFile()
         {
-            // Tools/BankQuery/Default: Server.MapPath("bank.mdb"), 10 a page, page 2 (?pg=2)
+            // Tools/BankQuery/Default: Server.MapPath("bank.mdb"), 10 a page; ?pg=9, a link from when there were more pages, is the last page 2
+            TestRequest.Begin(files.Root, "pg=9");
             var paging = new NorlaVia.Tools.BankQuery.AccPaging(files.BankMdb) { TbName = "Banks", Fields = "netkName,address,tel", PrimaryKey = "id", Where = "cityid=26 AND bankiypeid=1", PageSize = 10, PageNumber = 5 };
             DataTable page = paging.GetDataSet().Tables[0];
             Assert.Equal(12, paging.RecordCount);

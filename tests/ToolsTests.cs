@@ -24,6 +24,10 @@ namespace Site.Tests
             Assert.Equal(200, r.Status);
             Assert.Contains("IP查询结果：北京市联通 [123.118.2.3]", r.Text);
             Assert.Contains("您的IP属地：河南省郑州市本机地址 [127.0.0.1]", r.Text);
+            var viaOnly = SiteFixture.NewRequest("zz.portal.example", "/Tools/IPSearch/Default.aspx");   // a proxy that names no client
+            viaOnly.Headers["Via"] = "1.1 proxy";
+            Assert.Contains("您的IP属地：河南省郑州市本机地址 [127.0.0.1]", SiteFixture.Read(viaOnly).Text);
+            Assert.Contains("您的IP属地：北京市联通 [123.118.2.3]", site.Send("zz.portal.example", "/Tools/IPSearch/Default.aspx", null, null, "123.118.2.3, 127.0.0.1").Text);
             Assert.Contains(" [123.118.2.3&#39;]</div>", site.Send("zz.portal.example", "/Tools/IPSearch/Default.aspx?ip=123.118.2.3'").Text);
             Assert.Contains("IP查询结果：北京市联通 [123.118.2]", site.Send("zz.portal.example", "/Tools/IPSearch/Default.aspx?ip=123.118.2").Text);
         }

@@ -163,6 +163,7 @@ namespace NorlaVia.Tools.BankQuery
             if (RecordCount > 0)
             {
                 m_PageCount = (int)Math.Ceiling((double)m_RecordCount / (double)m_PageSize);
+                if (m_CurrentPage > m_PageCount) m_CurrentPage = m_PageCount; // 页码超出总页数 (旧链接) 时取最后一页
                 m_ListBegin = m_CurrentPage - (int)Math.Ceiling(m_PageNumber / 2.0);
                 m_ListEnd = m_CurrentPage + m_PageNumber / 2;
                 if (m_ListBegin < 1) m_ListBegin = 1;

@@ -249,10 +249,11 @@ namespace Site.Tests
         [Fact] // D12
         public void TheAdminDeletesAnAdWithItsFilesAndNobodyElseCan()
         {
-            int id = Insert("Realty", RealtyColumns, "8802,26,4,1,5,0,N'待删房源','1000',0,N'',N'',N'','','',1,1,1,1,40,N''");
+            int id = Insert("Realty", RealtyColumns, "8802,26,4,1,5,0,N'待删房源','1000',0,N'<img src=\"/o/8801/0/d12.png\" id=\"igMobile\" />',N'',N'','','',1,1,1,1,40,N''");
+            string others = SiteFixture.Root + "/site/o/8801/0/d12.png";   // another member's picture, named in the content
             Image("Realty", id, "/o/8802/0/" + id + ".jpg");
             string[] files = { "/site/o/8802/0/" + id + ".jpg", "/site/o/a1/" + id + ".png", "/site/o/1/" + id + ".png" };
-            foreach (string f in files) { Directory.CreateDirectory(Path.GetDirectoryName(SiteFixture.Root + f)); File.WriteAllText(SiteFixture.Root + f, "x"); }
+            foreach (string f in files.Concat(new[] { "/site/o/8801/0/d12.png" })) { Directory.CreateDirectory(Path.GetDirectoryName(SiteFixture.Root + f)); File.WriteAllText(SiteFixture.Root + f, "x"); }
             try
             {
                 Assert.Contains("<h2>待删房源</h2>", site.Send(Zz, "/realty/" + id + ".htm?del=1", null, SignedIn(Zz, 8802)).Text);
@@ -261,10 +262,12 @@ namespace Site.Tests
                 Assert.Equal("remove file successfully ", site.Send(Zz, "/realty/" + id + ".htm?del=1", null, SignedIn(Zz, 1)).Text);
                 Assert.Equal(0, Count("SELECT COUNT(*) FROM [Realty] WHERE [id]=" + id + ";"));
                 Assert.All(files, f => Assert.False(File.Exists(SiteFixture.Root + f), f));
+                Assert.True(File.Exists(others));
             }
             finally
             {
                 foreach (string f in files) File.Delete(SiteFixture.Root + f);
+                File.Delete(others);
                 Directory.Delete(SiteFixture.Root + "/site/o/8802", true);
             }
         }

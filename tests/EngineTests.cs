@@ -86,6 +86,11 @@ namespace Site.Tests
             Assert.Equal(0, (int)Scalar("SELECT COUNT(*) FROM [Realty] WHERE id=" + id));
             Assert.DoesNotContain(files, File.Exists);
 
+            int c = Ad(9502, 26, 5, 5, "E3 c", "<img src=\"/o/9501/0/e3.png\" id=\"igMobile\" />");
+            string others = MakeFile("/o/9501/0/e3.png");   // another member's picture, named in the content, stays
+            Assert.Equal("0", site.Send(Zz, Engine, form + c, SignedIn(9502)).Text);
+            Assert.True(File.Exists(others));
+
             int a = Ad(9502, 26, 5, 5, "E3 a"), b = Ad(9502, 26, 5, 5, "E3 b");
             Assert.Equal("2", site.Send(Zz, Engine, "act=removemultirealty&v=Realty&aid=1&bid=5&ids=" + a + "|" + b, SignedIn(9502)).Text);
             Assert.Equal(0, (int)Scalar("SELECT COUNT(*) FROM [Realty] WHERE id IN (" + a + "," + b + ")"));
@@ -119,7 +124,12 @@ namespace Site.Tests
             int id = Ad(9502, 26, 5, 5, "E6");
             int igid = Insert("Realty_Images", "[src],[id]", "'/o/9502/0/e6.jpg'," + id);
             string file = MakeFile("/o/9502/0/e6.jpg");
-            Assert.Equal("0", site.Send(Zz, Engine, "act=removeimagesframajaxpost&igid=" + igid + "&igurl=/o/9502/0/e6.jpg&dir=Realty").Text);
+            string form = "act=removeimagesframajaxpost&igid=" + igid + "&igurl=/o/9502/0/e6.jpg&dir=Realty";
+            Assert.Equal("删除失败", site.Send(Zz, Engine, form).Text);                   // a visitor
+            Assert.Equal("删除失败", site.Send(Zz, Engine, form, SignedIn(9501)).Text);   // another member
+            Assert.Equal("0", site.Send(Zz, Engine, "act=removeimagesframajaxpost&igid=0&igurl=/o/9502/0/e6.jpg&dir=Realty", SignedIn(9501)).Text);
+            Assert.True(File.Exists(file));
+            Assert.Equal("0", site.Send(Zz, Engine, form, SignedIn(9502)).Text);
             Assert.Equal(0, (int)Scalar("SELECT COUNT(*) FROM [Realty_Images] WHERE igid=" + igid));
             Assert.False(File.Exists(file));
         }

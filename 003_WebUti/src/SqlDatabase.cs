@@ -187,6 +187,27 @@ namespace WebUti
 		}
 		
 		/// <SUMMARY>
+		/// 执行带参数的查询 (参数名 @ColumnNames)，返回第一行第一列的数据，无记录时返回 null
+		/// </SUMMARY>
+		public static object ExecuteScalar(string query, string[] columnNames, object[] values)
+		{
+			SqlQueryAnalyzer++;
+			using ( SqlConnection conn = new SqlConnection(CONNECTIONSTRING) )
+			{
+				try {
+					SqlCommand cmd = new SqlCommand(query, conn);
+					for ( int i = 0; i < columnNames.Length; i++ )
+						cmd.Parameters.AddWithValue("@" + columnNames[i], values[i]);
+					conn.Open();
+					return ( cmd.ExecuteScalar() );
+				} finally {
+					conn.Close();
+					conn.Dispose();
+				}
+			}
+		}
+		
+		/// <SUMMARY>
 		/// 查询是否存在 通过指定Stored Procedure/ColumnNames/Values/Sizes/SqlDbTypes参数传递方式
 		/// </SUMMARY>
 		public static bool IsExists(string spName, string[] columnNames, object[] values, int[] sizes, SqlDbType[] sqlDbTypes)

@@ -145,12 +145,13 @@ namespace PrilaRio.Module.Backroom
                 if (igid > 0)
                 {
                     if (!Regex.IsMatch(dir, @"^\w+$")) WebUti.MessageUtil.Terminator("invalid dir");
+                    if (null == WebUti.SqlDatabase.ExecuteScalar("SELECT igid FROM [" + dir + "_Images] WHERE igid=@igid AND id IN (SELECT id FROM [" + dir + "] WHERE userid=@userid)", new string[] { "igid", "userid" }, new object[] { igid, o.UserId })) WebUti.MessageUtil.Terminator("删除失败"); // 只删除自己信息的图片
                     igid = WebUti.SqlDatabase.ExecuteNonQuery("DELETE FROM [" + dir + "_Images] WHERE igid=" + igid);
                 }
                 if (igurl != "")
                 {
                     string abspath = Server.MapPath(igurl);
-                    if (File.Exists(abspath)) File.Delete(abspath);
+                    if (File.Exists(abspath) && Path.GetFullPath(abspath).StartsWith(Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(abspath); // 只删除自己上传目录中的文件
                 }
                 WebUti.MessageUtil.Terminator(igid);
             }
@@ -259,7 +260,8 @@ namespace PrilaRio.Module.Backroom
                 if (o.UserId < 1) WebUti.MessageUtil.Terminator("请先登录后再进行收藏！");
                 int id = WebUti.Utility.GetInt32("id");
                 if (id < 1) WebUti.MessageUtil.Terminator("Invalid identity");
-                int rd = WebUti.SqlDatabase.ExecuteNonQuery("DELETE FROM [User_Favorite] WHERE id="+id+" AND userid="+o.UserId);
+                if (null == WebUti.SqlDatabase.ExecuteScalar("SELECT id FROM [User_Favorite] WHERE id=@id AND userid=@userid", new string[] { "id", "userid" }, new object[] { id, o.UserId })) WebUti.MessageUtil.Terminator(0); // 只删除自己的收藏
+                int rd = WebUti.SqlDatabase.ExecuteNonQuery("DELETE FROM [User_Favorite] WHERE id="+id);
                 WebUti.MessageUtil.Terminator(rd);
             }
             catch (System.Threading.ThreadAbortException) { }
@@ -609,7 +611,7 @@ namespace PrilaRio.Module.Backroom
                 if (cid < 1 && null != Request.Form["cid"]) cid = int.Parse(Request.Form["cid"].Trim());
                 if (id < 1) id = int.Parse(Request.Form["id"].Trim());
                 if (id < 1) WebUti.MessageUtil.Terminator("invalid primarykey");
-                if (null == WebUti.SqlDatabase.ExecuteScalar("SELECT id FROM [" + tbname + "] WHERE id=" + id + " AND userid=" + o.UserId)) WebUti.MessageUtil.Terminator("删除失败");
+                if (null == WebUti.SqlDatabase.ExecuteScalar("SELECT id FROM [" + tbname + "] WHERE id=@id AND userid=@userid", new string[] { "id", "userid" }, new object[] { id, o.UserId })) WebUti.MessageUtil.Terminator("删除失败"); // 只删除自己的信息
                 DataTable dt = WebUti.SqlDatabase.GetDataSet("SELECT src FROM [" + tbname + "_Images] WHERE id=" + id).Tables[0];
                 for (int i = 0; i < dt.Rows.Count; ++i)
                 {
@@ -624,7 +626,7 @@ namespace PrilaRio.Module.Backroom
                     if (!string.IsNullOrEmpty(abspath) && Regex.IsMatch(abspath, @"\.(jpg|gif|bmp|png|jpeg)$", RegexOptions.IgnoreCase))
                     {
                         abspath = Server.MapPath(abspath.Trim());
-                        if (File.Exists(abspath)) File.Delete(abspath);
+                        if (File.Exists(abspath) && Path.GetFullPath(abspath).StartsWith(Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(abspath); // 只删除自己上传目录中的图片
                     }
                 }
                 int result = WebUti.SqlDatabase.ExecuteNonQuery("DELETE FROM [" + tbname + "] WHERE id=" + id);

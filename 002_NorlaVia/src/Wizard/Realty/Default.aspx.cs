@@ -451,9 +451,9 @@ namespace NorlaVia.Wizard.Realty
 			{
 				int igid = int.Parse(Request.Form["igid"].Trim());
 				// 只删除当前用户自己信息的图片
-				string owned = " AND id IN (SELECT " + m_PrimaryKeyName + " FROM [" + m_TableName + "] WHERE userid=" + o.UserId + ")";
-				object storedSrc = SqlDatabase.ExecuteScalar("SELECT src FROM [" + m_TableName + "_Images] WHERE igid=" + igid + owned);
-				int retInt = SqlDatabase.ExecuteNonQuery("DELETE FROM [" + m_TableName + "_Images] WHERE igid=" + igid + owned);
+				if (null == SqlDatabase.ExecuteScalar("SELECT igid FROM [" + m_TableName + "_Images] WHERE igid=@igid AND id IN (SELECT " + m_PrimaryKeyName + " FROM [" + m_TableName + "] WHERE userid=@userid)", new string[] { "igid", "userid" }, new object[] { igid, o.UserId })) MessageUtil.Terminator("删除失败");
+				object storedSrc = SqlDatabase.ExecuteScalar("SELECT src FROM [" + m_TableName + "_Images] WHERE igid=" + igid);
+				int retInt = SqlDatabase.ExecuteNonQuery("DELETE FROM [" + m_TableName + "_Images] WHERE igid=" + igid);
 				// 删除数据表记录成功，也可以更新数值
 				if (retInt == 0)
 				{
@@ -492,7 +492,7 @@ namespace NorlaVia.Wizard.Realty
 			{
 				int id = PrimaryKey;
 				// 只能删除当前用户自己的信息
-				if (SqlDatabase.ExecuteScalar("SELECT userid FROM [" + m_TableName + "] WHERE " + m_PrimaryKeyName + "=" + id + " AND userid=" + o.UserId) == null) MessageUtil.Terminator("删除失败");
+				if (SqlDatabase.ExecuteScalar("SELECT userid FROM [" + m_TableName + "] WHERE " + m_PrimaryKeyName + "=@id AND userid=@userid", new string[] { "id", "userid" }, new object[] { id, o.UserId }) == null) MessageUtil.Terminator("删除失败");
 				if (AId < 1)
 				{
 					switch (m_TableName.ToLower())

@@ -22,6 +22,16 @@ namespace WebUti
 		#endregion
 
 		/// <summary>
+		/// 物理路径 path 是否在物理文件夹 folder 之内
+		/// </summary>
+		public static bool IsInsideFolder(string path,string folder)
+		{
+			string fullFolder		=Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar,Path.AltDirectorySeparatorChar)+Path.DirectorySeparatorChar;
+			string fullPath			=Path.GetFullPath(path);
+			return fullPath.StartsWith(fullFolder,StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
 		/// 根据文件后缀名为其分配一个显示图片
 		/// </summary>
 		/// <param name="obj">文件名字符串</param>

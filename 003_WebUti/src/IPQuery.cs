@@ -68,6 +68,15 @@ namespace WebUti
             return RegionAddress.Trim();
         }
 
+        /// <summary>
+        /// 访问者的 IP 地址：经过代理时取转发列表中的第一个 (客户端) 地址，代理未给出时取连接的地址
+        /// </summary>
+        public static string ClientIPAddress()
+        {
+            string forwardedFor = Context.Request.ServerVariables["HTTP_X_Forwarded_For"];
+            return Context.Request.ServerVariables["HTTP_VIA"] != null && !string.IsNullOrEmpty(forwardedFor) ? forwardedFor.Split(',')[0].Trim() : Context.Request.UserHostAddress;
+        }
+
         public IPQuery()
         {
         }
@@ -90,8 +99,7 @@ namespace WebUti
             }
             if (string.IsNullOrEmpty(m_IPAddress))
             {
-                string forwardedFor = Context.Request.ServerVariables["HTTP_X_Forwarded_For"]; // 经过代理时取列表中的第一个 (客户端) 地址
-                m_IPAddress = Context.Request.ServerVariables["HTTP_VIA"] != null && !string.IsNullOrEmpty(forwardedFor) ? forwardedFor.Split(',')[0].Trim() : Context.Request.UserHostAddress;
+                m_IPAddress = ClientIPAddress();
             }
             m_FileStream = new FileStream(m_QQWryDotDatPath, FileMode.Open, FileAccess.Read, FileShare.Read);
             m_FileStream.Seek(0, SeekOrigin.Begin);

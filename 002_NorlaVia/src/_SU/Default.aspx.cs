@@ -190,7 +190,7 @@ namespace NorlaVia._SU
                     {
                         src = Server.MapPath(src.Trim());
                         // 只删除当前用户上传目录 /o/{userid}/ 中的图片
-                        if (File.Exists(src) && Path.GetFullPath(src).StartsWith(Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(src);
+                        if (File.Exists(src) && FileUtil.IsInsideFolder(src, Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(src);
                     }
                 }
                 int result = 0;

@@ -151,7 +151,7 @@ namespace PrilaRio.Module.Backroom
                 if (igurl != "")
                 {
                     string abspath = Server.MapPath(igurl);
-                    if (File.Exists(abspath) && Path.GetFullPath(abspath).StartsWith(Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(abspath); // 只删除自己上传目录中的文件
+                    if (File.Exists(abspath) && WebUti.FileUtil.IsInsideFolder(abspath, Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(abspath); // 只删除自己上传目录中的文件
                 }
                 WebUti.MessageUtil.Terminator(igid);
             }
@@ -626,7 +626,7 @@ namespace PrilaRio.Module.Backroom
                     if (!string.IsNullOrEmpty(abspath) && Regex.IsMatch(abspath, @"\.(jpg|gif|bmp|png|jpeg)$", RegexOptions.IgnoreCase))
                     {
                         abspath = Server.MapPath(abspath.Trim());
-                        if (File.Exists(abspath) && Path.GetFullPath(abspath).StartsWith(Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(abspath); // 只删除自己上传目录中的图片
+                        if (File.Exists(abspath) && WebUti.FileUtil.IsInsideFolder(abspath, Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(abspath); // 只删除自己上传目录中的图片
                     }
                 }
                 int result = WebUti.SqlDatabase.ExecuteNonQuery("DELETE FROM [" + tbname + "] WHERE id=" + id);

@@ -93,7 +93,7 @@ namespace PrilaRio.Module.Realty
                     if (!String.IsNullOrEmpty(path) && Regex.IsMatch(path, @"\.(jpg|gif|bmp|png|jpeg)$", RegexOptions.IgnoreCase))
                     {
                         path = Server.MapPath(path.Trim());
-                        if (File.Exists(path) && Path.GetFullPath(path).StartsWith(Server.MapPath("/o/" + DatTables[0].Rows[0]["userid"] + "/"))) File.Delete(path); // 只删除发布者上传目录中的图片
+                        if (File.Exists(path) && FileUtil.IsInsideFolder(path, Server.MapPath("/o/" + DatTables[0].Rows[0]["userid"] + "/"))) File.Delete(path); // 只删除发布者上传目录中的图片
                     }
                 }
                 //delete detail

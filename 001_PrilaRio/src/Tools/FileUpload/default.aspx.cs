@@ -71,7 +71,7 @@ namespace PrilaRio.Tools.FileUpload
 				}
 
 
-				if(!IsInsideFolder(savePath,Server.MapPath(tmpSavePath)))
+				if(!WebUti.FileUtil.IsInsideFolder(savePath,Server.MapPath(tmpSavePath)))
 				{
 					throw new ArgumentException("uploadFile");
 				}
@@ -96,13 +96,6 @@ namespace PrilaRio.Tools.FileUpload
 			if(r>i)r				=i;
 
 			return chars.Substring(r,5)+DateTime.Now.Millisecond;
-		}
-
-		private static bool IsInsideFolder(string path,string folder)
-		{
-			string fullFolder		=Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar,Path.AltDirectorySeparatorChar)+Path.DirectorySeparatorChar;
-			string fullPath			=Path.GetFullPath(path);
-			return fullPath.StartsWith(fullFolder,StringComparison.OrdinalIgnoreCase);
 		}
 		#endregion
 	}

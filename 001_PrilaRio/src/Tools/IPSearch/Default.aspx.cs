@@ -13,10 +13,7 @@ namespace PrilaRio.Tools.IPSearch
         }
 
         protected void SelectRegionByIpAddress() {
-            string forwardedFor = this.Context.Request.ServerVariables["HTTP_X_Forwarded_For"]; // 经过代理时取列表中的第一个 (客户端) 地址
-            string IpOrg = (Request.ServerVariables["HTTP_VIA"] != null && !string.IsNullOrEmpty(forwardedFor)) ?
-                forwardedFor.Split(',')[0].Trim()
-                : this.Context.Request.UserHostAddress;
+            string IpOrg = IPQuery.ClientIPAddress();
 
             Response.Write("<div id=\"myselfip\">您的IP属地：" +
                     GetIPRegion(IpOrg) + " [" + HttpUtility.HtmlEncode(IpOrg) + "]</div>");

@@ -428,7 +428,7 @@ namespace NorlaVia.Wizard.Realty
 				string imageSrc = imageSrcArray[i].Trim();
 				// 只保存当前用户上传目录 /o/{userid}/ 中的图片
 				string folder = "/o/" + o.UserId + "/";
-				if (imageSrc == "" || !imageSrc.StartsWith(folder) || !Path.GetFullPath(Server.MapPath(imageSrc)).StartsWith(Server.MapPath(folder))) continue;
+				if (imageSrc == "" || !imageSrc.StartsWith(folder) || !FileUtil.IsInsideFolder(Server.MapPath(imageSrc), Server.MapPath(folder))) continue;
 				
 				int ret = SqlDatabase.UpdateReturnInteger(spId, "identity",
 					new string[] { "id", "igid", "src", "tit" },
@@ -546,7 +546,7 @@ namespace NorlaVia.Wizard.Realty
 					{
 						srcFileRealPath = Server.MapPath(srcFileRealPath.Trim());
 						// 只删除当前用户上传目录 /o/{userid}/ 中的图片
-						if (File.Exists(srcFileRealPath) && Path.GetFullPath(srcFileRealPath).StartsWith(Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(srcFileRealPath);
+						if (File.Exists(srcFileRealPath) && FileUtil.IsInsideFolder(srcFileRealPath, Server.MapPath("/o/" + o.UserId + "/"))) File.Delete(srcFileRealPath);
 					}
 				}
 

@@ -51,7 +51,7 @@ namespace NorlaVia._SA.MgmtLogFiles
 
 				filePath = Server.MapPath(Request.QueryString["url"].Trim());
 				// 只查看日志主目录之内的文件
-				if (!Path.GetFullPath(filePath).StartsWith(Server.MapPath(m_SourceURL) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)) MessageUtil.Terminator("只能查看 " + m_SourceURL + " 之内的日志文件");
+				if (!FileUtil.IsInsideFolder(filePath, Server.MapPath(m_SourceURL))) MessageUtil.Terminator("只能查看 " + m_SourceURL + " 之内的日志文件");
 				string fileBackup = Server.MapPath("/LogFiles/tmp.log.txt");
 
 				// 拷贝文件并查看拷贝文件，广告系统会每5分钟写入文件一次，站点访问搜索记录太多

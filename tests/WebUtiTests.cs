@@ -76,9 +76,8 @@ namespace Site.Tests
             File.WriteAllText(Path.Combine(root, "a.html"), text, new UTF8Encoding(false));
             Assert.Equal(text, FileUtil.ReadUTF8File(Path.Combine(root, "a.html")));
             Assert.Equal(text, FileUtil.ReadDefaultFile("/a.html"));
-            // the temp folder's path, which CreateFile maps like any path outside the site's folder on this platform
-            string temporary = ParseUtil.Path(Path.Combine(Path.GetTempPath(), "temporary.tmp"));
-            Directory.CreateDirectory(Path.GetDirectoryName(temporary));
+            string temporary = Path.Combine(Path.GetTempPath(), "temporary.tmp");
+            File.Delete(temporary);
             new FileUtil().TemporaryFile();
             Assert.Contains("TickCount == ", File.ReadAllText(temporary));
         }

@@ -103,7 +103,7 @@ namespace WebUti
 			// Null paths and paths of four characters or fewer are ignored without any error.
 			if (path !=null && path.Length >4)
 			{
-				// Anything not starting with a drive letter and backslash, nor with the site's folder,
+				// Anything not starting with a drive letter and backslash, nor with the site's or the temp folder,
 				// is treated as a virtual path (ParseUtil.Path). That needs HttpContext.Current, so it only works during a request.
 				path = ParseUtil.Path(path);
 				// If the folder already exists, nothing happens. Directory.CreateDirectory also
@@ -332,8 +332,8 @@ namespace WebUti
 			// tick write to the same file.
 			if (path == null || path.Length < 5)
 				path = Path.GetTempPath() + "WebSpider" + Environment.TickCount + ".tmp";
-			// The generated temp path starts with a drive letter, so CreateFile does not need an
-			// HTTP context for it.
+			// The generated temp path lies in the temp folder, which CreateFile takes as physical, so it
+			// does not need an HTTP context for it.
 			CreateFile(content, path);
 		}
 

@@ -32,9 +32,9 @@ namespace WebUti
         /// <returns>本地文件使用的路径</returns>
         public static string Path(string path)
         {
-            // A drive-letter path such as "C:\data" or one under the site's own folder counts as local;
+            // A drive-letter path such as "C:\data", or one under the site's own folder or the temp folder, counts as local;
             // anything else, including a UNC path, is mapped through the current request's server.
-            if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))//是否是本地文件路径?
+            if (!Regex.IsMatch(path, @"^[A-Za-z]:\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath) && !path.StartsWith(System.IO.Path.GetTempPath()))//是否是本地文件路径?
                 path = System.Web.HttpContext.Current.Server.MapPath(path);
             return path;
         }

@@ -400,8 +400,8 @@ namespace WebUti
 		{
 			// This check is unanchored and case-insensitive, so a drive pattern anywhere in the
 			// string makes the name count as a physical path.
-			if (!Regex.IsMatch (filename, @"[A-Z]:\\",RegexOptions.IgnoreCase) && !filename.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
-				filename = HttpContext.Current.Server.MapPath (filename);
+			if (!Regex.IsMatch (filename, @"[A-Z]:\\",RegexOptions.IgnoreCase))
+				filename = ParseUtil.Path(filename);
 			StringBuilder builder = null;
 			using (FileStream stream = File.OpenRead (filename))
 			{

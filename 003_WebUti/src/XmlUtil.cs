@@ -23,7 +23,7 @@ namespace WebUti
 
 		public static DataSet GetDataSet(String filename) 
 		{
-			if (!filename.Substring(1,2).Equals(":\\") && !filename.StartsWith(System.Web.HttpRuntime.AppDomainAppPath)) filename = HttpContext.Current.Server.MapPath(filename);
+			if (!filename.Substring(1,2).Equals(":\\")) filename = ParseUtil.Path(filename);
 			DataSet ds = new DataSet();
 			ds.ReadXml(ParseUtil.Path(filename));
 			return ds;
@@ -31,7 +31,7 @@ namespace WebUti
 
 		public static void Delete(String path,String fieldTagName,String compareField) 
 		{
-			if (!path.Substring(1,2).Equals(":\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath)) path = HttpContext.Current.Server.MapPath(path);
+			if (!path.Substring(1,2).Equals(":\\")) path = ParseUtil.Path(path);
 			if (!File.Exists(path)) return;
 			XmlDocument doc = new XmlDocument();
 			doc.Load(path);
@@ -52,8 +52,8 @@ namespace WebUti
         /// <param name="fieldsValue">字段值(数组)。</param>
         public static void Update(String path , string identityTagName , string identityValue , string[] filedsTagName , Object[] fieldsValue)
         {
-            if (!path.Substring(1, 2).Equals(":\\") && !path.StartsWith(System.Web.HttpRuntime.AppDomainAppPath))
-                path = HttpContext.Current.Server.MapPath(path);
+            if (!path.Substring(1, 2).Equals(":\\"))
+                path = ParseUtil.Path(path);
             if (!File.Exists(path))
                 return;
 

@@ -49,42 +49,41 @@ namespace PrilaRio
             }
         }
 
-        protected void Remove_Click(int id, string content, bool isRespnoseEnd)
+        protected void Remove_Click(int id, string content, bool isResponseEnd)
         {
             try
             {
                 if (id < 1) MessageUtil.Terminator("invalid id");
                 if (m_AId < 1) MessageUtil.Terminator("aid is null");
-                string phisycalPath = null;
+                string physicalPath = null;
 
                 DataTable dt = SqlDatabase.GetDataSet("SELECT src FROM [" + SafeTableName(m_CurrentDirectory) + "_Images] WHERE id=" + id).Tables[0];
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    phisycalPath = Server.MapPath(dt.Rows[i][0].ToString().Trim());
-                    if (File.Exists(phisycalPath)) File.Delete(phisycalPath);
+                    physicalPath = Server.MapPath(dt.Rows[i][0].ToString().Trim());
+                    if (File.Exists(physicalPath)) File.Delete(physicalPath);
                 }
 
                 if (content == null)
                     content = (SqlDatabase.ExecuteScalar("SELECT content FROM [" + SafeTableName(m_CurrentDirectory) + "] WHERE id=" + id)).ToString().Trim();
                 if (content != "")
                 {
-                    phisycalPath = RegExpUtil.MatchSingle(content, "<img src=\"(.+?)\" id=\"igMobile\" \\/>", 1, RegexOptions.IgnoreCase);
-                    if (!string.IsNullOrEmpty(phisycalPath) && Regex.IsMatch(phisycalPath, @"\.(jpg|gif|bmp|png|jpeg)$", RegexOptions.IgnoreCase))
+                    physicalPath = RegExpUtil.MatchSingle(content, "<img src=\"(.+?)\" id=\"igMobile\" \\/>", 1, RegexOptions.IgnoreCase);
+                    if (!string.IsNullOrEmpty(physicalPath) && Regex.IsMatch(physicalPath, @"\.(jpg|gif|bmp|png|jpeg)$", RegexOptions.IgnoreCase))
                     {
-                        phisycalPath = Server.MapPath(phisycalPath.Trim());
-                        if (File.Exists(phisycalPath)) File.Delete(phisycalPath);
+                        physicalPath = Server.MapPath(physicalPath.Trim());
+                        if (File.Exists(physicalPath)) File.Delete(physicalPath);
                     }
                 }
-                int mark = 0;
-                if (mark != SqlDatabase.ExecuteNonQuery("DELETE FROM [" + SafeTableName(m_CurrentDirectory) + "] WHERE id=" + id)) MessageUtil.Terminator("删除失败");
+                if (0 != SqlDatabase.ExecuteNonQuery("DELETE FROM [" + SafeTableName(m_CurrentDirectory) + "] WHERE id=" + id)) MessageUtil.Terminator("删除失败");
 
-                phisycalPath = Server.MapPath("/o/a" + m_AId + "/" + id + ".png");
-                if (File.Exists(phisycalPath)) File.Delete(phisycalPath);
+                physicalPath = Server.MapPath("/o/a" + m_AId + "/" + id + ".png");
+                if (File.Exists(physicalPath)) File.Delete(physicalPath);
 
-                phisycalPath = Server.MapPath("/o/1/" + id + ".png");
-                if (File.Exists(phisycalPath)) File.Delete(phisycalPath);
+                physicalPath = Server.MapPath("/o/1/" + id + ".png");
+                if (File.Exists(physicalPath)) File.Delete(physicalPath);
                 
-                if (isRespnoseEnd)
+                if (isResponseEnd)
                 {
                     MessageUtil.Terminator(id);
                 }
@@ -99,20 +98,19 @@ namespace PrilaRio
         public int UpdateOldPubdate(string pubdate)
         {
             string[] arr = pubdate.Split('-');
-            string ymd = arr[0];
-            int hour = int.Parse(arr[1]);
+            string year = arr[0];
+            int month = int.Parse(arr[1]);
 
-            string now = DateTime.Now.ToString();
-            arr = now.Split('-');
-            string ymd2 = arr[0];
-            int hour2 = int.Parse(arr[1]);
-            if (ymd != ymd2)
+            arr = DateTime.Now.ToString().Split('-');
+            string nowYear = arr[0];
+            int nowMonth = int.Parse(arr[1]);
+            if (year != nowYear)
             {
                 return SqlDatabase.ExecuteNonQuery("UPDATE [" + SafeTableName(m_CurrentDirectory) + "] SET pubdate=GETDATE() WHERE id=" + m_Id);
             }
             else
             {
-                if (hour > hour2) { return SqlDatabase.ExecuteNonQuery("UPDATE [" + SafeTableName(m_CurrentDirectory) + "] SET pubdate=GETDATE() WHERE id=" + m_Id); }
+                if (month > nowMonth) { return SqlDatabase.ExecuteNonQuery("UPDATE [" + SafeTableName(m_CurrentDirectory) + "] SET pubdate=GETDATE() WHERE id=" + m_Id); }
                 else return -1;
             }
         }
@@ -317,10 +315,10 @@ namespace PrilaRio
             set {
                 if (!string.IsNullOrEmpty(value))
                 {
-                    string[] strArray = value.Split('|');
-                    int length = strArray.Length;
+                    string[] paths = value.Split('|');
+                    int length = paths.Length;
                     string[] arr = new string[length];
-                    for (int i = 0; i < length; i++) arr[i] = "<script type=\"text/javascript\" src=\"" + strArray[i] + "\"></script>";
+                    for (int i = 0; i < length; i++) arr[i] = "<script type=\"text/javascript\" src=\"" + paths[i] + "\"></script>";
                     value = string.Join("", arr);
                 }
                 m_HeadScripts = value;
@@ -335,10 +333,10 @@ namespace PrilaRio
             {
                 if (!string.IsNullOrEmpty(value))
                 {
-                    string[] strArray = value.Split('|');
-                    int length = strArray.Length;
+                    string[] paths = value.Split('|');
+                    int length = paths.Length;
                     string[] arr = new string[length];
-                    for (int i = 0; i < length; i++) arr[i] = "<link rel=\"stylesheet\" type=\"text/css\" href=\"" + strArray[i] + "\" />";
+                    for (int i = 0; i < length; i++) arr[i] = "<link rel=\"stylesheet\" type=\"text/css\" href=\"" + paths[i] + "\" />";
                     value = string.Join("", arr);
                 }
                 m_HeadStyles = value;
@@ -547,12 +545,12 @@ namespace PrilaRio
             m_Spell = domain.Split('.')[0];
             m_Domain = domain.Substring(m_Spell.Length, domain.Length - m_Spell.Length);
 
-            int popcount;
+            int count;
 
             m_Subdomains = GetArea_City();
             DataRowCollection rows = m_Subdomains;
-            popcount = rows.Count;
-            for (int i = 0; i < popcount; i++)
+            count = rows.Count;
+            for (int i = 0; i < count; i++)
             {
                 if (rows[i][2].ToString().Equals(m_Spell))
                 {
@@ -757,14 +755,14 @@ namespace PrilaRio
         }
 
         private string RealtyIndex(){
-            string[] a = new string[] { "出租", "合租", "求租", "售房", "购房" };
+            string[] transNames = new string[] { "出租", "合租", "求租", "售房", "购房" };
 
             DataRowCollection rows = this.m_DataTables[0].Rows;
                 int count = rows.Count;
                 string[] arr = new string[count];
                 for (int i = 0; i < count; i++)
                 {
-                    arr[i] = "<a href=\"/realty/a0b" + (i + 1) + ".htm\" title=\"" + m_CityName + rows[i][0] + "\">" + a[i] + "</a>";
+                    arr[i] = "<a href=\"/realty/a0b" + (i + 1) + ".htm\" title=\"" + m_CityName + rows[i][0] + "\">" + transNames[i] + "</a>";
                 }
                 string strA = string.Join("<br />", arr);
 

@@ -24,15 +24,14 @@ namespace PrilaRio.Components
         /// <summary>
         /// 创建首页
         /// </summary>
-        public static void BuildHomePage(DataTable m_Area_City)
+        public static void BuildHomePage(DataTable areaCity)
         {
             string url = HttpContext.Current.Request.Url.ToString().ToLower();
             Uri uri = new Uri(url);
             string host = uri.Host;
-            string defaultdomain = host;
-            string searchdomain = defaultdomain.Split(new char[] { '.' })[0];
+            string searchdomain = host.Split(new char[] { '.' })[0];
             int index = searchdomain.Length;
-            string _host = host.Substring(index + 1, host.Length - index - 1);
+            string rootDomain = host.Substring(index + 1, host.Length - index - 1);
             DataRowCollection xml_rows = WebUti.XmlUtil.GetDataSet("/xml/cfgs.xml").Tables[0].Rows;
             string pageTitle = xml_rows[1][1].ToString();
 
@@ -41,7 +40,7 @@ namespace PrilaRio.Components
             string description = xml_rows[4][1].ToString();
             string headScript = "<script type=\"text/javascript\" src=\"/js/home.js\"></script>";
             string headStyles = "<link rel=\"stylesheet\" type=\"text/css\" href=\"/cs/home.css\" />";
-            string getServices = xml_rows[10][1].ToString();
+            string servicesBox = xml_rows[10][1].ToString();
             string signInBar = xml_rows[6][1].ToString();
             string head = WebUti.FileUtil.ReadFileToEnd("/tpls/head.tpl");
             head = head.Replace("[@PageTitle]", pageTitle.Replace("@", "(@)"));
@@ -49,19 +48,19 @@ namespace PrilaRio.Components
             head = head.Replace("[@Description]", description);
             head = head.Replace("[@HeadScript]", headScript);
             head = head.Replace("[@HeadStyles]", headStyles);
-            head = head.Replace("[@ServicesBox]", getServices);
+            head = head.Replace("[@ServicesBox]", servicesBox);
             head = head.Replace("[@Clock]", "");
             head = head.Replace("[@SignBar]", signInBar);
             head = head.Replace("[@Word]", "");
             string bodyCacheData = WebUti.FileUtil.ReadFileToEnd("/tpls/body.tpl");
             string footCacheData = WebUti.FileUtil.ReadFileToEnd("/tpls/foot.tpl").Replace("[@ICP]", xml_rows[0][1].ToString());
             string homePageCacheData = head + bodyCacheData + footCacheData;
-            homePageCacheData = homePageCacheData.Replace("[@Host]", _host);
+            homePageCacheData = homePageCacheData.Replace("[@Host]", rootDomain);
             homePageCacheData = homePageCacheData.Replace("[@MiddleToolBar]", "");
             homePageCacheData = homePageCacheData.Replace("[@Navigate]", "");
             homePageCacheData = homePageCacheData.Replace("[@SqlQuery]", "0").Replace("[@StopWatch]", "0");
 
-            DataRowCollection rows = m_Area_City.Rows;
+            DataRowCollection rows = areaCity.Rows;
             int rs = rows.Count;
             for (int i = 0; i < rs; i++)
             {
@@ -109,14 +108,14 @@ namespace PrilaRio.Components
 
         public static string RealtyIndex(DataTableCollection tbs, string cityName)
         {
-            string[] _ = new string[] { "出租", "合租", "求租", "售房", "购房" };
+            string[] transNames = new string[] { "出租", "合租", "求租", "售房", "购房" };
 
             DataRowCollection dataRows = tbs[0].Rows;
             int length = dataRows.Count;
             string[] span = new string[length];
             for (int i = 0; i < length; i++)
             {
-                span[i] = "<a href=\"/realty/a0b" + (i + 1) + ".htm\" title=\"" + cityName + dataRows[i][0] + "\">" + _[i] + "</a>";
+                span[i] = "<a href=\"/realty/a0b" + (i + 1) + ".htm\" title=\"" + cityName + dataRows[i][0] + "\">" + transNames[i] + "</a>";
             }
             string box1 = string.Join("<br />", span);
             span = null;
@@ -174,12 +173,12 @@ namespace PrilaRio.Components
             o.CityName = cityname;
             o.PrimaryKey = identity;
             o.IsBuildHtml = true;
-            o.CurrentDirectory = GetTransSepll(aid);
+            o.CurrentDirectory = GetTransSpell(aid);
             o.Initialize();
-            string html = o.GetHomePageCache();
+            o.GetHomePageCache();
         }
 
-        public static string GetTransSepll(int aid)
+        public static string GetTransSpell(int aid)
         {
             switch (aid)
             {
@@ -197,7 +196,7 @@ namespace PrilaRio.Components
             return null;
         }
 
-        public static string GetTransSepll(int aid, byte trans)
+        public static string GetTransSpell(int aid, byte trans)
         {
             if (aid == 2)
             {
@@ -207,7 +206,7 @@ namespace PrilaRio.Components
                 }
                 return "hunting";
             }
-            return GetTransSepll(aid);
+            return GetTransSpell(aid);
         }
 
         /// <summary>
@@ -218,7 +217,7 @@ namespace PrilaRio.Components
             HttpContext context = HttpContext.Current;
             Default o = new Default();
             o.IsBuildHtml = true;
-            o.CurrentDirectory = GetTransSepll(1);
+            o.CurrentDirectory = GetTransSpell(1);
             o.RawUrl = GetRewriteUrl(1, bid, cid, 0);
             context.RewritePath(context.Request.FilePath, "", "b=" + bid + "&c=" + cid);
             context.Server.Execute(o, new System.IO.StringWriter(), true);
@@ -289,7 +288,7 @@ namespace PrilaRio.Components
             }
             else
             {
-                if ((aid > 10) && (aid != 0x11))
+                if ((aid > 10) && (aid != 17))
                 {
                     identityString = "a" + aid;
                 }
@@ -328,7 +327,7 @@ namespace PrilaRio.Components
                 case 7:
                     return "pet";
 
-                case 0x11:
+                case 17:
                     return "article";
             }
             return "integrated";
@@ -360,7 +359,7 @@ namespace PrilaRio.Components
                 case 7:
                     return "pet";
 
-                case 0x11:
+                case 17:
                     return "article";
             }
             return "integrated";
@@ -556,7 +555,6 @@ namespace PrilaRio.Components
         public static string SelectValueFromXml(string xml_path, string identity)
         {
             DataRowCollection rows = WebUti.XmlUtil.GetDataSet(xml_path).Tables[0].Rows;
-            string[] results = new string[rows.Count];
             for (int i = 0; i < rows.Count; i++)
             {
                 if (rows[i][0].ToString().Trim() == identity)
@@ -570,7 +568,6 @@ namespace PrilaRio.Components
         public static string SelectValueFromXml(DataRowCollection xml_dataRows, string identity, string defaultValueForNoSelectResult)
         {
             DataRowCollection rows = xml_dataRows;
-            string[] results = new string[rows.Count];
             for (int i = 0; i < rows.Count; i++)
             {
                 if (rows[i][0].ToString().Trim() == identity)

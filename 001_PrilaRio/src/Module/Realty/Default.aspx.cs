@@ -237,13 +237,13 @@ namespace PrilaRio.Module.Realty
                         4,
                         1
                   };
-                  System.Data.SqlDbType[] tempVar = new System.Data.SqlDbType[4];
-                  tempVar[0] = System.Data.SqlDbType.Int;
-                  tempVar[1] = System.Data.SqlDbType.Int;
-                  tempVar[2] = System.Data.SqlDbType.Int;
-                  tempVar[3] = System.Data.SqlDbType.TinyInt;
+                  System.Data.SqlDbType[] sqltypes = new System.Data.SqlDbType[4];
+                  sqltypes[0] = System.Data.SqlDbType.Int;
+                  sqltypes[1] = System.Data.SqlDbType.Int;
+                  sqltypes[2] = System.Data.SqlDbType.Int;
+                  sqltypes[3] = System.Data.SqlDbType.TinyInt;
                   var tables = WebUti.SqlDatabase.GetDataSet(strsp_Value, strsp_Params, objsp_Value, intsp_Size,
-                        tempVar).Tables;
+                        sqltypes).Tables;
                   DatTables = tables;
                         if (AId > 16)
                         {
@@ -268,14 +268,12 @@ namespace PrilaRio.Module.Realty
                         }
 
 
-                        string __CELL = CityName;
-
                         string defTitle = GetDefaultPageTitle();
-                        PageTitle = __CELL + defTitle;
+                        PageTitle = CityName + defTitle;
                         //另外添加相应的关键字
-                        Keywords = __CELL + "," + defTitle;
+                        Keywords = CityName + "," + defTitle;
                         //内容
-                        Description = "展示" + __CELL + defTitle;
+                        Description = "展示" + CityName + defTitle;
 
                         Navigate  =
                               String.Concat(
@@ -284,7 +282,7 @@ namespace PrilaRio.Module.Realty
                                     "/a",
                                     Trans,
                                     ".htm\">",
-                                    __CELL + defTitle,
+                                    CityName + defTitle,
                                     "</a>");
                         m_MiddleToolBar = SetMiddleToolBar();
                         //变量容器添加"*分页列表"
@@ -748,7 +746,7 @@ namespace PrilaRio.Module.Realty
             /// <returns></returns>
             protected virtual string Trans_QueryBar(string rawUrl)
             {
-                  var isJob = (AId == 2 ? 1 : 0) != 0;
+                  var isJob = AId == 2;
                   var transList = Trans_Rows;
                   var count = transList.Count;
                   var data = new string[count];
@@ -812,7 +810,7 @@ namespace PrilaRio.Module.Realty
                   string replacement = null;
                   string title;
                   string rawReplace;
-                  string ___searchTitle = System.Text.RegularExpressions.Regex.Replace(rawUrl, ___area_pattern___, "");
+                  string noSefUrl = System.Text.RegularExpressions.Regex.Replace(rawUrl, ___area_pattern___, "");
 
                   for (int i = 0; i < count; i++)
                   {
@@ -830,7 +828,7 @@ namespace PrilaRio.Module.Realty
                                     m_QueryWhere += " AND (distid=" + result + ")";
                                     title = "<b>" + title + "</b>";
                               }
-                              rawReplace = ___searchTitle;
+                              rawReplace = noSefUrl;
                         }
                         replacement = "$1d" + result;
                         if (CId > 0)
@@ -867,7 +865,7 @@ namespace PrilaRio.Module.Realty
                         title = "<b>" + Default.___Unconditional___ + "</b>";
                         SetPageHeadInfo("[@area]", "");
                   }
-                  return GetBar("区域", title, ___searchTitle, data);
+                  return GetBar("区域", title, noSefUrl, data);
             }
             protected virtual string BIds_QueryBar(string rawUrl)
             {
@@ -875,8 +873,8 @@ namespace PrilaRio.Module.Realty
                   int result;
                   int count = list.Count;
                   var data = new string[count];
-                  string title, dda;
-                  string ___searchTitle = System.Text.RegularExpressions.Regex.Replace(
+                  string title, rawReplace;
+                  string noSefUrl = System.Text.RegularExpressions.Regex.Replace(
                         rawUrl, ___b_pattern___ + "|" + ___c_pattern___, "");
 
                   for (int i = 0; i < count; i++)
@@ -888,7 +886,7 @@ namespace PrilaRio.Module.Realty
                         }
                               result = (int)list[i][0];
                               title = list[i][1].ToString().Trim();
-                              dda = rawUrl;
+                              rawReplace = rawUrl;
 
                               if (BId > 0)
                               {
@@ -904,14 +902,14 @@ namespace PrilaRio.Module.Realty
 
                                           title = "<b>" + title + "</b>";
                                     }
-                                    dda = ___searchTitle;
+                                    rawReplace = noSefUrl;
                               }
 
-                              dda = System.Text.RegularExpressions.Regex.Replace(
-                                    dda,
+                              rawReplace = System.Text.RegularExpressions.Regex.Replace(
+                                    rawReplace,
                                     ___trans_pattern___,
                                     string.Concat("$1b", result));
-                              data[i] = "<a href=\"" + dda + "\">" + title + "</a>";
+                              data[i] = "<a href=\"" + rawReplace + "\">" + title + "</a>";
                         }//End For
 
                   // 查询大类为不限
@@ -919,7 +917,7 @@ namespace PrilaRio.Module.Realty
                         title = "<b>" + Default.___Unconditional___ + "</b>";
                   else
                         title = Default.___Unconditional___;
-                  return this.GetBar("大类", title, ___searchTitle, data);
+                  return this.GetBar("大类", title, noSefUrl, data);
             }
             protected virtual string CIds_QueryBar(string rawUrl)
             {
@@ -927,20 +925,20 @@ namespace PrilaRio.Module.Realty
                   {
                         return "";
                   }
-                  var tempValue = Categories_C_Rows;
+                  var list = Categories_C_Rows;
                   int result;
-                  int count = tempValue.Count;
+                  int count = list.Count;
                   var data = new string[count];
                   string replacement = null;
                   string title;
                   string rawReplace;
 
-                  string ___searchTitle = System.Text.RegularExpressions.Regex.Replace(rawUrl, ___c_pattern___, "");
+                  string noSefUrl = System.Text.RegularExpressions.Regex.Replace(rawUrl, ___c_pattern___, "");
 
                   for (int i = 0; i < count; i++)
                   {
-                        result = (int)tempValue[i][0];
-                        title = tempValue[i][1].ToString().Trim();
+                        result = (int)list[i][0];
+                        title = list[i][1].ToString().Trim();
                         rawReplace = rawUrl;
 
                         if (CId > 0)
@@ -955,7 +953,7 @@ namespace PrilaRio.Module.Realty
                                     m_QueryWhere += " AND (cid=" + result + ")";
                                     title = "<b>" + title + "</b>";
                               }
-                              rawReplace = ___searchTitle;
+                              rawReplace = noSefUrl;
                         }
                         replacement = "$1c" + result;
                         if (BId > 0)
@@ -980,7 +978,7 @@ namespace PrilaRio.Module.Realty
                         title = "<b>" + Default.___Unconditional___ + "</b>";
                   else
                         title = Default.___Unconditional___;
-                  return this.GetBar("小类", title, ___searchTitle, data);
+                  return this.GetBar("小类", title, noSefUrl, data);
             }
 
             /// <summary>
@@ -991,35 +989,32 @@ namespace PrilaRio.Module.Realty
             protected virtual string Agent_QueryBar(string rawUrl)
             {
                   if (AId == 2) return "";
-                  string tit, url1, label1, label, url;
-                  string ___searchTitle = System.Text.RegularExpressions.Regex.Replace(rawUrl, ___agent_pattern___, "");
+                  string tit, noSefTit, personalLabel, businessLabel;
+                  string noSefUrl = System.Text.RegularExpressions.Regex.Replace(rawUrl, ___agent_pattern___, "");
                   if (Agent == 0)
                   {
                         tit = "个人";
-                        url = GetAgentUrl(rawUrl, "0");
-                        url1 = Default.___Unconditional___;
-                        label1 = "<b>个人</b>";
-                        label = "商家";
+                        noSefTit = Default.___Unconditional___;
+                        personalLabel = "<b>个人</b>";
+                        businessLabel = "商家";
 
                         m_QueryWhere += " AND (agent=0)";
                   }
                   else if (Agent == 1)
                   {
                         tit = "商家";
-                        url = GetAgentUrl(rawUrl, "1");
-                        url1 = Default.___Unconditional___;
-                        label1 = "个人";
-                        label = "<b>商家</b>";
+                        noSefTit = Default.___Unconditional___;
+                        personalLabel = "个人";
+                        businessLabel = "<b>商家</b>";
 
                         m_QueryWhere += " AND (agent=1)";
                   }
                   else
                   {
                         tit = "";
-                        url = ___searchTitle;
-                        url1 = "<b>" + Default.___Unconditional___ + "</b>";
-                        label1 = "个人";
-                        label = "商家";
+                        noSefTit = "<b>" + Default.___Unconditional___ + "</b>";
+                        personalLabel = "个人";
+                        businessLabel = "商家";
                   }
                   if ("" != tit)
                   {
@@ -1032,10 +1027,10 @@ namespace PrilaRio.Module.Realty
                   return
                         GetBar(
                               "来源",
-                              url1,
-                              ___searchTitle,
-                              "<a href=\"" + personalurl + "\">" + label1 + "</a>" +
-                              "<a href=\"" + unitesurl + "\">" + label + "</a>");
+                              noSefTit,
+                              noSefUrl,
+                              "<a href=\"" + personalurl + "\">" + personalLabel + "</a>" +
+                              "<a href=\"" + unitesurl + "\">" + businessLabel + "</a>");
             }
 
             private string GetAgentUrl(String u, string index)
@@ -1161,7 +1156,7 @@ namespace PrilaRio.Module.Realty
                   string desc = m_Newold_Or_Room_Description;
                   string title;
                   string rawReplace;
-                  string ___searchTitle =
+                  string noSefUrl =
                   System.Text.RegularExpressions.Regex.Replace(rawUrl,
                   ___newold_or_room_pattern___, "");
 
@@ -1180,7 +1175,7 @@ namespace PrilaRio.Module.Realty
                                     m_QueryWhere += " AND (" + colName + "=" + this.m_Newold_Or_Room + ")";
                                     title = "<b>" + title + "</b>";
                               }
-                              rawReplace = ___searchTitle;
+                              rawReplace = noSefUrl;
                         }
                         else
                         {
@@ -1203,7 +1198,7 @@ namespace PrilaRio.Module.Realty
                   return this.GetBar(
                         m_Newold_Or_Room_BarTitle,
                         title,
-                        ___searchTitle,
+                        noSefUrl,
                         data);
             }
 

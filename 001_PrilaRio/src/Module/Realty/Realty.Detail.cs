@@ -38,8 +38,8 @@ namespace PrilaRio.Module.Realty
             Filename = "detail";
             base.Initialize();
             string sp = "sp_" + CurrentDirectory + "_Detail";
-            DataTableCollection @Tables = SqlDatabase.GetDataSet(sp, new string[] { "id", "cityid", "userid" }, new object[] { PrimaryKey, CityId, o.UserId }, new int[] { 4, 4, 4 }, new System.Data.SqlDbType[] { System.Data.SqlDbType.Int, System.Data.SqlDbType.Int, System.Data.SqlDbType.Int }).Tables;
-            if (@Tables == null && @Tables.Count < 1 || @Tables[0].Rows.Count < 1)
+            DataTableCollection tables = SqlDatabase.GetDataSet(sp, new string[] { "id", "cityid", "userid" }, new object[] { PrimaryKey, CityId, o.UserId }, new int[] { 4, 4, 4 }, new System.Data.SqlDbType[] { System.Data.SqlDbType.Int, System.Data.SqlDbType.Int, System.Data.SqlDbType.Int }).Tables;
+            if (tables == null && tables.Count < 1 || tables[0].Rows.Count < 1)
             {
                 Response.Status = "404 Not Found";
                 string content = FileUtil.ReadFileToEnd("/wizard/alphabetic.html");
@@ -47,20 +47,20 @@ namespace PrilaRio.Module.Realty
                 Response.End();
             }
 
-            if ((int)@Tables[0].Rows[0]["userid"] == 1)
+            if ((int)tables[0].Rows[0]["userid"] == 1)
             {
-                DateTime dt = (DateTime)@Tables[0].Rows[0]["pubdate"];
+                DateTime dt = (DateTime)tables[0].Rows[0]["pubdate"];
                 if (DateTime.Now.Year > dt.Year || DateTime.Now.Month > dt.Month)
                 {
                     //update pubdate
-                    int rows = SqlDatabase.ExecuteNonQuery("UPDATE [" + CurrentDirectory + "] SET pubdate=GETDATE() WHERE id=" + PrimaryKey);
+                    SqlDatabase.ExecuteNonQuery("UPDATE [" + CurrentDirectory + "] SET pubdate=GETDATE() WHERE id=" + PrimaryKey);
                 }
             }
 
-            DatTables = @Tables;
+            DatTables = tables;
             Reinitialize();
             if (AId < 17)
-                m_Images_Rows = @Tables[1].Rows;
+                m_Images_Rows = tables[1].Rows;
             if ("1" == Request["del"] && o.UserId == 1)
             {
                 Remove_Click(PrimaryKey, "remove file successfully ");
@@ -80,13 +80,13 @@ namespace PrilaRio.Module.Realty
             {
                 if (id < 1) MessageUtil.Terminator("invalid id");
                 string path = null;
-                DataTable @dt = SqlDatabase.GetDataSet("SELECT src FROM [" + CurrentDirectory + "_Images] WHERE id=" + id).Tables[0];
-                for (int i = 0; i < @dt.Rows.Count; i++)
+                DataTable dt = SqlDatabase.GetDataSet("SELECT src FROM [" + CurrentDirectory + "_Images] WHERE id=" + id).Tables[0];
+                for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    path = Server.MapPath(@dt.Rows[i][0].ToString().Trim());
+                    path = Server.MapPath(dt.Rows[i][0].ToString().Trim());
                     if (File.Exists(path)) File.Delete(path);
                 }
-                string content = ((object)SqlDatabase.ExecuteScalar("SELECT content FROM [" + CurrentDirectory + "] WHERE id=" + id)).ToString().Trim();
+                string content = SqlDatabase.ExecuteScalar("SELECT content FROM [" + CurrentDirectory + "] WHERE id=" + id).ToString().Trim();
                 if ("" != content)
                 {
                     path = RegExpUtil.MatchSingle(content, "<img src=\"(.+?)\" id=\"igMobile\" \\/>", 1, RegexOptions.IgnoreCase);
@@ -201,14 +201,14 @@ namespace PrilaRio.Module.Realty
         /// </summary>
         protected virtual void Details_Replace()
         {
-            DataTable @dt = DatTables[0];
+            DataTable dt = DatTables[0];
             string column = null;
             string str = null;
-            int colLen = @dt.Columns.Count;
+            int colLen = dt.Columns.Count;
             for (int col = 0; col < colLen; col++)
             {
-                column = @dt.Columns[col].ColumnName;
-                str = @dt.Rows[0][col].ToString();
+                column = dt.Columns[col].ColumnName;
+                str = dt.Rows[0][col].ToString();
                 switch (column)
                 {
                     case "newold":
@@ -218,7 +218,7 @@ namespace PrilaRio.Module.Realty
                             str = "";
                         break;
                     case "agent":
-                        str = PageWriter.ParseAgent(AId, (byte)@dt.Rows[0][col]);
+                        str = PageWriter.ParseAgent(AId, (byte)dt.Rows[0][col]);
                         break;
                     case "price":
                         str = PageWriter.ParsePrice(AId, Trans, str);
@@ -335,7 +335,7 @@ namespace PrilaRio.Module.Realty
         private string GetPriceIndex(string priceString)
         {
             if (String.IsNullOrEmpty(priceString)) return "0";
-            string @ret = "1";
+            string ret = "1";
             try
             {
                 string[] priceArray = priceString.Split('-');
@@ -346,42 +346,42 @@ namespace PrilaRio.Module.Realty
                     if (BId == 4 || 5 == BId)
                     {
                         if (from >= 5 && from <= 8)
-                        { @ret = "2"; }
+                        { ret = "2"; }
                         else if (from >= 8 && from <= 10)
-                        { @ret = "3"; }
+                        { ret = "3"; }
                         else if (from >= 10 && from <= 12)
-                        { @ret = "4"; }
+                        { ret = "4"; }
                         else if (from >= 12 && from <= 15)
-                        { @ret = "5"; }
+                        { ret = "5"; }
                         else if (from >= 15 && from <= 20)
-                        { @ret = "6"; }
+                        { ret = "6"; }
                         else if (from >= 20 && from <= 30)
-                        { @ret = "7"; }
+                        { ret = "7"; }
                         else if (from >= 30 && from <= 50)
-                        { @ret = "8"; }
+                        { ret = "8"; }
                         else if (from >= 50 && from <= 80)
-                        { @ret = "9"; }
+                        { ret = "9"; }
                         else if (from > 80)
-                        { @ret = "10"; }
+                        { ret = "10"; }
                     }
                     else
                     {
                         if (from >= 500 && from <= 800)
-                        { @ret = "2"; }
+                        { ret = "2"; }
                         else if (from >= 800 && from <= 1000)
-                        { @ret = "3"; }
+                        { ret = "3"; }
                         else if (from >= 1000 && from <= 1200)
-                        { @ret = "4"; }
+                        { ret = "4"; }
                         else if (from >= 1200 && from <= 1500)
-                        { @ret = "5"; }
+                        { ret = "5"; }
                         else if (from >= 1500 && from <= 2000)
-                        { @ret = "6"; }
+                        { ret = "6"; }
                         else if (from >= 2000 && from <= 3000)
-                        { @ret = "7"; }
+                        { ret = "7"; }
                         else if (from >= 3000 && from <= 5000)
-                        { @ret = "8"; }
+                        { ret = "8"; }
                         else if (from >= 5000)
-                        { @ret = "9"; }
+                        { ret = "9"; }
                     }
                 }
                 else
@@ -391,42 +391,42 @@ namespace PrilaRio.Module.Realty
                     if (BId == 4 || 5 == BId)
                     {
                         if (from >= 5 && to <= 8)
-                        { @ret = "2"; }
+                        { ret = "2"; }
                         else if (from >= 8 && to <= 10)
-                        { @ret = "3"; }
+                        { ret = "3"; }
                         else if (from >= 10 && to <= 12)
-                        { @ret = "4"; }
+                        { ret = "4"; }
                         else if (from >= 12 && to <= 15)
-                        { @ret = "5"; }
+                        { ret = "5"; }
                         else if (from >= 15 && to <= 20)
-                        { @ret = "6"; }
+                        { ret = "6"; }
                         else if (from >= 20 && to <= 30)
-                        { @ret = "7"; }
+                        { ret = "7"; }
                         else if (from >= 30 && to <= 50)
-                        { @ret = "8"; }
+                        { ret = "8"; }
                         else if (from >= 50 && to <= 80)
-                        { @ret = "9"; }
+                        { ret = "9"; }
                         else if (from > 80)
-                        { @ret = "10"; }
+                        { ret = "10"; }
                     }
                     else
                     {
                         if (from >= 500 && to <= 800)
-                        { @ret = "2"; }
+                        { ret = "2"; }
                         else if (from >= 800 && to <= 1000)
-                        { @ret = "3"; }
+                        { ret = "3"; }
                         else if (from >= 1000 && to <= 1200)
-                        { @ret = "4"; }
+                        { ret = "4"; }
                         else if (from >= 1200 && to <= 1500)
-                        { @ret = "5"; }
+                        { ret = "5"; }
                         else if (from >= 1500 && to <= 2000)
-                        { @ret = "6"; }
+                        { ret = "6"; }
                         else if (from >= 2000 && to <= 3000)
-                        { @ret = "7"; }
+                        { ret = "7"; }
                         else if (from >= 3000 && to <= 5000)
-                        { @ret = "8"; }
+                        { ret = "8"; }
                         else if (from >= 5000)
-                        { @ret = "9"; }
+                        { ret = "9"; }
 
                     }
                 }
@@ -435,7 +435,7 @@ namespace PrilaRio.Module.Realty
             {
                 FileUtil.CreateFile("PrilaRio.Module.Realty.Details.GetPriceIndex(String priceString)\r\n" + DateTime.Now.ToString() + "\r\n" + ex.ToString(), "/LogFiles/GetPriceIndex.txt");
             }
-            return @ret;
+            return ret;
         }
 
         /// <summary>

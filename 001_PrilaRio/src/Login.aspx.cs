@@ -75,9 +75,9 @@ namespace PrilaRio
                 if (sn == "")
                     WebUti.MessageUtil.Terminator("请输入验证码！");
 
-                string cookie = Convert.ToString(Session["sn"]).Trim().ToLower();
+                string cscode = Convert.ToString(Session["sn"]).Trim().ToLower();
 
-                if (!sn.Equals(cookie))
+                if (!sn.Equals(cscode))
                     WebUti.MessageUtil.Terminator("验证码输入不正确！");
 
                 #endregion
@@ -115,22 +115,22 @@ namespace PrilaRio
                 //读取系统信息
                 string si = NetUtil.SystemInfo;
 
-                string md5 = FormsAuthentication.HashPasswordForStoringInConfigFile(pwd, "SHA1");
+                string passwordHash = FormsAuthentication.HashPasswordForStoringInConfigFile(pwd, "SHA1");
 
                 string sql = "sp_SignUp";
                 string pd = "userid"; //out paramter* sql output
                 string[] cols = new string[] { "username", "password", "signupip", "signuplocation", "signupsys"
                     , "gender", "original" };
-                int[] gth = new int[] { 20, 50, 15, 20, 255, 1, 50 };
+                int[] vLength = new int[] { 20, 50, 15, 20, 255, 1, 50 };
                 
                 #endregion
 
-                object[] values = new object[] { uid, md5, ip, addr, si, sex, DBNull.Value };
+                object[] values = new object[] { uid, passwordHash, ip, addr, si, sex, DBNull.Value };
 
                 SqlDbType[] dbt = new SqlDbType[] { SqlDbType.NVarChar, SqlDbType.VarChar
                     , SqlDbType.VarChar, SqlDbType.NVarChar, SqlDbType.VarChar, SqlDbType.VarChar, SqlDbType.NVarChar };               
 
-                int ouid = SqlDatabase.UpdateReturnInteger(sql, pd, cols, values, gth, dbt);
+                int ouid = SqlDatabase.UpdateReturnInteger(sql, pd, cols, values, vLength, dbt);
                 if (ouid == 0)
                     MessageUtil.Terminator("用户名已经存在，请重新选择！");
 
@@ -221,11 +221,11 @@ namespace PrilaRio
             #region 0x3数据分析
 
             int userid = (int)row[0];
-            string _uid = row[1].ToString().Trim();
+            string usergroups = row[1].ToString().Trim();
             string nickname = row[2].ToString().Trim();
             string privilege = row[3].ToString();
-            bool lowered = (bool)row[4];
-            if (_uid == "") _uid = uid;
+            bool frozen = (bool)row[4];
+            if (usergroups == "") usergroups = uid;
 
             #endregion
 
@@ -233,14 +233,12 @@ namespace PrilaRio
             {
                 #region 0x4创建用户Cookie
 
-                if (lowered)
+                if (frozen)
                     WebUti.MessageUtil.Terminator("抱歉，您的帐户暂时被管理员冻结了！");
 
                 //Session/Cookie
-                Uri uri = new Uri(Request.Url.ToString());
-
                 CookieUtil.CreateUserCookie(CookieUtil.CookieNames
-                    , new object[] { userid, _uid, privilege, nickname }
+                    , new object[] { userid, usergroups, privilege, nickname }
                     , kernel.URI, Request.Form["memory"]);
 
                 userid = CookieUtil.GetCookieInt32("userid");

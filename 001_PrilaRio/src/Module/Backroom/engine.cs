@@ -452,23 +452,22 @@ namespace PrilaRio.Module.Backroom
             }
 
             int userid = (int)dr[0];
-            string nickname = dr[1].ToString().Trim();
-            string usergroups = dr[2].ToString().Trim();
-            string user_gender = dr[3].ToString();
+            string usergroups = dr[1].ToString().Trim();
+            string nickname = dr[2].ToString().Trim();
+            string privilege = dr[3].ToString();
             bool frozen = (bool)dr[4];
-            if (nickname == "") nickname = username;
+            if (usergroups == "") usergroups = username;
 
             try
             {
                 if (frozen) WebUti.MessageUtil.Terminator("抱歉，您的帐户暂时被管理员冻结了！");
-                Uri url = new Uri(Request.Url.ToString());
-                
+
                 WebUti.CookieUtil.CreateUserCookie(WebUti.CookieUtil.CookieNames, new object[]
                 {
                     userid,
-                    nickname,
-                    user_gender,
-                    usergroups
+                    usergroups,
+                    privilege,
+                    nickname
                 }, o.URI, Request.Form["memory"]);
 
                 userid = WebUti.CookieUtil.GetCookieInt32("userid");
@@ -538,9 +537,7 @@ namespace PrilaRio.Module.Backroom
                 if (id < 1) id = int.Parse(Request.Form["id"].Trim());
                 if (id < 1) WebUti.MessageUtil.Terminator("invalid primarykey");
 
-                int exec_result = 0;
-
-                if (exec_result != WebUti.SqlDatabase.ExecuteNonQuery("UPDATE [" + tbname + "] SET pubdate=GETDATE() WHERE id=" + id)) WebUti.MessageUtil.Terminator("刷新失败");
+                if (0 != WebUti.SqlDatabase.ExecuteNonQuery("UPDATE [" + tbname + "] SET pubdate=GETDATE() WHERE id=" + id)) WebUti.MessageUtil.Terminator("刷新失败");
 
                 if (isEnd)
                 {
@@ -619,10 +616,10 @@ namespace PrilaRio.Module.Backroom
                     if (File.Exists(abspath)) File.Delete(abspath);
                 }
 
-                string rejpg = ((object)WebUti.SqlDatabase.ExecuteScalar("SELECT content FROM [" + tbname + "] WHERE id=" + id)).ToString().Trim();
-                if ("" != rejpg)
+                string content = WebUti.SqlDatabase.ExecuteScalar("SELECT content FROM [" + tbname + "] WHERE id=" + id).ToString().Trim();
+                if ("" != content)
                 {
-                    abspath = WebUti.RegExpUtil.MatchSingle(rejpg, "<img src=\"(.+?)\" id=\"igMobile\" \\/>", 1, RegexOptions.IgnoreCase);
+                    abspath = WebUti.RegExpUtil.MatchSingle(content, "<img src=\"(.+?)\" id=\"igMobile\" \\/>", 1, RegexOptions.IgnoreCase);
                     if (!string.IsNullOrEmpty(abspath) && Regex.IsMatch(abspath, @"\.(jpg|gif|bmp|png|jpeg)$", RegexOptions.IgnoreCase))
                     {
                         abspath = Server.MapPath(abspath.Trim());

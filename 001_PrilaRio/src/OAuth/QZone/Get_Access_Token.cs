@@ -24,7 +24,7 @@ namespace PrilaRio.OAuth.QZone
         private string m_OAuth_Token;
         private string m_OAuth_Signature;
         private string m_OAuth_VeriCode;
-        private string m_TimesTamp;
+        private string m_Timestamp;
 
         protected override void Page_Load(object sender, EventArgs e)
         {
@@ -35,7 +35,7 @@ namespace PrilaRio.OAuth.QZone
                 this.m_OAuth_Token = Request.QueryString["oauth_token"];
                 this.m_OAuth_VeriCode = Request.QueryString["oauth_vericode"];
                 this.m_OAuth_Signature = Request.QueryString["oauth_signature"];
-                this.m_TimesTamp = Request.QueryString["timestamp"];
+                this.m_Timestamp = Request.QueryString["timestamp"];
                 QZoneoauth_Access_Token();
             }
             catch (Exception ex)
@@ -53,16 +53,16 @@ namespace PrilaRio.OAuth.QZone
             _oauthParams.Add("oauth_consumer_key", AppId);
             _oauthParams.Add("oauth_nonce", OAuth_Nonce.ToString());
             _oauthParams.Add("oauth_signature_method", Signature_Method);
-            _oauthParams.Add("oauth_timestamp", OAuth_TimesTamp.ToString());
+            _oauthParams.Add("oauth_timestamp", OAuth_Timestamp.ToString());
             _oauthParams.Add("oauth_token", this.m_OAuth_Token);
             _oauthParams.Add("oauth_vericode", this.m_OAuth_VeriCode);
             _oauthParams.Add("oauth_version", Version);
 
-            string secrect = AppKey + "&" + OAuth_Token_Secret;
+            string secret = AppKey + "&" + OAuth_Token_Secret;
 
-            string requetUrl = Create_Request_Token_Url(Access_Token_Url, _oauthParams, secrect);
+            string requestUrl = Create_Request_Token_Url(Access_Token_Url, _oauthParams, secret);
 
-            string CacheData = ReadWebData(requetUrl);
+            string CacheData = ReadWebData(requestUrl);
             string openid = null;
             if (!string.IsNullOrEmpty(CacheData) && CacheData.ToLower().IndexOf("oauth_signature") > -1)
             {
@@ -104,9 +104,9 @@ namespace PrilaRio.OAuth.QZone
                 string query = "sp_QQ_OAuth_SignUpAndSignIn";
                 string[] plist = new string[] { "qq_openid", "ip", "iplocation", "sysinfo", "nickname", "gender", "figureurl" };
                 object[] pvalues = new object[] { this.m_OpenId, ip, chn, sysinfo, nickname, gender, figureurl };
-                int[] pszies = new int[] { 32, 15, 20, 255, 50, 1, 255 };
+                int[] psizes = new int[] { 32, 15, 20, 255, 50, 1, 255 };
                 SqlDbType[] pdbType = new SqlDbType[] { SqlDbType.Char, SqlDbType.VarChar, SqlDbType.NVarChar, SqlDbType.VarChar, SqlDbType.NVarChar, SqlDbType.Char, SqlDbType.NVarChar };
-                DataTable t = WebUti.SqlDatabase.UpdateReturnDataSet(query, plist, pvalues, pszies, pdbType).Tables[0];
+                DataTable t = WebUti.SqlDatabase.UpdateReturnDataSet(query, plist, pvalues, psizes, pdbType).Tables[0];
                 bool locked = (bool)t.Rows[0]["locked"];
                 if (locked) WebUti.MessageUtil.Terminator("抱歉，您的帐户暂时被管理员冻结了！");
                 int userid = (int)t.Rows[0]["userid"];
@@ -144,16 +144,15 @@ namespace PrilaRio.OAuth.QZone
             _oauthArgs.Add("oauth_consumer_key", AppId);
             _oauthArgs.Add("oauth_nonce", OAuth_Nonce.ToString());
             _oauthArgs.Add("oauth_signature_method", Signature_Method);
-            _oauthArgs.Add("oauth_timestamp", OAuth_TimesTamp.ToString());
+            _oauthArgs.Add("oauth_timestamp", OAuth_Timestamp.ToString());
             _oauthArgs.Add("oauth_token", oauth_token);
             _oauthArgs.Add("oauth_version", Version);
             _oauthArgs.Add("openid", openid);
 
-            string secrect = AppKey + "&" + oauth_token_secret;
+            string secret = AppKey + "&" + oauth_token_secret;
 
-            string requetUrl = Create_Request_Token_Url(Get_User_Info_Url, _oauthArgs, secrect);
-            string CacheData = ReadWebData(requetUrl);
-            return CacheData;
+            string requestUrl = Create_Request_Token_Url(Get_User_Info_Url, _oauthArgs, secret);
+            return ReadWebData(requestUrl);
         }
     }
 }

@@ -148,14 +148,14 @@ namespace PrilaRio.OAuth.QZone {
 		protected int OAuth_Nonce {
 			get { return DateTime.Today.Year+(DateTime.Today.Month*DateTime.Today.Day*DateTime.Now.Second+DateTime.Now.Millisecond); }
 		}
-		protected int OAuth_TimesTamp {
+		protected int OAuth_Timestamp {
 			get { return System.Convert.ToInt32((DateTime.Now-TimeZone.CurrentTimeZone.ToLocalTime(System.Convert.ToDateTime("1970-1-1"))).TotalSeconds); }
 		}
 		protected string GetSignature(string dataToSign,string key) {
 			HMACSHA1 hMACSHA1=new HMACSHA1(Encoding.ASCII.GetBytes(key));
 			CryptoStream cryptoStream=new CryptoStream(Stream.Null,hMACSHA1,CryptoStreamMode.Write);
-			byte[] bKey=Encoding.ASCII.GetBytes(dataToSign);
-			cryptoStream.Write(bKey,0,bKey.Length);
+			byte[] dataBytes=Encoding.ASCII.GetBytes(dataToSign);
+			cryptoStream.Write(dataBytes,0,dataBytes.Length);
 			cryptoStream.Close();
 			return System.Convert.ToBase64String(hMACSHA1.Hash,Base64FormattingOptions.None);
 		}
@@ -168,12 +168,12 @@ namespace PrilaRio.OAuth.QZone {
 		}
 		protected override void QZoneoauth_Request_Token() {
 			int nonce=OAuth_Nonce;
-			int timesTamp=OAuth_TimesTamp;
+			int timestamp=OAuth_Timestamp;
 			System.Collections.Generic.Dictionary<string,string> keyvalues=new System.Collections.Generic.Dictionary<string,string>();
 			keyvalues.Add("oauth_consumer_key",AppId);
 			keyvalues.Add("oauth_nonce",nonce.ToString());
 			keyvalues.Add("oauth_signature_method",Signature_Method);
-			keyvalues.Add("oauth_timestamp",timesTamp.ToString());
+			keyvalues.Add("oauth_timestamp",timestamp.ToString());
 			keyvalues.Add("oauth_version",Version);
 			string url=Create_Request_Token_Url(Request_Token_Url,keyvalues,AppKey+"&");
 			string readdata=ReadWebData(url);

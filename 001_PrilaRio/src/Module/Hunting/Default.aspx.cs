@@ -37,8 +37,6 @@ namespace PrilaRio.Module.Hunting
 
 		protected override string GetPaging()
 		{
-			string word = Word;
-			string moduleName = CurrentDirectory;
 			WebUti.SQLPagination sp = new WebUti.SQLPagination();
 			sp.TbName = "v_Hunting_Paging";
 			sp.Fields = "userid,age,sex,title,salary,pubdate,btit,ctit,districtname";

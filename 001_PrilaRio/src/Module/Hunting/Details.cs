@@ -81,7 +81,6 @@ namespace PrilaRio.Module.Hunting {
 		/// </summary>
 		protected override void Details_Replace() {
 			try {
-				string bodyCache = BodyCacheData;
 				//取得表信息结果集
 				DataTable table = DatTables[0]; if (DatTables[0].Rows.Count == 0) { MessageUtil.Terminator(DatTables[0].Columns.Count); }
 				//为了提升替换效率,行1转换为变量
@@ -109,7 +108,7 @@ namespace PrilaRio.Module.Hunting {
 							columnValue = columnValue.Replace("img　src", "img src").Replace("　id=", " id=").Replace("　/>", " />");
 							break;
 						case "degree":
-							columnValue = PageWriter.JobDegreeArrayList[(int)(byte)row[i]];
+							columnValue = PageWriter.JobDegreeArrayList[(byte)row[i]];
 							break;
 						case "workyears":
 							columnValue = PageWriter.GetWorkyearsDropDownList((byte)row[i], "不限");
@@ -199,7 +198,6 @@ namespace PrilaRio.Module.Hunting {
 			string mobile = mobile_number;
 			//验证字符串长度
 			if (string.IsNullOrEmpty(mobile) || mobile.Length != 11) return mobile;
-			string[] oSrcValue = System.Text.RegularExpressions.Regex.Split(mobile, "");
 
 			int len = mobile.Length;
 			string NewValue = null;

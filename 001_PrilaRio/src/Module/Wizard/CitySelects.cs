@@ -102,13 +102,13 @@ namespace PrilaRio.Module.Wizard {
             String name=Request.Form["dftName"];
             if(String.IsNullOrEmpty(name))return;
             try {
-                String ipAddress=IPQuery.GetIPRegionAddress();
+                String region=IPQuery.GetIPRegionAddress();
                 DataRowCollection dr=SqlDatabase.GetDataSet("SELECT cityname,spell FROM [Area_City] WHERE state=1").Tables[0].Rows;
                 Int32 c=dr.Count;
                 String cityname=name;
                 for(Int32 i=0;i<c;i++) {
                     cityname=dr[i][0].ToString().Trim();
-                    if(Regex.IsMatch(ipAddress,cityname)) {
+                    if(Regex.IsMatch(region,cityname)) {
                         name=cityname;
                         spell=dr[i][1].ToString();
                         break;
@@ -154,15 +154,15 @@ namespace PrilaRio.Module.Wizard {
         public String GetAreaByProvince() {
             DataRowCollection dr=m_Area_Province.Rows;
             Int32 provinceLength=dr.Count;
-            String[] eachLetterList=new String[provinceLength];
+            String[] eachProvinceList=new String[provinceLength];
             Int32 provinceid;String provincename;
             for(Int32 i=0;i<provinceLength;i++) {
                 provinceid=(Int32)dr[i][0];
                 provincename=dr[i][1].ToString();
                 if(provinceid<5)continue;
-                eachLetterList[i]="<dl><dt>"+provincename+"</dt><dd>"+GetAreaCity(provinceid)+"</dd></dl>";
+                eachProvinceList[i]="<dl><dt>"+provincename+"</dt><dd>"+GetAreaCity(provinceid)+"</dd></dl>";
             }
-            return String.Join("",eachLetterList);
+            return String.Join("",eachProvinceList);
         }
         //根据省份获取城市
         protected String GetAreaCity(Int32 provinceid) {

@@ -12,22 +12,22 @@ namespace PrilaRio.Tools
 	{
 		protected HtmlForm form1;
 		protected HtmlInputFile UploadFile;
-		public global::ServerExplorer.ServerExplorerClass obj;
+		public global::ServerExplorer.ServerExplorerClass seObj;
 		protected void Page_Load(object sender, EventArgs e)
 		{
-			obj = new global::ServerExplorer.ServerExplorerClass(Response,Request,Server);
-			obj.AjaxWaitCallback();
-			obj.UploadPermissions = 2;
-			obj.UploadFilesFormat = "gif|jpg|bmp|png|doc|xls|mdb|ppt|rar|zip|txt|swf";
-			obj.RootDir = Request.QueryString["rootdir"];
-			obj.NodeDir = Request.QueryString["nodedir"];
-			obj.ParentPageControlId = Request.QueryString["parentpagecontrolid"];
-			obj.ImageThumbnailUrl = "ig/thumbnail";
-			obj.Initialize("您不具备上传权限，请联系管理员！");
+			seObj = new global::ServerExplorer.ServerExplorerClass(Response,Request,Server);
+			seObj.AjaxWaitCallback();
+			seObj.UploadPermissions = 2;
+			seObj.UploadFilesFormat = "gif|jpg|bmp|png|doc|xls|mdb|ppt|rar|zip|txt|swf";
+			seObj.RootDir = Request.QueryString["rootdir"];
+			seObj.NodeDir = Request.QueryString["nodedir"];
+			seObj.ParentPageControlId = Request.QueryString["parentpagecontrolid"];
+			seObj.ImageThumbnailUrl = "ig/thumbnail";
+			seObj.Initialize("您不具备上传权限，请联系管理员！");
 			if(this.Page.IsPostBack)
 			{
-				obj.UploadFile = this.UploadFile;
-				obj.UploadFile_Click();
+				seObj.UploadFile = this.UploadFile;
+				seObj.UploadFile_Click();
 			}
 		}
 	}

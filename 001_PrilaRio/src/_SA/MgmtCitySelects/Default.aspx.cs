@@ -17,8 +17,8 @@ namespace PrilaRio._SA.MgmtCitySelects
 		private const string TITLE_ALPHABETIC			="按字母选择城市 - 免费发布租房、车辆买卖、家教、培训、猫狗鱼虫";
 		private const string TITLE_PROVINCE				="按字省份择城市 - 免费发布售房、招聘、求职、宠物买卖、跳骚市场";
 
-		private const string PAGE_PROVINCE				="/wizard/alphabetic.html";
-		private const string PAGE_ALPHABETIC			="/wizard/province.html";
+		private const string PAGE_ALPHABETIC			="/wizard/alphabetic.html";
+		private const string PAGE_PROVINCE				="/wizard/province.html";
 
 		
 		private string[] m_ProvinceOptions				=null;
@@ -272,22 +272,22 @@ namespace PrilaRio._SA.MgmtCitySelects
 		///<param name="viewModeTitle"></param>
 		private void BuildCityHtmlPage(string cityTplsCache,string areaList,string viewModeTitle)
 		{
-			string newViewModeTitle		=null;
+			string newViewModeUrl		=null;
 			string newPagePath			=null;
 			string pageTitle			=null;
 
 			if(viewModeTitle=="按省份选择城市")
 			{
 				m_ViewModeTitle			="按字母选择城市";
-				newPagePath				=PAGE_PROVINCE;
-				newViewModeTitle		=PAGE_ALPHABETIC;
+				newPagePath				=PAGE_ALPHABETIC;
+				newViewModeUrl			=PAGE_PROVINCE;
 				pageTitle				=TITLE_ALPHABETIC;
 			}
 			else if(viewModeTitle=="按字母选择城市")
 			{
 				m_ViewModeTitle			="按省份选择城市";
-				newPagePath				=PAGE_ALPHABETIC;
-				newViewModeTitle		=PAGE_PROVINCE;
+				newPagePath				=PAGE_PROVINCE;
+				newViewModeUrl			=PAGE_ALPHABETIC;
 				pageTitle				=TITLE_PROVINCE;
 			}
 
@@ -295,7 +295,7 @@ namespace PrilaRio._SA.MgmtCitySelects
 			str							=str.Replace("[@PageTitle]",pageTitle);
 	
 			str							=str.Replace("[@ViewModeTitle]",m_ViewModeTitle);
-			str							=str.Replace("[@ViewMode]","<a href=\""+newViewModeTitle+"\">"+viewModeTitle+"</a>");
+			str							=str.Replace("[@ViewMode]","<a href=\""+newViewModeUrl+"\">"+viewModeTitle+"</a>");
 			str							=str.Replace("[@AreaList]",areaList);
 
 			FileUtil.CreateFile(str,newPagePath);

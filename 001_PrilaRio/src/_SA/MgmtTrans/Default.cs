@@ -29,13 +29,13 @@ namespace PrilaRio._SA.MgmtTrans {
             BindGrid1();
         }
         protected virtual void OnUpdateCommand_Event(Object sender,DataGridCommandEventArgs e) {
-            Int32 aid=Int32.Parse(e.Item.Cells[0].Text.Trim());
-            Int32 id=Int32.Parse(((TextBox)e.Item.Cells[1].Controls[1]).Text.Trim());
+            Int32 id=Int32.Parse(e.Item.Cells[0].Text.Trim());
+            Int32 aid=Int32.Parse(((TextBox)e.Item.Cells[1].Controls[1]).Text.Trim());
             Byte trans=Byte.Parse(((TextBox)e.Item.Cells[2].Controls[1]).Text.Trim());
             String tit=((TextBox)e.Item.Cells[3].Controls[1]).Text.Trim();
             String spell=((TextBox)e.Item.Cells[4].Controls[1]).Text.Trim();
             Byte pri=Byte.Parse(((TextBox)e.Item.Cells[5].Controls[1]).Text.Trim());
-            this.PrimaryKey=Update(id,trans,tit,spell,aid,pri);
+            this.PrimaryKey=Update(aid,trans,tit,spell,id,pri);
             if(this.PrimaryKey<1)WebUti.MessageUtil.Terminator("failed");
             RewriteXml_Trans();
             dataGrid1.EditItemIndex = -1;

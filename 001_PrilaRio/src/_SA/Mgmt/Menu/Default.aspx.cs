@@ -111,17 +111,17 @@ namespace PrilaRio._SA.Mgmt.Menu
                 //当一个ClsId和子SubId的父SubId相匹配上的时候，才能显示出来
                 if ( aid == m_ClsId )
                 {
-                    string sClsId = ds.Tables[ 0 ].Rows[ i ][ 0 ].ToString();
+                    string sSubId = ds.Tables[ 0 ].Rows[ i ][ 0 ].ToString();
                     Response.Write( "<tr onmouseover=\"m(this)\">" );
                     Response.Write( "<td align=\"center\">" + ds.Tables[ 0 ].Rows[ i ][ 1 ] + "</td>" );
-                    Response.Write( "<td align=\"center\">" + sClsId + "</td>" );
+                    Response.Write( "<td align=\"center\">" + sSubId + "</td>" );
 
                     Response.Write( "<td><a href=\"\" onclick=\"b_e(this," + aid + ","
-                        + sClsId + ");return false;\">" + ds.Tables[ 0 ].Rows[ i ][ 2 ] + "</a></td>" );
+                        + sSubId + ");return false;\">" + ds.Tables[ 0 ].Rows[ i ][ 2 ] + "</a></td>" );
 
                     Response.Write( "<td>" + ds.Tables[ 0 ].Rows[ i ][ 3 ] + "</td>" );
-                    Response.Write( "<td align=\"center\"><span class=\"e\" onclick=\"b_e(this," + aid + "," + sClsId + ")\"></span></td>" );
-                    Response.Write( "<td align=\"center\"><span class=\"d\" onclick=\"sub_d(this," + aid + "," + sClsId + ")\"></span></td>" );
+                    Response.Write( "<td align=\"center\"><span class=\"e\" onclick=\"b_e(this," + aid + "," + sSubId + ")\"></span></td>" );
+                    Response.Write( "<td align=\"center\"><span class=\"d\" onclick=\"sub_d(this," + aid + "," + sSubId + ")\"></span></td>" );
                     Response.Write( "</tr>" );
 
                     bolGotData = true;
@@ -327,20 +327,20 @@ namespace PrilaRio._SA.Mgmt.Menu
             System.Data.DataSet ds = XmlUtil.GetDataSet( SUB_XML_PATH );
             for ( int i = 0; i < ds.Tables[ 0 ].Rows.Count; i++ )
             {
-                aids += ds.Tables[ 0 ].Rows[ i ][ 0 ] + ",";
-                bids += ds.Tables[ 0 ].Rows[ i ][ 1 ] + ",";
+                bids += ds.Tables[ 0 ].Rows[ i ][ 0 ] + ",";
+                aids += ds.Tables[ 0 ].Rows[ i ][ 1 ] + ",";
                 tits += "'" + ds.Tables[ 0 ].Rows[ i ][ 2 ] + "',";
                 links += "'" + ds.Tables[ 0 ].Rows[ i ][ 3 ] + "',";
             }
 
-            if ( aids != null && aids.IndexOf( "," ) > -1 )
+            if ( bids != null && bids.IndexOf( "," ) > -1 )
             {
-                aids = aids.Substring( 0, aids.Length - 1 );
                 bids = bids.Substring( 0, bids.Length - 1 );
+                aids = aids.Substring( 0, aids.Length - 1 );
                 tits = tits.Substring( 0, tits.Length - 1 );
                 links = links.Substring( 0, links.Length - 1 );
 
-                FileUtil.CreateFile( "var subArrayList=[[" + aids + "],[" + bids + "],[" + tits + "],[" + links + "]]",
+                FileUtil.CreateFile( "var subArrayList=[[" + bids + "],[" + aids + "],[" + tits + "],[" + links + "]]",
                                     "/_sa/mgmt/js/b.js", System.Text.Encoding.UTF8 );
             }
         }

@@ -42,22 +42,21 @@ namespace PrilaRio._SA.MgmtAccessData
 			string tit;
 			byte pri, state;
 			int bid;
-			string[] output = new string[max];
-			string flag;
+			string parameter;
 			for (int i = 0; i < max; i++)
 			{
 				bid = (int)dt.Rows[i][0];
 				tit = dt.Rows[i][1].ToString();
 				pri = (byte)dt.Rows[i][2];
 				state = (byte)dt.Rows[i][3];
-				flag = "aid="+AId+"&bid="+bid+"";
+				parameter = "aid="+AId+"&bid="+bid+"";
 				Response.Write("<tr onmouseover=\"ms(this);\" style=\"color:#215DC6;background-color:White;\">");
 				Response.Write("<td>"+bid+"</td>");
-				Response.Write("<td><a href=\"c.aspx?"+flag+"\">"+System.Web.HttpUtility.HtmlEncode(tit)+"</a></td>");
+				Response.Write("<td><a href=\"c.aspx?"+parameter+"\">"+System.Web.HttpUtility.HtmlEncode(tit)+"</a></td>");
 				Response.Write("<td>"+Utility.GetPrioritiesDropDownList(bid, pri, "b")+"</td>");
 				Response.Write("<td>"+Utility.GetShowStateDropDownList(bid, state, "b")+"</td>");
-				Response.Write("<td><a href=\"?act=editstatus&"+flag+"\" style=\"color:#215DC6;\">编辑</a></td>");
-				Response.Write("<td><a onclick=\"return del(this,1);\" href=\"?act=del&tb=b&"+flag+"\" style=\"color:#215DC6;\">删除</a></td>");
+				Response.Write("<td><a href=\"?act=editstatus&"+parameter+"\" style=\"color:#215DC6;\">编辑</a></td>");
+				Response.Write("<td><a onclick=\"return del(this,1);\" href=\"?act=del&tb=b&"+parameter+"\" style=\"color:#215DC6;\">删除</a></td>");
 				Response.Write("</tr>");
 			}
 		}
@@ -69,18 +68,18 @@ namespace PrilaRio._SA.MgmtAccessData
 			string tit = Request.Form["tit"].Trim();
 			byte state = byte.Parse(Request.Form["state"].Trim());
 			byte pri = byte.Parse(Request.Form["pri"].Trim());
-			string actionName, cmdTextBuilder;
+			string actionName, cmdText;
 			if (bid > 0)
 			{
 				actionName = "编辑";
-				cmdTextBuilder = "UPDATE [B] SET [aid]=?,[tit]=?,[pri]=?,[state]=? WHERE [bid]="+bid;
+				cmdText = "UPDATE [B] SET [aid]=?,[tit]=?,[pri]=?,[state]=? WHERE [bid]="+bid;
 			}
 			else
 			{
 				actionName = "添加";
-				cmdTextBuilder = "INSERT INTO [B] (aid,tit,pri,state) VALUES (?,?,?,?)";
+				cmdText = "INSERT INTO [B] (aid,tit,pri,state) VALUES (?,?,?,?)";
 			}
-			bid = WebUti.AccDatabase.InsertAndUpdate(cmdTextBuilder, "[bid]", bid,
+			bid = WebUti.AccDatabase.InsertAndUpdate(cmdText, "[bid]", bid,
 			                                         new string[]{
 			                                                 "[aid]",
 			                                                 "[tit]",

@@ -41,23 +41,22 @@ namespace PrilaRio._SA.MgmtAccessData
 			int max = dt.Rows.Count;
 			string tit;
 			byte pri, state;
-			int bid;
-			string[] output = new string[max];
-			string flag;
+			int cid;
+			string parameter;
 			for (int i = 0; i < max; i++)
 			{
-				bid = (int)dt.Rows[i][0];
+				cid = (int)dt.Rows[i][0];
 				tit = dt.Rows[i][1].ToString();
 				pri = (byte)dt.Rows[i][2];
 				state = (byte)dt.Rows[i][3];
-				flag = "aid="+AId+"&bid="+BId+"&cid="+bid+"";
+				parameter = "aid="+AId+"&bid="+BId+"&cid="+cid+"";
 				Response.Write("<tr onmouseover=\"ms(this);\" style=\"color:#215DC6;background-color:White;\">");
-				Response.Write("<td>"+bid+"</td>");
-				Response.Write("<td><a href=\"list.aspx?"+flag+"\">"+System.Web.HttpUtility.HtmlEncode(tit)+"</a></td>");
-				Response.Write("<td>"+Utility.GetPrioritiesDropDownList(bid, pri, "c")+"</td>");
-				Response.Write("<td>"+Utility.GetShowStateDropDownList(bid, state, "c")+"</td>");
-				Response.Write("<td><a href=\"?act=editstatus&"+flag+"\" style=\"color:#215DC6;\">编辑</a></td>");
-				Response.Write("<td><a onclick=\"return del(this,1);\" href=\"?act=del&tb=c&"+flag+"\" style=\"color:#215DC6;\">删除</a></td>");
+				Response.Write("<td>"+cid+"</td>");
+				Response.Write("<td><a href=\"list.aspx?"+parameter+"\">"+System.Web.HttpUtility.HtmlEncode(tit)+"</a></td>");
+				Response.Write("<td>"+Utility.GetPrioritiesDropDownList(cid, pri, "c")+"</td>");
+				Response.Write("<td>"+Utility.GetShowStateDropDownList(cid, state, "c")+"</td>");
+				Response.Write("<td><a href=\"?act=editstatus&"+parameter+"\" style=\"color:#215DC6;\">编辑</a></td>");
+				Response.Write("<td><a onclick=\"return del(this,1);\" href=\"?act=del&tb=c&"+parameter+"\" style=\"color:#215DC6;\">删除</a></td>");
 				Response.Write("</tr>");
 			}
 		}
@@ -69,18 +68,18 @@ namespace PrilaRio._SA.MgmtAccessData
 			string tit = Request.Form["tit"].Trim();
 			byte state = byte.Parse(Request.Form["state"].Trim());
 			byte pri = byte.Parse(Request.Form["pri"].Trim());
-			string actionName, cmdTextBuilder;
+			string actionName, cmdText;
 			if (cid > 0)
 			{
 				actionName = "编辑";
-				cmdTextBuilder = "UPDATE [C] SET [aid]=?,[bid]=?,[tit]=?,[pri]=?,[state]=? WHERE [cid]="+cid;
+				cmdText = "UPDATE [C] SET [aid]=?,[bid]=?,[tit]=?,[pri]=?,[state]=? WHERE [cid]="+cid;
 			}
 			else
 			{
 				actionName = "添加";
-				cmdTextBuilder = "INSERT INTO [C] (aid,bid,tit,pri,state) VALUES (?,?,?,?,?)";
+				cmdText = "INSERT INTO [C] (aid,bid,tit,pri,state) VALUES (?,?,?,?,?)";
 			}
-			cid = WebUti.AccDatabase.InsertAndUpdate(cmdTextBuilder, "[cid]", cid,
+			cid = WebUti.AccDatabase.InsertAndUpdate(cmdText, "[cid]", cid,
 			                                         new string[]{
 			                                                 "[aid]",
 			                                                 "[bid]",

@@ -53,7 +53,7 @@ namespace PrilaRio._SA.MgmtBasicinfo
         {
             if ("delAllCache" == m_Action || "delSingleCache" == m_Action)
             {
-                string Succeeded = "参数无效";
+                string message = "参数无效";
                 if ("delAllCache" == m_Action)
                 {
                     int RemovedCount = 0;
@@ -68,7 +68,7 @@ namespace PrilaRio._SA.MgmtBasicinfo
                     }
                     // The total is read after removal, so it counts only the entries left, such as
                     // RewriterConfig.
-                    Succeeded = "合计 " + Cache.Count + " 个缓存，共删除了 " + RemovedCount + " 个缓存";
+                    message = "合计 " + Cache.Count + " 个缓存，共删除了 " + RemovedCount + " 个缓存";
                 }
                 else if ("delSingleCache" == m_Action)
                 {
@@ -76,10 +76,10 @@ namespace PrilaRio._SA.MgmtBasicinfo
                     // Asking for RewriterConfig ends the request here without a message.
                     if (KeyName == "RewriterConfig") return;
                     Cache.Remove(KeyName);
-                    Succeeded = "缓存 " + HttpUtility.HtmlEncode(KeyName) + " 已删除。";
+                    message = "缓存 " + HttpUtility.HtmlEncode(KeyName) + " 已删除。";
                 }
                 // The redirect target carries no act, so the page returns to the cache list.
-                MessageUtil.Warning(Succeeded, Succeeded, "?Delete=Succeeded", 0);
+                MessageUtil.Warning(message, message, "?Delete=Succeeded", 0);
             }
         }
 

@@ -179,7 +179,7 @@ namespace PrilaRio._SA.MgmtCategories
 
 		protected virtual void RewriteXml_Categories()
 		{
-			StringBuilder builder1		=new StringBuilder();
+			StringBuilder nodes			=new StringBuilder();
 			StringBuilder builder		=new StringBuilder();
 
 			string firstList			=null;
@@ -199,20 +199,20 @@ namespace PrilaRio._SA.MgmtCategories
 				aString					=dt.Rows[i][0].ToString();
 				titString				=FilterUtil.QuotationMarks(dt.Rows[i][1].ToString());
 
-				builder1.Append("<b>");
-				builder1.Append("<c>"+aString+"</c>");
-				builder1.Append("<d>"+titString+"</d>");
-				builder1.Append("</b>");
+				nodes.Append("<b>");
+				nodes.Append("<c>"+aString+"</c>");
+				nodes.Append("<d>"+titString+"</d>");
+				nodes.Append("</b>");
 
 				firstList				=firstList+aString+",";
 				secondList				=secondList+"'"+titString+"',";
 			}
 
-			string tmp_checkCondition	="<?xml version=\"1.0\" encoding=\"utf-8\" ?><!--{remark}--><a>{node}</a>"
+			string xmlContent			="<?xml version=\"1.0\" encoding=\"utf-8\" ?><!--{remark}--><a>{node}</a>"
 				.Replace("{remark}","c=aid; d=tit")
-				.Replace("{node}",builder1.ToString());
+				.Replace("{node}",nodes.ToString());
 
-			FileUtil.CreateFile(tmp_checkCondition,"/xml/categories.a.xml",Encoding.UTF8);
+			FileUtil.CreateFile(xmlContent,"/xml/categories.a.xml",Encoding.UTF8);
 
 			if(firstList!=null && firstList.IndexOf(",")>-1)
 			{
@@ -232,7 +232,7 @@ namespace PrilaRio._SA.MgmtCategories
 			dt							=SqlDatabase.GetDataSet(query).Tables[0];
 			length						=dt.Rows.Count;
 
-			builder1					=new StringBuilder();
+			nodes						=new StringBuilder();
 
 			for(int i=0;i<length;i++)
 			{
@@ -242,13 +242,13 @@ namespace PrilaRio._SA.MgmtCategories
 				spellString				=FilterUtil.QuotationMarks(dt.Rows[i][3].ToString());
 				transString				=dt.Rows[i][4].ToString();
 
-				builder1.Append("<b>");
-				builder1.Append("<c>"+aString+"</c>");
-				builder1.Append("<d>"+bString+"</d>");
-				builder1.Append("<e>"+titString+"</e>");
-				builder1.Append("<f>"+spellString+"</f>");
-				builder1.Append("<g>"+transString+"</g>");
-				builder1.Append("</b>");
+				nodes.Append("<b>");
+				nodes.Append("<c>"+aString+"</c>");
+				nodes.Append("<d>"+bString+"</d>");
+				nodes.Append("<e>"+titString+"</e>");
+				nodes.Append("<f>"+spellString+"</f>");
+				nodes.Append("<g>"+transString+"</g>");
+				nodes.Append("</b>");
 
 				firstList				=firstList+aString+",";
 				secondList				=secondList+bString+",";
@@ -257,11 +257,11 @@ namespace PrilaRio._SA.MgmtCategories
 				fifthList				=fifthList+transString+",";
 			}
 
-			tmp_checkCondition			="<?xml version=\"1.0\" encoding=\"utf-8\" ?><!--{remark}--><a>{node}</a>"
+			xmlContent					="<?xml version=\"1.0\" encoding=\"utf-8\" ?><!--{remark}--><a>{node}</a>"
 				.Replace("{remark}","c=aid; d=bid; e=tit; f=spell; g=trans")
-				.Replace("{node}",builder1.ToString());
+				.Replace("{node}",nodes.ToString());
 
-			FileUtil.CreateFile(tmp_checkCondition,"/xml/categories.b.xml",Encoding.UTF8);
+			FileUtil.CreateFile(xmlContent,"/xml/categories.b.xml",Encoding.UTF8);
 
 			if(firstList!=null && firstList.IndexOf(",")>-1)
 			{
@@ -284,7 +284,7 @@ namespace PrilaRio._SA.MgmtCategories
 			dt							=SqlDatabase.GetDataSet(query).Tables[0];
 			length						=dt.Rows.Count;
 
-			builder1					=new StringBuilder();
+			nodes						=new StringBuilder();
 
 			for(int i=0;i<length;i++)
 			{
@@ -293,12 +293,12 @@ namespace PrilaRio._SA.MgmtCategories
 				titString				=FilterUtil.QuotationMarks(dt.Rows[i][2].ToString());
 				spellString				=FilterUtil.QuotationMarks(dt.Rows[i][3].ToString());
 
-				builder1.Append("<b>");
-				builder1.Append("<c>"+bString+"</c>");
-				builder1.Append("<d>"+cString+"</d>");
-				builder1.Append("<e>"+titString+"</e>");
-				builder1.Append("<f>"+spellString+"</f>");
-				builder1.Append("</b>");
+				nodes.Append("<b>");
+				nodes.Append("<c>"+bString+"</c>");
+				nodes.Append("<d>"+cString+"</d>");
+				nodes.Append("<e>"+titString+"</e>");
+				nodes.Append("<f>"+spellString+"</f>");
+				nodes.Append("</b>");
 
 				firstList				=firstList+bString+",";
 				secondList				=secondList+cString+",";
@@ -306,11 +306,11 @@ namespace PrilaRio._SA.MgmtCategories
 				fourthList				=fourthList+"'"+spellString+"',";
 			}
 
-			tmp_checkCondition			="<?xml version=\"1.0\" encoding=\"utf-8\" ?><!--{remark}--><a>{node}</a>"
+			xmlContent					="<?xml version=\"1.0\" encoding=\"utf-8\" ?><!--{remark}--><a>{node}</a>"
 				.Replace("{remark}","c=bid; d=cid; e=spell")
-				.Replace("{node}",builder1.ToString());
+				.Replace("{node}",nodes.ToString());
 
-			FileUtil.CreateFile(tmp_checkCondition,"/xml/categories.c.xml",Encoding.UTF8);
+			FileUtil.CreateFile(xmlContent,"/xml/categories.c.xml",Encoding.UTF8);
 
 			if(firstList!=null && firstList.IndexOf(",")>-1)
 			{

@@ -17,11 +17,11 @@ namespace PrilaRio._SA.MgmtDatabase
 			o = new Kernel();
 			if(!this.Page.IsPostBack)
 			{
-				BntSubmit_Click();
+				BtnSubmit_Click();
 			}
 		}
 
-		private void BntSubmit_Click()
+		private void BtnSubmit_Click()
 		{
 			string act = Request.QueryString["act"];
 			if (String.IsNullOrEmpty(act)) return;
@@ -42,15 +42,14 @@ namespace PrilaRio._SA.MgmtDatabase
 		/// <summary>压缩数据库</summary>
 		private void Compact_Database()
 		{
-			string SourceFileName = AccDatabase.ABSOLUTE_MDB_PATH;
-			string DestFileName = AccDatabase.ABSOLUTE_MDB_PATH.Replace("dat.mdb", "tmp.mdb");
+			string tempFileName = AccDatabase.ABSOLUTE_MDB_PATH.Replace("dat.mdb", "tmp.mdb");
 			try
 			{
-				JRO.JetEngine jro2 = new JRO.JetEngine();
-				jro2.CompactDatabase("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + SourceFileName,
-				                     "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + DestFileName);
-				File.Copy(DestFileName, SourceFileName, true);
-				File.Delete(DestFileName);
+				JRO.JetEngine jetEngine = new JRO.JetEngine();
+				jetEngine.CompactDatabase("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + SourceFileName,
+				                          "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + tempFileName);
+				File.Copy(tempFileName, SourceFileName, true);
+				File.Delete(tempFileName);
 				if (File.Exists(SourceFileName)) MessageUtil.Terminator("1");
 				else MessageUtil.Terminator("0");
 			}

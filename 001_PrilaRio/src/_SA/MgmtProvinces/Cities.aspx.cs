@@ -107,7 +107,7 @@ namespace PrilaRio._SA.MgmtProvinces
             }
         }
 
-        protected override void BntSubmit_Click()
+        protected override void BtnSubmit_Click()
         {
             if (Request.Form.Count < 1) return;
             string sql = "sp_Area_City";

@@ -74,7 +74,7 @@ namespace PrilaRio._SA.MgmtProvinces
                 RemoveOrEdit_Load();
                 // This is called on a plain request too. It returns at once when the request
                 // carries no form fields.
-                BntSubmit_Click();
+                BtnSubmit_Click();
                 ShowPaging();
             }
         }
@@ -168,7 +168,7 @@ namespace PrilaRio._SA.MgmtProvinces
                 Response.Write("e('" + HttpUtility.JavaScriptStringEncode(dt.Columns[i].ColumnName) + "','" + HttpUtility.JavaScriptStringEncode(dt.Rows[0][i].ToString()) + "');");
         }
 
-        protected virtual void BntSubmit_Click()
+        protected virtual void BtnSubmit_Click()
         {
             // A request with no posted form fields saves nothing.
             if (Request.Form.Count < 1) return;
@@ -301,7 +301,7 @@ namespace PrilaRio._SA.MgmtProvinces
         {
             StringBuilder SBF = new StringBuilder(); 
             string provinceid = null, cityid = null, cityname = null, spell = null;
-            string id, pid, tit, sp;
+            string pid, cid, tit, sp;
 
             string sql = "SELECT provinceid,cityid,cityname,spell FROM [Area_City] WHERE state=1 ORDER BY pri DESC";
             DataSet ds = SqlDatabase.GetDataSet(sql);
@@ -310,19 +310,19 @@ namespace PrilaRio._SA.MgmtProvinces
 
             for (int i = 0; i < count; i++)
             {
-                id = dt.Rows[i][0].ToString();
-                pid = dt.Rows[i][1].ToString();
+                pid = dt.Rows[i][0].ToString();
+                cid = dt.Rows[i][1].ToString();
                 tit = FilterUtil.QuotationMarks(dt.Rows[i][2].ToString());
                 sp = FilterUtil.QuotationMarks(dt.Rows[i][3].ToString().ToLower());
 
                 SBF.Append("<b>");
-                SBF.Append("<c>" + pid + "</c>");
+                SBF.Append("<c>" + cid + "</c>");
                 SBF.Append("<d>" + tit + "</d>");
                 SBF.Append("<e>" + sp + "</e>");
                 SBF.Append("</b>");
 
-                provinceid = provinceid + id + ",";
-                cityid = cityid + pid + ",";
+                provinceid = provinceid + pid + ",";
+                cityid = cityid + cid + ",";
                 cityname = cityname + "'" + tit + "',";
                 spell = spell + "'" + sp + "',";
             }
@@ -414,7 +414,7 @@ namespace PrilaRio._SA.MgmtProvinces
                                 + districtid + "],["
                                 + districtname + "]];";
 
-                FileUtil.CreateFile(area_dist.ToString(), "/js/area_dist.js", Encoding.UTF8);
+                FileUtil.CreateFile(area_dist, "/js/area_dist.js", Encoding.UTF8);
 
                 return    "var area_District=[["
                         + cityid + "],["
@@ -433,8 +433,6 @@ namespace PrilaRio._SA.MgmtProvinces
         {
             if (m_Action != "") return;
 
-            string sql = null;
-
             SqlPaging sqlPaging = new WebUti.SqlPaging();
             sqlPaging.TbName = "Area_Province";
             // The last field counts each province's cities and is read back as column 5 and cast
@@ -442,11 +440,11 @@ namespace PrilaRio._SA.MgmtProvinces
             sqlPaging.Fields = "provinceid,provincename,alphabet,pri,state,(SELECT COUNT(*) FROM [Area_City] WHERE provinceid=[Area_Province].provinceid)";
             sqlPaging.PrimaryKey = "provinceid";
             sqlPaging.Column = "pri DESC";
-            sqlPaging.Where = sql;
+            sqlPaging.Where = null;
             sqlPaging.PageSize = 35;
             sqlPaging.PageNumber = 5;
 
-            string SQLResult;
+            string rowAttributes;
 
 
             try
@@ -483,9 +481,9 @@ namespace PrilaRio._SA.MgmtProvinces
                     strCityCount = ((int)dt.Rows[i][5] > 0) ? ("<b style=\"font-size:16px;\">" + dt.Rows[i][5] + "</b>") : "<span style=\"color:#666666;\">添加</a>";
                     // The province that was just saved or passed in the query is highlighted; the
                     // other rows get the hover handler.
-                    SQLResult = (m_ProvinceId == intProvinceId) ? " style=\"background-color:scrollbar;\"" : "onmouseover=\"ms(this);\"";
+                    rowAttributes = (m_ProvinceId == intProvinceId) ? " style=\"background-color:scrollbar;\"" : "onmouseover=\"ms(this);\"";
 
-                    Response.Write("<tr " + SQLResult + ">");
+                    Response.Write("<tr " + rowAttributes + ">");
                     Response.Write("<td>" + Getstate(byRunStatus, intProvinceId, 0, null) + "</td>");
                     Response.Write("<td><a href=\"cities.aspx?provinceid=" + intProvinceId + "\">" + HttpUtility.HtmlEncode(strProvinceName) + "</a></td>");
                     Response.Write("<td>" + HttpUtility.HtmlEncode(strAlphabet) + "</td>");

@@ -118,7 +118,7 @@ namespace PrilaRio._SA.MgmtProvinces {
 		/// <summary>
 		/// 表单提交方法
 		/// </summary>
-		protected override void BntSubmit_Click() {
+		protected override void BtnSubmit_Click() {
 			//如果表单未有数据提交
 			if (Request.Form.Count < 1) { return; }
 			//验证省级地区

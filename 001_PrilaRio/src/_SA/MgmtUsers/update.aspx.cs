@@ -21,7 +21,7 @@ namespace PrilaRio._SA.MgmtUsers
         {
             int userId;
             int.TryParse( m_UId, out userId );
-            object[,] dt = SqlDatabase.GetColumnFields( "SELECT * FROM [Users] WHERE userid=" + userId );
+            object[,] fields = SqlDatabase.GetColumnFields( "SELECT * FROM [Users] WHERE userid=" + userId );
             string sUId = Server.UrlEncode( m_UId );
 
             Response.Write( "<dl class=\"datLst\">" );
@@ -39,12 +39,12 @@ namespace PrilaRio._SA.MgmtUsers
             Response.Write( "</dl>" );
 
 
-            int col = dt.GetUpperBound( 1 );
+            int col = fields.GetUpperBound( 1 );
             string colName, colValue;
             for ( int i = 0; i <= col; i++ )
             {
-                colName = dt[ 0, i ].ToString();
-                colValue = dt[ 1, i ].ToString().Trim();
+                colName = fields[ 0, i ].ToString();
+                colValue = fields[ 1, i ].ToString().Trim();
                 Response.Write( "<dl class=\"datLst\">" );
                 Response.Write( "<dd>" );
                 Response.Write( "<dt>" + colName + "：</dt>" );

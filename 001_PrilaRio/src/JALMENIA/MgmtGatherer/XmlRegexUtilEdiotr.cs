@@ -44,9 +44,7 @@ namespace PrilaRio.JALMENIA.MgmtGatherer
 		#region Grid Event Functions
 		protected virtual void BindGrid()
 		{
-			DataSet ds = m_DataSet;
-			
-			this.dataGrid1.DataSource = ds;
+			this.dataGrid1.DataSource = m_DataSet;
 			this.dataGrid1.DataBind();
 		}
 

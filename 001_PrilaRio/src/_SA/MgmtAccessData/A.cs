@@ -50,20 +50,20 @@ namespace PrilaRio._SA.MgmtAccessData
 			DataTable dt = AccDatabase.GetDataSet(sql).Tables[0];
 			
 			int l    = dt.Rows.Count;
-			string t, parameter;
+			string tit, parameter;
 			int id;
 			byte pri, state;
 			for ( int i = 0; i < l; i++ )
 			{
 				id       = (int)dt.Rows[i][0];
-				t        = dt.Rows[i][1].ToString();
+				tit      = dt.Rows[i][1].ToString();
 				pri      = (byte)dt.Rows[i][2];
 				state    = (byte)dt.Rows[i][3];
 				parameter = string.Concat("aid=", id);
 				
 				Response.Write("<tr onmouseover=\"ms(this);\" style=\"color:#215DC6;background-color:White;\">");
 				Response.Write(string.Concat("<td>", id, "</td>"));
-				Response.Write(string.Concat("<td><a href=\"b.aspx?", parameter, "\">", System.Web.HttpUtility.HtmlEncode(t), "</a></td>"));
+				Response.Write(string.Concat("<td><a href=\"b.aspx?", parameter, "\">", System.Web.HttpUtility.HtmlEncode(tit), "</a></td>"));
 				Response.Write("<td>" + Utility.GetPrioritiesDropDownList(id, pri, "a") + "</td>");
 				Response.Write("<td>" + Utility.GetShowStateDropDownList(id, state, "a") + "</td>");
 				Response.Write("<td><a href=\"?act=editstatus&" + parameter + "\" style=\"color:#215DC6;\">编辑</a></td>");
@@ -79,16 +79,16 @@ namespace PrilaRio._SA.MgmtAccessData
 			string title        = this.Request.Form["tit"].Trim();
 			byte state          = byte.Parse(this.Request.Form["state"].Trim());
 			byte priorities     = byte.Parse(this.Request.Form["pri"].Trim());
-			string method, sql;
+			string actionName, sql;
 			if ( id > 0 )
 			{
-				method = "编辑";
+				actionName = "编辑";
 				
 				sql = string.Concat("UPDATE [A] SET [tit]=?,[pri]=?,[state]=? WHERE [aid]=", id);
 			}
 			else
 			{
-				method = "添加";
+				actionName = "添加";
 				
 				sql = "INSERT INTO [A] (tit,pri,state) VALUES (?,?,?)";
 			}
@@ -100,9 +100,9 @@ namespace PrilaRio._SA.MgmtAccessData
 			                                 	System.Data.OleDb.OleDbType.TinyInt }, 
 			                                 new object[] { title, priorities, state }
 			                                );
-			if ( id < 1 ) MessageUtil.Terminator(title + method + "失败！");
+			if ( id < 1 ) MessageUtil.Terminator(title + actionName + "失败！");
 			this.RewriteJavaScript();
-			MessageUtil.Warning(string.Empty, title + method + "成功！", string.Concat("?aid=", id));
+			MessageUtil.Warning(string.Empty, title + actionName + "成功！", string.Concat("?aid=", id));
 		}
 		
 		protected virtual void BtnDelete_Click()
@@ -255,28 +255,28 @@ namespace PrilaRio._SA.MgmtAccessData
 		{
 			System.Text.StringBuilder jsContent   = new System.Text.StringBuilder();
 			
-			string idStr      = null;
+			string aIdStr     = null;
 			string titStr     = null;
 			string bIdStr     = null;
 			string cIdStr     = null;
 			
-			int id, id1, id2;
+			int aid, bid, cid;
 			string sql   = "SELECT aid,tit FROM [A] ORDER BY pri DESC,aid DESC";
 			DataSet ds    = AccDatabase.GetDataSet(sql);
 			
 			int l = ds.Tables[0].Rows.Count;
 			for ( int i = 0; i < l; i++ )
 			{
-				id             = (int)ds.Tables[0].Rows[i][0];
-				idStr         += id + ",";
+				aid            = (int)ds.Tables[0].Rows[i][0];
+				aIdStr        += aid + ",";
 				titStr        += "'" + FilterUtil.QuotationMarks(ds.Tables[0].Rows[i][1].ToString().Trim()) + "',";
 			}
-			if ( idStr != null && idStr.IndexOf(",") > -1 )
+			if ( aIdStr != null && aIdStr.IndexOf(",") > -1 )
 			{
-				idStr     = idStr.Substring(0, idStr.Length - 1);
+				aIdStr    = aIdStr.Substring(0, aIdStr.Length - 1);
 				titStr    = titStr.Substring(0, titStr.Length - 1);
 				
-				jsContent.Append("var A=[["  + idStr + "],[" + titStr + "]];");
+				jsContent.Append("var A=[["  + aIdStr + "],[" + titStr + "]];");
 			}
 			
 			// ---------------------------------------------------------------
@@ -284,7 +284,7 @@ namespace PrilaRio._SA.MgmtAccessData
 			ds.Clear();
 			ds = null;
 			
-			idStr      = null;
+			aIdStr     = null;
 			titStr     = null;
 			bIdStr     = null;
 			cIdStr     = null;
@@ -296,19 +296,19 @@ namespace PrilaRio._SA.MgmtAccessData
 			l = ds.Tables[0].Rows.Count;
 			for ( int i = 0; i < l; i++ )
 			{
-				id             = (int)ds.Tables[0].Rows[i][0];
-				id1            = (int)ds.Tables[0].Rows[i][1];
-				idStr         += id + ",";
-				bIdStr        += id1 + ",";
+				aid            = (int)ds.Tables[0].Rows[i][0];
+				bid            = (int)ds.Tables[0].Rows[i][1];
+				aIdStr        += aid + ",";
+				bIdStr        += bid + ",";
 				titStr        += "'" + FilterUtil.QuotationMarks(ds.Tables[0].Rows[i][2].ToString().Trim()) + "',";
 			}
-			if ( idStr != null && idStr.IndexOf(",") > -1 )
+			if ( aIdStr != null && aIdStr.IndexOf(",") > -1 )
 			{
-				idStr     = idStr.Substring(0, idStr.Length - 1);
+				aIdStr    = aIdStr.Substring(0, aIdStr.Length - 1);
 				bIdStr    = bIdStr.Substring(0, bIdStr.Length - 1);
 				titStr    = titStr.Substring(0, titStr.Length - 1);
 				
-				jsContent.Append("var B=[["  + idStr + "],[" + bIdStr + "],[" + titStr + "]];");
+				jsContent.Append("var B=[["  + aIdStr + "],[" + bIdStr + "],[" + titStr + "]];");
 			}
 			
 			// ---------------------------------------------------------------
@@ -316,7 +316,7 @@ namespace PrilaRio._SA.MgmtAccessData
 			ds.Clear();
 			ds = null;
 			
-			idStr      = null;
+			aIdStr     = null;
 			titStr     = null;
 			bIdStr     = null;
 			cIdStr     = null;
@@ -328,22 +328,22 @@ namespace PrilaRio._SA.MgmtAccessData
 			l = ds.Tables[0].Rows.Count;
 			for ( int i = 0; i < l; i++ )
 			{
-				id             = (int)ds.Tables[0].Rows[i][0];
-				id1            = (int)ds.Tables[0].Rows[i][1];
-				id2            = (int)ds.Tables[0].Rows[i][2];
-				idStr         += id + ",";
-				bIdStr        += id1 + ",";
-				cIdStr        += id2 + ",";
+				aid            = (int)ds.Tables[0].Rows[i][0];
+				bid            = (int)ds.Tables[0].Rows[i][1];
+				cid            = (int)ds.Tables[0].Rows[i][2];
+				aIdStr        += aid + ",";
+				bIdStr        += bid + ",";
+				cIdStr        += cid + ",";
 				titStr        += "'" + FilterUtil.QuotationMarks(ds.Tables[0].Rows[i][3].ToString().Trim()) + "',";
 			}
-			if ( idStr != null && idStr.IndexOf(",") > -1 )
+			if ( aIdStr != null && aIdStr.IndexOf(",") > -1 )
 			{
-				idStr     = idStr.Substring(0, idStr.Length - 1);
+				aIdStr    = aIdStr.Substring(0, aIdStr.Length - 1);
 				bIdStr    = bIdStr.Substring(0, bIdStr.Length - 1);
 				cIdStr    = cIdStr.Substring(0, cIdStr.Length - 1);
 				titStr    = titStr.Substring(0, titStr.Length - 1);
 				
-				jsContent.Append("var C=[["  + idStr + "],[" + bIdStr + "],[" + cIdStr + "],[" + titStr + "]];");
+				jsContent.Append("var C=[["  + aIdStr + "],[" + bIdStr + "],[" + cIdStr + "],[" + titStr + "]];");
 			}
 			
 			FileUtil.CreateFile(jsContent.ToString(), "/js/module/services.abc.js", System.Text.Encoding.UTF8);

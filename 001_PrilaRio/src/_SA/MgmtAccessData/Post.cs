@@ -86,19 +86,19 @@ namespace PrilaRio._SA.MgmtAccessData
 			string cssText        = this.Request.Form["cssText"].Trim();
 			
 			#region .................................
-			string method        = this.PrimaryKey > 0 ? "修改" : "发布";
+			string actionName    = this.PrimaryKey > 0 ? "修改" : "发布";
 			string sql;
 			if (this.PrimaryKey > 0)
 			{
 				sql        = string.Concat("UPDATE [Services] SET cityid=?,aid=?,bid=?,cid=?,tit=?,url=?,src=?,pri=?,state=?,pubdate=Now(),alphabet=?,foreColor=?,backColor=?,fontBold=?,cssText=?,summary=?,content=? WHERE id=", this.PrimaryKey);
 				
-				method    = "修改";
+				actionName = "修改";
 			}
 			else
 			{
 				sql = "INSERT INTO [Services] (cityid,aid,bid,cid,tit,url,src,pri,state,alphabet,foreColor,backColor,fontBold,cssText,summary,content) VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)";
 				
-				method    = "发布";
+				actionName = "发布";
 			}
 			int id = AccDatabase.InsertAndUpdate(sql, this.PrimaryKey, 
 			                                     new string[] { "cityid", "aid", "bid", "cid", "tit", "url", "src", 
@@ -119,7 +119,7 @@ namespace PrilaRio._SA.MgmtAccessData
 			                                    );
 			#endregion
 			
-			if ( id < 1 ) MessageUtil.Terminator(method + "失败！");
+			if ( id < 1 ) MessageUtil.Terminator(actionName + "失败！");
 			string returnMode       = this.Request.Form["returnMode"].Trim();
 			switch ( returnMode )
 			{
@@ -135,7 +135,7 @@ namespace PrilaRio._SA.MgmtAccessData
 				    url    = string.Concat("list.aspx?aid=", AId, "&bid=", BId, "&cid=", CId, "&id=", id);
 					break;
 			}
-			MessageUtil.Warning(string.Empty, title + method + "成功！", url);
+			MessageUtil.Warning(string.Empty, title + actionName + "成功！", url);
 		}
 		
 		protected override void AjaxSubmit_Click()

@@ -26,19 +26,19 @@ namespace PrilaRio._SA.MgmtArticle {
 					Filter+="AND cid="+CId;
 				}
 			}
-            SqlPaging c=new SqlPaging();
-			c.TbName="Article";
-            c.Fields="bid,cid,id,tit,hits,pri,pubdate,alphabet,foreColor,backColor,fontBold,cssText";
-			c.PrimaryKey="id";
-			c.Where="cityid="+CityId+" AND aid="+AId+Filter;
-			c.Column="pubdate DESC";
-			c.Ascending=false;
-			c.PageSize=50;
-			c.PageNumber=5;
+            SqlPaging sqlPaging=new SqlPaging();
+			sqlPaging.TbName="Article";
+            sqlPaging.Fields="bid,cid,id,tit,hits,pri,pubdate,alphabet,foreColor,backColor,fontBold,cssText";
+			sqlPaging.PrimaryKey="id";
+			sqlPaging.Where="cityid="+CityId+" AND aid="+AId+Filter;
+			sqlPaging.Column="pubdate DESC";
+			sqlPaging.Ascending=false;
+			sqlPaging.PageSize=50;
+			sqlPaging.PageNumber=5;
 
             try
             {
-                DataTable Ret = c.GetDataSet().Tables[0];
+                DataTable Ret = sqlPaging.GetDataSet().Tables[0];
                 int Count = Ret.Rows.Count;
                 String[] Rows = new String[Count];
 
@@ -51,11 +51,6 @@ namespace PrilaRio._SA.MgmtArticle {
                     string hits = Ret.Rows[i][4].ToString();
                     byte pri = (byte)Ret.Rows[i][5];
                     string pubdate = Ret.Rows[i][6].ToString();
-                    string alphabet = Ret.Rows[i][7].ToString();
-                    string foreColor = Ret.Rows[i][8].ToString();
-                    string backColor = Ret.Rows[i][9].ToString();
-                    string fontBold = Ret.Rows[i][10].ToString();
-                    string cssText = Ret.Rows[i][11].ToString();
                     string ForegroundStaticUrl = PageWriter.GetRewriteUrl(AId, bid, cid, id);
                     Rows[i] = "<tr align=\"center\" onmouseover=\"ms(this);\" style=\"color:#215DC6;background-color:White;\">" +
                         "<td>" + id + "</td>" +
@@ -67,7 +62,7 @@ namespace PrilaRio._SA.MgmtArticle {
                         "<td><a onclick=\"return del(this,1);\" href=\"\" style=\"color:#215DC6;\" title=\"删除" + tit + "\">删除</a></td>" +
                         "</tr>";
                 }
-                return string.Join("", Rows) + "<tr style=\"text-align:center;background:#799AE1;color:white;\">" + "<td colspan=\"7\">" + c.GetPagingBar((string)null) + "</td>" + "</tr>";
+                return string.Join("", Rows) + "<tr style=\"text-align:center;background:#799AE1;color:white;\">" + "<td colspan=\"7\">" + sqlPaging.GetPagingBar(null) + "</td>" + "</tr>";
             }catch(NullReferenceException)
             {
                 return "<tr style=\"text-align:center;background:#799AE1;color:white;\"><td colspan=\"7\"><a href=\"datapost.aspx?aid=" + this.AId + "&bid=" + this.BId + "&cid=" + this.CId + "\" style=\"color:white;font-size:14px;\">没有任何数据，立即添加" + this.PageTitle + "</a></td></tr>";

@@ -80,9 +80,8 @@ namespace PrilaRio._SA.MgmtArticle
 			SqlDbType[] sqlDbTypeList={SqlDbType.Int,SqlDbType.Int,SqlDbType.Int,SqlDbType.Int,SqlDbType.Int,SqlDbType.Int,SqlDbType.NVarChar,SqlDbType.NVarChar,SqlDbType.NVarChar,SqlDbType.NVarChar,SqlDbType.NVarChar,SqlDbType.NText,SqlDbType.TinyInt,SqlDbType.DateTime,SqlDbType.NVarChar,SqlDbType.NVarChar,SqlDbType.NVarChar,SqlDbType.Bit,SqlDbType.NVarChar};
 			lastId=SqlDatabase.UpdateReturnInteger(procedureName,identityField,fieldList,valueList,maxLengthList,sqlDbTypeList);
 			if(lastId<1)MessageUtil.Terminator(tipsText+"失败！");
-			string referUrl="";
 			string tipsString=tit+tipsText+"成功！";
-			MessageUtil.Warning(referUrl,tipsString,"datalist.aspx?aid="+AId+"&bid="+BId+"&cid="+CId+"&id="+lastId,0);
+			MessageUtil.Warning("",tipsString,"datalist.aspx?aid="+AId+"&bid="+BId+"&cid="+CId+"&id="+lastId,0);
 		}
 	}
 }

@@ -54,8 +54,8 @@ namespace PrilaRio._SA.MgmtArticle {
             PageTitle=Row[0].ToString();
             m_ForegroundDynamicUrl=Row[1].ToString();
 
-			string[] Associated=o.URI.LocalPath.Split('/');
-			m_TplsPath="/_sa/tpls/"+Associated[Associated.Length-1].Split('.')[0]+"."+m_PostDataTplsType+"tpl";
+			string[] Segments=o.URI.LocalPath.Split('/');
+			m_TplsPath="/_sa/tpls/"+Segments[Segments.Length-1].Split('.')[0]+"."+m_PostDataTplsType+"tpl";
 			m_TplsDataCache=FileUtil.ReadFileToEnd(m_TplsPath);
 			m_TplsDataCache=m_TplsDataCache.Replace("[@AId]",AId.ToString());
 			m_TplsDataCache=m_TplsDataCache.Replace("[@BId]",BId.ToString());

@@ -101,7 +101,7 @@ namespace PrilaRio._SA.MgmtCategories
         {
             string SP_NAME = "sp_Categories_C";
             string ID_NAME = "identity";
-            string[] COLUMS_NAME = new string[] { "aid","bid","cid","tit","pri","spell" };
+            string[] COLUMNS_NAME = new string[] { "aid","bid","cid","tit","pri","spell" };
 
             object[] VALUES = new object[] { AId, BId, cid, tit, pri, spell };
 
@@ -109,7 +109,7 @@ namespace PrilaRio._SA.MgmtCategories
             SqlDbType[] SQL_TYPES = new SqlDbType[] { 
                 SqlDbType.Int, SqlDbType.Int,SqlDbType.Int,SqlDbType.NVarChar,
                 SqlDbType.TinyInt,SqlDbType.NVarChar };
-            return SqlDatabase.UpdateReturnInteger( SP_NAME, ID_NAME, COLUMS_NAME, VALUES, SIZES, SQL_TYPES );
+            return SqlDatabase.UpdateReturnInteger( SP_NAME, ID_NAME, COLUMNS_NAME, VALUES, SIZES, SQL_TYPES );
         }
 
     }

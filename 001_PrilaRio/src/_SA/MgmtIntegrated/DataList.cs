@@ -25,28 +25,28 @@ namespace PrilaRio._SA.MgmtIntegrated
                     sWhere += "AND cid=" + CId;
             }
 
-            WebUti.SqlPaging   m_SqlPaging = new SqlPaging
+            WebUti.SqlPaging   sqlPaging = new SqlPaging
             {
                 TbName = "Integrated",
                 Fields = "bid,cid,id,tit,url,src,pri,hits,pubdate,bakdate,foreColor,backColor,fontBold,cssText",
                 PrimaryKey = "id"
             };
-            m_SqlPaging.Where = "cityid=" + CityId
+            sqlPaging.Where = "cityid=" + CityId
                 + " AND aid=" + AId
                 + sWhere;
-            m_SqlPaging.Column = "pubdate DESC";
-            m_SqlPaging.Ascending = false;
-            m_SqlPaging.PageSize = 50;
-            m_SqlPaging.PageNumber = 5;
+            sqlPaging.Column = "pubdate DESC";
+            sqlPaging.Ascending = false;
+            sqlPaging.PageSize = 50;
+            sqlPaging.PageNumber = 5;
             try
             {
-                DataTable dt = m_SqlPaging.GetDataSet().Tables[ 0 ];
+                DataTable dt = sqlPaging.GetDataSet().Tables[ 0 ];
                 DataRow dr = null;
                 int recordCount = dt.Rows.Count;
                 string[] tab = new string[ recordCount ];
                 byte pri;
                 int bid, cid, id;
-                string tit, url, src, hits, pubdate, bakdate, foreColor, backColor, fontBold, cssText;
+                string tit, hits, pubdate;
                 string sRewriteUrl;
                 for ( int i = 0; i < recordCount; i++ )
                 {
@@ -56,16 +56,9 @@ namespace PrilaRio._SA.MgmtIntegrated
                     id = ( int ) dr[ 2 ];
 
                     tit = dr[ 3 ].ToString();
-                    url = dr[ 4 ].ToString();
-                    src = dr[ 5 ].ToString();
                     pri = ( byte ) dr[ 6 ];
                     hits = dr[ 7 ].ToString();
                     pubdate = dr[ 8 ].ToString();
-                    bakdate = dr[ 9 ].ToString();
-                    foreColor = dr[ 10 ].ToString();
-                    backColor = dr[ 11 ].ToString();
-                    fontBold = dr[ 12 ].ToString();
-                    cssText = dr[ 13 ].ToString();
 
                     sRewriteUrl = PrilaRio.Components.PageWriter.GetRewriteUrl( AId, bid, cid, id );
                     tab[ i ] = "<tr align=\"center\" onmouseover=\"ms(this);\" style=\"color:#215DC6;background-color:White;\">"
@@ -82,7 +75,7 @@ namespace PrilaRio._SA.MgmtIntegrated
                 }
                 return string.Join( "", tab )
                     + "<tr style=\"text-align:center;background:#799AE1;color:white;\">"
-                    + "<td colspan=\"7\">" + m_SqlPaging.GetPagingBar( null )
+                    + "<td colspan=\"7\">" + sqlPaging.GetPagingBar( null )
                     + "</td>"
                     + "</tr>";
             }

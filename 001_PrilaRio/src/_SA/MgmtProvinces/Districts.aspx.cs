@@ -164,9 +164,8 @@ namespace PrilaRio._SA.MgmtProvinces {
 			}
 			//强制重写javascript静态文件
 			base.RewriteJavaScript();
-			string __text = "";
 			string __message = formatActionName + districtname + "成功！";
-			MessageUtil.Warning(__text, __message, "Districts.aspx?provinceid=" + ProvinceId + "&cityid=" + CityId + "&districtid=" + DistrictId);
+			MessageUtil.Warning("", __message, "Districts.aspx?provinceid=" + ProvinceId + "&cityid=" + CityId + "&districtid=" + DistrictId);
 		}
 
 		/// <summary>

@@ -17,7 +17,7 @@
 <select name="Bold"><option value="">常规</option><option value="1">粗体</option></select>
 <select name="Italic"><option value="">正体</option><option value="1">斜体</option></select>
 <select name="Underline"><option value="">无下划线</option><option value="1">下划线</option></select></p>
-<p>位置 x <input name="x" value="10" size="4" /> y <input name="y" value="10" size="4" /> (图片 <%= Imageidth %> x <%= ImageHeight %>)
+<p>位置 x <input name="x" value="10" size="4" /> y <input name="y" value="10" size="4" /> (图片 <%= ImageWidth %> x <%= ImageHeight %>)
 <input type="submit" value="生成图片" /></p>
 </form>
 </body>

@@ -43,14 +43,14 @@ namespace NorlaVia.Tools.SMSReceiver
 
             string password = Request["password"].Trim();
             string mobiles = Request["mobiles"].Trim();
-            string output = Request["content"].Trim();
+            string content = Request["content"].Trim();
             string targetdate = Request["targetdate"].Trim();
             string xmlmode = Request["xmlmode"].Trim();  //提交到提供消息服务URL所必须具备的 URL参数
             string postUrl = Request["posturl"].Trim();
 
 
             string postData = "username=" + Server.UrlEncode(username) + "&password=" + Server.UrlEncode(password) + "&mobiles=" + Server.UrlEncode(mobiles)
-                + "&content=" + Server.UrlEncode(output) + "&targetdate=" + Server.UrlEncode(targetdate) + "&xmlmode=" + Server.UrlEncode(xmlmode);
+                + "&content=" + Server.UrlEncode(content) + "&targetdate=" + Server.UrlEncode(targetdate) + "&xmlmode=" + Server.UrlEncode(xmlmode);
 
             string result;
 

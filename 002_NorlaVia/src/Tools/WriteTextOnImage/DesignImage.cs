@@ -16,7 +16,7 @@ namespace NorlaVia.Tools.WriteTextOnImage
 
 		protected string ImageSrc ;
 
-		protected int    Imageidth;
+		protected int    ImageWidth;
 		protected int    ImageHeight;
 
 		protected string DynamicCssText;
@@ -44,14 +44,14 @@ namespace NorlaVia.Tools.WriteTextOnImage
 				MessageUtil.Terminator("path is not exists:<br />" + HttpUtility.HtmlEncode(ImageSrc) + "<br />" + HttpUtility.HtmlEncode(RealPath));
 			}
 
-			Imageidth   = int.Parse(Request.QueryString["w"].Trim());
+			ImageWidth  = int.Parse(Request.QueryString["w"].Trim());
 			ImageHeight = int.Parse(Request.QueryString["h"].Trim());
 			// 圖片不具備大小信息
-			if ( Imageidth < 1 )
+			if ( ImageWidth < 1 )
 			{
 				using ( Image img = Image.FromFile(RealPath) )
 				{
-					Imageidth   = img.Width ;
+					ImageWidth  = img.Width ;
 					ImageHeight = img.Height;
 					img.Dispose();
 				}
@@ -66,15 +66,15 @@ namespace NorlaVia.Tools.WriteTextOnImage
 			+ "#imageBox{position:absolute;border:1px solid scrollbar;"
 			+ "background:url('" + AntiXssEncoder.CssEncode(ImageSrc) + "') no-repeat center;"
 
-			+ "width:" + Imageidth + "px;"
+			+ "width:" + ImageWidth + "px;"
 			+ "height:" + ImageHeight + "px;"
 
-			+ "left:"+( 535/2-Imageidth/2 )+"px;"
-			+ "top:"+( 400/2-ImageHeight/2 )+"px;}" ;
+			+ "left:"+( IMAGE_MAX_W/2-ImageWidth/2 )+"px;"
+			+ "top:"+( IMAGE_MAX_H/2-ImageHeight/2 )+"px;}" ;
 
 			
 			InputHiddenFields = 
-			"<input type=\"hidden\" name=\"w\" id=\"w\" value=\"" + Imageidth + "\" />"
+			"<input type=\"hidden\" name=\"w\" id=\"w\" value=\"" + ImageWidth + "\" />"
 			+ "<input type=\"hidden\" name=\"h\" id=\"h\" value=\"" + ImageHeight + "\" />"
 			+ "<input type=\"hidden\" name=\"src\" id=\"src\" value=\"" + HttpUtility.HtmlAttributeEncode(ImageSrc) + "\" />";
 		}

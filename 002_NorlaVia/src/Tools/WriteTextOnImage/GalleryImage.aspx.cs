@@ -29,11 +29,10 @@ namespace NorlaVia.Tools.WriteTextOnImage
 				
 				DirectoryInfo dir = new DirectoryInfo(realPath);
 				FileSystemInfo[] subFileList = dir.GetFileSystemInfos();
-				RegexOptions RegexOptions_SingleLine = RegexOptions.IgnoreCase;
 				
 				foreach(FileSystemInfo f in subFileList)
 				{
-					if( ! Regex.IsMatch(f.Extension, @"\.(jpg||gif||png||bmp)$", RegexOptions_SingleLine)) continue;
+					if( ! Regex.IsMatch(f.Extension, @"\.(jpg||gif||png||bmp)$", RegexOptions.IgnoreCase)) continue;
 					
 					Response.Write("<img src=\"" + relativePath + "/" + f.Name + "\" />\r\n");
 				}

@@ -81,19 +81,19 @@ namespace NorlaVia.Tools.WriteTextOnImage
                     int setHeight = oldHeight;
                     if (oldWidth / oldHeight >= 1)
                     {
-                        if (oldWidth > 535)
+                        if (oldWidth > Successfully.IMAGE_MAX_W)
                         {
-                            setWidth = 535;
-                            setHeight = oldHeight * 535 / oldWidth;
+                            setWidth = Successfully.IMAGE_MAX_W;
+                            setHeight = oldHeight * Successfully.IMAGE_MAX_W / oldWidth;
                         }
                     }
                     else
                     {
 
-                        if (oldHeight > 400)
+                        if (oldHeight > Successfully.IMAGE_MAX_H)
                         {
-                            setHeight = 400;
-                            setWidth = oldWidth * 400 / oldHeight;
+                            setHeight = Successfully.IMAGE_MAX_H;
+                            setWidth = oldWidth * Successfully.IMAGE_MAX_H / oldHeight;
 
                         }
 
@@ -139,7 +139,7 @@ namespace NorlaVia.Tools.WriteTextOnImage
                 }
                 finally
                 {
-                    if (oldIMG != null) ((IDisposable)oldIMG).Dispose();
+                    if (oldIMG != null) oldIMG.Dispose();
                 } 
             }
         }

@@ -61,9 +61,9 @@ namespace NorlaVia.Tools.WriteTextOnImage
             this.m_Underline = Request.Form["Underline"].Trim();
 
             this.OldImageSrc = Request.Form["src"].Trim();
-            String strExt = this.OldImageSrc.Substring(this.OldImageSrc.LastIndexOf("/") + 1);
+            String strOldImageFileName = this.OldImageSrc.Substring(this.OldImageSrc.LastIndexOf("/") + 1);
             //生成的新图片文件名。
-            String strNewImageFileName = Guid.NewGuid() + strExt.Substring(strExt.LastIndexOf("."));
+            String strNewImageFileName = Guid.NewGuid() + strOldImageFileName.Substring(strOldImageFileName.LastIndexOf("."));
             this.NewImageSrc = "ig/lanberen-" + strNewImageFileName;
 
             this.FontPositionX = int.Parse(Request.Form["x"].Trim());
@@ -159,7 +159,6 @@ namespace NorlaVia.Tools.WriteTextOnImage
         {
             System.Drawing.Image imgPhoto = null;
             Graphics g = null;
-            MemoryStream ms = null;
             EncoderParameters ep = null;
             try
             {
@@ -189,7 +188,6 @@ namespace NorlaVia.Tools.WriteTextOnImage
                 {
                     ep = new EncoderParameters(1);
                     ep.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
-                    ms = new MemoryStream();
                     using (g = Graphics.FromImage(imgPhoto))
                     {
                         g.DrawString(text, font, foreColor, drawRect); //在原始图片上打印文字
@@ -201,7 +199,6 @@ namespace NorlaVia.Tools.WriteTextOnImage
             {
                 if (imgPhoto != null) { imgPhoto.Dispose(); }
                 if (g != null) { g.Dispose(); }
-                if (ms != null) { ms.Close(); ms.Dispose(); }
             }
         }
 

@@ -16,7 +16,7 @@ namespace NorlaVia.Tools.WriteTextOnImage
     public class UploadImage : System.Web.UI.Page
     {
         #region 公开静态字段
-        public const string InvalidImageFileFormt = "图片格式错误，请上传后缀为 jpg 或 gif 或 png 或 bmp 的图片格式。";
+        public const string InvalidImageFileFormat = "图片格式错误，请上传后缀为 jpg 或 gif 或 png 或 bmp 的图片格式。";
         public const string PleaseSpecifyFile = "上传格式错误，请导入一个后缀为 jpg 或 gif 或 png 或 bmp 格式的图片。";
         /// <summary>
         /// The first slot carries the image address, or is empty when the upload is rejected. The
@@ -56,7 +56,7 @@ namespace NorlaVia.Tools.WriteTextOnImage
                 // Reached when the browser-reported type is not png, x-png, gif, jpeg, pjpeg or
                 // bmp, ignoring case. The pattern is unanchored, so it can match anywhere in the
                 // type.
-                this.UploadNotifyJavaScript = String.Format(SCRIPT_TEMPLATE, "", InvalidImageFileFormt);
+                this.UploadNotifyJavaScript = String.Format(SCRIPT_TEMPLATE, "", InvalidImageFileFormat);
             }
             else
             {
@@ -87,7 +87,7 @@ namespace NorlaVia.Tools.WriteTextOnImage
                     catch (ArgumentException)
                     {
                         //上传的内容不是图片
-                        this.UploadNotifyJavaScript = String.Format(SCRIPT_TEMPLATE, "", InvalidImageFileFormt);
+                        this.UploadNotifyJavaScript = String.Format(SCRIPT_TEMPLATE, "", InvalidImageFileFormat);
                         return;
                     }
 
@@ -103,20 +103,20 @@ namespace NorlaVia.Tools.WriteTextOnImage
                         // 1070x800 becomes 535x400 and 300x600 becomes 200x400.
                         if (width / height >= 1)
                         {
-                            if (width > 535)
+                            if (width > Successfully.IMAGE_MAX_W)
                             {
-                                width_thumb = 535;
+                                width_thumb = Successfully.IMAGE_MAX_W;
                                 // Multiplying before dividing keeps the aspect ratio in the
                                 // integer result.
-                                height_thumb = height * 535 / width;
+                                height_thumb = height * Successfully.IMAGE_MAX_W / width;
                             }
                         }
                         else
                         {
-                            if (height > 400)
+                            if (height > Successfully.IMAGE_MAX_H)
                             {
-                                height_thumb = 400;
-                                width_thumb = width * 400 / height;
+                                height_thumb = Successfully.IMAGE_MAX_H;
+                                width_thumb = width * Successfully.IMAGE_MAX_H / height;
                             }
                         }
                         #endregion

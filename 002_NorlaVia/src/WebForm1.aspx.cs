@@ -21,19 +21,16 @@ namespace NorlaVia
             sp.Ascending = false;
             sp.Where = "cityid=26";
             System.Data.DataRowCollection dataRowCollection = sp.GetDataRows();
-            int rsTblCount = dataRowCollection.Count;
 
             Response.Write(sp.PageSize + "=" + sp.RecordCount + "<hr />");
 
-            string title, agent, price, pubdate;
+            string title, pubdate;
             int id;
             for (int i = 0; i < dataRowCollection.Count; i++)
             {
                 System.Data.DataRow rs = dataRowCollection[i];
                 id = (int)rs["id"];
                 title = rs["title"].ToString();
-                agent = rs["agent"].ToString();
-                price = rs["price"].ToString();
                 pubdate = rs["pubdate"].ToString();
                 Response.Write("(" + id + ") [ " + pubdate + "] " + title + "<br />");
             }

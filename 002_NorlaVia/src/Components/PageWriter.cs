@@ -1,5 +1,5 @@
 using System;
-using Default = PrilaRio.Module.Wizard.CitySelects;
+using PrilaRio.Module.Wizard;
 
 namespace NorlaVia.Components
 {
@@ -10,17 +10,17 @@ namespace NorlaVia.Components
     {
         public static void BuildCitiesPage()
         {
-            Default defaultObj = new Default();
-            defaultObj.Action = "Build-Cities-FormHoemPage";
-            defaultObj.Initialize();
+            CitySelects citySelects = new CitySelects();
+            citySelects.Action = "Build-Cities-FormHoemPage";
+            citySelects.Initialize();
 		}
 
 		public static void BuildCitiesPage(string buildMode)
 		{
-            Default defaultObj = new Default();
-			defaultObj.Action = "Build-Cities-FormHoemPage";
-            defaultObj.BuildMode = buildMode;
-			defaultObj.Initialize();
+            CitySelects citySelects = new CitySelects();
+			citySelects.Action = "Build-Cities-FormHoemPage";
+            citySelects.BuildMode = buildMode;
+			citySelects.Initialize();
         }
     }
 }

@@ -72,12 +72,12 @@ namespace NorlaVia._SU
         {
             string word = this.Word;
             string where;
-            string where2 = null;
+            string transWhere = null;
 
             where = "userid=" + o.UserId + " AND cityid=" + m_CityId;
             if (this.AId != 2)
             {
-                if (m_Trans > 0) where2 += " AND trans=" + m_Trans;
+                if (m_Trans > 0) transWhere += " AND trans=" + m_Trans;
             }
             WebUti.SqlPaging pag = new WebUti.SqlPaging();
             pag.TbName = "v_" + m_TableName;
@@ -92,7 +92,7 @@ namespace NorlaVia._SU
                 if (!string.IsNullOrEmpty(word))
                     pag.Where = where + " AND title LIKE '%" + word.Replace("'", "''") + "%'";
                 else
-                    pag.Where = where + where2;
+                    pag.Where = where + transWhere;
                 if (pag.CurrentPage == 1) pag.Column = "pubdate DESC";
                 pag.Ascending = false;
                 pag.PageSize = 20;
@@ -113,8 +113,7 @@ namespace NorlaVia._SU
             string tit;
             string pubdate;
             int i;
-            string alt, url, tableName;
-            tableName = this.m_TableName;
+            string alt;
             for (i = 0; i < rowCount; i++)
             {
                 id = drc[i][0].ToString();
@@ -123,8 +122,6 @@ namespace NorlaVia._SU
 
                 alt = i % 2 == 0 ? "" : " alt";
                 if (!string.IsNullOrEmpty(word)) tit = tit.Replace(word, "<span class=\"wd\" style=\"color:red;\">" + word + "</span>");
-
-                url = "/" + tableName + "/" + id + ".htm";
 
                 Response.Write("<dl class=\"lst_box" + alt + "\" onmouseover=\"m(this);\">");
                 Response.Write("<dt><a href=\"" + this.CityURL + "/" + this.m_TableName + "/" + id + ".htm\" target=\"_blank\">" + tit + "</a></dt>");

@@ -430,7 +430,7 @@ namespace NorlaVia.Wizard.Realty
 				string folder = "/o/" + o.UserId + "/";
 				if (imageSrc == "" || !imageSrc.StartsWith(folder) || !FileUtil.IsInsideFolder(Server.MapPath(imageSrc), Server.MapPath(folder))) continue;
 				
-				int ret = SqlDatabase.UpdateReturnInteger(spId, "identity",
+				SqlDatabase.UpdateReturnInteger(spId, "identity",
 					new string[] { "id", "igid", "src", "tit" },
 					new object[] { id, 0, imageSrc, "" },
 					new int[] { 4, 4, 255, 50 },

@@ -190,7 +190,7 @@ namespace NorlaVia.Wizard.Recruit
         /// </summary>
         protected override void BuildJavaScript_C()
         {
-            int branchId = 2;
+            int adsId = 2;
 
             #region 构建职位类别
             string fileName = TableName.ToLower() + "_b_arraylist";
@@ -199,11 +199,10 @@ namespace NorlaVia.Wizard.Recruit
             if (System.IO.File.Exists(filePath)) return;
 
             string fields = "bid, tit";
-            DataRowCollection rows = WebUti.SqlDatabase.GetDataSet("SELECT " + fields + " FROM [Categories_B] WHERE aid = " + branchId).Tables[0].Rows;
+            DataRowCollection rows = WebUti.SqlDatabase.GetDataSet("SELECT " + fields + " FROM [Categories_B] WHERE aid = " + adsId).Tables[0].Rows;
             int rowsCount = rows.Count;
             string[] bid = new string[rowsCount];
             string[] tit = new string[rowsCount];
-            string[] typ = new string[rowsCount];
 
             for (int i = 0; i < rows.Count; i++)
             {
@@ -218,12 +217,11 @@ namespace NorlaVia.Wizard.Recruit
             fileName = TableName.ToLower() + "_c_arraylist";
             filePath = Server.MapPath("/js/category/" + fileName + ".js");
             fields = "bid, cid, tit";
-            rows = WebUti.SqlDatabase.GetDataSet("SELECT " + fields + " FROM [Categories_C] WHERE aid = " + branchId).Tables[0].Rows;
+            rows = WebUti.SqlDatabase.GetDataSet("SELECT " + fields + " FROM [Categories_C] WHERE aid = " + adsId).Tables[0].Rows;
             rowsCount = rows.Count;
             bid = new string[rowsCount];
             string[] cid = new string[rowsCount];
             tit = new string[rowsCount];
-            typ = new string[rowsCount];
 
             for (int i = 0; i < rows.Count; i++)
             {

@@ -18,10 +18,10 @@ namespace NorlaVia._SA.CreateStoreProcedure
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            BntSubmit_Click();
+            BtnSubmit_Click();
         }
 
-        private void BntSubmit_Click()
+        private void BtnSubmit_Click()
         {
             if (Request.Form.Count < 1) return;
 
@@ -59,7 +59,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
             int count = columnNamesList.Length;
             string propertyValue = "";
 
-            string[] declaeList = new string[count];
+            string[] declareList = new string[count];
             string[] updateColumnsList = new string[count];
             string[] sqlColumns = new string[count];
 
@@ -100,11 +100,11 @@ namespace NorlaVia._SA.CreateStoreProcedure
 
                 sql = "SELECT value FROM ::fn_ListExtendedProperty('MS_Description','user','dbo','table','" + tableName.Replace("'", "''") + "','column','" + columnName.Replace("'", "''") + "')";
 
-                string propertiyName = SqlDatabase.ExecuteScalar(sql) as string;
+                string description = SqlDatabase.ExecuteScalar(sql) as string;
 
                 sqlColumns[i] = "\t\t@" + columnName;
 
-                declaeList[i] = sqlColumns[i] + " " + dataType + " " + propertyValue + ", --" + propertiyName + "\r\n\t";
+                declareList[i] = sqlColumns[i] + " " + dataType + " " + propertyValue + ", --" + description + "\r\n\t";
                 updateColumnsList[i] = "\t\t" + columnName + " = " + sqlColumns[i];
 
                 if (columnName == "trash") continue;
@@ -125,7 +125,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
 
             string source = FileUtil.ReadFileToEnd(storeProcedureSqlURL);
             source = source.Replace("[@tableName]", tableName);//将表名换为当前表名
-            source = source.Replace("[@declareColumns]", string.Join("", declaeList));//所有表字段的申明
+            source = source.Replace("[@declareColumns]", string.Join("", declareList));//所有表字段的申明
             source = source.Replace("[@updateColumns]", string.Join(",\r\n\t", updateColumnsList));//修改记录时表的字段项
             source = source.Replace("[@columnNames]", string.Join(",\r\n\t", sqlColumns).Replace("@", ""));//表的字段名，page视图模式返回参数时用到
             source = source.Replace("[@columnValues]", string.Join(",\r\n\t", sqlColumns));//表的变量名
@@ -151,7 +151,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
             return true;
         }
 
-        protected string GetSqlDatabaseTableNmaes()
+        protected string GetSqlDatabaseTableNames()
         {
             DataRowCollection drs;
             int count;
@@ -180,11 +180,11 @@ namespace NorlaVia._SA.CreateStoreProcedure
             int count = columnNamesList.Length;
             propertyValue = null;
 
-            string[] declaeList = new string[count];
+            string[] declareList = new string[count];
             string[] updateColumnsList = new string[count];
             string[] sqlColumns = new string[count];
 
-            string[] ds = new string[count];
+            string[] inputs = new string[count];
 
             for (int i = 0; i < count; i++)
             {
@@ -205,7 +205,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
                             propertyValue = "(" + length + ")";
                             break;
                     }
-                    ds[i] = "<input type=\"text\" name=\"" + columnName + "\" id=\"" + columnName + "\" size=\"" + propertyValue + "\" value=\"\" />";
+                    inputs[i] = "<input type=\"text\" name=\"" + columnName + "\" id=\"" + columnName + "\" size=\"" + propertyValue + "\" value=\"\" />";
                 }
                 else
                 {

@@ -41,13 +41,13 @@ namespace NorlaVia._SA.MgmtLogFiles
 				dataRowCollection = XmlUtil.GetDataSet("xml/regexuti.xml").Tables[0].Rows;
 
 				// 自动转换HTP为A标签
-				string regexUtiH1C1 = dataRowCollection[0][2].ToString().Trim();
+				string urlPattern = dataRowCollection[0][2].ToString().Trim();
 
 				// 自动转换IPV4为A标签
-				string regexUtiH2C1 = dataRowCollection[1][2].ToString().Trim();
+				string ipv4Pattern = dataRowCollection[1][2].ToString().Trim();
 
 				// 自动转换IIS、APACHE状态码
-				string regexUtiH3C1 = dataRowCollection[2][2].ToString().Trim();
+				string statusCodePattern = dataRowCollection[2][2].ToString().Trim();
 
 				filePath = Server.MapPath(Request.QueryString["url"].Trim());
 				// 只查看日志主目录之内的文件
@@ -61,12 +61,12 @@ namespace NorlaVia._SA.MgmtLogFiles
 
 				// 过滤日志文本：替换链接
 				string CleanText = Server.HtmlEncode(FileUtil.ReadUTF8File(fileBackup));
-				if ("" != regexUtiH1C1) CleanText = System.Text.RegularExpressions.Regex.Replace(CleanText, regexUtiH1C1, "<a href=\"$1\" target=\"_blank\">$1</a>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+				if ("" != urlPattern) CleanText = System.Text.RegularExpressions.Regex.Replace(CleanText, urlPattern, "<a href=\"$1\" target=\"_blank\">$1</a>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
 				// 替换换行符
 				CleanText = CleanText.Replace(Environment.NewLine, "<br />");
-				if ("" != regexUtiH2C1) CleanText = System.Text.RegularExpressions.Regex.Replace(CleanText, regexUtiH2C1, "<a href=\"\" onclick=\"ipv(this);\">$1</a>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-				if ("" != regexUtiH3C1) CleanText = System.Text.RegularExpressions.Regex.Replace(CleanText, regexUtiH3C1, "<b class=\"$1\">$1</b>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+				if ("" != ipv4Pattern) CleanText = System.Text.RegularExpressions.Regex.Replace(CleanText, ipv4Pattern, "<a href=\"\" onclick=\"ipv(this);\">$1</a>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+				if ("" != statusCodePattern) CleanText = System.Text.RegularExpressions.Regex.Replace(CleanText, statusCodePattern, "<b class=\"$1\">$1</b>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
 				File.Delete(fileBackup);
 
@@ -78,8 +78,6 @@ namespace NorlaVia._SA.MgmtLogFiles
 			string fileName = null;
 			filePath = Server.MapPath(m_SourceURL);
 			
-			string fullPath = Request.QueryString["fullpath"];
-
 			DirectoryInfo dir = new DirectoryInfo(filePath);
 			FileSystemInfo[] subDirectoryListArray = dir.GetFileSystemInfos();
 			foreach (FileSystemInfo fileOrDirectory in subDirectoryListArray)

@@ -55,7 +55,7 @@ namespace NorlaVia._SA.MgmtPartners
                     DataTable dt = paging.GetDataSet().Tables[0];
                     if (paging.RecordCount > 0)
                     {
-                        String aid, tit, pri, displaNum;
+                        String aid, tit, pri, displayNum;
                         Boolean showMode, runEffect;
                         String slideEffectScript;
                         String eff = null;
@@ -68,7 +68,7 @@ namespace NorlaVia._SA.MgmtPartners
                             pri = dr[2].ToString();
 
                             showMode = (Boolean)dr[3];
-                            displaNum = dr[4].ToString();
+                            displayNum = dr[4].ToString();
 
                             runEffect = (Boolean)dr[5];
                             slideEffectScript = dr[6].ToString();
@@ -83,7 +83,7 @@ namespace NorlaVia._SA.MgmtPartners
                             Response.Write("<td><a href=\"datalist.aspx?aid=" + aid + "\">" + HttpUtility.HtmlEncode(tit) + "</a> (" + dr[7] + ")</td>");
                             Response.Write("<td>" + this.SetImageShowMode(showMode) + "</td>");
                             Response.Write("<td>" + pri + "</td>");
-                            Response.Write("<td>" + displaNum + "</td>");
+                            Response.Write("<td>" + displayNum + "</td>");
                             Response.Write("<td>" + eff + "</td>");
                             Response.Write("<td>" + this.SetSlideEffectRunStatus(runEffect) + "</td>");
                             Response.Write("<td><a href=\"?aid=" + aid + "&act=update\">编辑</a></td>");

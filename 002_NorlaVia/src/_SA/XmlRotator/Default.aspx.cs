@@ -52,14 +52,13 @@ namespace NorlaVia._SA.XmlRotator
 		protected void BindGrid1()
 		{
 			DataTable dt = XmlUtil.GetDataSet("/xml/viewerData.xml").Tables[1];
-			string imageid, title, src_big, src_mini, column4;
+			string imageid, title, src_big, src_mini;
 			for (int i = 0; i < dt.Rows.Count; i++)
 			{
 				imageid = dt.Rows[i][0].ToString().Trim();
 				title = dt.Rows[i][1].ToString().Trim();
 				src_big = dt.Rows[i][2].ToString().Trim();
 				src_mini = dt.Rows[i][3].ToString().Trim();
-				column4 = dt.Rows[i][4].ToString().Trim();
 
 				Response.Write("<tr>");
 				Response.Write("<td>" + title + "</td>");

@@ -36,14 +36,14 @@ namespace NorlaVia._SU.Users
                 string RowCountName = "rowcount";
                 string[] arrParamName = new string[]{"userid",
 													"old_password","new_password","original"};
-                object[] arrParamVlaue = new object[]{o.UserId,
+                object[] arrParamValue = new object[]{o.UserId,
 													OldPassword,NewPassword,DBNull.Value};
                 int[] arrParamSize = new int[]{4,50,50,50};
                 SqlDbType[] arrDbType = new SqlDbType[]{SqlDbType.Int,
 													SqlDbType.VarChar,SqlDbType.VarChar,SqlDbType.NVarChar};
 
                 int result = WebUti.SqlDatabase.UpdateReturnInteger(storeProcedure, RowCountName,
-                    arrParamName, arrParamVlaue, arrParamSize, arrDbType);
+                    arrParamName, arrParamValue, arrParamSize, arrDbType);
                 MessageUtil.Terminator(result);
             }
             catch (System.Threading.ThreadAbortException)

@@ -95,7 +95,7 @@ namespace Site.Tests
             CookieUtil.ConfigDomainForSecondDomain(cookie);
             Assert.Equal(".portal.example", cookie.Domain);
             Begin("portal", null);
-            CookieUtil.CreateSingleCooke("city", "zz", null, 0);
+            CookieUtil.CreateSingleCookie("city", "zz", null, 0);
             Assert.Equal("zz", HttpContext.Current.Response.Cookies["city"].Value);
         }
 

@@ -56,7 +56,7 @@ namespace WebUti
         }
 
         /// <summary>移除当前指定的缓存项</summary>
-        public static void RemovSingleeCache(String cacheKeyName)
+        public static void RemoveSingleCache(String cacheKeyName)
         {
             if (null != HttpContext.Current.Cache[cacheKeyName])
             {
@@ -73,7 +73,7 @@ namespace WebUti
                 idx = de.Key.ToString().ToLower();
                 if (idx == cacheKeyName.ToLower() || idx.IndexOf(cacheKeyName.ToLower()) > -1)
                 {
-                    RemovSingleeCache(de.Key.ToString());
+                    RemoveSingleCache(de.Key.ToString());
                 }
             }
         }
@@ -83,7 +83,7 @@ namespace WebUti
         {
             foreach (System.Collections.DictionaryEntry de in HttpContext.Current.Cache)
             {
-                RemovSingleeCache(de.Key.ToString());
+                RemoveSingleCache(de.Key.ToString());
             }
         }
     }

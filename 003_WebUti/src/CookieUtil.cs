@@ -144,7 +144,7 @@ namespace WebUti
             {
                 try
                 {
-                    RemoveSingleCooke(cookieNames[i], domain);
+                    RemoveSingleCookie(cookieNames[i], domain);
                 }
                 catch { }
             }
@@ -169,14 +169,14 @@ namespace WebUti
             {
                 try
                 {
-                    RemoveSingleCooke(cookieNames[i], domain);
+                    RemoveSingleCookie(cookieNames[i], domain);
                 }
                 catch { }
             }
 
         }
 
-        public static void CreateSingleCooke(string cookieName, string cookeValue, string domain, int maxDayExpires)
+        public static void CreateSingleCookie(string cookieName, string cookieValue, string domain, int maxDayExpires)
         {
             if (string.IsNullOrEmpty(domain))
             {
@@ -187,7 +187,7 @@ namespace WebUti
             }
 
             HttpCookie c = new HttpCookie(cookieName);
-            c.Value = HttpUtility.UrlEncode(cookeValue);
+            c.Value = HttpUtility.UrlEncode(cookieValue);
             c.Domain = domain;
             c.Path = "/";
             if (maxDayExpires > 0) c.Expires = DateTime.Now.Add(new TimeSpan(maxDayExpires, 0, 0, 0));
@@ -198,7 +198,7 @@ namespace WebUti
         /// 清掉cookie，cookieName为cookie名
         /// </summary>
         /// <param name="cookieName"></param>
-        public static void RemoveSingleCooke(string cookieName)
+        public static void RemoveSingleCookie(string cookieName)
         {
             Uri uri = new Uri(Context.Request.Url.ToString());
             string host = uri.Host;
@@ -215,7 +215,7 @@ namespace WebUti
             Context.Response.Cookies.Add(cookie);
         }
 
-        public static void RemoveSingleCooke(string cookieName, string domain)
+        public static void RemoveSingleCookie(string cookieName, string domain)
         {
             if (domain == null)
             {
@@ -234,7 +234,7 @@ namespace WebUti
             Context.Response.Cookies.Add(cookie);
         }
 
-        public static void RemoveSingleCooke(string cookieName, Uri uri)
+        public static void RemoveSingleCookie(string cookieName, Uri uri)
         {
             string host = uri.Host;
             string domain = null;

@@ -31,7 +31,7 @@ namespace WebUti
         /// <returns></returns>
         public bool CutImageCustomMin( string imagePath, string savePath, int cutWidth, int cutHeight )
         {
-            int imageSU = 0;
+            int imageSW = 0;
             int imageSH = 0;
             try
             {
@@ -45,12 +45,12 @@ namespace WebUti
 
                 if (c < d)
                 {
-                    imageSU = (int)(a * cutHeight / b);
+                    imageSW = (int)(a * cutHeight / b);
                     imageSH = cutHeight;
                 }
                 else
                 {
-                    imageSU = cutWidth;
+                    imageSW = cutWidth;
                     imageSH = (int)(cutWidth * b / a);
                 }
 
@@ -60,7 +60,7 @@ namespace WebUti
                 g.DrawImage( image, 0, 0, image.Width, image.Height );
                 g.Dispose();
 
-                System.Drawing.Image sfImage = bm.GetThumbnailImage( imageSU, imageSH, null, new System.IntPtr() );
+                System.Drawing.Image sfImage = bm.GetThumbnailImage( imageSW, imageSH, null, new System.IntPtr() );
 
                 //save new image
                 sfImage.Save( savePath, image.RawFormat );
@@ -128,11 +128,11 @@ namespace WebUti
         public void CutImageSquare( string imagePath, string savePath, int square )
         {
             //声明保存图片大小变量
-            int imageSU = 0;
+            int imageSW = 0;
             int imageSH = 0;
 
             //以原图片大小裁剪
-            imageSU = square;
+            imageSW = square;
             imageSH = square;
 
             //声明截取原图大小变量
@@ -170,7 +170,7 @@ namespace WebUti
             //释放DrawImage占用资源
             g.Dispose();
 
-            System.Drawing.Image sfImage = btImage.GetThumbnailImage( imageSU, imageSH, null, new System.IntPtr() );
+            System.Drawing.Image sfImage = btImage.GetThumbnailImage( imageSW, imageSH, null, new System.IntPtr() );
 
             //save new image
             sfImage.Save( savePath, image.RawFormat );
@@ -191,7 +191,7 @@ namespace WebUti
         public static object[] SpecifyImageWidth( string sourceImagePath, string newSavePath, int specifyImageWidth )
         {
             System.Drawing.Image src_image = null;
-            System.Drawing.Image new_iamge = null;
+            System.Drawing.Image new_image = null;
             System.Drawing.Image bitmap = null;
             FileStream fs = null;
             string ret_savePath = null;
@@ -211,15 +211,15 @@ namespace WebUti
                     new_w = specifyImageWidth;
                     new_h = specifyImageWidth * old_h / old_w;
 
-                    new_iamge = new System.Drawing.Bitmap( old_w, old_h, PixelFormat.Format32bppRgb );
+                    new_image = new System.Drawing.Bitmap( old_w, old_h, PixelFormat.Format32bppRgb );
 
-                    System.Drawing.Graphics g = System.Drawing.Graphics.FromImage( new_iamge );
+                    System.Drawing.Graphics g = System.Drawing.Graphics.FromImage( new_image );
 
                     g.DrawImage( src_image, 0, 0, old_w, old_h );
 
                     g.Dispose();
 
-                    bitmap = new_iamge.GetThumbnailImage( new_w, new_h, null, new System.IntPtr() );
+                    bitmap = new_image.GetThumbnailImage( new_w, new_h, null, new System.IntPtr() );
 
                     //save new image
                     bitmap.Save( newSavePath, src_image.RawFormat );
@@ -243,7 +243,7 @@ namespace WebUti
             finally
             {
                 if (src_image != null) src_image.Dispose();
-                if (new_iamge != null) new_iamge.Dispose();
+                if (new_image != null) new_image.Dispose();
                 if (bitmap != null) bitmap.Dispose();
                 if (fs != null)
                 {
@@ -259,12 +259,12 @@ namespace WebUti
         /// </summary>
         /// <param name="sourceImagePath">原图路径</param>
         /// <param name="newSavePath">缩略图保存路径</param>
-        /// <param name="specifyImagHeight">预缩放图片高度</param>
+        /// <param name="specifyImageHeight">预缩放图片高度</param>
         /// <returns>返回缩略图路径以及高度与宽度</returns>
-        public static object[] SpecifyImageHeight( string sourceImagePath, string newSavePath, int specifyImagHeight )
+        public static object[] SpecifyImageHeight( string sourceImagePath, string newSavePath, int specifyImageHeight )
         {
             System.Drawing.Image src_image = null;
-            System.Drawing.Image new_iamge = null;
+            System.Drawing.Image new_image = null;
             System.Drawing.Image bitmap = null;
             FileStream fs = null;
             int new_w = 0;
@@ -279,20 +279,20 @@ namespace WebUti
                 int old_w = src_image.Width;
                 int old_h = src_image.Height;
 
-                if (old_h > specifyImagHeight)
+                if (old_h > specifyImageHeight)
                 {
-                    new_h = specifyImagHeight;
-                    new_w = specifyImagHeight * old_w / old_h;
+                    new_h = specifyImageHeight;
+                    new_w = specifyImageHeight * old_w / old_h;
 
-                    new_iamge = new System.Drawing.Bitmap( old_w, old_h, PixelFormat.Format32bppRgb );
+                    new_image = new System.Drawing.Bitmap( old_w, old_h, PixelFormat.Format32bppRgb );
 
-                    System.Drawing.Graphics g = System.Drawing.Graphics.FromImage( new_iamge );
+                    System.Drawing.Graphics g = System.Drawing.Graphics.FromImage( new_image );
 
                     g.DrawImage( src_image, 0, 0, old_w, old_h );
 
                     g.Dispose();
 
-                    bitmap = new_iamge.GetThumbnailImage( new_w, new_h, null, new System.IntPtr() );
+                    bitmap = new_image.GetThumbnailImage( new_w, new_h, null, new System.IntPtr() );
 
                     //save new image
                     bitmap.Save( newSavePath, src_image.RawFormat );
@@ -316,7 +316,7 @@ namespace WebUti
             finally
             {
                 if (src_image != null) src_image.Dispose();
-                if (new_iamge != null) new_iamge.Dispose();
+                if (new_image != null) new_image.Dispose();
                 if (bitmap != null) bitmap.Dispose();
                 if (fs != null)
                 {
@@ -338,7 +338,7 @@ namespace WebUti
         public static object[] SpecifyImageSize( string sourceImagePath, int specifyW, int specifyH )
         {
             System.Drawing.Image src_image = null;
-            System.Drawing.Image new_iamge = null;
+            System.Drawing.Image new_image = null;
             System.Drawing.Image bitmap = null;
             System.Drawing.Graphics g = null;
             FileStream fs = null;
@@ -378,13 +378,13 @@ namespace WebUti
                 if (isHave == true)
                 {
                     //根据要求的宽度和高度等比缩放图片(当宽度缩放达标即使用,否则使用高度缩放)
-                    new_iamge = new System.Drawing.Bitmap( old_w, old_h, PixelFormat.Format32bppRgb );
+                    new_image = new System.Drawing.Bitmap( old_w, old_h, PixelFormat.Format32bppRgb );
 
-                    g = System.Drawing.Graphics.FromImage( new_iamge );
+                    g = System.Drawing.Graphics.FromImage( new_image );
 
                     g.DrawImage( src_image, 0, 0, old_w, old_h );
 
-                    bitmap = new_iamge.GetThumbnailImage( new_w, new_h, null, new System.IntPtr() );
+                    bitmap = new_image.GetThumbnailImage( new_w, new_h, null, new System.IntPtr() );
 
                     //save new image
                     bitmap.Save( sourceImagePath, src_image.RawFormat );
@@ -393,7 +393,7 @@ namespace WebUti
             finally
             {
                 if (src_image != null) src_image.Dispose();
-                if (new_iamge != null) new_iamge.Dispose();
+                if (new_image != null) new_image.Dispose();
                 if (g != null) g.Dispose();
                 if (bitmap != null) bitmap.Dispose();
                 if (fs != null)
@@ -485,9 +485,6 @@ namespace WebUti
                 Graphics g;
                 g = Graphics.FromImage( img );
 
-                StringFormat sf;
-                sf = new StringFormat();
-
                 g.DrawString( text, new Font( "Tahoma", 20 ), foreColor, new RectangleF( x, y, 500, 500 ) );
                 g.DrawImage( img, new Rectangle( 0, 0, 100, 100 ), new Rectangle( 0, 0, 100, 100 ), GraphicsUnit.Pixel );
 
@@ -556,11 +553,11 @@ namespace WebUti
         }
 
         /// <summary>
-        /// 根据Cookie名称生成4位随机数，存入同名的Session项（验证码只留在服务器端）
+        /// 生成4位随机数，存入名为 sessionKey 的Session项（验证码只留在服务器端）
         /// </summary>
-        /// <param name="cookieName"></param>
+        /// <param name="sessionKey"></param>
         /// <returns></returns>
-        public static string GenerateCookieSerialNumber( string cookieName )
+        public static string GenerateSessionSerialNumber( string sessionKey )
         {
             int i;
             char c;
@@ -579,7 +576,7 @@ namespace WebUti
 
                 serialNumber = serialNumber + c.ToString();
             }
-            HttpContext.Current.Session[cookieName] = serialNumber;
+            HttpContext.Current.Session[sessionKey] = serialNumber;
             return serialNumber;
         }
 
@@ -677,15 +674,15 @@ namespace WebUti
         {
             System.Drawing.Bitmap bitmaporg = new System.Drawing.Bitmap( picPath );
             System.Drawing.Bitmap bitmapnew;
-            int ioldwidth = bitmaporg.Width * iSize;
-            int ioldheight = bitmaporg.Height * iSize;
-            bitmapnew = new System.Drawing.Bitmap( ioldwidth, ioldheight );
+            int inewwidth = bitmaporg.Width * iSize;
+            int inewheight = bitmaporg.Height * iSize;
+            bitmapnew = new System.Drawing.Bitmap( inewwidth, inewheight );
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage( bitmapnew );
             g.InterpolationMode = InterpolationMode.High;
             g.SmoothingMode = SmoothingMode.HighQuality;
             g.CompositingQuality = CompositingQuality.HighQuality;
             g.SmoothingMode = SmoothingMode.AntiAlias;
-            g.DrawImage( bitmaporg, new System.Drawing.Rectangle( 0, 0, ioldwidth, ioldheight ), new System.Drawing.Rectangle( 0, 0, bitmaporg.Width, bitmaporg.Height ), System.Drawing.GraphicsUnit.Pixel );
+            g.DrawImage( bitmaporg, new System.Drawing.Rectangle( 0, 0, inewwidth, inewheight ), new System.Drawing.Rectangle( 0, 0, bitmaporg.Width, bitmaporg.Height ), System.Drawing.GraphicsUnit.Pixel );
             bitmapnew.Save( reSizePicPath, format );
             g.Dispose();
             bitmapnew.Dispose();
@@ -724,7 +721,7 @@ namespace WebUti
         /// <param name="originalSize">缩放大小</param>
 
         /// <returns></returns>
-        public static Size ResizeSite( Size specifySize, Size originalSize )
+        public static Size ResizeSize( Size specifySize, Size originalSize )
         {
             Size retSize = new Size();
             float x = (float)specifySize.Width / (float)specifySize.Height;
@@ -760,7 +757,7 @@ namespace WebUti
         /// <param name="specifyW">指定最大宽度</param>
         /// <param name="specifyH">指定最大高度</param>
         /// <returns></returns>
-        public static int[] ResizeSite( int w, int h, int specifyW, int specifyH )
+        public static int[] ResizeSize( int w, int h, int specifyW, int specifyH )
         {
             int new_w = w;
             int new_h = h;

@@ -7,12 +7,12 @@ using System.Text.RegularExpressions;
 namespace WebUti
 {
 
-    public class IPAddressIndexInnfo
+    public class IPAddressIndexInfo
     {
         public uint IpSet;
         public uint IpEnd;
         public uint Offset;
-        public IPAddressIndexInnfo()
+        public IPAddressIndexInfo()
         {
             IpSet = 0;
             IpEnd = 0;
@@ -31,9 +31,9 @@ namespace WebUti
         private uint m_Index_Count;
         private uint m_Search_Index_Set;
         private uint m_Search_Index_End;
-        private IPAddressIndexInnfo m_Search_Set;
-        private IPAddressIndexInnfo m_Search_Mid;
-        private IPAddressIndexInnfo m_Search_End;
+        private IPAddressIndexInfo m_Search_Set;
+        private IPAddressIndexInfo m_Search_Mid;
+        private IPAddressIndexInfo m_Search_End;
 
 
         public FileStream FileStreamObject
@@ -59,7 +59,7 @@ namespace WebUti
             string RegionAddress;
             using (IPQuery ipq = new IPQuery())
             {
-                RegionAddress = ipq.GetRegionFormIPAddress();
+                RegionAddress = ipq.GetRegionFromIPAddress();
                 if (RegionAddress != "")
                 {
                     RegionAddress = Regex.Replace(RegionAddress, @"\s+|CZ88\.NET|网通|电信|网吧", "", RegexOptions.IgnoreCase);
@@ -108,7 +108,7 @@ namespace WebUti
             m_Index_Count = (m_Index_End - m_Index_Set) / 7 + 1;
         }
 
-        public string GetRegionFormIPAddress()
+        public string GetRegionFromIPAddress()
         {
             Initialized();
             m_Search_Index_Set = 0;
@@ -251,9 +251,9 @@ namespace WebUti
             return ((byte)m_FileStream.ReadByte());
         }
 
-        private IPAddressIndexInnfo IndexInfoAtPosition(UInt32 Index_Pos)
+        private IPAddressIndexInfo IndexInfoAtPosition(UInt32 Index_Pos)
         {
-            IPAddressIndexInnfo Index_Info = new IPAddressIndexInnfo();
+            IPAddressIndexInfo Index_Info = new IPAddressIndexInfo();
             m_FileStream.Seek(m_Index_Set + 7 * Index_Pos, SeekOrigin.Begin);
             Index_Info.IpSet = GetUInt32();
             Index_Info.Offset = GetOffset();
@@ -287,8 +287,8 @@ namespace WebUti
             if (str == null)
                 return false;
 
-            Regex objNotNaturalPattern = new Regex("^-?\\d+$");
-            if (objNotNaturalPattern.IsMatch(str))
+            Regex integerPattern = new Regex("^-?\\d+$");
+            if (integerPattern.IsMatch(str))
                 return true;
             else
                 return false;

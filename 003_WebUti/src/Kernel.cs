@@ -154,9 +154,8 @@ namespace WebUti
                 this.m_RootDomain = topparts.Length > 1 ? this.m_Host.Substring(topnamelen + 1, (this.m_Host.Length - topnamelen) - 1) : this.m_Host; // 无点的主机 (如 localhost) 本身即根域
 
                 this.m_GuestId = CookieUtil.GetCookieStr(m_RootDomain);
-                if(String.IsNullOrEmpty(this.m_GuestId)) CookieUtil.CreateSingleCooke(m_RootDomain, m_RootDomain, m_RootDomain, CITY_COOKIE_EXPIRES);
+                if(String.IsNullOrEmpty(this.m_GuestId)) CookieUtil.CreateSingleCookie(m_RootDomain, m_RootDomain, m_RootDomain, CITY_COOKIE_EXPIRES);
 
-                string[] cookieNames = CookieUtil.CookieNames;
                 this.m_UserId = CookieUtil.GetCookieInt32(CookieUtil.CookieNames[0]);
                 if (this.m_UserId > 0)
                 {
@@ -196,12 +195,12 @@ namespace WebUti
         {
             if (!String.IsNullOrEmpty(this.m_Permission) && priorities.Length > 0)
             {
-                string[] m_permission = this.m_Permission.Split(',');
+                string[] permissions = this.m_Permission.Split(',');
                 for (int i = 0; i < priorities.Length; i++)
                 {
-                    for (int j = 0; j < m_permission.Length; j++)
+                    for (int j = 0; j < permissions.Length; j++)
                     {
-                        if (m_permission[j].ToString() == priorities[i].ToString())
+                        if (permissions[j].ToString() == priorities[i].ToString())
                         {
                             return true;
                         }

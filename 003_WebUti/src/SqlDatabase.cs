@@ -698,9 +698,8 @@ namespace WebUti
 			return ( SqlDatabase.UpdateReturnInteger(procedureName, identityName, columnNames, values, sizes, sqlDbTypes) );
 		}
 		
-		public static void ColumnPropertiy(string query, out string[] columnNames, out string[] dataTypeName)
+		public static void ColumnProperty(string query, out string[] columnNames, out string[] dataTypeName)
 		{
-			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			using ( SqlConnection conn = new SqlConnection(CONNECTIONSTRING) )
 			{
 				SqlDataReader dataReader = null;

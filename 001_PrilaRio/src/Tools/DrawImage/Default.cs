@@ -14,9 +14,9 @@ namespace PrilaRio.Tools.DrawImage {
         private WebUti.Kernel o=new WebUti.Kernel();
         protected void Page_Load(object sender,EventArgs e) { ImageSerialNumber_Load("sn"); }
 
-        private void ImageSerialNumber_Load(String cookieName) {
+        private void ImageSerialNumber_Load(String sessionKey) {
             if(String.IsNullOrEmpty(Request.QueryString["n"])) return;
-            WebUti.GraphicsUtil.CreateImage(WebUti.GraphicsUtil.GenerateCookieSerialNumber(cookieName));
+            WebUti.GraphicsUtil.CreateImage(WebUti.GraphicsUtil.GenerateSessionSerialNumber(sessionKey));
         }
     }
 }

@@ -39,7 +39,7 @@ namespace PrilaRio.Tools.IPSearch
                 IPQuery query = new IPQuery(ipAddress);
                 try
                 {
-                    string location = query.GetRegionFormIPAddress();
+                    string location = query.GetRegionFromIPAddress();
                     if (location != "")
                     {
                         return Regex.Replace(location, @"\s+|CZ88\.NET|网通|电信|网吧", "", RegexOptions.IgnoreCase);

@@ -54,7 +54,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
             FileUtil.CreateDirectory(spTargetUrl + "xml");
             FileUtil.CreateDirectory(spTargetUrl + "sql");
 
-            SqlDatabase.ColumnPropertiy("SELECT TOP 1 * FROM [" + tableName.Replace("]", "]]") + "]", out columnNamesList, out dataTypeList);
+            SqlDatabase.ColumnProperty("SELECT TOP 1 * FROM [" + tableName.Replace("]", "]]") + "]", out columnNamesList, out dataTypeList);
 
             int count = columnNamesList.Length;
             string propertyValue = "";
@@ -175,7 +175,7 @@ namespace NorlaVia._SA.CreateStoreProcedure
             string[] columnNamesList, dataTypeList;
             string propertyValue;
 
-            SqlDatabase.ColumnPropertiy("SELECT TOP 1 * FROM [" + tableName.Replace("]", "]]") + "]", out columnNamesList, out dataTypeList);
+            SqlDatabase.ColumnProperty("SELECT TOP 1 * FROM [" + tableName.Replace("]", "]]") + "]", out columnNamesList, out dataTypeList);
 
             int count = columnNamesList.Length;
             propertyValue = null;

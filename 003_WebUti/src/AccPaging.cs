@@ -448,30 +448,30 @@ namespace WebUti
                 }
                 url = HttpUtility.HtmlAttributeEncode(url);
 
-                StringBuilder backresut = new StringBuilder();
-                backresut.Append("<div id=\"pagingStrip\">");
+                StringBuilder backResult = new StringBuilder();
+                backResult.Append("<div id=\"pagingStrip\">");
                 if (m_CurrentPage > 1)
                 {
-                    backresut.Append("<a href=\"" + url + 1 + "\" target=\"_self\">首页</a>&nbsp;");
-                    backresut.Append("&nbsp;<a href=\"" + url + (m_CurrentPage - 1) + "\" target=\"_self\">上一页</a>&nbsp;");
+                    backResult.Append("<a href=\"" + url + 1 + "\" target=\"_self\">首页</a>&nbsp;");
+                    backResult.Append("&nbsp;<a href=\"" + url + (m_CurrentPage - 1) + "\" target=\"_self\">上一页</a>&nbsp;");
                 }
                 for (int i = m_ListBegin; i < m_ListEnd; i++)
                 {
                     if (i != m_CurrentPage)
                     {
-                        backresut.Append("&nbsp;<a href=\"" + url + i + "\" target=\"_self\">[" + i + "]</a>&nbsp;");
+                        backResult.Append("&nbsp;<a href=\"" + url + i + "\" target=\"_self\">[" + i + "]</a>&nbsp;");
                     }
-                    else backresut.Append("&nbsp;" + i.ToString() + "&nbsp;");
+                    else backResult.Append("&nbsp;" + i.ToString() + "&nbsp;");
                 }
                 if (m_CurrentPage != m_PageCount)
                 {
-                    backresut.Append("&nbsp;<a href=\"" + url + (m_CurrentPage + 1) + "\" target=\"_self\">下一页</a>&nbsp;");
-                    backresut.Append("&nbsp;<a href=\"" + url + m_PageCount + "\" target=\"_self\">尾页</a>");
+                    backResult.Append("&nbsp;<a href=\"" + url + (m_CurrentPage + 1) + "\" target=\"_self\">下一页</a>&nbsp;");
+                    backResult.Append("&nbsp;<a href=\"" + url + m_PageCount + "\" target=\"_self\">尾页</a>");
 
                 }
-                backresut.Append("&nbsp;<span>共[" + m_RecordCount + "]条数据，合计[" + m_PageCount + "]页，每页显示[" + m_PageSize + "]条，当前第[" + m_CurrentPage + "]页</span>");
-                backresut.Append("</div>");
-                return backresut.ToString();
+                backResult.Append("&nbsp;<span>共[" + m_RecordCount + "]条数据，合计[" + m_PageCount + "]页，每页显示[" + m_PageSize + "]条，当前第[" + m_CurrentPage + "]页</span>");
+                backResult.Append("</div>");
+                return backResult.ToString();
             }
         }
         #endregion

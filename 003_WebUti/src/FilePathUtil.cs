@@ -13,8 +13,8 @@ namespace WebUti
 {
     public struct FileInformation
     {
-        public IntPtr hlcon;
-        public int ilcon;
+        public IntPtr hIcon;
+        public int iIcon;
         public int dwAttributes;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
         public string szDisplayName;

@@ -34,17 +34,16 @@ namespace WebUti
 		/// <summary>
 		/// 根据文件后缀名为其分配一个显示图片
 		/// </summary>
-		/// <param name="obj">文件名字符串</param>
+		/// <param name="fileName">文件名字符串</param>
 		/// <returns>返回所需图片相对与网站主目录的绝对地址</returns>
-		public static string GetImageIcon(string obj)
+		public static string GetImageIcon(string fileName)
 		{
-			string fileFomatFlag = obj;
 			// The pattern is unanchored, so it only needs a dot followed by two to four word
 			// characters somewhere in the name. "report.doc" passes; "v1.5" and "README" fail and
 			// return null.
-			if (!string.IsNullOrEmpty (fileFomatFlag) && Regex.IsMatch (fileFomatFlag, @"\.\w{2,4}", RegexOptions.IgnoreCase))
+			if (!string.IsNullOrEmpty (fileName) && Regex.IsMatch (fileName, @"\.\w{2,4}", RegexOptions.IgnoreCase))
 			{
-				string[] path = fileFomatFlag.Split('.');
+				string[] path = fileName.Split('.');
 				// The extension is whatever follows the last dot, lower-cased. For "a.tar.GZ" that
 				// gives "gz".
 				string ReturnStr = path[path.Length - 1].ToLower();
@@ -305,7 +304,7 @@ namespace WebUti
 		public static string FileType(string fullName)
 		{
 			FileInformation finfo = new FileInformation ();
-			GetFileInfo(fullName, 128, ref finfo, Marshal.SizeOf(finfo), 1024);
+			GetFileInfo(fullName, (int)FileAttributeFlags.FILE_ATTRIBUTE_NORMAL, ref finfo, Marshal.SizeOf(finfo), (int)GetFileInfoFlags.SHGFI_TYPENAME);
 			return finfo.szTypeName;
 		}
 
@@ -342,8 +341,6 @@ namespace WebUti
 		/// </summary>
 		public void  TemporaryFile()
 		{
-			string sysPath = Environment.SystemDirectory;
-			string rootPiont = sysPath.Split(':')[0];
 			string tempPath = Path.GetTempPath(); // 当前用户的临时文件夹 (XP 上即 Documents and Settings\用户\Local Settings\Temp)
 
 			// Each entry below is written as a "name == value" line ending in CRLF.

@@ -108,13 +108,13 @@ namespace WebUti
                 stream = rep.GetResponseStream();
                 sr = new StreamReader( stream, encoding == null ? Encoding.UTF8 : encoding );
                 char[] cc = new char[256];
-                int readren = sr.Read( cc, 0, 256 );
+                int readLen = sr.Read( cc, 0, 256 );
                 sb = new StringBuilder();
-                while (readren > 0)
+                while (readLen > 0)
                 {
-                    string str = new string( cc, 0, readren );
+                    string str = new string( cc, 0, readLen );
                     sb.Append( str );
-                    readren = sr.Read( cc, 0, 256 );
+                    readLen = sr.Read( cc, 0, 256 );
                 }
             }
             finally

@@ -297,31 +297,31 @@ namespace WebUti
         {
             // Null domain throws here, outside the try, so a null input is not turned into an
             // empty result. Single quotes are stripped before any checks.
-            string googleDomain = domain.ToString().ToLower().Trim().Replace("'", "");
+            string domainUrl = domain.ToString().ToLower().Trim().Replace("'", "");
             try
             {
-                if (!Regex.IsMatch(googleDomain, @"^(https?|ftp|news)://.+", RegexOptions.IgnoreCase))
-                    googleDomain = "http://" + googleDomain;
-                if (!Regex.IsMatch(googleDomain, @"^(https?|ftp|news)://(?<domain>[^/]+)(/|$)", RegexOptions.IgnoreCase))
-                    googleDomain = "";
-                if (googleDomain.Length > 11)
+                if (!Regex.IsMatch(domainUrl, @"^(https?|ftp|news)://.+", RegexOptions.IgnoreCase))
+                    domainUrl = "http://" + domainUrl;
+                if (!Regex.IsMatch(domainUrl, @"^(https?|ftp|news)://(?<domain>[^/]+)(/|$)", RegexOptions.IgnoreCase))
+                    domainUrl = "";
+                if (domainUrl.Length > 11)
                 {
-                    string scheme = googleDomain.Substring(0, googleDomain.IndexOf("://") + 3); //保留原协议 (http/https/ftp/news)
-                    googleDomain = googleDomain.Substring(scheme.Length);
-                    if (googleDomain.IndexOf("/") > -1)  //截取url
-                        googleDomain = googleDomain.Split('/')[0];
-                    googleDomain = scheme + googleDomain;
-                    if (!Regex.IsMatch(googleDomain, @"^(https?|ftp|news):\/\/(.+?)\.(com(\.cn)?|cn|net(\.cn)?|org(\.cn)?|gov\.cn|com\.cn|cc|info|biz|mobi|asia|中国|公司|网络)", RegexOptions.IgnoreCase))
-                        googleDomain = "";//无效地址
+                    string scheme = domainUrl.Substring(0, domainUrl.IndexOf("://") + 3); //保留原协议 (http/https/ftp/news)
+                    domainUrl = domainUrl.Substring(scheme.Length);
+                    if (domainUrl.IndexOf("/") > -1)  //截取url
+                        domainUrl = domainUrl.Split('/')[0];
+                    domainUrl = scheme + domainUrl;
+                    if (!Regex.IsMatch(domainUrl, @"^(https?|ftp|news):\/\/(.+?)\.(com(\.cn)?|cn|net(\.cn)?|org(\.cn)?|gov\.cn|com\.cn|cc|info|biz|mobi|asia|中国|公司|网络)", RegexOptions.IgnoreCase))
+                        domainUrl = "";//无效地址
                 }
                 else
-                    googleDomain = "";
+                    domainUrl = "";
             }
             catch
             {
-                googleDomain = "";
+                domainUrl = "";
             }
-            return googleDomain.Trim();
+            return domainUrl.Trim();
         }
         /// <summary>
         /// ip地址合法性

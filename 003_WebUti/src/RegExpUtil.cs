@@ -117,14 +117,14 @@ namespace WebUti
 		{
 			string bad = FileUtil.ReadFileToEnd("/js/badWords.js").Trim().Replace("window.badwords='", "").Replace("';", "");
 			Regex regx = new Regex(@"(" + bad + ")", RegexOptions.IgnoreCase);
-			MatchCollection mactches = regx.Matches(input);
+			MatchCollection matches = regx.Matches(input);
 			
-			int count = mactches.Count;
+			int count = matches.Count;
 			if ( count == 0 ) return null;
-			string[] store = new string[mactches.Count];
+			string[] store = new string[matches.Count];
 			
 			for ( int i = 0; i < count; i++ )
-				store[i] = mactches[i].Value;
+				store[i] = matches[i].Value;
 			return string.Join(separator, store);
 		}
 		

@@ -13,11 +13,11 @@ namespace WebUti
     /// </summary>
     public class SQLPagination
     {
-        private bool m_IsStopViewSqlQuery = false;
+        private bool m_IsViewSqlQuery = false;
 
-        public bool IsStopViewSqlQuery
+        public bool IsViewSqlQuery
         {
-            set { m_IsStopViewSqlQuery = value; }
+            set { m_IsViewSqlQuery = value; }
         }
 
         /// <summary>

@@ -32,9 +32,9 @@ namespace WebUti {
         /// <summary>升序还是降序</summary>
         private bool m_Ascending = false;
         /// <summary>一个private的变量，表示是否输出sql分页语句.</summary>
-        private bool m_IsStopViewSqlQuery;
+        private bool m_IsViewSqlQuery;
         /// <summary>是否输出Sql分页语句</summary>
-        public bool IsStopViewSqlQuery { set { m_IsStopViewSqlQuery = value; } }
+        public bool IsViewSqlQuery { set { m_IsViewSqlQuery = value; } }
         /// <summary>表名</summary>
         private string m_TbName;
         /// <summary>字段</summary>
@@ -157,7 +157,7 @@ namespace WebUti {
                         s = "SELECT TOP " + this.m_PageSize + " " + this.m_Fields + " FROM " + this.m_TbName + frWHERE + " " + m_PrimaryKey + "<(select min(" + m_PrimaryKey + ") from (SELECT TOP " + (this.m_PageSize * (this.m_CurrentPage - 1)) + " " + this.m_PrimaryKey + " FROM " + this.m_TbName + WHERE + " ORDER BY " + this.m_Column + this.m_PrimaryKey + " DESC) t ) ORDER BY " + this.m_Column + this.m_PrimaryKey + " DESC";
                     }
                 }
-                if (this.m_IsStopViewSqlQuery) {
+                if (this.m_IsViewSqlQuery) {
                     Current.Response.Write(s);
                 }
                 return SqlDatabase.GetDataSet(s);

@@ -11,11 +11,11 @@ namespace WebUti
     /// <summary>提供XML文档处理函数。</summary>
     public class XmlUtil 
 	{
-		public static int IteratorFactorial(XmlDocument doc,string identity,int recordCount) 
+		public static int NextUnusedIdentity(XmlDocument doc,string identity,int recordCount) 
 		{
 			foreach (XmlNode node in doc.SelectSingleNode("root").ChildNodes) {
 				if (recordCount == Int32.Parse(node.SelectSingleNode(identity).InnerText.Trim())) {
-					return XmlUtil.IteratorFactorial(doc,identity,recordCount + 1);
+					return XmlUtil.NextUnusedIdentity(doc,identity,recordCount + 1);
 				}
 			}
 			return recordCount;
@@ -48,9 +48,9 @@ namespace WebUti
         /// <param name="path">文件的虚拟路径。</param>
         /// <param name="identityTagName">标识列的标签名。</param>
         /// <param name="identityValue">标识列的值。比对依据。</param>
-        /// <param name="filedsTagName">字段标签名(数组)。</param>
+        /// <param name="fieldsTagName">字段标签名(数组)。</param>
         /// <param name="fieldsValue">字段值(数组)。</param>
-        public static void Update(String path , string identityTagName , string identityValue , string[] filedsTagName , Object[] fieldsValue)
+        public static void Update(String path , string identityTagName , string identityValue , string[] fieldsTagName , Object[] fieldsValue)
         {
             if (!path.Substring(1, 2).Equals(":\\"))
                 path = ParseUtil.Path(path);
@@ -63,9 +63,9 @@ namespace WebUti
             XmlNode root = doc.DocumentElement;
             XmlNode node = root.SelectSingleNode("descendant::node[" + identityTagName + "=" + XPathLiteral(identityValue) + "]");
             String tagName, fieldValue;
-            for (int i = 0; i < filedsTagName.Length; i++)
+            for (int i = 0; i < fieldsTagName.Length; i++)
             {
-                tagName = filedsTagName[i];
+                tagName = fieldsTagName[i];
                 fieldValue = fieldsValue[i].ToString();
                 try
                 {
@@ -121,7 +121,7 @@ namespace WebUti
                 recordCount++;
                 try
                 {
-                    recordCount = XmlUtil.IteratorFactorial(doc, identityTagName, recordCount);
+                    recordCount = XmlUtil.NextUnusedIdentity(doc, identityTagName, recordCount);
                 }
                 catch
                 {
